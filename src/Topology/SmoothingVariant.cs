@@ -1,0 +1,11 @@
+namespace QuaviRio.Topology;
+
+public enum SmoothingVariant
+{
+	Smooth,
+	Fill,
+	/// <summary>
+	/// Sand is set to minus one explicitly, keeping it apart from Smooth at zero and Fill at one.
+	/// </summary>
+	Sand = -1
+}
