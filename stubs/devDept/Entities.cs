@@ -36,6 +36,7 @@ namespace devDept.Eyeshot.Entities
 		protected virtual void Draw(DrawParams data) { }
 
 		internal virtual IEnumerable<Point3D> BoundPoints(Transformation t) => t == null ? Vertices : Vertices.Select(p => t * p);
+		public void UpdateBoundingBox(TraversalParams data) => UpdateBoundingBox();
 		public virtual void UpdateBoundingBox()
 		{
 			Utility.BoundingBox(BoundPoints(null).Where(p => p != null).ToList(), out var min, out var max);
@@ -67,17 +68,9 @@ namespace devDept.Eyeshot.Entities
 		public abstract object Clone();
 	}
 
-	/// <summary>A point entity drawn with a size in pixels.</summary>
-	public class Point : Entity
-	{
-		public Point(Point3D p, float size) { Vertices = new[] { p }; Size = size; UpdateBoundingBox(); }
-		public Point3D Position { get => Vertices[0]; set => Vertices[0] = value; }
-		public float Size { get; set; }
-		public override object Clone() { var c = new Point((Point3D)Position.Clone(), Size); c.CopyAttributes(this); return c; }
-	}
-
 	public class PointCloud : Entity
 	{
+		public enum drawingStyleType { Points, SimpleBalls, UserStyle }
 		public drawingStyleType DrawingStyle { get; set; }
 		public float PointSize { get; set; } = 1;
 		public PointCloud(IList<Point3D> points, float size = 1) { Vertices = points.ToArray(); PointSize = size; UpdateBoundingBox(); }
@@ -115,6 +108,7 @@ namespace devDept.Eyeshot.Entities
 		public LinearPath(params Point3D[] points) : this((IList<Point3D>)points) { }
 		public Point3D StartPoint => Vertices[0];
 		public Point3D EndPoint => Vertices[Vertices.Length - 1];
+		public void Reverse() { var v = Vertices.ToArray(); Array.Reverse(v); Vertices = v; }
 		public bool IsClosed => Vertices.Length > 2 && Vertices[0].DistanceTo(EndPoint) < 1e-9;
 		public Interval Domain => new Interval(0, Length());
 		public double Length() { double l = 0; for (int i = 1; i < Vertices.Length; i++) l += Vertices[i - 1].DistanceTo(Vertices[i]); return l; }
@@ -129,7 +123,7 @@ namespace devDept.Eyeshot.Entities
 			return (Point3D)Vertices[0].Clone();
 		}
 		/// <summary>Points where the polyline's segments cross the plane.</summary>
-		public Point3D[] PlaneIntersect(Plane plane)
+		public List<Point3D> PlaneIntersect(Plane plane)
 		{
 			var res = new List<Point3D>();
 			for (int i = 1; i < Vertices.Length; i++)
@@ -139,7 +133,7 @@ namespace devDept.Eyeshot.Entities
 				else if (d0 * d1 < 0) res.Add(Vertices[i - 1] + (Vertices[i] - Vertices[i - 1]) * (d0 / (d0 - d1)));
 			}
 			if (Vertices.Length > 0 && plane.DistanceTo(EndPoint) == 0) res.Add((Point3D)EndPoint.Clone());
-			return res.ToArray();
+			return res;
 		}
 		/// <summary>The degree-1 NURBS through the vertices, with the arc-length parametrisation.</summary>
 		public Curve GetNurbsForm()
@@ -294,6 +288,7 @@ namespace devDept.Eyeshot.Entities
 			this.position = (Point3D)position.Clone(); this.radius = radius; Slices = Math.Max(1, slices);
 			Build();
 		}
+		public Joint(double x, double y, double z, Color color) : this(new Point3D(x, y, z), 1, 1) { Color = color; ColorMethod = colorMethodType.byEntity; }
 		public Point3D Position { get => position; set { position = value; Build(); } }
 		public double Radius { get => radius; set { radius = value; Build(); } }
 		void Build()
@@ -427,7 +422,14 @@ namespace devDept.Eyeshot.Entities
 		Solid(Point3D[] v, IndexTriangle[] t) { Vertices = v; Triangles = t; UpdateBoundingBox(); }
 		public static Solid FromTriangles(Point3D[] vertices, IndexTriangle[] triangles, double smoothingAngle) =>
 			new Solid(CloneAll(vertices), triangles.Select(t => new IndexTriangle(t.V1, t.V2, t.V3)).ToArray());
-		public Mesh ConvertToMesh() => new Mesh(CloneAll(Vertices), Triangles.Select(t => new IndexTriangle(t.V1, t.V2, t.V3)).ToArray());
+		public Mesh ConvertToMesh(bool weld = false)
+		{
+			var m = new Mesh(CloneAll(Vertices), Triangles.Select(t => new IndexTriangle(t.V1, t.V2, t.V3)).ToArray());
+			if (weld) m.Weld();
+			m.UpdateNormals();
+			m.CopyAttributes(this);
+			return m;
+		}
 		/// <summary>Keeps the part on the side of the plane opposite its normal, closing the cut with a cap.</summary>
 		public void CutBy(Plane plane)
 		{
@@ -679,6 +681,9 @@ namespace devDept.Eyeshot
 		public void ClearSelection() { foreach (var e in AllOf(root)) e.Selected = false; }
 		public void DeleteSelected() => Items.RemoveAll(e => e.Selected);
 	}
+
+	/// <summary>Scene traversal data for bounds updates; the stand-in's entities need none.</summary>
+	public class TraversalParams { }
 
 	public class RegenParams
 	{

@@ -40,5 +40,4 @@ namespace devDept.Eyeshot.Entities
 	public enum colorMethodType { byLayer, byEntity, byParent }
 	public enum regenType { RegenOnly, RegenAndCompile, AlwaysRegen, CompileOnly }
 	public enum booleanFailureType { None, Generic, Open, Intersection }
-	public enum drawingStyleType { Points, SimpleBalls, UserStyle }
 }

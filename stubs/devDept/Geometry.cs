@@ -16,6 +16,7 @@ namespace devDept.Geometry
 		public Point2D() { }
 		public Point2D(double x, double y) { X = x; Y = y; }
 		public static Point2D Origin => new Point2D();
+		public void Deconstruct(out double x, out double y) { x = X; y = Y; }
 		public double DistanceTo(Point2D p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
 		public virtual object Clone() => new Point2D(X, Y);
 		public static Point2D operator +(Point2D a, Point2D b) => new Point2D(a.X + b.X, a.Y + b.Y);
@@ -34,6 +35,7 @@ namespace devDept.Geometry
 		public Point3D(double x, double y, double z) : base(x, y) { Z = z; }
 		public Point3D(double[] xyz) : this(xyz[0], xyz[1], xyz.Length > 2 ? xyz[2] : 0) { }
 		public static Point3D Origin => new Point3D();
+		public void Deconstruct(out double x, out double y, out double z) { x = X; y = Y; z = Z; }
 		public double this[int i]
 		{
 			get => i == 0 ? X : i == 1 ? Y : i == 2 ? Z : throw new IndexOutOfRangeException();
@@ -43,6 +45,9 @@ namespace devDept.Geometry
 		public static double Distance(Point3D a, Point3D b) => a.DistanceTo(b);
 		public static Point3D MidPoint(Point3D a, Point3D b) => new Point3D((a.X + b.X) / 2, (a.Y + b.Y) / 2, (a.Z + b.Z) / 2);
 		public double[] ToArray() => new[] { X, Y, Z };
+		/// <summary>False when a coordinate is NaN or infinite.</summary>
+		public bool IsValid() => !(double.IsNaN(X) || double.IsNaN(Y) || double.IsNaN(Z) || double.IsInfinity(X) || double.IsInfinity(Y) || double.IsInfinity(Z));
+		public double MaximumCoordinate => Math.Max(X, Math.Max(Y, Z));
 		public Vector3D AsVector => new Vector3D(X, Y, Z);
 		public virtual void TransformBy(Transformation t) { var p = t.Apply(X, Y, Z, 1); X = p[0]; Y = p[1]; Z = p[2]; }
 		public override object Clone() => new Point3D(X, Y, Z);
@@ -75,8 +80,14 @@ namespace devDept.Geometry
 		public static Vector3D AxisMinusX => new Vector3D(-1, 0, 0);
 		public static Vector3D AxisMinusY => new Vector3D(0, -1, 0);
 		public static Vector3D AxisMinusZ => new Vector3D(0, 0, -1);
-		public static Vector3D Zero => new Vector3D();
-		public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
+		/// <summary>Sets all components to zero.</summary>
+		public void Zero() { X = Y = Z = 0; }
+		/// <summary>The vector's length; setting it rescales the vector along its direction.</summary>
+		public double Length
+		{
+			get => Math.Sqrt(X * X + Y * Y + Z * Z);
+			set { var l = Length; if (l == 0) return; X *= value / l; Y *= value / l; Z *= value / l; }
+		}
 		public bool IsZero => X == 0 && Y == 0 && Z == 0;
 		public bool IsUnit => Math.Abs(Length - 1) < 1e-9;
 		/// <summary>Angle of the XY projection from the X axis, radians.</summary>
@@ -117,6 +128,7 @@ namespace devDept.Geometry
 		public Point4D(double x, double y, double z) : base(x, y, z) { }
 		public Point4D(Point3D p, double w) : base(p.X, p.Y, p.Z) { W = w; }
 		public Point4D(Point3D p) : base(p.X, p.Y, p.Z) { }
+		public Point4D(double x, double y) : base(x, y) { }
 		public override object Clone() => new Point4D(X, Y, Z, W);
 	}
 
@@ -337,6 +349,8 @@ namespace devDept.Geometry
 	{
 		public double A, B, C, D;
 		public PlaneEquation(double a, double b, double c, double d) { A = a; B = b; C = c; D = d; }
+		/// <summary>A x + B y + C z + D: the signed distance for a unit normal.</summary>
+		public double ValueAt(Point3D p) => A * p.X + B * p.Y + C * p.Z + D;
 	}
 
 	/// <summary>A plane with an orthonormal frame: origin, AxisX, AxisY and normal AxisZ.</summary>
@@ -348,6 +362,7 @@ namespace devDept.Geometry
 		public Vector3D AxisZ { get; private set; }
 		public Vector3D Normal => AxisZ;
 
+		public Plane(Vector3D normal) : this(new Point3D(), normal) { }
 		public Plane(Point3D origin, Vector3D normal)
 		{
 			Origin = (Point3D)origin.Clone();
@@ -460,16 +475,18 @@ namespace devDept.Geometry
 	{
 		public double t0, t1;
 		public Interval(double t0, double t1) { this.t0 = t0; this.t1 = t1; }
+		public void Deconstruct(out double t0, out double t1) { t0 = this.t0; t1 = this.t1; }
 		public double Length => t1 - t0;
 		public double Mid => (t0 + t1) / 2;
 		public bool Includes(double t) => t >= Math.Min(t0, t1) && t <= Math.Max(t0, t1);
 	}
 
+	/// <summary>A triangle with its own normal indices (into Mesh.Normals).</summary>
 	public interface ITriangleSupportsNormals
 	{
-		Vector3D N1 { get; set; }
-		Vector3D N2 { get; set; }
-		Vector3D N3 { get; set; }
+		int N1 { get; set; }
+		int N2 { get; set; }
+		int N3 { get; set; }
 	}
 
 	public interface ITriangleSupportsTextureCoords
@@ -494,12 +511,13 @@ namespace devDept.Geometry
 
 	public class SmoothTriangle : IndexTriangle, ITriangleSupportsNormals
 	{
-		public Vector3D N1 { get; set; }
-		public Vector3D N2 { get; set; }
-		public Vector3D N3 { get; set; }
+		public int N1 { get; set; }
+		public int N2 { get; set; }
+		public int N3 { get; set; }
 		public SmoothTriangle() { }
-		public SmoothTriangle(int v1, int v2, int v3) : base(v1, v2, v3) { }
-		public SmoothTriangle(int v1, int v2, int v3, Vector3D n1, Vector3D n2, Vector3D n3) : base(v1, v2, v3) { N1 = n1; N2 = n2; N3 = n3; }
+		/// <summary>A triangle whose normal indices are its vertex indices.</summary>
+		public SmoothTriangle(int v1, int v2, int v3) : this(v1, v2, v3, v1, v2, v3) { }
+		public SmoothTriangle(int v1, int v2, int v3, int n1, int n2, int n3) : base(v1, v2, v3) { N1 = n1; N2 = n2; N3 = n3; }
 		public override void Flip() { base.Flip(); var t = N2; N2 = N3; N3 = t; }
 		public override object Clone() => new SmoothTriangle(V1, V2, V3, N1, N2, N3);
 	}
@@ -521,7 +539,7 @@ namespace devDept.Geometry
 		public int T2 { get; set; }
 		public int T3 { get; set; }
 		public RichSmoothTriangle() { }
-		public RichSmoothTriangle(int v1, int v2, int v3, Vector3D n1, Vector3D n2, Vector3D n3, int t1, int t2, int t3) : base(v1, v2, v3, n1, n2, n3) { T1 = t1; T2 = t2; T3 = t3; }
+		public RichSmoothTriangle(int v1, int v2, int v3, int n1, int n2, int n3, int t1, int t2, int t3) : base(v1, v2, v3, n1, n2, n3) { T1 = t1; T2 = t2; T3 = t3; }
 		public override void Flip() { base.Flip(); var t = T2; T2 = T3; T3 = t; }
 		public override object Clone() => new RichSmoothTriangle(V1, V2, V3, N1, N2, N3, T1, T2, T3);
 	}
@@ -536,8 +554,9 @@ namespace devDept.Geometry
 
 	public static class Utility
 	{
-		/// <summary>Angle between two vectors, radians in [0, pi].</summary>
-		public static double VectorsAngle(Vector3D a, Vector3D b) => Vector3D.AngleBetween(a, b);
+		/// <summary>Signed angle in degrees from <paramref name="a"/> to <paramref name="b"/>, counterclockwise about <paramref name="normal"/>, in (-180, 180].</summary>
+		public static double VectorsAngle(Vector3D a, Vector3D b, Vector3D normal) =>
+			Math.Atan2(Vector3D.Dot(normal, Vector3D.Cross(a, b)) / normal.Length, Vector3D.Dot(a, b)) * 180 / Math.PI;
 		public static double DegToRad(double d) => d * Math.PI / 180;
 		public static double RadToDeg(double r) => r * 180 / Math.PI;
 		/// <summary>Axis-aligned bounds of a point set.</summary>

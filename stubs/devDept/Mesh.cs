@@ -27,7 +27,7 @@ namespace devDept.Eyeshot.Entities
 		public natureType MeshNature { get; set; } = natureType.Plain;
 		public edgeStyleType EdgeStyle { get; set; } = edgeStyleType.Free;
 		public IndexTriangle[] Triangles { get; set; } = new IndexTriangle[0];
-		/// <summary>One normal per vertex (smooth meshes), filled by UpdateNormals.</summary>
+		/// <summary>The normals that smooth triangles index (N1..N3); UpdateNormals makes one per vertex.</summary>
 		public Vector3D[] Normals { get; set; }
 		public PointF[] TextureCoords { get; set; }
 		public IndexLine[] Edges { get; private set; }
@@ -64,15 +64,14 @@ namespace devDept.Eyeshot.Entities
 			}
 			foreach (var v in n) v.Normalize();
 			Normals = n;
-			foreach (var t in Triangles.OfType<SmoothTriangle>()) { t.N1 = n[t.V1]; t.N2 = n[t.V2]; t.N3 = n[t.V3]; }
+			foreach (var t in Triangles.OfType<ITriangleSupportsNormals>()) { var it = (IndexTriangle)t; t.N1 = it.V1; t.N2 = it.V2; t.N3 = it.V3; }
 		}
 
 		/// <summary>Reverses every triangle's winding and the normals.</summary>
-		public void FlipNormals()
+		public void FlipNormal()
 		{
 			foreach (var t in Triangles) t.Flip();
 			if (Normals != null) foreach (var n in Normals) n?.Negate();
-			foreach (var t in Triangles.OfType<SmoothTriangle>()) { t.N1?.Negate(); if (t.N2 != t.N1) t.N2?.Negate(); if (t.N3 != t.N1 && t.N3 != t.N2) t.N3?.Negate(); }
 		}
 
 		/// <summary>
@@ -195,7 +194,7 @@ namespace devDept.Eyeshot.Entities
 		}
 
 		/// <summary>Triangles that the segment crosses (transformed by <paramref name="transform"/>), nearest to its start first.</summary>
-		public HitTriangle[] FindClosestTriangle(Transformation transform, Segment3D segment)
+		public List<HitTriangle> FindClosestTriangle(Transformation transform, Segment3D segment)
 		{
 			var hits = new List<HitTriangle>();
 			var v = transform == null || transform.IsIdentity() ? Vertices : Vertices.Select(p => transform * p).ToArray();
@@ -207,7 +206,7 @@ namespace devDept.Eyeshot.Entities
 				if (RayTriangle(o, d, v[t.V1], v[t.V2], v[t.V3], out var s) && s >= 0 && s <= 1)
 					hits.Add(new HitTriangle(o + d * s, s * d.Length, i));
 			}
-			return hits.OrderBy(h => h.Distance).ToArray();
+			return hits.OrderBy(h => h.Distance).ToList();
 		}
 
 		/// <summary>Moller-Trumbore: parameter s along o + s d where the line meets the triangle.</summary>

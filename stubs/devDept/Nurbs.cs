@@ -156,7 +156,7 @@ namespace devDept.Eyeshot
 			public Mesh.natureType OutputType { get; set; } = Mesh.natureType.Plain;
 			public Mesh Result { get; private set; }
 			public BallPivoting(PointCloud cloud, double radius) { PointCloud = cloud; BallRadius = radius; }
-			protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs e) =>
+			protected override void DoWork(BackgroundWorker worker, DoWorkEventArgs e) =>
 				throw new NotSupportedException("Ball-pivoting reconstruction is not available in the Eyeshot stand-in.");
 		}
 	}

@@ -24,7 +24,7 @@ namespace devDept.Eyeshot.Translators
 		protected ReadFileAsync(Stream stream) { Stream = stream; }
 		/// <summary>Reads the file on the calling thread.</summary>
 		public void DoWork() => DoWork(null, new DoWorkEventArgs(null));
-		protected internal override void DoWork(BackgroundWorker worker, DoWorkEventArgs e) => Read();
+		protected override void DoWork(BackgroundWorker worker, DoWorkEventArgs e) => Read();
 		protected abstract void Read();
 		protected static double D(string s) => double.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
 	}

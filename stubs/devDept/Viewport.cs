@@ -122,13 +122,9 @@ namespace devDept.Eyeshot.Labels
 	}
 }
 
-namespace devDept.Eyeshot.Control
-{
-}
-
-namespace devDept.Eyeshot.Rendering
-{
-}
+// The files import these namespaces without using a type from them.
+namespace devDept.Eyeshot.Control { static class Namespace { } }
+namespace devDept.Eyeshot.Rendering { static class Namespace { } }
 
 namespace devDept.Eyeshot
 {
@@ -138,9 +134,12 @@ namespace devDept.Eyeshot
 	public abstract class WorkUnit
 	{
 		int progress;
-		protected internal virtual void DoWork(BackgroundWorker worker, DoWorkEventArgs e) { }
-		protected internal virtual void WorkCompleted(ViewportLayout viewportLayout) { }
-		protected internal virtual void WorkFailed(Exception ex) { }
+		protected virtual void DoWork(BackgroundWorker worker, DoWorkEventArgs e) { }
+		protected virtual void WorkCompleted(ViewportLayout viewportLayout) { }
+		protected virtual void WorkFailed(Exception ex) { }
+		internal void RunDoWork(BackgroundWorker worker, DoWorkEventArgs e) => DoWork(worker, e);
+		internal void RunWorkCompleted(ViewportLayout v) => WorkCompleted(v);
+		internal void RunWorkFailed(Exception ex) => WorkFailed(ex);
 		public bool Cancelled { get; internal set; }
 		public Exception Error { get; internal set; }
 		/// <summary>Reports step <paramref name="i"/> of <paramref name="count"/> to the worker.</summary>

@@ -266,7 +266,7 @@ namespace devDept.Eyeshot
 			{
 				if (!m.Selectable) continue;
 				var h = m.FindClosestTriangle(t, seg);
-				if (h.Length > 0) hits.Add((h[0].Distance, new SelectedItem(m, parents, h[0].TriangleIndex)));
+				if (h.Count > 0) hits.Add((h[0].Distance, new SelectedItem(m, parents, h[0].TriangleIndex)));
 			}
 			return hits.OrderBy(h => h.Item1).Select(h => h.Item2).ToList();
 		}
@@ -291,14 +291,19 @@ namespace devDept.Eyeshot
 			var size = l.Size;
 			return new RectangleF(s.X - size.Width / 2f, s.Y - size.Height / 2f, size.Width, size.Height);
 		}
+		/// <summary>The triangles of the mesh under the pixel, nearest first.</summary>
+		public List<HitTriangle> FindClosestTriangle(IFace face, System.Drawing.Point pt)
+		{
+			ScreenRay(pt, out var o, out var d);
+			return ((Mesh)face).FindClosestTriangle(new Identity(), new Segment3D(o, o + d * 1e7));
+		}
 		/// <summary>Ray-casts the pixel into the mesh: the number of triangles hit (0 for none), the nearest point and triangle.</summary>
 		public int FindClosestTriangle(IFace face, System.Drawing.Point pt, out Point3D point, out int triangleIndex)
 		{
-			ScreenRay(pt, out var o, out var d);
-			var hits = ((Mesh)face).FindClosestTriangle(new Identity(), new Segment3D(o, o + d * 1e7));
-			point = hits.Length > 0 ? hits[0].IntersectionPoint : null;
-			triangleIndex = hits.Length > 0 ? hits[0].TriangleIndex : -1;
-			return hits.Length;
+			var hits = FindClosestTriangle(face, pt);
+			point = hits.Count > 0 ? hits[0].IntersectionPoint : null;
+			triangleIndex = hits.Count > 0 ? hits[0].TriangleIndex : -1;
+			return hits.Count;
 		}
 
 		// ---- work units ----
@@ -309,14 +314,14 @@ namespace devDept.Eyeshot
 		{
 			var w = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
 			worker = w;
-			w.DoWork += (s, e) => unit.DoWork(w, e);
+			w.DoWork += (s, e) => unit.RunDoWork(w, e);
 			w.RunWorkerCompleted += (s, e) =>
 			{
 				worker = null;
 				unit.Cancelled = e.Cancelled;
 				unit.Error = e.Error;
-				if (e.Error != null) { unit.WorkFailed(e.Error); return; }
-				if (!e.Cancelled) unit.WorkCompleted(this);
+				if (e.Error != null) { unit.RunWorkFailed(e.Error); return; }
+				if (!e.Cancelled) unit.RunWorkCompleted(this);
 				WorkCompleted?.Invoke(this, new WorkCompletedEventArgs(unit));
 				Invalidate();
 			};
@@ -327,9 +332,9 @@ namespace devDept.Eyeshot
 		{
 			var w = new BackgroundWorker();
 			var e = new DoWorkEventArgs(null);
-			unit.DoWork(w, e);
+			unit.RunDoWork(w, e);
 			unit.Cancelled = e.Cancel;
-			if (!e.Cancel) unit.WorkCompleted(this);
+			if (!e.Cancel) unit.RunWorkCompleted(this);
 			WorkCompleted?.Invoke(this, new WorkCompletedEventArgs(unit));
 		}
 		public void CancelWork() => worker?.CancelAsync();
