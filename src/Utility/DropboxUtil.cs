@@ -3,7 +3,6 @@ using Dropbox.Api;
 using Dropbox.Api.Files;
 using QuaviRio.Utility.Data;
 using Dropbox.Api;
-using QuaviRio.Start_Window.Dialogs;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
@@ -65,7 +64,7 @@ namespace QuaviRio.Utility
             {
                 using (Ping ping = new Ping())
                 {
-                    PingReply pingReply = ping.Send("google.com", Timeout);
+                    PingReply pingReply = ping.Send(System.Configuration.ConfigurationManager.AppSettings["ConnectivityCheckHost"] ?? "google.com", Timeout);
                     status = pingReply.Status;
                 }
                 // Any failure other than Success, and any exception, counts as no connection.
