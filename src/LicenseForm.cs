@@ -303,6 +303,15 @@ namespace QuaviRio
 			MessageBox.Show(SharedResources.Message_InvalidLicense, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
 
+		/// <summary>
+		/// Shows the licence service connection state in the caption's colour: green when
+		/// color_not_black is set, black otherwise.
+		/// </summary>
+		internal void ChangeConnectionStatus(bool color_not_black)
+		{
+			lbl_Caption.ForeColor = color_not_black ? System.Drawing.Color.Green : System.Drawing.Color.Black;
+		}
+
 		private void copyButton_Click(object sender, EventArgs e)
 		{
 			Clipboard.SetText(machineCodeLabel.Text);
