@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -199,6 +200,23 @@ namespace QuaviRio.Utility
             else action();
         }
 
+        public static Color Argb(int a, int r, int g, int b) => Color.FromArgb(a, r, g, b);
+
+        /// <summary>Colour of hue h (degrees), saturation s, value v and alpha a (all 0..1).</summary>
+        public static Color ColorFromHsv(double h, double s, double v, double a)
+        {
+            h = mod(h, 360) / 60;
+            int i = (int)Math.Floor(h);
+            double f = h - i, p = v * (1 - s), q = v * (1 - s * f), t = v * (1 - s * (1 - f));
+            var (r, g, b) = i == 0 ? (v, t, p) : i == 1 ? (q, v, p) : i == 2 ? (p, v, t) : i == 3 ? (p, q, v) : i == 4 ? (t, p, v) : (v, p, q);
+            int c(double x) => (int)Math.Round(255 * Clamp(x, 0, 1));
+            return Color.FromArgb(c(a), c(r), c(g), c(b));
+        }
+
+        /// <summary>A hidden string of the program, looked up by its encoded text. Its plain text is not known
+        /// here: the lookup gives a placeholder token made from the encoded text.</summary>
+        public static string Base64(string encoded) => "#" + encoded;
+
         static IEnumerable<FieldInfo> CleanupFields(object o)
             => o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(f => f.IsDefined(typeof(CleanupAttribute), true));
@@ -215,6 +233,29 @@ namespace QuaviRio.Utility
         public static bool IsHotBlocked(object o) => CleanupFields(o).Any(f => f.GetValue(o) == null);
     }
 
+    /// <summary>Times a block of code: disposing it writes the label and the elapsed time (to the console or to
+    /// the debug output) when active.</summary>
+    public class Benchmark : IDisposable
+    {
+        readonly Stopwatch watch = Stopwatch.StartNew();
+        readonly string label;
+        readonly bool active, toConsole;
+
+        public Benchmark(string label, bool active, bool toConsole)
+        {
+            this.label = label;
+            this.active = active;
+            this.toConsole = toConsole;
+        }
+
+        public void Dispose()
+        {
+            if (!active) return;
+            string line = label + watch.ElapsedMilliseconds + " ms";
+            if (toConsole) Console.WriteLine(line);
+            else Debug.WriteLine(line);
+        }
+    }
     /// <summary>An integer whose conversion to int is taken modulo Modulus, so that i - 1 and i + 1
     /// index a cyclic array; comparisons and ++ use the plain value.</summary>
     public struct ModInt
