@@ -10,7 +10,7 @@ namespace QuaviRio.UserControls
         public readonly string FilePath, DisplayName;
         public readonly bool FileNameOnly, ShowExtension;
 
-        public FileNode(string path, string agentDisplayName, bool fileNameOnly, bool showExtension = false)
+        public FileNode(string path, string agentDisplayName, bool fileNameOnly = false, bool showExtension = false)
         {
             FilePath = path;
             DisplayName = agentDisplayName;

@@ -17,7 +17,7 @@ namespace QuaviRio.UserControls
     public class ModifierPicker : UserControl
     {
         public const string ExpansionStateFile = ".expansionstate";
-        public static string DirFormat;
+        public static string DirFormat = "{0}";
 
         public static string AppData = 
             Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -213,8 +213,8 @@ namespace QuaviRio.UserControls
                 string folder = Path.Combine(AppDataSubDir, S);
                 Directory.CreateDirectory(folder);
 
-                string agentName = ModifierAgents.GetDisplayName
-                    (ModifierAgents.GetAgentTypeFromFolderName(S));
+                // The category folders are not "<Agent>_presets" folders, so they show their own name.
+                string agentName = S;
 
                 // Top-level nodes carry the folder name and the agent display name. Nested folders
                 // only get their relative path.
@@ -239,7 +239,7 @@ namespace QuaviRio.UserControls
 
             foreach (var dir in directories)
             {
-                var nextDir = new DirNode(MakePathRelative(dir));
+                var nextDir = new DirNode(MakePathRelative(dir), Path.GetFileName(dir));
                 parent.Nodes.Add(nextDir);
                 PopulateDirectory(nextDir, dir, agentName);
             }
@@ -397,9 +397,8 @@ namespace QuaviRio.UserControls
             // Takes the text before the first backslash. For example, 02_body\x\y.txt gives
             // 02_body. A path with no backslash is used whole.
             string folder = index != -1 ? path.Substring(0, index) : path;
-            var agentType = ModifierAgents.GetAgentTypeFromFolderName(folder);
-            string agentName = ModifierAgents.GetDisplayName(agentType);
-            return agentName;
+            // As in Populate, the category folder is the name shown.
+            return folder;
         }
 
         #region Drag & Drop Events
