@@ -12,10 +12,10 @@ namespace QuaviRio
     public class InputBoxForm : Form
     {
         private System.ComponentModel.IContainer components = null;
-        internal Label messageLabel;
-        internal TextBox valueTextBox;
-        internal Button okButton;
-        internal Button cancelButton;
+        private Label messageLabel;
+        private TextBox valueTextBox;
+        private Button okButton;
+        private Button cancelButton;
 
         /// <summary>When set, the text is returned as typed; otherwise it is trimmed.</summary>
         public bool isText;

@@ -9,10 +9,10 @@ namespace QuaviRio.Forms
     public class ListPrompt : Form
     {
         private System.ComponentModel.IContainer components = null;
-        internal Label messageLabel;
-        internal ListBox itemsListBox;
-        internal Button okButton;
-        internal Button cancelButton;
+        private Label messageLabel;
+        private ListBox itemsListBox;
+        private Button okButton;
+        private Button cancelButton;
 
         public int SelectedIndex => itemsListBox.SelectedIndex;
 

@@ -13,15 +13,15 @@ namespace QuaviRio.Forms
     {
         private System.ComponentModel.IContainer components = null;
         public Panel MainPanel;
-        internal DataGridView modifiersGrid;
+        private DataGridView modifiersGrid;
         private DataGridViewCheckBoxColumn enabledColumn;
         private DataGridViewTextBoxColumn nameColumn;
         private DataGridViewTextBoxColumn descriptionColumn;
         private FlowLayoutPanel buttonPanel;
-        internal Button editButton;
-        internal Button upButton;
-        internal Button downButton;
-        internal Button removeButton;
+        private Button editButton;
+        private Button upButton;
+        private Button downButton;
+        private Button removeButton;
 
         private ModifierStack modifierStack;
 

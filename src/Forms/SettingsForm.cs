@@ -10,7 +10,7 @@ namespace QuaviRio.Forms
     public class SettingsForm : Form
     {
         private System.ComponentModel.IContainer components = null;
-        internal SettingsTab settingsTab;
+        private SettingsTab settingsTab;
         private Panel buttonPanel;
         private Button closeButton;
 
