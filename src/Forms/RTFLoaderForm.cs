@@ -3,7 +3,9 @@ namespace QuaviRio.Forms
     using QuaviRio.Utility;
     using Dropbox.Api;
     using Dropbox.Api.Files;
+    using devDept.Geometry;
     using System;
+    using System.Linq;
     using System.ComponentModel;
     using System.Drawing;
     using System.IO;
@@ -36,7 +38,8 @@ namespace QuaviRio.Forms
         /// <summary>
         /// True once a document has been loaded from, or saved to, rtfFilePath.
         /// </summary>
-        public bool IsRtfFileLoaded { get { return isRtfFileLoaded; } }
+        public bool IsRtfFileLoaded { get { return isRtfFileLoaded; } set { isRtfFileLoaded = value; } }
+        public bool hiddenRtfChk;
         public string rtfFilePath { get { return _rtfFilePath; } set { _rtfFilePath = value; } }
 
         public RTFLoaderForm()
@@ -62,6 +65,30 @@ namespace QuaviRio.Forms
                 isRtfFileLoaded = false;
                 this.richTextBox_RTFLoader.Text = "";
             }
+        }
+
+        /// <summary>
+        /// Shows a foot outline (points in millimetres, Y up) as the full picture, one pixel per
+        /// millimetre, in place of a loaded note.
+        /// </summary>
+        public void LoadRtfFile(Point2D[] mmContour)
+        {
+            this.richTextBox_RTFLoader.Text = "";
+            isRtfFileLoaded = mmContour != null && mmContour.Length > 1;
+            if (!isRtfFileLoaded)
+            {
+                FullPictureBox.Image = null;
+                return;
+            }
+            double minX = mmContour.Min(p => p.X), maxX = mmContour.Max(p => p.X);
+            double minY = mmContour.Min(p => p.Y), maxY = mmContour.Max(p => p.Y);
+            var bitmap = new Bitmap((int)Math.Ceiling(maxX - minX) + 3, (int)Math.Ceiling(maxY - minY) + 3);
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                g.Clear(Color.White);
+                g.DrawPolygon(Pens.Black, mmContour.Select(p => new PointF((float)(p.X - minX) + 1, (float)(maxY - p.Y) + 1)).ToArray());
+            }
+            FullPictureBox.Image = bitmap;
         }
 
         public void LoadImageFiles()
