@@ -1,6 +1,5 @@
 using QuaviRio.Utility;
 using QuaviRio.Utility.Data;
-using QuaviRio.Utility.Dsp;
 using QuaviRio.UserControls;
 using devDept.Eyeshot;
 using devDept.Geometry;
