@@ -303,7 +303,7 @@ namespace QuaviRio
 			}
 		}
 
-		public class VpLayer
+		public partial class VpLayer
 		{
 			private MainForm mainForm;
 			private string layerName;
@@ -312,7 +312,7 @@ namespace QuaviRio
 			private Color layerColor = Color.Black;
 			public bool IsImage;
 
-			private string Name
+			public string Name
 			{
 				get { return layerName; }
 				set { layerName = value; }

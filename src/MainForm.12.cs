@@ -250,7 +250,7 @@ namespace QuaviRio
         /// Passes the captured Sender, not the event's sender, so drags are attributed to the
         /// control the handler was attached for.
         /// </summary>
-        private sealed class MouseDragHandler
+        private sealed partial class MouseDragHandler
         {
             public MainForm Owner;
             public Control Sender;

@@ -10,8 +10,6 @@ using devDept.Geometry;
 using devDept.Graphics;
 using System.Xml.Serialization;
 using QuaviRio.Special;
-using QuaviRio.Dialog;
-using QuaviRio.Command;
 using System.IO;
 using Material = devDept.Graphics.Material;
 using QuaviRio.Utility;
@@ -98,7 +96,7 @@ namespace QuaviRio
         /// Holds the state for putting a texture on the foot piece; each method writes its results
         /// to the owner form's foot and workset, so Owner3 must be set before any call.
         /// </summary>
-        private sealed class FootTextureContext
+        private sealed partial class FootTextureContext
         {
             public bool IsTextureApplied;
             public string OriginalMaterialName;

@@ -23,7 +23,6 @@ using devDept.Graphics;
 using Newtonsoft.Json;
 
 using QuaviRio.Data;
-using QuaviRio.Image;
 using QuaviRio.Loader;
 using QuaviRio.Modification;
 using QuaviRio.Special;

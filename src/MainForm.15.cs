@@ -89,7 +89,7 @@ public partial class MainForm : Form
             ModifiersWin.Visible = true;
     }
     #endregion
-    private async Task PerformFitting(bool doAllPostSteps = true)
+    public async Task PerformFitting(bool doAllPostSteps = true)
     {
         // A new completion source is made on each run, and the fitting work is expected to
         // complete it; the await below blocks until it does.

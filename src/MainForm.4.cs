@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using QuaviRio.Actions;
 using QuaviRio.Forms;
 using QuaviRio.Properties;
 using QuaviRio.Special;
@@ -582,7 +581,7 @@ namespace QuaviRio
 
 			InitializeLights();
 			ConfigureViewport();
-			Viewport.SelectionChanged += ViewportSelectionChanged;
+			Viewport.SelectionChanged += Viewport_SelectionChanged;
 			Viewport.ButtonStyle.Size = 128;
 			m_DropboxUtil = new DropboxUtil(this);
 

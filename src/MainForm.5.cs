@@ -17,12 +17,11 @@ using outlineFootNamespace;
 using QuaviRio.Utility;
 using QuaviRio.Forms;
 using QuaviRio.Classes;
+using WorkPieceModifier = QuaviRio.Modification.Modifier;
 using QuaviRio.Properties;
 using System.Text;
 using System.Xml;
 using Microsoft.Win32;
-using QuaviRio.EventWindows;
-using QuaviRio.Square3DColoring;
 
 namespace QuaviRio
 {

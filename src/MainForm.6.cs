@@ -30,16 +30,12 @@ using FT = QuaviRio.Utility.FeatureType;
 using E_PF = QuaviRio.Utility.Data.E_PerfectFitVersion;
 
 using QuaviRio.Utility.Data;
-using QuaviRio.Utility.Dialogs;
-using QuaviRio.Utility.Reports;
 using QuaviRio.Topology;
 using static QuaviRio.Topology.Extensions;
 using static QuaviRio.Utility.Extensions;
 using static System.Math;
-using QuaviRio.Utility.Ex.InsoleExperts;
 using LogicNP.CryptoLicensing;
 using QuaviRio.Special;
-using QuaviRio.Utility.OurUserControls;
 
 namespace QuaviRio
 	{

@@ -9,13 +9,10 @@ using devDept.Geometry;
 using devDept.Graphics;
 using devDept.Eyeshot.Translators;
 
-using QuaviRio.Utility.IO;
 using QuaviRio.Utility.Data;
-using QuaviRio.Utility.Populate;
 using QuaviRio.Modification;
 using Newtonsoft.Json;
 using QuaviRio.Special;
-using QuaviRio.Export;
 
 using static QuaviRio.Utility.Extensions;    
 using QuaviRio.Topology;
@@ -218,9 +215,9 @@ namespace QuaviRio
         {
             // Unhook the handler so setting Checked from code does not trigger the change handler;
             // it is hooked back right after.
-            mirrorCheckBox.CheckedChanged -= OnMirrorCheckChangedAsync;
+            mirrorCheckBox.CheckedChanged -= MirrorCheckBox_CheckedChanged;
             mirrorCheckBox.Checked = isChecked;
-            mirrorCheckBox.CheckedChanged += OnMirrorCheckChangedAsync;
+            mirrorCheckBox.CheckedChanged += MirrorCheckBox_CheckedChanged;
         }
         #endregion
 
@@ -282,7 +279,7 @@ namespace QuaviRio
 
         void OnFirstActionClicked(object _, EventArgs __)
         {
-            uYGGUNE0LY();
+            UploadInsole();
         }
 
         void OnSecondActionClicked(object _, EventArgs __)
@@ -449,12 +446,12 @@ namespace QuaviRio
         #region Nudge arch/tilt height
         void NudgeInsoleNegative(object _, EventArgs __)
         {
-            NudgeInsoleAsync(-LlenoK3VO2);
+            NudgeInsoleTilt(-LlenoK3VO2);
         }
 
         void NudgeInsolePositive(object _, EventArgs __)
         {
-            NudgeInsoleAsync(LlenoK3VO2);
+            NudgeInsoleTilt(LlenoK3VO2);
         }
         #endregion
         #endregion

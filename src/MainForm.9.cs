@@ -212,7 +212,7 @@ namespace QuaviRio
             fitViewButton.Name = "button_perfectfit";
             hintToolTip.SetToolTip(fitViewButton, resources.GetString("button_perfectfit.ToolTip"));
             fitViewButton.UseVisualStyleBackColor = true;
-            fitViewButton.Click += new System.EventHandler(OnTiltClickedAsync);
+            fitViewButton.Click += new System.EventHandler(Md_AR_innerShoeEdit_Click);
             // 
             // frontViewButton
             // 
@@ -306,7 +306,7 @@ namespace QuaviRio
             loadButton.Name = "button_widen";
             hintToolTip.SetToolTip(loadButton, resources.GetString("button_widen.ToolTip"));
             loadButton.UseVisualStyleBackColor = true;
-            loadButton.Click += new System.EventHandler(OnDropEvent);
+            loadButton.Click += new System.EventHandler(menuItem23_Click);
             // 
             // deleteButton
             // 
@@ -315,7 +315,7 @@ namespace QuaviRio
             deleteButton.Name = "button_narrow";
             hintToolTip.SetToolTip(deleteButton, resources.GetString("button_narrow.ToolTip"));
             deleteButton.UseVisualStyleBackColor = true;
-            deleteButton.Click += new System.EventHandler(OnActivatedEvent);
+            deleteButton.Click += new System.EventHandler(menuItem25_Click);
             // 
             // footMeshCheckBox
             // 
@@ -377,7 +377,7 @@ namespace QuaviRio
             measureButton.Name = "button_heeladjust";
             hintToolTip.SetToolTip(measureButton, resources.GetString("button_heeladjust.ToolTip"));
             measureButton.UseVisualStyleBackColor = true;
-            measureButton.Click += new System.EventHandler(button_heeladjust_Click);
+            measureButton.Click += new System.EventHandler(macrotoolstrip_SelectedIndexChanged);
             // 
             // markButton
             // 
@@ -406,8 +406,7 @@ namespace QuaviRio
             mirrorCheckBox.Name = "checkBox_displayangle_xy";
             hintToolTip.SetToolTip(mirrorCheckBox, resources.GetString("checkBox_displayangle_xy.ToolTip"));
             mirrorCheckBox.UseVisualStyleBackColor = true;
-            mirrorCheckBox.CheckedChanged += new System.EventHandler(OnMirrorCheckChangedAsync);
-            mirrorCheckBox.Click += new System.EventHandler(OnFootMeshAsync);
+            mirrorCheckBox.CheckedChanged += new System.EventHandler(MirrorCheckBox_CheckedChanged);
             // 
             // helpButton
             // 
@@ -427,7 +426,7 @@ namespace QuaviRio
             checkBox_ShowRtf.Name = "checkBox_ShowRtf";
             hintToolTip.SetToolTip(checkBox_ShowRtf, resources.GetString("checkBox_ShowRtf.ToolTip"));
             checkBox_ShowRtf.UseVisualStyleBackColor = true;
-            checkBox_ShowRtf.CheckedChanged += new System.EventHandler(showrtfButton_CheckedChanged);
+            checkBox_ShowRtf.CheckedChanged += new System.EventHandler(checkBox_ShowRtf_CheckedChanged);
             // 
             // backButton
             // 
@@ -446,7 +445,7 @@ namespace QuaviRio
             nextButton.Name = "button_smooth";
             hintToolTip.SetToolTip(nextButton, resources.GetString("button_smooth.ToolTip"));
             nextButton.UseVisualStyleBackColor = true;
-            nextButton.Click += new System.EventHandler(button_smooth_Click);
+            nextButton.Click += new System.EventHandler(menuItem13_Click);
             // 
             // closeButton
             // 
@@ -625,7 +624,7 @@ namespace QuaviRio
             resources.ApplyResources(previewCheckBox, StringTables.StringLookup.FWl1mr5TH8(8382));
             previewCheckBox.Name = StringTables.StringLookup.FWl1mr5TH8(8382);
             previewCheckBox.UseVisualStyleBackColor = false;
-            previewCheckBox.CheckedChanged += new System.EventHandler(previewCheckBox_CheckedChanged);
+            previewCheckBox.CheckedChanged += new System.EventHandler(FootTextureCheckBox_CheckedChanged);
             // 
             // ViewFitCheckBox
             // 
@@ -819,6 +818,7 @@ namespace QuaviRio
             Name = "Form1";
             WindowState = System.Windows.Forms.FormWindowState.Maximized;
             KeyDown += new System.Windows.Forms.KeyEventHandler(MainForm_KeyDown);
+            MouseDown += new System.Windows.Forms.MouseEventHandler(MainForm_MouseDown);
             leftPanel.ResumeLayout(false);
             buttonPanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(logoPictureBox)).EndInit();

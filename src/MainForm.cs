@@ -317,7 +317,7 @@ namespace QuaviRio
 
             var sfd = new SaveFileDialog();
             sfd.Title = DialogTitle_SaveFile;
-            sfd.Filter = GetFileFormatFilter(fileTypes, justCmaosAndStl: false);
+            sfd.Filter = GetFileFormatFilter(fileTypes, includeAllAsFirstEntry: false);
             sfd.FilterIndex = index;
             sfd.RestoreDirectory = true;
             sfd.FileName = defName;
@@ -475,7 +475,7 @@ namespace QuaviRio
                 if (cs.ShowDialog(this) == DialogResult.OK)
                 {
                     sfd.Title = DialogTitle_SaveInsolePreset;
-                    sfd.Filter = GetFileFormatFilter(fileTypes, justCmaosAndStl: false);
+                    sfd.Filter = GetFileFormatFilter(fileTypes, includeAllAsFirstEntry: false);
                     sfd.OverwritePrompt = true;
                     sfd.CheckPathExists = true;
                     sfd.InitialDirectory = Path.Combine(U.AppData, "Data", "Insole", "Rx");

@@ -6,6 +6,7 @@ public enum RefPoint
 	/// Done sits outside the zero-based range, so it can never collide with a real point index.
 	/// </summary>
 	Done = -2,
+	None = -1,
 	Mtp1 = 0,
 	Mtp5 = 1,
 	Heel = 2,
@@ -18,5 +19,7 @@ public enum RefPoint
 	FrontAnkle = 9,
 	FoamBoxCorner1 = 10,
 	FoamBoxCorner2 = 11,
-	FoamBoxCorner3 = 12
+	FoamBoxCorner3 = 12,
+	Back = BackHeel,
+	AfoBack = BackAnkle
 }

@@ -9,6 +9,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 
 namespace QuaviRio
 {
@@ -156,6 +159,152 @@ namespace QuaviRio
             Bref = new BlockReference(Id);
 
         }// ctor
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public WorkPiece(MyViewportLayout viewport) : this(viewport.FindForm() as MainForm ?? MainForm.Instance)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public WorkPiece() : this(MainForm.Instance)
+        {
+        }
+
+        /// <summary>
+        /// The file the piece was loaded from or last saved to.
+        /// </summary>
+        public string FileName;
+
+        /// <summary>
+        /// The scan code of a DAT scan: the file name without folder and extension.
+        /// </summary>
+        public string FootScanCode = "";
+
+        /// <summary>
+        /// Per-vertex distances of the last fit, written by SaveToObjFile.
+        /// </summary>
+        public double[] ResidualErrors;
+
+        public RefPointSet Points => new RefPointSet(this);
+
+        /// <summary>
+        /// The fitting modifier of the stack (the perfect-fit tweak), if any.
+        /// </summary>
+        public Modifier FitMod => ModifierStack?.Modifiers.FirstOrDefault(m => m.AgentType == typeof(QuaviRio.Special.TweakFitForm));
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task LoadFromDATFile(string fileName)
+        {
+            var mesh = await Task.Run(() => Utils.LoadMeshFromVorumDatFile(fileName));
+            if (mesh == null)
+                throw new InvalidOperationException(SharedResources.Message_UnsupportedFileContent);
+            Mesh = mesh;
+            FileName = fileName;
+            FootScanCode = Path.GetFileNameWithoutExtension(fileName);
+        }
+
+        /// <summary>
+        /// Reads a surface (STL, OBJ, DAT...) into the piece; weld merges its duplicate vertices.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task LoadSurfaceFile(string fileName, bool weld)
+        {
+            var ext = Path.GetExtension(fileName).ToLower();
+            var type = FileTypes.ByExtension.TryGetValue(ext, out var types) ? types.First()
+                : ext == ".obj" ? FileTypes.OBJ : ext == ".dat" ? FileTypes.VorumDAT : FileTypes.STL;
+            var mesh = await Task.Run(() => MainForm.LoadMeshFile(fileName, type, vp, out _, out _));
+            if (weld)
+                mesh.Weld();
+            mesh.UpdateNormals();
+            Mesh = mesh;
+            FileName = fileName;
+        }
+
+        /// <summary>
+        /// Writes the mesh to fileName, or to the loaded file, or to a file the user picks.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool SaveToFile(string fileName = null)
+        {
+            if (Mesh == null)
+                return false;
+            fileName ??= FileName;
+            if (fileName == null)
+                using (var sfd = new SaveFileDialog { Title = SharedResources.DialogTitle_SaveFile, OverwritePrompt = true })
+                {
+                    if (sfd.ShowDialog() != DialogResult.OK)
+                        return false;
+                    fileName = sfd.FileName;
+                }
+            ExportUtil.WriteMesh(Mesh, fileName, false);
+            FileName = fileName;
+            return true;
+        }
+
+        /// <summary>
+        /// Writes the mesh as OBJ; with values, each vertex line carries its value as the fourth
+        /// (w) coordinate.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SaveToObjFile(string fileName, double[] values)
+        {
+            ExportUtil.WriteObj(Mesh, fileName, values);
+        }
+
+        /// <summary>
+        /// Replaces the modifier stack by one holding the given modifiers (nulls skipped).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetNewModifierStack(params Modifier[] modifiers)
+        {
+            ModifierStack = new ModifierStack(main, this);
+            foreach (var m in modifiers.Where(m => m != null))
+                ModifierStack.Modifiers.Add(m);
+        }
+
+        /// <summary>
+        /// Applies the modifier stack to the current mesh again.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Task SetModifiers()
+        {
+            return ModifierStack?.UpdateAll() ?? Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Shows the piece with its texture switched as the form's texture boxes say.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ShowInEyeshotAuto(bool insoleTexture, bool footTexture)
+        {
+            if (Mesh == null)
+                return;
+            Visible = true;
+            EnableDisableMaterial(this == main.insole ? insoleTexture : footTexture);
+            UpdateMapping();
+            vp.Entities.Regen();
+        }
+
+        /// <summary>
+        /// The reference points by name.
+        /// </summary>
+        public class RefPointSet
+        {
+            private readonly WorkPiece piece;
+
+            public RefPointSet(WorkPiece piece) { this.piece = piece; }
+
+            public Point3D[] Items { get => piece.RefPoints; set => piece.RefPoints = value; }
+            public Point3D Mtp1 { get => piece[RefPoint.Mtp1]; set => piece[RefPoint.Mtp1] = value; }
+            public Point3D Mtp5 { get => piece[RefPoint.Mtp5]; set => piece[RefPoint.Mtp5] = value; }
+            public Point3D Heel { get => piece[RefPoint.Heel]; set => piece[RefPoint.Heel] = value; }
+            public Point3D Arch { get => piece[RefPoint.Arch]; set => piece[RefPoint.Arch] = value; }
+            public Point3D Calf { get => piece[RefPoint.Calf]; set => piece[RefPoint.Calf] = value; }
+            public Point3D BackAnkle { get => piece[RefPoint.BackAnkle]; set => piece[RefPoint.BackAnkle] = value; }
+            public Point3D FrontAnkle { get => piece[RefPoint.FrontAnkle]; set => piece[RefPoint.FrontAnkle] = value; }
+            public Point3D LatMalleolus { get => piece[RefPoint.LatMalleolus]; set => piece[RefPoint.LatMalleolus] = value; }
+            public Point3D MedMalleolus { get => piece[RefPoint.MedMalleolus]; set => piece[RefPoint.MedMalleolus] = value; }
+        }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]

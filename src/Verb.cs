@@ -1,0 +1,34 @@
+namespace QuaviRio;
+
+/// <summary>
+/// The modes that MainForm.InitVerb pushes on its verb stack; TopVerb tells the viewport handlers
+/// and the special tools which one is active.
+/// </summary>
+public enum Verb
+{
+	None,
+	Special,
+	Measure,
+	ViewCalc,
+	Paint,
+	Text,
+	AddAnchorPoint,
+	WorkOperations,
+	Rotate_Mirror,
+	Scale,
+	MoldEdit,
+	Addon1,
+	Game,
+	MirroringAssistant,
+	LateralToMedial,
+	PerfectPostingAssistant,
+	Deform,
+	AFODeform,
+	Move,
+	Smooth,
+	Freeform,
+	Confirm_Cancel,
+	EditModifier,
+	TrimOrthosis,
+	LatticeTYPE
+}
