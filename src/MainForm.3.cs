@@ -495,7 +495,7 @@ namespace QuaviRio
             m.FixNormals();
             m.UpdateNormals();
 
-            var topo = new TopologyData(m, Viewport, recalculate: false);
+            var topo = new TopologyData(m, Viewport, false);
             var valid = topo.ComputeHoles();
             if (!valid)
             {

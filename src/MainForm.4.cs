@@ -29,7 +29,6 @@ using static QuaviRio.Utility.Utils;
 using Control = System.Windows.Forms.Control;
 using Form = System.Windows.Forms.Form;
 using MessageBox = System.Windows.Forms.MessageBox;
-using MSG = QuaviRio.Utility.Messages;
 using Mesh = devDept.Eyeshot.Entities.Mesh;
 using Point = System.Drawing.Point;
 using Utils = QuaviRio.Utility.Utils;

@@ -41,7 +41,7 @@ namespace QuaviRio
             timer.Start();
 
             var sb = new StringBuilder();
-            sb.Append("http://www.service.example/Service1.asmx/");
+            sb.Append(System.Configuration.ConfigurationManager.AppSettings["VendorServiceBaseUrl"] ?? "http://www.service.example/Service1.asmx/");
             sb.Append(methodName).Append("?");
 
             for (var i = 0; i < argVals.Length; i++)

@@ -22,11 +22,7 @@ using QuaviRio.Utility;
 
 using S = QuaviRio.Properties.Settings;
 using static QuaviRio.Utility.Data.SharedKeyStrings;
-using static QuaviRio.Utility.ImportExportFeatures;
-using static QuaviRio.Utility.GetFileData;
-using static QuaviRio.Utility.UndoHelper;
 
-using FT = QuaviRio.Utility.FeatureType;
 using E_PF = QuaviRio.Utility.Data.E_PerfectFitVersion;
 
 using QuaviRio.Utility.Data;

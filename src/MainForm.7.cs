@@ -204,7 +204,7 @@ namespace QuaviRio
         {
             if (ActivePieceIsInsole && insole.ModifierStack != null)
             {
-                var worrySlider = insole.ModifierStack.Modifiers.FirstOrDefault(x => x.AgentType == typeof(Worry));
+                var worrySlider = insole.ModifierStack.Modifiers.FirstOrDefault(x => x.AgentType == typeof(MirrorModifier));
                 mirrorCheckBox.Checked = worrySlider != null && worrySlider.Enabled;
                 return;
             }

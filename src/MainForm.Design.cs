@@ -52,7 +52,7 @@ namespace QuaviRio
                     // point outward along Z and not sideways towards the middle.
                     foot_middle.Direction = new Vector3D(tricenter.X, tricenter.Y - 50, tricenter.Z - Utils.Clamp(tricenter.Z, foot[RefPoint.Heel].Z, foot[RefPoint.Mtp1].Z));
                     // ... where 50 is an attunment for differences of arch heights
-                    if (QuaviRio.Utility.Utils.TryCalculateTriangleNormal(tri, V, ref calcedTriNormal))
+                    if (QuaviRio.Utility.Utils.TryCalculateTriangleNormal(tri, V, out calcedTriNormal))
                     {
                         // A negative dot product means the triangle faces the foot axis, so its
                         // winding and its vertex normal indices are swapped to turn it outward.
@@ -89,7 +89,7 @@ namespace QuaviRio
                     // normal per face is stored, in the same order as the kept triangles.
                     var middleDirection = new Vector3D(tricenter.X, tricenter.Y - 50, tricenter.Z - Utils.Clamp(tricenter.Z, foot[RefPoint.Heel].Z, foot[RefPoint.Mtp1].Z));
                     // ... where 50 is an attunment for differences of arch heights
-                    if (QuaviRio.Utility.Utils.TryCalculateTriangleNormal(tri, V, ref calcedTriNormal))
+                    if (QuaviRio.Utility.Utils.TryCalculateTriangleNormal(tri, V, out calcedTriNormal))
                     {
                         if (middleDirection * calcedTriNormal < 0)
                         {
