@@ -17,12 +17,11 @@ using outlineFootNamespace;
 using QuaviRio.Utility;
 using QuaviRio.Forms;
 using QuaviRio.Classes;
+using WorkPieceModifier = QuaviRio.Modification.Modifier;
 using QuaviRio.Properties;
 using System.Text;
 using System.Xml;
 using Microsoft.Win32;
-using QuaviRio.EventWindows;
-using QuaviRio.Square3DColoring;
 
 namespace QuaviRio
 {
@@ -42,7 +41,7 @@ namespace QuaviRio
             timer.Start();
 
             var sb = new StringBuilder();
-            sb.Append("http://www.service.example/Service1.asmx/");
+            sb.Append(System.Configuration.ConfigurationManager.AppSettings["VendorServiceBaseUrl"] ?? "http://www.service.example/Service1.asmx/");
             sb.Append(methodName).Append("?");
 
             for (var i = 0; i < argVals.Length; i++)
