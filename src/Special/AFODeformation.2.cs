@@ -500,7 +500,7 @@ namespace QuaviRio.Special
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
+        public System.Threading.Tasks.Task Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
         {
             Piece = piece;
             // The edit works on a copy of the piece's mesh, so cancelling leaves the piece's own
@@ -532,6 +532,7 @@ namespace QuaviRio.Special
                 }
             }
             ShowVisibility();
+            return System.Threading.Tasks.Task.FromResult(0);
         }
         #endregion
     }

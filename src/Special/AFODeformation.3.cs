@@ -13,12 +13,8 @@ namespace QuaviRio.Special
 	using QuaviRio.Utility;
 	using QuaviRio.Utility.Data;
 	using QuaviRio.Modification;
-	using QuaviRio.Domain;
-	using QuaviRio.Special.Definition;
 	using QuaviRio.Topology;
-	using QuaviRio.Utility.UI;
 	using QuaviRio.Utility.Topology;
-	using QuaviRio.Utility.Math;
 
 	public partial class AFODeformation : Form, IModifierAgent
 	{

@@ -18,12 +18,6 @@ namespace QuaviRio.Special
 {
 	public partial class AFODeformation: Form, IModifierAgent
     {
-        private enum Variants
-        {
-            CageDeform,
-            Shrinkwrap
-        }
-
 		#region IModifierAgent
 		
 		public void UpdateCageAndDeform(bool alwaysDeform, bool nodesChanged = true)
@@ -199,7 +193,7 @@ namespace QuaviRio.Special
                 return;
             // When there is nothing to apply, the mesh is reset to the original once. The flag
             // records whether a deformation is currently shown, so repeated calls do nothing.
-            if (aDodExEnr6 == null || (XQZdPUndRH == Variants.CageDeform && fd.IsZero && smoothPower == 0))
+            if (aDodExEnr6 == null || (XQZdPUndRH == Variants.Displacement && fd.IsZero && smoothPower == 0))
             {
                 if (wC2dGKiSPS)
                 {
@@ -215,7 +209,7 @@ namespace QuaviRio.Special
                 #region Calculations
                 var verticesExt = OriginalMesh.Vertices;
                 var distances = Allscalars(verticesExt);
-                if (XQZdPUndRH == Variants.CageDeform)
+                if (XQZdPUndRH == Variants.Displacement)
                 {
                     Point3D[] verticesSmooth;
                     if (smoothPower != 0)

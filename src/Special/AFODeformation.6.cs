@@ -1,13 +1,4 @@
-using QuaviRio.INFRA.GUI.Integrated;
-using QuaviRio.Infrastructure;
-using QuaviRio.Infrastructure.InterProcessCommunication;
-using QuaviRio.Infrastructure.Wrappers;
-using QuaviRio.Media3D.Eyeshot;
-using QuaviRio.Media3D.Eyeshot.Commands;
 using QuaviRio.Modification;
-using QuaviRio.Modification.Parameter;
-using QuaviRio.Studio.Commands;
-using QuaviRio.Template;
 using QuaviRio.Utility;
 using QuaviRio.Utility.Controls;
 using devDept.Geometry;
@@ -20,12 +11,6 @@ namespace QuaviRio.Special
 {
     public partial class AFODeformation : Form, IModifierAgent
     {
-        #region Fields
-
-        private static readonly string PresetsFilter = string.Format(Resources.PresetsFilter, HSFGeneral.fileDialogFilter);
-
-        #endregion
-
         #region -Designer
 
         private void InitializeComponent()
@@ -281,7 +266,7 @@ namespace QuaviRio.Special
             // presetFilePicker
             // 
             resources.ApplyResources(presetFilePicker, "presetFilePicker");
-            presetFilePicker.FileFilter = HSFGeneral.fileDialogFilter;
+            presetFilePicker.FileFilter = PresetsFilter;
             presetFilePicker.Name = "presetFilePicker";
             // 
             // presetButton1

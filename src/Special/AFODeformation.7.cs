@@ -219,7 +219,7 @@ namespace QuaviRio.Special
                         case "Variant":
                             // Variant settings are applied only while no variant is set yet.
                             // Otherwise the line is only reported.
-                            if (owner.variant is Variants.Unset)
+                            if (owner.variant is Variants.Displacement)
                                 while (HasNextWord())
                                     switch (type)
                                     {

@@ -11,15 +11,12 @@ using QuaviRio;
 using QuaviRio.Utility;
 using QuaviRio.IndexRange;
 using QuaviRio.Modification;
-using QuaviRio.Tracking;
 using static QuaviRio.Special.AFODeformation.Variants;
 using QuaviRio.Special;
 using MathNet.Numerics.LinearAlgebra;
 
 using QuaviRio.LAB;
 using static QuaviRio.LAB.Algebra;
-using QuaviRio.LAB.DoubleArray;
-using QuaviRio.LAB.FloatArray;
 
 namespace QuaviRio.Special
 {

@@ -6,16 +6,12 @@ using System.Windows.Forms;
 using QuaviRio.Modification;
 using devDept.Geometry;
 using devDept.Eyeshot.Translators;
-using Utility;
-using Utility.QuaviRio;
-using Utility.Sessions;
 
 namespace QuaviRio.Special
 {
     /// <summary>
     ///     Represents functions for deforming an AFO.
     /// </summary>
-    [QuaviRio.Modification.ModifierAgent("AFODeform")]
     public partial class AFODeformation : Form, IModifierAgent
     {
         /// <summary>

@@ -228,7 +228,7 @@ namespace QuaviRio.Special
 
 				switch (currentVariant)
 				{
-					case Variants.SO_Planar:
+					case Variants.Displacement:
 						w.Write("\nSO_Planar:");
 						SavePointNode("DefPlane", defPlaneNormal, true, w);
 						w.Write("\n {0} {1} {2}", planarOptionACheckBox.Checked, planarOptionBCheckBox.Checked, planarOptionCCheckBox.Checked);

@@ -503,7 +503,7 @@ namespace QuaviRio.Special
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
+        public System.Threading.Tasks.Task Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
         {
             // Non-interactive use: the stored parameters are applied once with no window shown,
             // then the agent is cleaned up.
@@ -524,6 +524,7 @@ namespace QuaviRio.Special
             }
             Wrapup(false);
             Utils.Cleanup(this);
+            return System.Threading.Tasks.Task.FromResult(0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -466,7 +466,7 @@ namespace QuaviRio.Special
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
+		public System.Threading.Tasks.Task Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
 		{
 			this.mf = mf;
 			Piece = piece;
@@ -476,6 +476,7 @@ namespace QuaviRio.Special
 			loadParams(serializedParams);
 			TwistHeel();
 			UpdateDescription();
+			return System.Threading.Tasks.Task.FromResult(0);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

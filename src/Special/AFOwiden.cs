@@ -94,7 +94,7 @@ namespace QuaviRio.Special
             base.OnFormClosing(e);
         }
 
-        public void Apply(MainForm mf, IModifierCallback modifier,
+        public System.Threading.Tasks.Task Apply(MainForm mf, IModifierCallback modifier,
             WorkPiece piece, string serializedParams)
         {
             this.mf = mf;
@@ -102,6 +102,7 @@ namespace QuaviRio.Special
             OriginalMesh = piece.Mesh;
             DeserializeData(serializedParams);
             UpdateMesh();
+            return System.Threading.Tasks.Task.FromResult(0);
         }
 
         public void BeginEdit(MainForm mf, IModifierCallback modifier,

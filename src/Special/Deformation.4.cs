@@ -231,7 +231,7 @@ namespace QuaviRio.Special {
             if (deformLocked || OriginalMesh == null) { return; }
             // There is nothing to apply when there is no surface, or when manipulation has zero
             // displacement and smoothing is off. In that case any earlier deformation is undone.
-            if (Surf == null || variant == Variants.Manipulation && displacement.IsZero && !enabledCheck.Checked) {
+            if (Surf == null || variant == Variants.Displacement && displacement.IsZero && !enabledCheck.Checked) {
                 if (hasDeformedVertices) { // Revert the changes made by prev. reg.
                     hasDeformedVertices = false;
                     // A copy is assigned, so later edits to the mesh leave OriginalMesh unchanged.
@@ -260,7 +260,7 @@ namespace QuaviRio.Special {
 
                 var heightMap = shrinkwrapper.GetHeightMapY();
                 switch (variant) {
-                    case Variants.Manipulation:
+                    case Variants.Displacement:
                         IList<Point3D> verticesToDisplace = originalVertices;
                         if (enabledCheck.Checked) {
                             // Smoothed vertices are cached until UpdateCageAndDeform clears them,

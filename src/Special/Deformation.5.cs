@@ -12,7 +12,6 @@ using devDept.Graphics;
 using devDept.Geometry;
 
 using QuaviRio.Modification;
-using QuaviRio.Datatypes;
 using QuaviRio.Utility;
 using QuaviRio.StringTables;
 
@@ -29,7 +28,7 @@ namespace QuaviRio.Special
 		/// </summary>
 		static Deformation()
 		{
-			PresetsFilter = string.Format("DefFool Presets ({0})|*{0}", Preset.FileExtention);
+			PresetsFilter = string.Format("DefFool Presets ({0})|*{0}", PresetsExtension);
 		}
 
 		#region ISpecialForm implementation

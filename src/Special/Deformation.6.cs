@@ -164,6 +164,10 @@ namespace QuaviRio.Special
                 return text != "";
             }
 
+            internal string TrimToken(string text) => Trim(text);
+
+            internal bool IsToken(string text) => IsNotEmpty(text);
+
             internal string Identity(string text)
             {
                 return text;

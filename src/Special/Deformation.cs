@@ -263,7 +263,7 @@ namespace QuaviRio.Special
 
                 // Only these two variants can be saved. Any other variant throws, and no partial
                 // preset is returned.
-                if (variant == Variants.OffRCP1)
+                if (variant == Variants.Displacement)
                 {
                     sw.Write("Offset: ");
                     WritePoint(sw, "OnlyOffset", displacement, true);

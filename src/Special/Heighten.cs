@@ -75,7 +75,7 @@ namespace QuaviRio.Special
 			Value = 0;
 		}
 
-		public void Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
+		public System.Threading.Tasks.Task Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
 		{
 			this.mf = mf;
 			Piece = piece;
@@ -86,6 +86,7 @@ namespace QuaviRio.Special
 			LoadParameters(serializedParams);
 
 			UpdateMesh();
+			return System.Threading.Tasks.Task.FromResult(0);
 		}
 
 		public void BeginEdit(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)

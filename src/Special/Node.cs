@@ -27,6 +27,25 @@ namespace QuaviRio.Special
         /// Position in mm above nadir
         /// </summary>
         public double Height;
+
+        /// <summary> Along, Height and Weight under the names the presets and the cage code use. </summary>
+        public double U { get => Along; set => Along = value; }
+        public double Y { get => Height; set => Height = value; }
+        public double W { get => Weight; set => Weight = value; }
+        /// <summary> Read through a Node reference (a profile selection) this is the height. </summary>
+        public double Z => Height;
+
+        /// <summary> Folds a wrapped position (X an angle in degrees) into [start, start + 360). </summary>
+        public static Point3D Unwrap(Point3D p, double start)
+        {
+            return new Point3D(start + (((p.X - start) % 360) + 360) % 360, p.Y, p.Z);
+        }
+
+        /// <summary> A surface sample as a plain point of the flat weight mesh; its weight is kept apart. </summary>
+        public static Point3D Wrap(Point3D p, double weight)
+        {
+            return new Point3D(p.X, p.Y, p.Z);
+        }
     }
 
 
@@ -54,6 +73,21 @@ namespace QuaviRio.Special
     public class EdgeNode : PointNode
     {
         public ProfileNode[] Children;
+
+        /// <summary> Position of the joint as shown (wrapped in wrapped mode). </summary>
+        public Point3D position => Joint.Position;
+
+        /// <summary> Shows or hides the joints of this edge node and its profile children. </summary>
+        public bool EntitiesAreVisible
+        {
+            get => Joint == null || Joint.Visible;
+            set
+            {
+                if (Joint != null) Joint.Visible = value;
+                foreach (var c in Children)
+                    if (c.Joint != null) c.Joint.Visible = value;
+            }
+        }
 
         public EdgeNode(Point3D position)
         {
