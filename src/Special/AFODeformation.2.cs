@@ -79,7 +79,7 @@ namespace QuaviRio.Special
             return false;
         }
 
-        ReadOnlyCollection<PointNode> AllPointNodes =>
+        ReadOnlyCollection<PointNode> AllPointNodes() =>
             Concat<PointNode>(new[] { ApexNode }, EdgeNodes).ToList().AsReadOnly();
 
         public Curve BoundX0 { 
@@ -241,6 +241,7 @@ namespace QuaviRio.Special
             stateStack = new Stack<bool>();
 
             InitializeComponent();
+            BindDesignerFields();
 
             timerSliderChanged.Tick += SliderChangedTimer_Tick;
 

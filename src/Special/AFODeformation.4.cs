@@ -12,6 +12,7 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using static System.Math;
 using Point = System.Drawing.Point;
+using StringStore = QuaviRio.StringTables.StringLookup;
 
 namespace QuaviRio.Special
 {

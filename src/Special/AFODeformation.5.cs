@@ -610,7 +610,7 @@ namespace QuaviRio.Special
             // Loading forces a full cage rebuild and deformation, even when the loaded preset
             // would not otherwise trigger one.
             LoadPresetString(s, out _);
-            UpdateCageAndDeform(true);
+            UpdateCageAndDeform(true, true);
         }
 
         #endregion

@@ -9,7 +9,6 @@ using devDept.Geometry;
 using devDept.Eyeshot.Labels;
 using QuaviRio;
 using QuaviRio.Utility;
-using QuaviRio.IndexRange;
 using QuaviRio.Modification;
 using static QuaviRio.Special.AFODeformation.Variants;
 using QuaviRio.Special;

@@ -19,7 +19,6 @@ using System.Globalization;
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using IndexRange;
 
 #endregion
 
@@ -413,7 +412,7 @@ namespace QuaviRio.Special
 							var unwrappedPos = tubeWrapping.UnwrapVertex(pos3d);
 							var ign1 = 0;
 							Point3D ign2 = null;
-							var shrunkenUnrotated = shrinkwrapper.ShrinkwrapInY(unwrappedPos, ref ign1, ref ign2);
+							var shrunkenUnrotated = shrinkwrapper.ShrinkwrapInY(unwrappedPos, out ign1, out ign2);
 
 							if (shrunkenUnrotated != null)
 							{
