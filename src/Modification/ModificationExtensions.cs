@@ -25,5 +25,7 @@ namespace QuaviRio.Modification
             var index = list?.IndexOf(modifier) ?? -1;
             return (list, index, modifier, owner);
         }
+
+        public static bool Has(this ModifierFlags flags, ModifierFlags flag) => (flags & flag) == flag;
     }
 }

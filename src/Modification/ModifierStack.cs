@@ -33,6 +33,9 @@ namespace QuaviRio.Modification {
 		/// </summary>
 		public static Type[] terminatingModTypes = new Type[] { typeof(TrimLineTool), typeof(Solidify), typeof(MirrorModifier) };
 
+		public ModifierStack(MainForm mf, WorkPiece piece) : this(mf, piece, "") {
+		}
+
 		public ModifierStack(MainForm mf, WorkPiece piece, string selectedModifiers) {
 			this.HostForm = mf;
 			this.Piece = piece;
@@ -300,6 +303,13 @@ namespace QuaviRio.Modification {
 		void InvokeModifiersChanged() {
 			ModifiersChanged?.Invoke(this, EventArgs.Empty);
 			HostForm.UpdateMirrorCheckBoxState();
+		}
+
+		/// <summary>
+		/// Adds a modifier with no parameters yet: an editable agent opens for editing, any other is applied at once.
+		/// </summary>
+		public Task AddModifier(Type agentType, string description = "") {
+			return AddModifier(agentType, "", !ModifierAgents.GetAgent(agentType).Flags.Has(ModifierFlags.NotEditable), description);
 		}
 
 		public async Task AddModifier(Type agentType, string serializedParams, bool edit, string description = "") {

@@ -15,5 +15,13 @@ namespace QuaviRio.Special
       public Point3D[] ControlPoints;
       public Vector3D[] ControlPointNormals;
     }
+
+    /// <summary>
+    /// Names of the viewport blocks the tool adds.
+    /// </summary>
+    static class Tags
+    {
+      public const string CurveBlock = nameof(CurveBlock);
+    }
   }
 }
