@@ -35,6 +35,11 @@ namespace QuaviRio.Topology
         public SortedSet<int> BoundaryVertices;
 
         /// <summary>
+        /// The vertices of the hole's contour.
+        /// </summary>
+        public SortedSet<int> CVertices => BoundaryVertices;
+
+        /// <summary>
         /// Size of the list of all Triangles at the beginning of patching.
         /// i.e. Data.Triangles[ TOffset .. TOffset+TCount ] are new triangles.
         /// </summary>

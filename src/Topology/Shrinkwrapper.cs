@@ -583,6 +583,53 @@ namespace QuaviRio.Topology
             }
         }
 
+        /// <summary>
+        /// Moves a point along Y onto the lowest target triangle above or below it, as GetHeightMapY
+        /// samples; null where no triangle covers the point in XZ.
+        /// </summary>
+        public Point3D ShrinkwrapInY(Point3D point)
+        {
+            int triangle = -1;
+            Point3D hit = null;
+            return ShrinkwrapInY(point, ref triangle, ref hit);
+        }
+
+        /// <summary>
+        /// As ShrinkwrapInY(point), also giving the index of the triangle hit (-1 for none) and the
+        /// hit point.
+        /// </summary>
+        public Point3D ShrinkwrapInY(Point3D point, ref int triangle, ref Point3D hit)
+        {
+            if (cellGrid == null || xforms == null)
+            {
+                xforms = GetTriangleAlignmentTransforms(tris, vertices);
+                cellGrid = new Partitioning(tris, vertices, CellSize, Partitioning.Mode.XZ);
+            }
+            triangle = -1;
+            hit = null;
+            if (!point.X.Within(cellGrid.BoxMin.X, cellGrid.BoxMax.X) || !point.Z.Within(cellGrid.BoxMin.Z, cellGrid.BoxMax.Z))
+                return null;
+            int cellX = cellGrid.Cells.ClampIndex(U.floor(point.X * cellGrid.ScaleFactor), 0);
+            int cellY = cellGrid.Cells.ClampIndex(U.floor(point.Z * cellGrid.ScaleFactor), 1);
+            List<int> ts = cellGrid.Cells[cellX, cellY];
+            if (ts == null)
+                return null;
+            foreach (var triIndex in ts)
+            {
+                var tri = xforms[triIndex];
+                if (tri == null || tri[2, 1] == 0)
+                    continue;
+                double y = -(tri[2, 0] * point.X + tri[2, 2] * point.Z + tri[2, 3]) / tri[2, 1];
+                Point3D pm = tri * new Point3D(point.X, y, point.Z);
+                if (pm[0] > -0.000001 && pm[1] > -0.000001 && pm[0] + pm[1] < 1.000001 && (hit == null || y < hit.Y))
+                {
+                    hit = new Point3D(point.X, y, point.Z);
+                    triangle = triIndex;
+                }
+            }
+            return hit == null ? null : new Point3D(hit.X, hit.Y, hit.Z);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static TriangleIndices[] RemoveTrianglesOccludedFromBelow(
             TriangleIndices[] triangles, Point3D[] vertices, double cellSize)
