@@ -116,6 +116,14 @@ namespace QuaviRio.Modification
         }
 
         /// <summary>
+        /// The agent's short name is its serialized name, which also names its presets folder.
+        /// </summary>
+        public static string GetShortName(Type agentType)
+        {
+            return GetName(agentType);
+        }
+
+        /// <summary>
         /// To find the modifier agents class (realized by forms) in the intrinsic data of 
         /// the modifiers in use.
         /// </summary>
