@@ -299,6 +299,13 @@ namespace QuaviRio.Modification {
 			await UpdateFrom(0);
 		}
 
+		/// <summary>
+		/// The data of every modifier in the stack that carries data of type T, in stack order.
+		/// </summary>
+		public IEnumerable<T> GetModifierDatas<T>() {
+			return Modifiers.Select(m => m.ModifierData).OfType<T>();
+		}
+
 		public event EventHandler ModifiersChanged;
 		void InvokeModifiersChanged() {
 			ModifiersChanged?.Invoke(this, EventArgs.Empty);

@@ -105,6 +105,53 @@ namespace QuaviRio.Topology
         }
 
         /// <summary>
+        /// A shrinkwrapper onto the mesh alone, for projecting points onto it.
+        /// </summary>
+        public Shrinkwrapper(Mesh target, double cellSize) : this(null, target.Triangles, target.Vertices, target.Vertices, cellSize)
+        {
+            targetMesh = target;
+        }
+
+        /// <summary>
+        /// Casts a ray from origin along direction onto the target and returns the nearest hit, or
+        /// null. triangle and hit get the triangle index and the hit point, inside tells whether
+        /// origin lies behind the triangle hit; locus is left as given.
+        /// </summary>
+        public Point3D Project3D(Point3D origin, Vector3D direction, ref int triangle, ref Point3D hit, ref bool inside, ref QuaviRio.Utility.Topology.Locus locus)
+        {
+            double best = double.MaxValue;
+            Point3D result = null;
+            for (int i = 0; i < tris.Length; i++)
+            {
+                var t = tris[i];
+                Point3D a = vertices[t.V1], b = vertices[t.V2], c = vertices[t.V3];
+                Vector3D e1 = new Vector3D(a, b), e2 = new Vector3D(a, c);
+                var pv = Vector3D.Cross(direction, e2);
+                double det = e1 * pv;
+                if (Math.Abs(det) < 1e-12)
+                    continue;
+                var tv = new Vector3D(a, origin);
+                double u = (tv * pv) / det;
+                if (u < 0 || u > 1)
+                    continue;
+                var qv = Vector3D.Cross(tv, e1);
+                double v = (direction * qv) / det;
+                if (v < 0 || u + v > 1)
+                    continue;
+                double dist = (e2 * qv) / det;
+                if (dist < 0 || dist >= best)
+                    continue;
+                best = dist;
+                result = origin + direction * dist;
+                triangle = i;
+                inside = Vector3D.Cross(e1, e2) * tv < 0;
+            }
+            if (result != null)
+                hit = result;
+            return result;
+        }
+
+        /// <summary>
         /// Returns one world-to-local transform per triangle, indexed like the input array.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
