@@ -26,7 +26,7 @@ namespace QuaviRio.Special
     /// as a per-vertex delta, so the edit can be confirmed, cancelled or replayed through Apply.
     /// </summary>
     [ModifierAgent("Smooth")]
-    public class Smooth: Form, ISpecialForm, IModifierAgent
+    public class Smooth: Form, ISpecialForm, IModifierAgent, IMyElement<IModifierAgent>
     {
         private MainForm _mf;
         public MainForm HostForm

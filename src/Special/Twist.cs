@@ -237,8 +237,8 @@ namespace QuaviRio.Special
 
 		public void SpecialStart()
 		{
-			HostForm.UpdateViewport(null, orthoView: false);
-			HostForm.makeGridVisible(GridVisibility.Visible);
+			HostForm.UpdateViewport(null, false);
+			HostForm.makeGridVisible(1);
 
 			Viewport.Entities.Regen();
 			Viewport.Refresh();
@@ -253,7 +253,7 @@ namespace QuaviRio.Special
 				axle = null;
 			}
 
-			HostForm.makeGridVisible(GridVisibility.Hidden);
+			HostForm.makeGridVisible(3);
 		}
 
 		#endregion
@@ -479,7 +479,7 @@ namespace QuaviRio.Special
 
 			if (Visible)
 			{
-				this.HostForm.UpdateViewport(null, refreshBrep: false);
+				this.HostForm.UpdateViewport(null, false);
 			}
 		}
 		#endregion
