@@ -156,7 +156,7 @@ namespace QuaviRio.Topology
             // input mesh in place.
             FixDegenerateTriangles(MESH);
 
-            var T = new TopologyData(MESH, null, regenerateTVAorTEAonly:true);
+            var T = new TopologyData(MESH, null, true);
 
             var visited_triangles = new QuaviRio.Utility.BitArray(MESH.Triangles.Length);
             
@@ -246,7 +246,7 @@ namespace QuaviRio.Topology
         [MethodImpl (MethodImplOptions.NoInlining)]
         public static void FixDegenerateTriangles (this Mesh mesh) {
             mesh.Weld();
-            var T = new TopologyData (mesh, null, regenerateTVAorTEAonly: true);
+            var T = new TopologyData (mesh, null, true);
             Point3D[] V = mesh.Vertices;
             var Triangles = mesh.Triangles;
             if (Triangles.Length > 0 && mesh.Triangles[0] is not ITriangleSupportsNormals) { mesh.Normals = null; }
