@@ -33,6 +33,8 @@ namespace QuaviRio.Modification {
 		/// </summary>
 		public static Type[] terminatingModTypes = new Type[] { typeof(TrimLineTool), typeof(Solidify), typeof(MirrorModifier) };
 
+		public Modifier this[int index] => Modifiers[index];
+
 		public ModifierStack(MainForm mf, WorkPiece piece) : this(mf, piece, "") {
 		}
 

@@ -9,7 +9,6 @@ using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using Vec3I = QuaviRio.Utility.Vec3I;
-using static QuaviRio.Utility.Topology.LatticeBuilder;
 using System.Windows.Forms;
 #endregion
 

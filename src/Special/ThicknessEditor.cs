@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using devDept.Geometry;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
-using FotAppen;
 using QuaviRio.Utility;
 
 namespace QuaviRio.Special
@@ -78,7 +77,7 @@ namespace QuaviRio.Special
         }
         public void MouseMove(object sender, MouseEventArgs e)
         {
-            if (mf.TopVerb != Data.Verb.Special) { return; }
+            if (mf.TopVerb != Verb.Special) { return; }
             if (e.Button == MouseButtons.None)
             {
                 MovePosition(e);
@@ -97,7 +96,7 @@ namespace QuaviRio.Special
         }
         public void MouseDown(object sender, MouseEventArgs e)
         {
-            if (mf.TopVerb != Data.Verb.Special) { return; }
+            if (mf.TopVerb != Verb.Special) { return; }
             if (e.Button == MouseButtons.Left)
             {
                 MouseIsUp = false;
@@ -105,7 +104,7 @@ namespace QuaviRio.Special
         }
         public void MouseUp(object sender, MouseEventArgs e)
         {
-            if (mf.TopVerb != Data.Verb.Special) { return; }
+            if (mf.TopVerb != Verb.Special) { return; }
             if (e.Button == MouseButtons.Left)
             {
                 MouseIsUp = true;

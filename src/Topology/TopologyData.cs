@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
 using MathNet.Numerics.LinearAlgebra.Double.Solvers;
-using FotAppen_Design;
 using QuaviRio.Utility;
 using devDept.Eyeshot;
 using devDept.Geometry;
