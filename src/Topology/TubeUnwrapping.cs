@@ -38,11 +38,12 @@ namespace QuaviRio.Topology
             c1 = null;
             if (l <= 0 || pc.Y <= pr.Y || pl.Z <= pr.Z)
                 return false;
-            info = new TubeWrappingInfo { Center = new Point3D(pr.X, pr.Y, pr.Z), Top = pc.Y, R = l };
+            var wi = new TubeWrappingInfo { Center = new Point3D(pr.X, pr.Y, pr.Z), Top = pc.Y, R = l };
             var a = new Point3D(min.X, pr.Y, pr.Z - l);
             var b = new Point3D(min.X, pr.Y - l, pr.Z);
-            var arc = Enumerable.Range(0, 17).Select(i => Rewrap(new Point3D(min.X, 0, info.BackLength + info.ArcLength * i / 16), info)).ToArray();
+            var arc = Enumerable.Range(0, 17).Select(i => Rewrap(new Point3D(min.X, 0, wi.BackLength + wi.ArcLength * i / 16), wi)).ToArray();
             c1 = new CompositeCurve(new Line(new Point3D(min.X, pc.Y, a.Z), a), new LinearPath(arc), new Line(b, new Point3D(min.X, b.Y, pl.Z)));
+            info = wi;
             return true;
         }
 
