@@ -391,7 +391,7 @@ namespace QuaviRio.Topology
             {
                 IndexTriangle t = triangles[i];
                 // A degenerate triangle throws instead of producing a zero normal.
-                if(!Utils.TryCalculateTriangleNormal(t, vertices, ref normal))
+                if(!Utils.TryCalculateTriangleNormal(t, vertices, out normal))
                     throw new InvalidOperationException();
 
                 tri.Add(normal);
@@ -1027,7 +1027,7 @@ namespace QuaviRio.Topology
         public Vector3D GetTriangleNormal(int t)
         {
             Vector3D normal = null;
-            if (!Utils.TryCalculateTriangleNormal(Triangles[t], Vertices, ref normal))
+            if (!Utils.TryCalculateTriangleNormal(Triangles[t], Vertices, out normal))
                 throw new InvalidOperationException("Attempted to calculate the triangle normal of a zero area triangle.");
 
             return normal;
