@@ -535,7 +535,7 @@ namespace QuaviRio.Special
         {
             if (e.Button == MouseButtons.Left)
             {
-                SettingsMenu.Show(SettingsMenuButton, new Point(0, SettingsMenuButton.Height));
+                SettingsMenu.Show(SettingsMenuButton, new System.Drawing.Point(0, SettingsMenuButton.Height));
             }
         }
         private ToolStripItem clickedSMenuItem = null;

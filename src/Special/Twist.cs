@@ -379,7 +379,7 @@ namespace QuaviRio.Special
 
 		private void uiSave_Click(object sender, EventArgs e)
 		{
-			this.ctxSave.Show(uiSave, new Point(uiSave.Width, 0));
+			this.ctxSave.Show(uiSave, new System.Drawing.Point(uiSave.Width, 0));
 		}
 
 		#region Business logic
