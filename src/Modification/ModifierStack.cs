@@ -9,7 +9,6 @@ using QuaviRio.Data;
 using QuaviRio.Special;
 using QuaviRio.Utility;
 using QuaviRio.Utility.Data;
-using QuaviRio.Utility.Encryption;
 using devDept.Eyeshot;
 using devDept.Geometry;
 
