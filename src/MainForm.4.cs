@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using QuaviRio.Actions;
 using QuaviRio.Forms;
 using QuaviRio.Properties;
 using QuaviRio.Special;
@@ -30,7 +29,6 @@ using static QuaviRio.Utility.Utils;
 using Control = System.Windows.Forms.Control;
 using Form = System.Windows.Forms.Form;
 using MessageBox = System.Windows.Forms.MessageBox;
-using MSG = QuaviRio.Utility.Messages;
 using Mesh = devDept.Eyeshot.Entities.Mesh;
 using Point = System.Drawing.Point;
 using Utils = QuaviRio.Utility.Utils;
@@ -582,7 +580,7 @@ namespace QuaviRio
 
 			InitializeLights();
 			ConfigureViewport();
-			Viewport.SelectionChanged += ViewportSelectionChanged;
+			Viewport.SelectionChanged += Viewport_SelectionChanged;
 			Viewport.ButtonStyle.Size = 128;
 			m_DropboxUtil = new DropboxUtil(this);
 

@@ -79,7 +79,7 @@ namespace QuaviRio.Special
             return false;
         }
 
-        ReadOnlyCollection<PointNode> AllPointNodes =>
+        ReadOnlyCollection<PointNode> AllPointNodes() =>
             Concat<PointNode>(new[] { ApexNode }, EdgeNodes).ToList().AsReadOnly();
 
         public Curve BoundX0 { 
@@ -241,6 +241,7 @@ namespace QuaviRio.Special
             stateStack = new Stack<bool>();
 
             InitializeComponent();
+            BindDesignerFields();
 
             timerSliderChanged.Tick += SliderChangedTimer_Tick;
 
@@ -500,7 +501,7 @@ namespace QuaviRio.Special
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
+        public System.Threading.Tasks.Task Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
         {
             Piece = piece;
             // The edit works on a copy of the piece's mesh, so cancelling leaves the piece's own
@@ -532,6 +533,7 @@ namespace QuaviRio.Special
                 }
             }
             ShowVisibility();
+            return System.Threading.Tasks.Task.FromResult(0);
         }
         #endregion
     }
