@@ -29,6 +29,9 @@ namespace devDept.Eyeshot.Entities
 		public float LineWeight { get; set; } = 1;
 		public colorMethodType LineWeightMethod { get; set; } = colorMethodType.byLayer;
 		public regenType RegenMode { get; set; } = regenType.RegenAndCompile;
+		readonly EntityInfo info = new EntityInfo();
+		/// <summary>Drawing data of the entity (its draw pass: lower passes are drawn first).</summary>
+		public EntityInfo GetEntityInfo() => info;
 
 		/// <summary>Recomputes derived data (tessellation); the base entity has none.</summary>
 		public virtual void Regen(double chordalErr) => UpdateBoundingBox();
@@ -57,6 +60,8 @@ namespace devDept.Eyeshot.Entities
 		public void Rotate(double angle, Vector3D axis) => TransformBy(new Rotation(angle, axis));
 		public void Rotate(double angle, Vector3D axis, Point3D center) => TransformBy(new Rotation(angle, axis, center));
 
+		/// <summary>Selects or deselects the entity (as reached through the given block references).</summary>
+		public void SetSelection(bool value, Stack<BlockReference> parents) => Selected = value;
 		/// <summary>Copies colour, layer, material and flags from another entity.</summary>
 		public void CopyAttributes(Entity e)
 		{
@@ -75,6 +80,11 @@ namespace devDept.Eyeshot.Entities
 		public float PointSize { get; set; } = 1;
 		public PointCloud(IList<Point3D> points, float size = 1) { Vertices = points.ToArray(); PointSize = size; UpdateBoundingBox(); }
 		public override object Clone() { var c = new PointCloud(CloneAll(Vertices), PointSize) { DrawingStyle = DrawingStyle }; c.CopyAttributes(this); return c; }
+	}
+
+	public class EntityInfo
+	{
+		public int DrawPass { get; set; }
 	}
 
 	public interface ICurve
@@ -288,6 +298,7 @@ namespace devDept.Eyeshot.Entities
 			this.position = (Point3D)position.Clone(); this.radius = radius; Slices = Math.Max(1, slices);
 			Build();
 		}
+		public Joint(Point3D position, double radius, int slices) : this(position, radius, (uint)Math.Max(1, slices)) { }
 		public Joint(double x, double y, double z, Color color) : this(new Point3D(x, y, z), 1, 1) { Color = color; ColorMethod = colorMethodType.byEntity; }
 		public Point3D Position { get => position; set { position = value; Build(); } }
 		public double Radius { get => radius; set { radius = value; Build(); } }
@@ -316,6 +327,35 @@ namespace devDept.Eyeshot.Entities
 		}
 		public override void TransformBy(Transformation t) { position = t * position; base.TransformBy(t); }
 		public override object Clone() { var c = new Joint(position, radius, Slices); c.CopyAttributes(this); return c; }
+	}
+
+	/// <summary>A closed cone frustum from <c>start</c> (radius r1) to <c>end</c> (radius r2).</summary>
+	public class ConicalBar : Mesh
+	{
+		public ConicalBar(Point3D start, Point3D end, double r1, double r2, int slices)
+		{
+			var axis = end - start;
+			var plane = new Plane(start, axis);
+			var v = new List<Point3D>();
+			for (int i = 0; i < slices; i++)
+			{
+				var a = 2 * Math.PI * i / slices;
+				var dir = plane.AxisX * Math.Cos(a) + plane.AxisY * Math.Sin(a);
+				v.Add(start + dir * r1);
+				v.Add(end + dir * r2);
+			}
+			v.Add((Point3D)start.Clone()); v.Add((Point3D)end.Clone());
+			int c0 = v.Count - 2, c1 = v.Count - 1;
+			var t = new List<IndexTriangle>();
+			for (int i = 0; i < slices; i++)
+			{
+				int a0 = 2 * i, a1 = 2 * i + 1, b0 = 2 * ((i + 1) % slices), b1 = b0 + 1;
+				t.Add(new IndexTriangle(a0, b0, b1)); t.Add(new IndexTriangle(a0, b1, a1));
+				t.Add(new IndexTriangle(c0, b0, a0)); t.Add(new IndexTriangle(c1, a1, b1));
+			}
+			Vertices = v.ToArray(); Triangles = t.ToArray();
+			UpdateNormals(); UpdateBoundingBox();
+		}
 	}
 
 	/// <summary>A NURBS surface; Regen tessellates it into Vertices and Triangles.</summary>
@@ -366,7 +406,11 @@ namespace devDept.Eyeshot.Entities
 			v = new Point3D[(n + 1) * (n + 1)];
 			for (int i = 0; i <= n; i++)
 				for (int j = 0; j <= n; j++)
-					v[i * (n + 1) + j] = PointAt(du.t0 + du.Length * i / n, dv.t0 + dv.Length * j / n);
+				{
+					double u = du.t0 + du.Length * i / n, w = dv.t0 + dv.Length * j / n;
+					var p = PointAt(u, w);
+					v[i * (n + 1) + j] = new PointUv(p.X, p.Y, p.Z, u, w);
+				}
 			var tl = new List<IndexTriangle>();
 			for (int i = 0; i < n; i++)
 				for (int j = 0; j < n; j++)
@@ -449,7 +493,8 @@ namespace devDept.Eyeshot.Entities
 	public class Text : Entity
 	{
 		public enum alignmentType { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight, BaselineLeft }
-		public string TextString { get; set; }
+		string text;
+		public virtual string TextString { get => text; set => text = value; }
 		public double Height { get; set; }
 		public alignmentType Alignment { get; set; } = alignmentType.BaselineLeft;
 		public Plane Plane { get; protected set; }
@@ -471,22 +516,34 @@ namespace devDept.Eyeshot.Entities
 		public override object Clone() { var c = new Text((Plane)Plane.Clone(), TextString, Height) { Alignment = Alignment }; c.CopyAttributes(this); return c; }
 	}
 
-	/// <summary>A linear dimension between two extension-line points, measured in its plane.</summary>
+	/// <summary>A linear dimension between two extension-line points, measured along its plane's X axis.</summary>
 	public class LinearDim : Text
 	{
 		public Point3D ExtLine1 { get; set; }
 		public Point3D ExtLine2 { get; set; }
 		public Point3D DimLinePosition { get; set; }
 		public double TextGap { get; set; }
-		public LinearDim(Plane dimPlane, Point3D extLine1, Point3D extLine2, Point3D dimLinePos, double textHeight) : base(dimPlane, "", textHeight)
+		public int Precision { get; set; } = 2;
+		/// <summary>Text shown instead of the measure; null shows the measure, "" shows nothing.</summary>
+		public string TextOverride { get; set; }
+		public elementPositionType TextLocation { get; set; }
+		public elementPositionType ArrowsLocation { get; set; }
+		public double ArrowheadSize { get; set; }
+		public arrowheadType LeftArrowhead { get; set; }
+		public arrowheadType RightArrowhead { get; set; }
+		public double ExtLineExt { get; set; }
+		public double ExtLineOffset { get; set; }
+		public bool ShowExtLine1 { get; set; } = true;
+		public bool ShowExtLine2 { get; set; } = true;
+		public LinearDim(Plane dimPlane, Point3D extLine1, Point3D extLine2, Point3D dimLinePos, double textHeight) : base(dimPlane, null, textHeight)
 		{
 			ExtLine1 = extLine1; ExtLine2 = extLine2; DimLinePosition = dimLinePos;
-			Vertices = new[] { (Point3D)extLine1.Clone(), (Point3D)extLine2.Clone(), (Point3D)dimLinePos.Clone() };
-			UpdateBoundingBox();
-			TextString = Measure.ToString("0.##");
+			ArrowheadSize = textHeight;
+			Regen(new RegenParams(0.1));
 		}
 		/// <summary>The extension points' distance along the plane's X axis.</summary>
-		public double Measure => Math.Abs(Vector3D.Dot(ExtLine2 - ExtLine1, Plane.AxisX));
+		public double Distance => Math.Abs(Vector3D.Dot(ExtLine2 - ExtLine1, Plane.AxisX));
+		public override string TextString { get => TextOverride ?? Math.Round(Distance, Math.Max(0, Math.Min(15, Precision))).ToString("F" + Math.Max(0, Precision)); set => TextOverride = value; }
 		public override void Regen(RegenParams data)
 		{
 			Vertices = new[] { (Point3D)ExtLine1.Clone(), (Point3D)ExtLine2.Clone(), (Point3D)DimLinePosition.Clone() };
@@ -494,7 +551,12 @@ namespace devDept.Eyeshot.Entities
 		}
 		protected override void Draw(DrawParams data) => DrawChars(data);
 		protected override void DrawChars(DrawParams data) { }
-		public override object Clone() { var c = new LinearDim((Plane)Plane.Clone(), ExtLine1, ExtLine2, DimLinePosition, Height) { TextString = TextString }; c.CopyAttributes(this); return c; }
+		public override void TransformBy(Transformation t)
+		{
+			base.TransformBy(t);
+			ExtLine1 = Vertices[0]; ExtLine2 = Vertices[1]; DimLinePosition = Vertices[2];
+		}
+		public override object Clone() { var c = new LinearDim((Plane)Plane.Clone(), ExtLine1, ExtLine2, DimLinePosition, Height) { TextOverride = TextOverride, Precision = Precision }; c.CopyAttributes(this); return c; }
 	}
 
 	/// <summary>An instance of a named block, placed by a transformation.</summary>
@@ -680,6 +742,8 @@ namespace devDept.Eyeshot
 		}
 		public void ClearSelection() { foreach (var e in AllOf(root)) e.Selected = false; }
 		public void DeleteSelected() => Items.RemoveAll(e => e.Selected);
+		/// <summary>Whether regeneration may use several threads; the stand-in regenerates on one.</summary>
+		public bool Parallel { get; set; }
 	}
 
 	/// <summary>Scene traversal data for bounds updates; the stand-in's entities need none.</summary>

@@ -49,6 +49,7 @@ namespace devDept.Geometry
 		public bool IsValid() => !(double.IsNaN(X) || double.IsNaN(Y) || double.IsNaN(Z) || double.IsInfinity(X) || double.IsInfinity(Y) || double.IsInfinity(Z));
 		public double MaximumCoordinate => Math.Max(X, Math.Max(Y, Z));
 		public Vector3D AsVector => new Vector3D(X, Y, Z);
+		public Vector3D ToVector3D() => new Vector3D(X, Y, Z);
 		public virtual void TransformBy(Transformation t) { var p = t.Apply(X, Y, Z, 1); X = p[0]; Y = p[1]; Z = p[2]; }
 		public override object Clone() => new Point3D(X, Y, Z);
 		public bool EqualsWithTolerance(Point3D p, double tol) => DistanceTo(p) <= tol;
@@ -104,7 +105,7 @@ namespace devDept.Geometry
 		public override void TransformBy(Transformation t) { var p = t.Apply(X, Y, Z, 0); X = p[0]; Y = p[1]; Z = p[2]; }
 		public override object Clone() => new Vector3D(X, Y, Z);
 		public static Vector3D Cross(Vector3D a, Vector3D b) => new Vector3D(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-		public static double Dot(Vector3D a, Vector3D b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+		public static double Dot(Point3D a, Point3D b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
 		public static double AngleBetween(Vector3D a, Vector3D b)
 		{
 			var d = Dot(a, b) / (a.Length * b.Length);
@@ -174,7 +175,7 @@ namespace devDept.Geometry
 	}
 
 	/// <summary>A 4x4 affine/projective transformation acting on column vectors.</summary>
-	public class Transformation
+	public class Transformation : ICloneable
 	{
 		public double[,] Matrix = new double[4, 4];
 		public Transformation() { Identity(); }
@@ -261,6 +262,7 @@ namespace devDept.Geometry
 		}
 
 		public Transformation Clone() => new Transformation(Matrix);
+		object ICloneable.Clone() => Clone();
 
 		public static Transformation operator *(Transformation a, Transformation b)
 		{
@@ -404,6 +406,15 @@ namespace devDept.Geometry
 		public void Translate(Vector3D v) => Origin = Origin + v;
 		public void Translate(double dx, double dy, double dz) => Origin = new Point3D(Origin.X + dx, Origin.Y + dy, Origin.Z + dz);
 		public void Flip() { AxisZ = -AxisZ; AxisY = -AxisY; }
+		/// <summary>Signed angle (radians, counterclockwise about the normal) from a to b as seen from the origin; false when either is at the origin.</summary>
+		public bool GetAngleBetween(Point3D a, Point3D b, ref double angle)
+		{
+			Vector3D va = a - Origin, vb = b - Origin;
+			va -= AxisZ * Vector3D.Dot(va, AxisZ); vb -= AxisZ * Vector3D.Dot(vb, AxisZ);
+			if (va.IsZero || vb.IsZero) return false;
+			angle = Math.Atan2(Vector3D.Dot(AxisZ, Vector3D.Cross(va, vb)), Vector3D.Dot(va, vb));
+			return true;
+		}
 		public void TransformBy(Transformation t)
 		{
 			Origin = t * Origin;
@@ -424,6 +435,15 @@ namespace devDept.Geometry
 			return true;
 		}
 		public object Clone() => new Plane((Point3D)Origin.Clone(), (Vector3D)AxisX.Clone(), (Vector3D)AxisY.Clone(), (Vector3D)AxisZ.Clone());
+	}
+
+	/// <summary>A tessellation point of a surface with its (U, V) parameters.</summary>
+	public class PointUv : Point3D
+	{
+		public double U { get; set; }
+		public double V { get; set; }
+		public PointUv(double x, double y, double z, double u, double v) : base(x, y, z) { U = u; V = v; }
+		public override object Clone() => new PointUv(X, Y, Z, U, V);
 	}
 
 	public class Segment2D
@@ -461,12 +481,11 @@ namespace devDept.Geometry
 			t = l2 == 0 ? 0 : Vector3D.Dot(p - P0, d) / l2;
 			return t >= 0 && t <= 1;
 		}
-		/// <summary>The point of the segment nearest <paramref name="p"/>.</summary>
-		public Point3D ClosestPointTo(Point3D p)
+		/// <summary>Parameter (0 at P0, 1 at P1) of the segment point nearest <paramref name="p"/>.</summary>
+		public double ClosestPointTo(Point3D p)
 		{
 			Project(p, out var t);
-			t = Math.Max(0, Math.Min(1, t));
-			return P0 + (P1 - P0) * t;
+			return Math.Max(0, Math.Min(1, t));
 		}
 	}
 

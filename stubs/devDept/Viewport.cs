@@ -15,7 +15,7 @@ using devDept.Graphics;
 
 namespace devDept.Graphics
 {
-	public class Material : IDisposable
+	public class Material : IDisposable, ICloneable
 	{
 		public string Name { get; set; }
 		public Color Diffuse { get; set; } = Color.LightGray;
@@ -24,12 +24,15 @@ namespace devDept.Graphics
 		public Bitmap TextureImage { get; set; }
 		public bool RepeatX { get; set; } = true;
 		public bool RepeatY { get; set; } = true;
+		public bool TextureImageOverExposure { get; set; } = true;
 		public Material() { }
 		public Material(string name) { Name = name; }
 		public Material(Bitmap texture) { TextureImage = texture; }
 		public Material(Image texture) { TextureImage = texture as Bitmap ?? (texture == null ? null : new Bitmap(texture)); }
 		public Material(string name, Color diffuse) { Name = name; Diffuse = diffuse; }
+		/// <summary>The stand-in holds no graphics resources for a material.</summary>
 		public void Dispose() { }
+		public object Clone() => new Material(Name, Diffuse) { Ambient = Ambient, Specular = Specular, TextureImage = TextureImage, RepeatX = RepeatX, RepeatY = RepeatY };
 	}
 
 	public class LightSettings
@@ -103,6 +106,8 @@ namespace devDept.Eyeshot.Labels
 		public bool Visible { get; set; } = true;
 		public bool Selected { get; set; }
 		protected Label(Point3D anchor) { AnchorPoint = anchor; }
+		/// <summary>Where the label was last drawn: pixels from the viewport's left and bottom edges.</summary>
+		public PointF OnScreenPosition { get; internal set; }
 		internal abstract Size Size { get; }
 		internal virtual void Draw(System.Drawing.Graphics g, PointF at) { }
 	}
@@ -305,8 +310,9 @@ namespace devDept.Eyeshot
 	/// <summary>A drawing grid in a plane.</summary>
 	public class Grid
 	{
-		public Point3D Min { get; set; } = new Point3D(-100, -100, 0);
-		public Point3D Max { get; set; } = new Point3D(100, 100, 0);
+		/// <summary>The grid's corners in its plane's coordinates.</summary>
+		public Point2D Min { get; set; } = new Point2D(-100, -100);
+		public Point2D Max { get; set; } = new Point2D(100, 100);
 		public double Step { get; set; } = 10;
 		public Plane Plane { get; set; } = Plane.XY;
 		public Color MajorLinesColor { get; set; } = Color.Gray;
@@ -314,19 +320,16 @@ namespace devDept.Eyeshot
 		public bool Visible { get; set; } = true;
 		public bool AutoSize { get; set; }
 		public Grid() { }
-		public Grid(Point3D min, Point3D max, double step, Plane plane, Color major, Color minor, Color border, bool visible, bool autoSize, bool autoStep,
-			bool fill, int lineWeight, int maxLines, int minorPerMajor, Color fillColor, Color background, bool lighting)
-		{ Min = min; Max = max; Step = step; Plane = plane; MajorLinesColor = major; MinorLinesColor = minor; Visible = visible; AutoSize = autoSize; }
 		public Grid(Point2D min, Point2D max, double step, Plane plane, Color major, Color minor, Color border, bool visible, bool autoSize, bool autoStep,
 			bool fill, int lineWeight, int maxLines, int minorPerMajor, Color fillColor, Color background, bool lighting)
-			: this(new Point3D(min.X, min.Y), new Point3D(max.X, max.Y), step, plane, major, minor, border, visible, autoSize, autoStep, fill, lineWeight, maxLines, minorPerMajor, fillColor, background, lighting) { }
+		{ Min = min; Max = max; Step = step; Plane = plane; MajorLinesColor = major; MinorLinesColor = minor; Visible = visible; AutoSize = autoSize; }
 	}
 
 	/// <summary>
 	/// A look-at camera: it looks at Target from Distance; Rotation turns the eye frame (right, up, back) from the world
 	/// axes. Perspective uses the vertical angle of view (degrees); orthographic shows a height of Distance.
 	/// </summary>
-	public class Camera
+	public class Camera : ICloneable
 	{
 		public enum perspectiveFitType { Accurate, Quick, Spherical }
 		public enum navigationType { Examine, Walk, Fly }
@@ -359,6 +362,7 @@ namespace devDept.Eyeshot
 				return m;
 			}
 		}
+		object ICloneable.Clone() => Clone();
 		public Camera Clone() => new Camera((Point3D)Target.Clone(), Distance, new Quaternion(Rotation.X, Rotation.Y, Rotation.Z, Rotation.W), ProjectionMode, AngleOfView, ZoomFactor, false, 0.001);
 	}
 

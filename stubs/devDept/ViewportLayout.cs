@@ -49,7 +49,7 @@ namespace devDept.Eyeshot
 		public List<Viewport> Viewports { get; } = new List<Viewport>();
 		public Viewport ActiveViewport => Viewports.Count > 0 ? Viewports[0] : defaultViewport ?? (defaultViewport = new Viewport());
 		public Camera Camera { get => ActiveViewport.Camera; set => ActiveViewport.Camera = value; }
-		public BackgroundSettings Background => ActiveViewport.Background;
+		public BackgroundSettings Background { get => ActiveViewport.Background; set => ActiveViewport.Background = value; }
 		public Grid[] Grids { get => ActiveViewport.Grids; set => ActiveViewport.Grids = value; }
 		public ZoomSettings Zoom => ActiveViewport.Zoom;
 		public RotateSettings Rotate => ActiveViewport.Rotate;
@@ -306,6 +306,47 @@ namespace devDept.Eyeshot
 			return hits.Count;
 		}
 
+		/// <summary>
+		/// Solids of the text's glyph outlines (from the system sans-serif font), each closed outline swept by
+		/// <paramref name="amount"/> along the text plane's normal. Counters of letters come out as separate solids.
+		/// </summary>
+		public Entity[] ExtrudeText(Text text, double deviation, double amount, bool x)
+		{
+			var res = new List<Entity>();
+			using (var path = new System.Drawing.Drawing2D.GraphicsPath())
+			using (var family = new FontFamily(System.Drawing.Text.GenericFontFamilies.SansSerif))
+			{
+				path.AddString(text.TextString ?? "", family, (int)FontStyle.Regular, 100f, new PointF(0, 0), StringFormat.GenericTypographic);
+				path.Flatten(null, 0.5f);
+				if (path.PointCount == 0) return res.ToArray();
+				var b = path.GetBounds();
+				double s = text.Height / 100.0, cx = 0, cy = 0;
+				var al = text.Alignment.ToString();
+				if (al.Contains("Center")) cx = b.X + b.Width / 2; else if (al.Contains("Right")) cx = b.Right; else cx = b.X;
+				if (al.StartsWith("Middle")) cy = b.Y + b.Height / 2; else if (al.StartsWith("Top")) cy = b.Y; else cy = b.Bottom;
+				var pts = path.PathPoints;
+				var types = path.PathTypes;
+				var figure = new List<Point2D>();
+				for (int i = 0; i < pts.Length; i++)
+				{
+					if ((types[i] & 0x7) == 0 && figure.Count > 0) { AddFigure(); figure.Clear(); }
+					figure.Add(new Point2D((pts[i].X - cx) * s, (cy - pts[i].Y) * s));
+				}
+				AddFigure();
+				void AddFigure()
+				{
+					if (figure.Count < 3) return;
+					var m = Mesh.CreatePlanar(text.Plane, figure, Mesh.natureType.Plain);
+					if (m.Triangles.Length == 0) return;
+					m.ExtrudePlanar(text.Plane.AxisZ * amount);
+					var solid = m.ConvertToSolid();
+					solid.CopyAttributes(text);
+					res.Add(solid);
+				}
+			}
+			return res.ToArray();
+		}
+
 		// ---- work units ----
 
 		BackgroundWorker worker;
@@ -371,7 +412,7 @@ namespace devDept.Eyeshot
 				if (bg.StyleMode == backgroundStyleType.Solid) using (var b = new SolidBrush(bg.TopColor)) g.FillRectangle(b, rect);
 				else using (var b = new System.Drawing.Drawing2D.LinearGradientBrush(rect, bg.TopColor, bg.BottomColor, 90f)) g.FillRectangle(b, rect);
 			}
-			foreach (var (m, t, _) in VisibleMeshes())
+			foreach (var (m, t, _) in VisibleMeshes().OrderBy(x => x.mesh.GetEntityInfo().DrawPass))
 			{
 				var color = m.ColorMethod == colorMethodType.byEntity ? m.Color : Layers[m.LayerName]?.Color ?? Color.Black;
 				if (color.A == 0) continue;
@@ -387,7 +428,12 @@ namespace devDept.Eyeshot
 					}
 			}
 			if (ShowLabels)
-				foreach (var l in Labels.Where(l => l.Visible)) l.Draw(g, LabelRect(l).Location);
+				foreach (var l in Labels.Where(l => l.Visible))
+				{
+					var r = LabelRect(l);
+					l.OnScreenPosition = new PointF(r.X + r.Width / 2, size.Height - (r.Y + r.Height / 2));
+					l.Draw(g, r.Location);
+				}
 		}
 	}
 }
