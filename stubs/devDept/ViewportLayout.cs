@@ -238,35 +238,38 @@ namespace devDept.Eyeshot
 
 		// ---- picking ----
 
-		IEnumerable<(Mesh mesh, Transformation t, Stack<BlockReference> parents)> VisibleMeshes()
+		/// <summary>The visible meshes of an entity (itself, or inside a block reference) with their placement.</summary>
+		IEnumerable<(Mesh mesh, Transformation t, Stack<BlockReference> parents)> MeshesOf(Entity e, Transformation t, Stack<BlockReference> parents)
 		{
-			IEnumerable<(Mesh, Transformation, Stack<BlockReference>)> Walk(IEnumerable<Entity> list, Transformation t, Stack<BlockReference> parents)
+			if (!e.Visible || !IsLayerVisible(e)) yield break;
+			if (e is Mesh m) yield return (m, t, parents);
+			else if (e is BlockReference br && br.Block != null)
 			{
-				foreach (var e in list.ToList())
-				{
-					if (!e.Visible || !IsLayerVisible(e)) continue;
-					if (e is Mesh m) yield return (m, t, parents);
-					else if (e is BlockReference br && br.Block != null)
-					{
-						var p = new Stack<BlockReference>(parents.Reverse()); p.Push(br);
-						foreach (var x in Walk(br.Block.Entities.RootItems, t * br.Transformation, p)) yield return x;
-					}
-				}
+				var p = new Stack<BlockReference>(parents.Reverse()); p.Push(br);
+				foreach (var c in br.Block.Entities.RootItems.ToList())
+					foreach (var x in MeshesOf(c, t * br.Transformation, p)) yield return x;
 			}
-			return Walk(Entities.RootItems, new Identity(), new Stack<BlockReference>());
 		}
+		IEnumerable<(Mesh mesh, Transformation t, Stack<BlockReference> parents)> VisibleMeshes() =>
+			Entities.RootItems.ToList().SelectMany(e => MeshesOf(e, new Identity(), new Stack<BlockReference>()));
 
-		/// <summary>All entities whose triangles (or points) lie under the pixel, nearest first.</summary>
+		/// <summary>
+		/// The entities of the current level (the root, or the block of the current block reference) whose triangles lie
+		/// under the pixel, nearest first; a block reference stands for the meshes inside it.
+		/// </summary>
 		public IList<SelectedItem> GetAllItemsUnderMouseCursor(System.Drawing.Point pt, bool firstOnly = false)
 		{
 			ScreenRay(pt, out var o, out var d);
 			var seg = new Segment3D(o, o + d * 1e7);
+			Transformation placement = new Identity();
+			foreach (var br in Entities.Parents) placement = placement * br.Transformation;
+			var parents = new Stack<BlockReference>(Entities.Parents);
 			var hits = new List<(double, SelectedItem)>();
-			foreach (var (m, t, parents) in VisibleMeshes())
+			foreach (var e in Entities.ToList())
 			{
-				if (!m.Selectable) continue;
-				var h = m.FindClosestTriangle(t, seg);
-				if (h.Count > 0) hits.Add((h[0].Distance, new SelectedItem(m, parents, h[0].TriangleIndex)));
+				if (!e.Selectable) continue;
+				var best = MeshesOf(e, placement, parents).Select(x => x.mesh.FindClosestTriangle(x.t, seg)).Where(h => h.Count > 0).Select(h => h[0]).OrderBy(h => h.Distance).FirstOrDefault();
+				if (best != null) hits.Add((best.Distance, new SelectedItem(e, parents, e is Mesh ? best.TriangleIndex : -1)));
 			}
 			return hits.OrderBy(h => h.Item1).Select(h => h.Item2).ToList();
 		}
@@ -295,7 +298,9 @@ namespace devDept.Eyeshot
 		public List<HitTriangle> FindClosestTriangle(IFace face, System.Drawing.Point pt)
 		{
 			ScreenRay(pt, out var o, out var d);
-			return ((Mesh)face).FindClosestTriangle(new Identity(), new Segment3D(o, o + d * 1e7));
+			Transformation placement = new Identity();
+			foreach (var br in Entities.Parents) placement = placement * br.Transformation;
+			return ((Mesh)face).FindClosestTriangle(placement, new Segment3D(o, o + d * 1e7));
 		}
 		/// <summary>Ray-casts the pixel into the mesh: the number of triangles hit (0 for none), the nearest point and triangle.</summary>
 		public int FindClosestTriangle(IFace face, System.Drawing.Point pt, out Point3D point, out int triangleIndex)
