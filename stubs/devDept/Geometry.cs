@@ -361,7 +361,20 @@ namespace devDept.Geometry
 		public Point3D Origin { get; set; }
 		public Vector3D AxisX { get; private set; }
 		public Vector3D AxisY { get; private set; }
-		public Vector3D AxisZ { get; private set; }
+		Vector3D axisZ;
+		/// <summary>The normal; setting it turns AxisY to keep the frame right-handed with AxisX.</summary>
+		public Vector3D AxisZ
+		{
+			get => axisZ;
+			set
+			{
+				axisZ = new Vector3D(value.X, value.Y, value.Z); axisZ.Normalize();
+				if (AxisX == null) return;
+				AxisY = Vector3D.Cross(axisZ, AxisX);
+				if (!AxisY.Normalize()) { AxisY = Vector3D.Cross(axisZ, Math.Abs(axisZ.X) < 0.9 ? Vector3D.AxisX : Vector3D.AxisY); AxisY.Normalize(); }
+				AxisX = Vector3D.Cross(AxisY, axisZ); AxisX.Normalize();
+			}
+		}
 		public Vector3D Normal => AxisZ;
 
 		public Plane(Vector3D normal) : this(new Point3D(), normal) { }
@@ -375,7 +388,7 @@ namespace devDept.Geometry
 			if (Math.Abs(z.Z) > 0.99 || (Math.Abs(z.X) < 1e-12 && Math.Abs(z.Y) < 1e-12)) seed = Vector3D.AxisX;
 			var y = Vector3D.Cross(z, seed); y.Normalize();
 			var x = Vector3D.Cross(y, z); x.Normalize();
-			AxisX = x; AxisY = y; AxisZ = z;
+			AxisX = x; AxisY = y; axisZ = z;
 		}
 		public Plane(Point3D origin, Vector3D xAxis, Vector3D yAxis)
 		{
@@ -383,10 +396,10 @@ namespace devDept.Geometry
 			var x = new Vector3D(xAxis.X, xAxis.Y, xAxis.Z); x.Normalize();
 			var z = Vector3D.Cross(xAxis, yAxis); z.Normalize();
 			var y = Vector3D.Cross(z, x); y.Normalize();
-			AxisX = x; AxisY = y; AxisZ = z;
+			AxisX = x; AxisY = y; axisZ = z;
 		}
 		public Plane(Point3D p1, Point3D p2, Point3D p3) : this(p1, p2 - p1, p3 - p1) { }
-		Plane(Point3D o, Vector3D x, Vector3D y, Vector3D z) { Origin = o; AxisX = x; AxisY = y; AxisZ = z; }
+		Plane(Point3D o, Vector3D x, Vector3D y, Vector3D z) { Origin = o; AxisX = x; AxisY = y; axisZ = z; }
 
 		public static Plane XY => new Plane(new Point3D(), Vector3D.AxisX, Vector3D.AxisY, Vector3D.AxisZ);
 		public static Plane YX => new Plane(new Point3D(), Vector3D.AxisY, Vector3D.AxisX, Vector3D.AxisMinusZ);
@@ -405,7 +418,7 @@ namespace devDept.Geometry
 		public Point3D PointAt(double u, double v) => Origin + AxisX * u + AxisY * v;
 		public void Translate(Vector3D v) => Origin = Origin + v;
 		public void Translate(double dx, double dy, double dz) => Origin = new Point3D(Origin.X + dx, Origin.Y + dy, Origin.Z + dz);
-		public void Flip() { AxisZ = -AxisZ; AxisY = -AxisY; }
+		public void Flip() { axisZ = -axisZ; AxisY = -AxisY; }
 		/// <summary>Signed angle (radians, counterclockwise about the normal) from a to b as seen from the origin; false when either is at the origin.</summary>
 		public bool GetAngleBetween(Point3D a, Point3D b, ref double angle)
 		{
@@ -420,8 +433,8 @@ namespace devDept.Geometry
 			Origin = t * Origin;
 			var x = t * AxisX; var y = t * AxisY;
 			x.Normalize();
-			AxisZ = Vector3D.Cross(x, y); AxisZ.Normalize();
-			AxisY = Vector3D.Cross(AxisZ, x); AxisX = x;
+			axisZ = Vector3D.Cross(x, y); axisZ.Normalize();
+			AxisY = Vector3D.Cross(axisZ, x); AxisX = x;
 		}
 		/// <summary>Intersection with the line through the segment; false when parallel.</summary>
 		public bool Intersection(Segment3D s, out Point3D p)

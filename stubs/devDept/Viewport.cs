@@ -21,14 +21,13 @@ namespace devDept.Graphics
 		public Color Diffuse { get; set; } = Color.LightGray;
 		public Color Ambient { get; set; } = Color.Gray;
 		public Color Specular { get; set; } = Color.White;
-		public Bitmap TextureImage { get; set; }
+		public Image TextureImage { get; set; }
 		public bool RepeatX { get; set; } = true;
 		public bool RepeatY { get; set; } = true;
 		public bool TextureImageOverExposure { get; set; } = true;
 		public Material() { }
 		public Material(string name) { Name = name; }
-		public Material(Bitmap texture) { TextureImage = texture; }
-		public Material(Image texture) { TextureImage = texture as Bitmap ?? (texture == null ? null : new Bitmap(texture)); }
+		public Material(Image texture) { TextureImage = texture; }
 		public Material(string name, Color diffuse) { Name = name; Diffuse = diffuse; }
 		/// <summary>The stand-in holds no graphics resources for a material.</summary>
 		public void Dispose() { }
