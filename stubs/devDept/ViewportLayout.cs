@@ -402,6 +402,34 @@ namespace devDept.Eyeshot
 		public Bitmap RenderToBitmap(RectangleF region, Size size, bool transparentBackground, bool x) => RenderToBitmap(Rectangle.Round(region), size, transparentBackground, x);
 
 		protected override void OnPaintBackground(PaintEventArgs e) { }
+
+		// Plain navigation: the wheel zooms, the middle button turns the view about the target.
+		System.Drawing.Point? dragFrom;
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			if (Zoom.Enabled) { Camera.Distance *= Math.Pow(0.9, e.Delta / 120.0); OnCameraMoved(); }
+			base.OnMouseWheel(e);
+		}
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			if (e.Button == MouseButtons.Middle) dragFrom = e.Location;
+			base.OnMouseDown(e);
+		}
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			if (dragFrom is System.Drawing.Point from && e.Button == MouseButtons.Middle && Rotate.Enabled)
+			{
+				var turn = new Rotation(-(e.X - from.X) * 0.01, Camera.Up) * new Rotation(-(e.Y - from.Y) * 0.01, Camera.Right);
+				SetView(turn * Camera.ViewNormal, turn * Camera.Up, false, false, 0, false);
+				dragFrom = e.Location;
+			}
+			base.OnMouseMove(e);
+		}
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			dragFrom = null;
+			base.OnMouseUp(e);
+		}
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			DrawScene(e.Graphics, ClientSize, true);
@@ -417,20 +445,52 @@ namespace devDept.Eyeshot
 				if (bg.StyleMode == backgroundStyleType.Solid) using (var b = new SolidBrush(bg.TopColor)) g.FillRectangle(b, rect);
 				else using (var b = new System.Drawing.Drawing2D.LinearGradientBrush(rect, bg.TopColor, bg.BottomColor, 90f)) g.FillRectangle(b, rect);
 			}
-			foreach (var (m, t, _) in VisibleMeshes().OrderBy(x => x.mesh.GetEntityInfo().DrawPass))
+			// The edges are rasterised straight into a pixel buffer: GDI+ calls per triangle are too slow for scans.
+			if (size.Width > 0 && size.Height > 0)
 			{
-				var color = m.ColorMethod == colorMethodType.byEntity ? m.Color : Layers[m.LayerName]?.Color ?? Color.Black;
-				if (color.A == 0) continue;
-				var v = m.Vertices;
-				var s = new PointF[v.Length];
-				var front = new bool[v.Length];
-				for (int i = 0; i < v.Length; i++) { s[i] = WorldToScreen(t * v[i], size, out var depth); front[i] = depth > 0; }
-				using (var pen = new Pen(Color.FromArgb(Math.Max((int)color.A, 60), color), 1f))
+				int w = size.Width, h = size.Height;
+				var buf = new int[w * h];
+				foreach (var (m, t, _) in VisibleMeshes().OrderBy(x => x.mesh.GetEntityInfo().DrawPass))
+				{
+					var color = m.ColorMethod == colorMethodType.byEntity ? m.Color : Layers[m.LayerName]?.Color ?? Color.Black;
+					if (color.A == 0) continue;
+					int argb = Color.FromArgb(255, color).ToArgb();
+					var v = m.Vertices;
+					var sx = new int[v.Length]; var sy = new int[v.Length];
+					var front = new bool[v.Length];
+					for (int i = 0; i < v.Length; i++)
+					{
+						var p = WorldToScreen(t * v[i], size, out var depth);
+						front[i] = depth > 0 && Math.Abs(p.X) < 1e6 && Math.Abs(p.Y) < 1e6;
+						sx[i] = (int)p.X; sy[i] = (int)p.Y;
+					}
 					foreach (var tri in m.Triangles)
 					{
 						if (!front[tri.V1] || !front[tri.V2] || !front[tri.V3]) continue;
-						g.DrawPolygon(pen, new[] { s[tri.V1], s[tri.V2], s[tri.V3] });
+						Line(tri.V1, tri.V2); Line(tri.V2, tri.V3); Line(tri.V3, tri.V1);
 					}
+					void Line(int a, int b)
+					{
+						int x0 = sx[a], y0 = sy[a], x1 = sx[b], y1 = sy[b];
+						if ((x0 < 0 && x1 < 0) || (y0 < 0 && y1 < 0) || (x0 >= w && x1 >= w) || (y0 >= h && y1 >= h)) return;
+						int dx = Math.Abs(x1 - x0), dy = -Math.Abs(y1 - y0), stx = x0 < x1 ? 1 : -1, sty = y0 < y1 ? 1 : -1, err = dx + dy;
+						while (true)
+						{
+							if (x0 >= 0 && y0 >= 0 && x0 < w && y0 < h) buf[y0 * w + x0] = argb;
+							if (x0 == x1 && y0 == y1) break;
+							int e2 = 2 * err;
+							if (e2 >= dy) { err += dy; x0 += stx; }
+							if (e2 <= dx) { err += dx; y0 += sty; }
+						}
+					}
+				}
+				using (var bmp = new Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+				{
+					var data = bmp.LockBits(new Rectangle(0, 0, w, h), System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
+					for (int y = 0; y < h; y++) System.Runtime.InteropServices.Marshal.Copy(buf, y * w, data.Scan0 + y * data.Stride, w);
+					bmp.UnlockBits(data);
+					g.DrawImageUnscaled(bmp, 0, 0);
+				}
 			}
 			if (ShowLabels)
 				foreach (var l in Labels.Where(l => l.Visible))
