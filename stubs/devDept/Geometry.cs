@@ -19,6 +19,8 @@ namespace devDept.Geometry
 		public void Deconstruct(out double x, out double y) { x = X; y = Y; }
 		public double DistanceTo(Point2D p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
 		public virtual object Clone() => new Point2D(X, Y);
+		public Point2D ToPoint2D() => new Point2D(X, Y);
+		public Point3D ToPoint3D() => new Point3D(X, Y, 0);
 		public static Point2D operator +(Point2D a, Point2D b) => new Point2D(a.X + b.X, a.Y + b.Y);
 		public static Point2D operator -(Point2D a, Point2D b) => new Point2D(a.X - b.X, a.Y - b.Y);
 		public static Point2D operator *(Point2D a, double s) => new Point2D(a.X * s, a.Y * s);
@@ -102,6 +104,8 @@ namespace devDept.Geometry
 			return true;
 		}
 		public void Negate() { X = -X; Y = -Y; Z = -Z; }
+		/// <summary>The part of this vector perpendicular to <paramref name="v"/>.</summary>
+		public Vector3D NormalTo(Vector3D v) { var l2 = Dot(v, v); return l2 == 0 ? new Vector3D(X, Y, Z) : this - v * (Dot(this, v) / l2); }
 		public override void TransformBy(Transformation t) { var p = t.Apply(X, Y, Z, 0); X = p[0]; Y = p[1]; Z = p[2]; }
 		public override object Clone() => new Vector3D(X, Y, Z);
 		public static Vector3D Cross(Vector3D a, Vector3D b) => new Vector3D(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);

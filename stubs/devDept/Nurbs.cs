@@ -148,7 +148,11 @@ namespace devDept.Eyeshot
 
 	namespace Triangulation
 	{
-		/// <summary>Surface reconstruction from a point cloud by ball pivoting; its Result is a Mesh.</summary>
+		/// <summary>
+		/// Surface reconstruction from a point cloud by ball pivoting (Bernardini et al.): a ball of BallRadius rests on
+		/// three points to make a seed triangle (facing away from the cloud's centre), then rolls over each open edge
+		/// to the first point it touches; its Result is a Mesh.
+		/// </summary>
 		public class BallPivoting : WorkUnit
 		{
 			public PointCloud PointCloud { get; }
@@ -156,8 +160,99 @@ namespace devDept.Eyeshot
 			public Mesh.natureType OutputType { get; set; } = Mesh.natureType.Plain;
 			public Mesh Result { get; private set; }
 			public BallPivoting(PointCloud cloud, double radius) { PointCloud = cloud; BallRadius = radius; }
-			protected override void DoWork(BackgroundWorker worker, DoWorkEventArgs e) =>
-				throw new NotSupportedException("Ball-pivoting reconstruction is not available in the Eyeshot stand-in.");
+
+			Point3D[] P;
+			double r;
+			Dictionary<(long, long, long), List<int>> grid;
+			(long, long, long) Cell(Point3D p) => ((long)Math.Floor(p.X / (2 * r)), (long)Math.Floor(p.Y / (2 * r)), (long)Math.Floor(p.Z / (2 * r)));
+			IEnumerable<int> Near(Point3D p, double d)
+			{
+				var (x, y, z) = Cell(p);
+				for (long i = x - 1; i <= x + 1; i++)
+					for (long j = y - 1; j <= y + 1; j++)
+						for (long k = z - 1; k <= z + 1; k++)
+							if (grid.TryGetValue((i, j, k), out var l))
+								foreach (var n in l) if (P[n].DistanceTo(p) <= d) yield return n;
+			}
+			/// <summary>Centre of the ball of radius r through a, b, c on the side of their normal (a, b, c counterclockwise), or null.</summary>
+			Point3D BallCenter(int a, int b, int c)
+			{
+				Vector3D ab = P[b] - P[a], ac = P[c] - P[a], n = Vector3D.Cross(ab, ac);
+				var n2 = Vector3D.Dot(n, n);
+				if (n2 < 1e-24) return null;
+				var m = P[a] + (Vector3D.Cross(n, ab) * Vector3D.Dot(ac, ac) + Vector3D.Cross(ac, n) * Vector3D.Dot(ab, ab)) / (2 * n2);
+				var h2 = r * r - Vector3D.Dot(m - P[a], m - P[a]);
+				if (h2 < 0) return null;
+				return m + n / Math.Sqrt(n2) * Math.Sqrt(h2);
+			}
+			bool Empty(Point3D c, int a, int b, int d) => !Near(c, r - 1e-9 * r).Any(n => n != a && n != b && n != d);
+
+			protected override void DoWork(BackgroundWorker worker, DoWorkEventArgs e)
+			{
+				P = PointCloud.Vertices; r = BallRadius;
+				grid = new Dictionary<(long, long, long), List<int>>();
+				for (int i = 0; i < P.Length; i++) { var k = Cell(P[i]); if (!grid.TryGetValue(k, out var l)) grid[k] = l = new List<int>(); l.Add(i); }
+				var centroid = new Point3D(P.Average(p => p.X), P.Average(p => p.Y), P.Average(p => p.Z));
+				var tris = new List<IndexTriangle>();
+				var edges = new HashSet<(int, int)>();
+				var used = new bool[P.Length];
+				var front = new Queue<(int i, int j, int o, Point3D c)>();
+				void Add(int a, int b, int c, Point3D center)
+				{
+					tris.Add(new IndexTriangle(a, b, c));
+					used[a] = used[b] = used[c] = true;
+					foreach (var (x, y, o) in new[] { (a, b, c), (b, c, a), (c, a, b) })
+					{
+						edges.Add((x, y));
+						if (!edges.Contains((y, x))) front.Enqueue((x, y, o, center));
+					}
+				}
+				bool Free(int a, int b, int c) => !edges.Contains((a, b)) && !edges.Contains((b, c)) && !edges.Contains((c, a));
+				for (int seed = 0; seed < P.Length; seed++)
+				{
+					if (worker != null && worker.CancellationPending) { e.Cancel = true; return; }
+					if (used[seed]) continue;
+					var near = Near(P[seed], 2 * r).Where(n => n != seed && !used[n]).OrderBy(n => P[n].DistanceTo(P[seed])).ToList();
+					bool found = false;
+					for (int x = 0; x < near.Count && !found; x++)
+						for (int y = x + 1; y < near.Count && !found; y++)
+						{
+							int a = seed, b = near[x], c = near[y];
+							var n = Vector3D.Cross(P[b] - P[a], P[c] - P[a]);
+							if (Vector3D.Dot(n, P[a] - centroid) < 0) (b, c) = (c, b);
+							var center = BallCenter(a, b, c);
+							if (center == null || !Empty(center, a, b, c) || !Free(a, b, c)) continue;
+							Add(a, b, c, center);
+							found = true;
+						}
+					while (front.Count > 0)
+					{
+						var (i, j, o, c0) = front.Dequeue();
+						if (edges.Contains((j, i))) continue;
+						var m = Point3D.MidPoint(P[i], P[j]);
+						var axis = P[j] - P[i]; axis.Normalize();
+						var u = c0 - m;
+						double best = double.MaxValue; int bk = -1; Point3D bc = null;
+						foreach (var k in Near(m, 2 * r))
+						{
+							if (k == i || k == j || k == o) continue;
+							var ck = BallCenter(j, i, k);
+							if (ck == null) continue;
+							var v = ck - m;
+							// The ball rolls over the edge away from the triangle: about the axis i->j that is the negative turn.
+							var ang = -Math.Atan2(Vector3D.Dot(axis, Vector3D.Cross(u, v)), Vector3D.Dot(u, v));
+							if (ang < 0) ang += 2 * Math.PI;
+							if (ang < best && Empty(ck, i, j, k)) { best = ang; bk = k; bc = ck; }
+						}
+						if (bk >= 0 && Free(j, i, bk)) Add(j, i, bk, bc);
+					}
+					if (worker != null && worker.WorkerReportsProgress) worker.ReportProgress(100 * seed / P.Length);
+				}
+				var smooth = OutputType == Mesh.natureType.Smooth || OutputType == Mesh.natureType.RichSmooth || OutputType == Mesh.natureType.MulticolorSmooth;
+				var mesh = new Mesh(P.Select(p => (Point3D)p.Clone()).ToArray(), tris.Select(t => smooth ? new SmoothTriangle(t.V1, t.V2, t.V3) : t).ToArray()) { MeshNature = OutputType };
+				mesh.UpdateNormals();
+				Result = mesh;
+			}
 		}
 	}
 }

@@ -140,7 +140,8 @@ namespace devDept.Eyeshot
 		int progress;
 		protected virtual void DoWork(BackgroundWorker worker, DoWorkEventArgs e) { }
 		protected virtual void WorkCompleted(ViewportLayout viewportLayout) { }
-		protected virtual void WorkFailed(Exception ex) { }
+		/// <summary>Called on the UI thread when DoWork threw; the default writes the error to the trace.</summary>
+		protected virtual void WorkFailed(Exception ex) => System.Diagnostics.Trace.WriteLine(ex);
 		internal void RunDoWork(BackgroundWorker worker, DoWorkEventArgs e) => DoWork(worker, e);
 		internal void RunWorkCompleted(ViewportLayout v) => WorkCompleted(v);
 		internal void RunWorkFailed(Exception ex) => WorkFailed(ex);
