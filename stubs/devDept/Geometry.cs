@@ -29,7 +29,7 @@ namespace devDept.Geometry
 		public override string ToString() => X + ", " + Y;
 	}
 
-	public class Point3D : Point2D, IComparable<Point3D>
+	public class Point3D : Point2D
 	{
 		public double Z { get; set; }
 		public Point3D() { }
@@ -54,8 +54,6 @@ namespace devDept.Geometry
 		public Vector3D ToVector3D() => new Vector3D(X, Y, Z);
 		public virtual void TransformBy(Transformation t) { var p = t.Apply(X, Y, Z, 1); X = p[0]; Y = p[1]; Z = p[2]; }
 		public override object Clone() => new Point3D(X, Y, Z);
-		public bool EqualsWithTolerance(Point3D p, double tol) => DistanceTo(p) <= tol;
-		public int CompareTo(Point3D o) => X != o.X ? X.CompareTo(o.X) : Y != o.Y ? Y.CompareTo(o.Y) : Z.CompareTo(o.Z);
 		public override bool Equals(object obj) => obj is Point3D p && p.X == X && p.Y == Y && p.Z == Z;
 		public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
 		public static Point3D operator +(Point3D a, Point3D b) => new Point3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -513,8 +511,6 @@ namespace devDept.Geometry
 		public Interval(double t0, double t1) { this.t0 = t0; this.t1 = t1; }
 		public void Deconstruct(out double t0, out double t1) { t0 = this.t0; t1 = this.t1; }
 		public double Length => t1 - t0;
-		public double Mid => (t0 + t1) / 2;
-		public bool Includes(double t) => t >= Math.Min(t0, t1) && t <= Math.Max(t0, t1);
 	}
 
 	/// <summary>A triangle with its own normal indices (into Mesh.Normals).</summary>
@@ -593,10 +589,8 @@ namespace devDept.Geometry
 		/// <summary>Signed angle in degrees from <paramref name="a"/> to <paramref name="b"/>, counterclockwise about <paramref name="normal"/>, in (-180, 180].</summary>
 		public static double VectorsAngle(Vector3D a, Vector3D b, Vector3D normal) =>
 			Math.Atan2(Vector3D.Dot(normal, Vector3D.Cross(a, b)) / normal.Length, Vector3D.Dot(a, b)) * 180 / Math.PI;
-		public static double DegToRad(double d) => d * Math.PI / 180;
-		public static double RadToDeg(double r) => r * 180 / Math.PI;
 		/// <summary>Axis-aligned bounds of a point set.</summary>
-		public static void BoundingBox(IList<Point3D> pts, out Point3D min, out Point3D max)
+		internal static void BoundingBox(IList<Point3D> pts, out Point3D min, out Point3D max)
 		{
 			min = new Point3D(double.MaxValue, double.MaxValue, double.MaxValue);
 			max = new Point3D(double.MinValue, double.MinValue, double.MinValue);
