@@ -459,8 +459,8 @@ namespace devDept.Eyeshot.Entities
 		public override object Clone() => new Region(Contour, (Plane)Plane.Clone());
 	}
 
-	/// <summary>A closed triangulated body.</summary>
-	public class Solid : Entity
+	/// <summary>A closed triangulated body (booleans in Csg.cs).</summary>
+	public partial class Solid : Entity
 	{
 		public IndexTriangle[] Triangles { get; private set; }
 		Solid(Point3D[] v, IndexTriangle[] t) { Vertices = v; Triangles = t; UpdateBoundingBox(); }
@@ -484,9 +484,6 @@ namespace devDept.Eyeshot.Entities
 			Vertices = cap.Vertices; Triangles = cap.Triangles;
 			UpdateBoundingBox();
 		}
-		/// <summary>Boolean operations need a solid-modelling kernel, which the stand-in does not have.</summary>
-		public static Solid[] Difference(Solid a, Solid b, double tolerance) => throw new NotSupportedException("Solid booleans are not available in the Eyeshot stand-in.");
-		public static Solid[] Intersection(Solid a, Solid b, bool keepOpen) => throw new NotSupportedException("Solid booleans are not available in the Eyeshot stand-in.");
 		public override object Clone() => FromTriangles(Vertices, Triangles, 0);
 	}
 

@@ -312,42 +312,62 @@ namespace devDept.Eyeshot
 		}
 
 		/// <summary>
-		/// Solids of the text's glyph outlines (from the system sans-serif font), each closed outline swept by
-		/// <paramref name="amount"/> along the text plane's normal. Counters of letters come out as separate solids.
+		/// Solids of the text's glyphs (outlines of the system sans-serif font) swept by <paramref name="amount"/> along the text
+		/// plane's normal; the counters of letters are cut out of them.
 		/// </summary>
 		public Entity[] ExtrudeText(Text text, double deviation, double amount, bool x)
 		{
-			var res = new List<Entity>();
+			var figures = new List<List<Point2D>>();
 			using (var path = new System.Drawing.Drawing2D.GraphicsPath())
 			using (var family = new FontFamily(System.Drawing.Text.GenericFontFamilies.SansSerif))
 			{
 				path.AddString(text.TextString ?? "", family, (int)FontStyle.Regular, 100f, new PointF(0, 0), StringFormat.GenericTypographic);
 				path.Flatten(null, 0.5f);
-				if (path.PointCount == 0) return res.ToArray();
+				if (path.PointCount == 0) return new Entity[0];
 				var b = path.GetBounds();
-				double s = text.Height / 100.0, cx = 0, cy = 0;
+				double s = text.Height / 100.0, cx, cy;
 				var al = text.Alignment.ToString();
 				if (al.Contains("Center")) cx = b.X + b.Width / 2; else if (al.Contains("Right")) cx = b.Right; else cx = b.X;
 				if (al.StartsWith("Middle")) cy = b.Y + b.Height / 2; else if (al.StartsWith("Top")) cy = b.Y; else cy = b.Bottom;
 				var pts = path.PathPoints;
 				var types = path.PathTypes;
-				var figure = new List<Point2D>();
 				for (int i = 0; i < pts.Length; i++)
 				{
-					if ((types[i] & 0x7) == 0 && figure.Count > 0) { AddFigure(); figure.Clear(); }
-					figure.Add(new Point2D((pts[i].X - cx) * s, (cy - pts[i].Y) * s));
+					if ((types[i] & 0x7) == 0) figures.Add(new List<Point2D>());
+					figures[figures.Count - 1].Add(new Point2D((pts[i].X - cx) * s, (cy - pts[i].Y) * s));
 				}
-				AddFigure();
-				void AddFigure()
-				{
-					if (figure.Count < 3) return;
-					var m = Mesh.CreatePlanar(text.Plane, figure, Mesh.natureType.Plain);
-					if (m.Triangles.Length == 0) return;
-					m.ExtrudePlanar(text.Plane.AxisZ * amount);
-					var solid = m.ConvertToSolid();
-					solid.CopyAttributes(text);
-					res.Add(solid);
-				}
+			}
+			figures.RemoveAll(f => f.Count < 3);
+			bool Inside(Point2D p, List<Point2D> poly)
+			{
+				bool c = false;
+				for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
+					if ((poly[i].Y > p.Y) != (poly[j].Y > p.Y) && p.X < (poly[j].X - poly[i].X) * (p.Y - poly[i].Y) / (poly[j].Y - poly[i].Y) + poly[i].X) c = !c;
+				return c;
+			}
+			Solid Prism(List<Point2D> f, double lift, double depth)
+			{
+				var plane = (Plane)text.Plane.Clone();
+				plane.Translate(plane.AxisZ * lift);
+				var m = Mesh.CreatePlanar(plane, f, Mesh.natureType.Plain);
+				if (m.Triangles.Length == 0) return null;
+				m.ExtrudePlanar(plane.AxisZ * depth);
+				return m.ConvertToSolid();
+			}
+			// A figure inside an odd number of others is a counter (a hole of the figure around it).
+			var depthOf = figures.Select(f => figures.Count(g => g != f && Inside(f[0], g))).ToList();
+			var res = new List<Entity>();
+			for (int i = 0; i < figures.Count; i++)
+			{
+				if (depthOf[i] % 2 == 1) continue;
+				var solid = Prism(figures[i], 0, amount);
+				if (solid == null) continue;
+				var margin = Math.Abs(amount) * 0.01;
+				for (int j = 0; j < figures.Count; j++)
+					if (depthOf[j] == depthOf[i] + 1 && Inside(figures[j][0], figures[i]) && Prism(figures[j], -Math.Sign(amount) * margin, amount + 2 * Math.Sign(amount) * margin) is Solid hole)
+						solid = Solid.Difference(solid, hole, 0)[0];
+				solid.CopyAttributes(text);
+				res.Add(solid);
 			}
 			return res.ToArray();
 		}
