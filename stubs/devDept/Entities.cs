@@ -266,6 +266,13 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Tessellates into Vertices with about the given chordal error.</summary>
 		public override void Regen(double chordalErr)
 		{
+			if (Degree == 1)
+			{
+				// A polyline: its corners are the control points.
+				Vertices = ControlPoints.Select(c => c.W == 0 ? new Point3D(c.X, c.Y, c.Z) : new Point3D(c.X / c.W, c.Y / c.W, c.Z / c.W)).ToArray();
+				UpdateBoundingBox();
+				return;
+			}
 			var n = Math.Max(8, Math.Min(2000, (int)(ControlPoints.Length * 8 / Math.Max(Math.Sqrt(Math.Max(chordalErr, 1e-6)), 0.05))));
 			Samples(out var p, n);
 			Vertices = p;
