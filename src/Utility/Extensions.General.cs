@@ -14,11 +14,13 @@ namespace QuaviRio.Utility
     /// <summary>Extension methods of the program; the ones on geometry types are in Extensions.Geometry.cs.</summary>
     public static partial class Extensions
     {
-        /// <summary>Copy of a value: Clone() where the type has it, else a member-wise copy.</summary>
+        /// <summary>Copy of a value: its Clone() where the type has one, else a member-wise copy.</summary>
         public static T cc<T>(this T o)
         {
             if (o == null || o.GetType().IsValueType || o is string) return o;
             if (o is ICloneable c) return (T)c.Clone();
+            var clone = o.GetType().GetMethod("Clone", Type.EmptyTypes);
+            if (clone != null) return (T)clone.Invoke(o, null);
             return (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, null);
         }
 
@@ -143,6 +145,9 @@ namespace QuaviRio.Utility
             int i = s.LastIndexOf(marker, StringComparison.Ordinal);
             return i < 0 ? s : s.Substring(0, i);
         }
+
+        /// <summary>The same value without trailing zeros in its scale (1.500m gives 1.5m).</summary>
+        public static decimal Normalize(this decimal d) => d / 1.000000000000000000000000000000000m;
 
         public static string FormatInvariant(this string format, params object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
 

@@ -40,6 +40,16 @@ namespace QuaviRio.Utility
 
         public static Vec3[] AsVec3(this Point3D[] points) => points.Select(p => (Vec3)p).ToArray();
 
+        /// <summary>Replaces oldIndex by newIndex in one corner only: the last corner holding it. Callers
+        /// remap the corners in V1, V2, V3 order, so an earlier corner already rewritten to oldIndex is
+        /// left alone.</summary>
+        public static void ReplaceVertexIndexFixed(this IndexTriangle t, int oldIndex, int newIndex)
+        {
+            if (t.V3 == oldIndex) t.V3 = newIndex;
+            else if (t.V2 == oldIndex) t.V2 = newIndex;
+            else if (t.V1 == oldIndex) t.V1 = newIndex;
+        }
+
         /// <summary>Unit normal of triangle t of the mesh (zero for a degenerate triangle).</summary>
         public static Vector3D GetTriangleNormal(this Mesh m, int t)
         {

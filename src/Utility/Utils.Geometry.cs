@@ -104,6 +104,11 @@ namespace QuaviRio.Utility
             return true;
         }
 
+        /// <summary>Reads a mesh from a Vorum DAT file. The layout of that format is not known to this program,
+        /// so no file is recognised and the result is null (the caller then reports unsupported content); the
+        /// caller reaches this only behind the ImportVorumDAT licence feature.</summary>
+        public static Mesh LoadMeshFromVorumDatFile(string path) => null;
+
         /// <summary>Factor that turns a length in unit from into one in unit to (for example INCH to mm is 25.4).</summary>
         public static double GetUnitScaleFactor(Enum from, Enum to) => MillimetresPer(from) / MillimetresPer(to);
 

@@ -31,7 +31,7 @@ namespace QuaviRio.Utility
         public static T Clamp<T>(this T value, T min, T max) where T : IComparable<T>
             => value.CompareTo(min) < 0 ? min : value.CompareTo(max) > 0 ? max : value;
 
-        public static bool Within(double value, double min, double max) => value >= min && value <= max;
+        public static bool Within(this double value, double min, double max) => value >= min && value <= max;
 
         public static bool IsWithin(this int value, int min, int max) => value >= min && value <= max;
 
