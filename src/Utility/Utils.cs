@@ -10,6 +10,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
+// The csproj's InternalsVisibleTo item is only written when GenerateAssemblyInfo is true (it is false here).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("QuaviRio.Tests")]
+
 namespace QuaviRio.Utility
 {
     /// <summary>Result of <see cref="Utils.GetOrdering{T}"/>: how each element compares with the next.</summary>
