@@ -8,14 +8,16 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using MathNet.Numerics.LinearAlgebra;
+using devDept.Geometry;
 
 namespace QuaviRio.Utility
 {
     /// <summary>Extension methods of the program; the ones on geometry types are in Extensions.Geometry.cs.</summary>
     public static partial class Extensions
     {
-        /// <summary>Copy of a value: its Clone() where the type has one, else a member-wise copy.</summary>
-        public static T cc<T>(this T o)
+        /// <summary>Copy of a value: its Clone() where the type has one, else a member-wise copy
+        /// (called as x.cc() through <see cref="Utils.cc{T}"/>).</summary>
+        public static T cc<T>(T o)
         {
             if (o == null || o.GetType().IsValueType || o is string) return o;
             if (o is ICloneable c) return (T)c.Clone();
@@ -117,7 +119,7 @@ namespace QuaviRio.Utility
             foreach (var x in items) set.Add(x);
         }
 
-        public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> d, TKey key, TValue fallback = default)
+        public static TValue GetValueOrDefault<TKey, TValue>(IDictionary<TKey, TValue> d, TKey key, TValue fallback = default)
             => d.TryGetValue(key, out var v) ? v : fallback;
 
         public static IEnumerable<TOut> KeyValueSelect<TKey, TValue, TOut>(this IEnumerable<KeyValuePair<TKey, TValue>> d, Func<TKey, TValue, TOut> f)
@@ -197,6 +199,10 @@ namespace QuaviRio.Utility
             var body = System.Linq.Expressions.Expression.Convert(System.Linq.Expressions.Expression.New(ctor, ps), invoke.ReturnType);
             return System.Linq.Expressions.Expression.Lambda<TDelegate>(body, ps).Compile();
         }
+
+        public static int floor(this double value) => Utils.floor(value);
+
+        public static (Point3D, Point3D) GetBoundingBox(this IEnumerable<Point3D> points) => Utils.GetBoundingBox(points);
 
         public static void AddToRow(this Matrix<double> m, int row, Vector<double> v) => m.SetRow(row, m.Row(row) + v);
     }

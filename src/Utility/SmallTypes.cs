@@ -11,16 +11,14 @@ namespace Duos
     /// <summary>A pair of values.</summary>
     public class Duo<T1, T2>
     {
-        readonly T1 first;
+        public readonly T1 First;
         public readonly T2 Second;
 
         public Duo(T1 first, T2 second)
         {
-            this.first = first;
+            First = first;
             Second = second;
         }
-
-        public T1 GetFirst() => first;
     }
 }
 
@@ -227,6 +225,27 @@ namespace QuaviRio.Utility
         {
             int i = GetSeqIndex(false, index);
             return items[i] ?? (items[i] = Activator.CreateInstance<T>());
+        }
+    }
+
+    /// <summary>A fixed number of flags, all false at first.</summary>
+    public class BitArray
+    {
+        readonly bool[] bits;
+
+        public BitArray(int count) => bits = new bool[count];
+
+        public bool this[int i]
+        {
+            get => bits[i];
+            set => bits[i] = value;
+        }
+
+        /// <summary>The first index whose flag equals value; false when there is none.</summary>
+        public bool TryFind(bool value, out int index)
+        {
+            index = Array.IndexOf(bits, value);
+            return index >= 0;
         }
     }
 

@@ -23,7 +23,7 @@ namespace QuaviRio.Utility
         }
 
         /// <summary>Corners (min, max) of the axis-aligned box around the points.</summary>
-        public static (Point3D, Point3D) GetBoundingBox(this IEnumerable<Point3D> points)
+        public static (Point3D, Point3D) GetBoundingBox(IEnumerable<Point3D> points)
         {
             Point3D min = null, max = null;
             foreach (var p in points)

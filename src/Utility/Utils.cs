@@ -38,7 +38,7 @@ namespace QuaviRio.Utility
 
         public static bool IsWithin(this int value, int min, int max) => value >= min && value <= max;
 
-        public static int floor(this double value) => (int)Math.Floor(value);
+        public static int floor(double value) => (int)Math.Floor(value);
 
         public static int ceil(double value) => (int)Math.Ceiling(value);
 
@@ -52,6 +52,12 @@ namespace QuaviRio.Utility
         public static IEnumerable<int> range(int count) => Enumerable.Range(0, count);
 
         public static IEnumerable<int> range(int start, int end) => Enumerable.Range(start, end - start);
+
+        /// <summary>A copy of o (see <see cref="Extensions.cc{T}"/>), for x.cc() calls.</summary>
+        public static T cc<T>(this T o) => Extensions.cc(o);
+
+        public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> d, TKey key, TValue fallback = default)
+            => Extensions.GetValueOrDefault(d, key, fallback);
 
         public static void Swap<T>(ref T a, ref T b)
         {
