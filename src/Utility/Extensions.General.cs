@@ -8,17 +8,21 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using MathNet.Numerics.LinearAlgebra;
+using devDept.Geometry;
 
 namespace QuaviRio.Utility
 {
     /// <summary>Extension methods of the program; the ones on geometry types are in Extensions.Geometry.cs.</summary>
     public static partial class Extensions
     {
-        /// <summary>Copy of a value: Clone() where the type has it, else a member-wise copy.</summary>
-        public static T cc<T>(this T o)
+        /// <summary>Copy of a value: its Clone() where the type has one, else a member-wise copy
+        /// (called as x.cc() through <see cref="Utils.cc{T}"/>).</summary>
+        public static T cc<T>(T o)
         {
             if (o == null || o.GetType().IsValueType || o is string) return o;
             if (o is ICloneable c) return (T)c.Clone();
+            var clone = o.GetType().GetMethod("Clone", Type.EmptyTypes);
+            if (clone != null) return (T)clone.Invoke(o, null);
             return (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, null);
         }
 
@@ -115,7 +119,7 @@ namespace QuaviRio.Utility
             foreach (var x in items) set.Add(x);
         }
 
-        public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> d, TKey key, TValue fallback = default)
+        public static TValue GetValueOrDefault<TKey, TValue>(IDictionary<TKey, TValue> d, TKey key, TValue fallback = default)
             => d.TryGetValue(key, out var v) ? v : fallback;
 
         public static IEnumerable<TOut> KeyValueSelect<TKey, TValue, TOut>(this IEnumerable<KeyValuePair<TKey, TValue>> d, Func<TKey, TValue, TOut> f)
@@ -143,6 +147,9 @@ namespace QuaviRio.Utility
             int i = s.LastIndexOf(marker, StringComparison.Ordinal);
             return i < 0 ? s : s.Substring(0, i);
         }
+
+        /// <summary>The same value without trailing zeros in its scale (1.500m gives 1.5m).</summary>
+        public static decimal Normalize(this decimal d) => d / 1.000000000000000000000000000000000m;
 
         public static string FormatInvariant(this string format, params object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
 
@@ -192,6 +199,10 @@ namespace QuaviRio.Utility
             var body = System.Linq.Expressions.Expression.Convert(System.Linq.Expressions.Expression.New(ctor, ps), invoke.ReturnType);
             return System.Linq.Expressions.Expression.Lambda<TDelegate>(body, ps).Compile();
         }
+
+        public static int floor(this double value) => Utils.floor(value);
+
+        public static (Point3D, Point3D) GetBoundingBox(this IEnumerable<Point3D> points) => Utils.GetBoundingBox(points);
 
         public static void AddToRow(this Matrix<double> m, int row, Vector<double> v) => m.SetRow(row, m.Row(row) + v);
     }

@@ -10,6 +10,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
+// The csproj's InternalsVisibleTo item is only written when GenerateAssemblyInfo is true (it is false here).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("QuaviRio.Tests")]
+
 namespace QuaviRio.Utility
 {
     /// <summary>Result of <see cref="Utils.GetOrdering{T}"/>: how each element compares with the next.</summary>
@@ -31,11 +34,11 @@ namespace QuaviRio.Utility
         public static T Clamp<T>(this T value, T min, T max) where T : IComparable<T>
             => value.CompareTo(min) < 0 ? min : value.CompareTo(max) > 0 ? max : value;
 
-        public static bool Within(double value, double min, double max) => value >= min && value <= max;
+        public static bool Within(this double value, double min, double max) => value >= min && value <= max;
 
         public static bool IsWithin(this int value, int min, int max) => value >= min && value <= max;
 
-        public static int floor(this double value) => (int)Math.Floor(value);
+        public static int floor(double value) => (int)Math.Floor(value);
 
         public static int ceil(double value) => (int)Math.Ceiling(value);
 
@@ -49,6 +52,12 @@ namespace QuaviRio.Utility
         public static IEnumerable<int> range(int count) => Enumerable.Range(0, count);
 
         public static IEnumerable<int> range(int start, int end) => Enumerable.Range(start, end - start);
+
+        /// <summary>A copy of o (see <see cref="Extensions.cc{T}"/>), for x.cc() calls.</summary>
+        public static T cc<T>(this T o) => Extensions.cc(o);
+
+        public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> d, TKey key, TValue fallback = default)
+            => Extensions.GetValueOrDefault(d, key, fallback);
 
         public static void Swap<T>(ref T a, ref T b)
         {
