@@ -15,5 +15,7 @@ public enum OurFeatures
 	NoUpload = 0x8,
 	LocalExport = 0x10,
 	ImportVorumDAT = 0x20,
-	ImportProtectedZIP = 0x40
+	ImportProtectedZIP = 0x40,
+	LocalExportLogged = 0x80,
+	LocalExportNotLogged = 0x100
 }

@@ -135,5 +135,8 @@ namespace QuaviRio.Data
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public object Clone() => MemberwiseClone();
+
+        /// <summary>A fresh instance with the defaults, so no caller shares one.</summary>
+        public static FullContactSettings Default => new FullContactSettings();
     }
 }

@@ -23,5 +23,8 @@ namespace QuaviRio.Utility
         public double InsoleTotalLength { get; set; }
 
         public InsoleReadWriteOption() { }
+
+        /// <summary>A fresh, empty option set.</summary>
+        public static InsoleReadWriteOption Default => new InsoleReadWriteOption();
     }
 }
