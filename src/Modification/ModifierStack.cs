@@ -9,7 +9,6 @@ using QuaviRio.Data;
 using QuaviRio.Special;
 using QuaviRio.Utility;
 using QuaviRio.Utility.Data;
-using QuaviRio.Utility.Encryption;
 using devDept.Eyeshot;
 using devDept.Geometry;
 
@@ -32,6 +31,11 @@ namespace QuaviRio.Modification {
 		/// stay at the end of the stack, in this relative order.
 		/// </summary>
 		public static Type[] terminatingModTypes = new Type[] { typeof(TrimLineTool), typeof(Solidify), typeof(MirrorModifier) };
+
+		public Modifier this[int index] => Modifiers[index];
+
+		public ModifierStack(MainForm mf, WorkPiece piece) : this(mf, piece, "") {
+		}
 
 		public ModifierStack(MainForm mf, WorkPiece piece, string selectedModifiers) {
 			this.HostForm = mf;
@@ -296,10 +300,24 @@ namespace QuaviRio.Modification {
 			await UpdateFrom(0);
 		}
 
+		/// <summary>
+		/// The data of every modifier in the stack that carries data of type T, in stack order.
+		/// </summary>
+		public IEnumerable<T> GetModifierDatas<T>() {
+			return Modifiers.Select(m => m.ModifierData).OfType<T>();
+		}
+
 		public event EventHandler ModifiersChanged;
 		void InvokeModifiersChanged() {
 			ModifiersChanged?.Invoke(this, EventArgs.Empty);
 			HostForm.UpdateMirrorCheckBoxState();
+		}
+
+		/// <summary>
+		/// Adds a modifier with no parameters yet: an editable agent opens for editing, any other is applied at once.
+		/// </summary>
+		public Task AddModifier(Type agentType, string description = "") {
+			return AddModifier(agentType, "", !ModifierAgents.GetAgent(agentType).Flags.Has(ModifierFlags.NotEditable), description);
 		}
 
 		public async Task AddModifier(Type agentType, string serializedParams, bool edit, string description = "") {
