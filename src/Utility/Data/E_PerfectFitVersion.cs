@@ -13,17 +13,4 @@ namespace QuaviRio.Utility.Data
 		FC2,
 		mixed
 	}
-
-	/// <summary>One entry of the perfect-fit version list.</summary>
-	public class PerfectFitVersionInfo
-	{
-		public E_PerfectFitVersion Value { get; }
-
-		public string DisplayName => Value.ToString();
-
-		public PerfectFitVersionInfo(E_PerfectFitVersion value)
-		{
-			Value = value;
-		}
-	}
 }

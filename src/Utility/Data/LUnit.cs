@@ -15,6 +15,7 @@ namespace QuaviRio.Utility.Data
 		FROM_IMAGE,
 		ANY,
 		mm = MM,
-		Meter = M
+		Meter = M,
+		Photo = FROM_IMAGE
 	}
 }
