@@ -55,8 +55,9 @@ namespace QuaviRio.Tests
 		[Fact]
 		public void MeshAndMetricsKeptInAuxDataReadBack()
 		{
-			var mesh = new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(1.25, 0, 0), new Point3D(0, 2, 0), new Point3D(0, 0, 3) },
-				new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 2, 3) });
+			// Vertex 4 is a copy of vertex 2 (a seam).
+			var mesh = new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(1.25, 0, 0), new Point3D(0, 2, 0), new Point3D(0, 0, 3), new Point3D(0, 2, 0) },
+				new[] { new IndexTriangle(0, 1, 2), new IndexTriangle(0, 4, 3) });
 			var metrics = new AuxMetrics { LengthUnit = LUnit.Meter, IsRight = true, Mtp1 = new Point3D(1, 2, 3), Arch = null };
 
 			var exact = RoundTrip(new CompressedMesh(mesh, false, false)).GetMesh(true);
@@ -64,9 +65,10 @@ namespace QuaviRio.Tests
 			var m = RoundTrip(metrics);
 
 			Assert.Equal(mesh.Vertices, exact.Vertices);
-			Assert.Equal(new[] { (0, 1, 2), (0, 2, 3) }, System.Array.ConvertAll(exact.Triangles, t => (t.V1, t.V2, t.V3)));
+			Assert.Equal(new[] { (0, 1, 2), (0, 4, 3) }, System.Array.ConvertAll(exact.Triangles, t => (t.V1, t.V2, t.V3)));
 			Assert.Equal(1.25, small.GetVertices()[1].X);
-			Assert.Equal(2, small.GetTriangles().Length);
+			var seam = small.GetTriangles(combineCopies: true)[1];
+			Assert.Equal((0, 2, 3), (seam.V1, seam.V2, seam.V3));
 			Assert.Equal((LUnit.M, true, 3.0), (m.LengthUnit, m.IsRight, m.Mtp1.Z));
 			Assert.Null(m.Arch);
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using devDept.Eyeshot.Entities;
@@ -34,17 +35,28 @@ namespace QuaviRio.Utility.Data
 
 		public Point3D[] GetVertices() => Decode3D(Utils.Unzip(Vertices), SinglePrecision).Select(a => new Point3D(a[0], a[1], a[2])).ToArray();
 
-		private IndexTriangle[] triangles;
-
 		/// <summary>
-		/// Fresh triangles, which callers may change; with fresh false the ones decoded last time
-		/// are handed out again.
+		/// Fresh triangles, which callers may change. With combineCopies, triangles that use a copy
+		/// of a vertex (another vertex at the very same place) use the first one instead, so the
+		/// surface hangs together across seams.
 		/// </summary>
-		public IndexTriangle[] GetTriangles(bool fresh = true)
+		public IndexTriangle[] GetTriangles(bool combineCopies = false)
 		{
-			if (fresh || triangles == null)
-				triangles = DecodeTriangles(Utils.Unzip(VertexIndices));
-			return triangles;
+			var tris = DecodeTriangles(Utils.Unzip(VertexIndices));
+			if (combineCopies)
+			{
+				var vertices = GetVertices();
+				var first = new Dictionary<(double, double, double), int>();
+				var map = new int[vertices.Length];
+				for (int i = 0; i < vertices.Length; i++)
+				{
+					var key = (vertices[i].X, vertices[i].Y, vertices[i].Z);
+					if (!first.TryGetValue(key, out map[i]))
+						first[key] = map[i] = i;
+				}
+				tris = tris.Select(t => new IndexTriangle(map[t.V1], map[t.V2], map[t.V3])).ToArray();
+			}
+			return tris;
 		}
 
 		/// <summary>
