@@ -3,7 +3,7 @@ using Xunit;
 
 namespace QuaviRio.Tests
 {
-	public class DialogTests
+	public partial class DialogTests
 	{
 		static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true)[0];
 
