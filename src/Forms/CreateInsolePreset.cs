@@ -1,5 +1,5 @@
 using QuaviRio.Utility;
-using QuaviRio.Utility.Data.InsolePreset;
+using static QuaviRio.Utility.Data.InsolePreset;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

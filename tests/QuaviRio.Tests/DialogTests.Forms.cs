@@ -7,7 +7,7 @@ using devDept.Geometry;
 using QuaviRio.Forms;
 using QuaviRio.Modification;
 using QuaviRio.Special;
-using QuaviRio.Utility.Data.InsolePreset;
+using static QuaviRio.Utility.Data.InsolePreset;
 using Xunit;
 
 namespace QuaviRio.Tests
