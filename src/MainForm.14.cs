@@ -78,7 +78,7 @@ namespace QuaviRio
 
                 string fileName = fileOpen.GetFileName();
                 file_info = new FileInfo(fileName);
-                bool fileIsRight = fileOpen.GetFootType() == FootType.RightFoot;
+                bool fileIsRight = fileOpen.GetFootType() == SharedConstants.FootTypeRight;
 
                 var auxData = fileOpen.GetAuxDataOrNull();
                 var old2 = fileOpen.GetMeshAndMaterials(out var materials);

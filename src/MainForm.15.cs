@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 using QuaviRio.Utility;
 using QuaviRio.Data;
 using QuaviRio.Modification;
-using static QuaviRio.Utility.Data;
+using QuaviRio.Utility.Data;
 using Color = System.Drawing.Color;
 
 namespace QuaviRio;

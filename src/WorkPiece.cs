@@ -188,6 +188,11 @@ namespace QuaviRio
         public RefPointSet Points => new RefPointSet(this);
 
         /// <summary>
+        /// The mesh's neighbourhood data: Boundary holds the vertices on open edges.
+        /// </summary>
+        public NeighbourNetwork NN => new NeighbourNetwork(Mesh);
+
+        /// <summary>
         /// The fitting modifier of the stack (the perfect-fit tweak), if any.
         /// </summary>
         public Modifier FitMod => ModifierStack?.Modifiers.FirstOrDefault(m => m.AgentType == typeof(QuaviRio.Special.TweakFitForm));
@@ -283,6 +288,22 @@ namespace QuaviRio
             EnableDisableMaterial(this == main.insole ? insoleTexture : footTexture);
             UpdateMapping();
             vp.Entities.Regen();
+        }
+
+        public class NeighbourNetwork
+        {
+            public readonly int[] Boundary;
+
+            public NeighbourNetwork(Mesh mesh)
+            {
+                if (mesh == null)
+                {
+                    Boundary = new int[0];
+                    return;
+                }
+                var topology = new QuaviRio.Topology.TopologyData(mesh, null, true);
+                Boundary = Enumerable.Range(0, mesh.Vertices.Length).Where(i => topology.GetBoundaryOrder(i) > 0).ToArray();
+            }
         }
 
         /// <summary>

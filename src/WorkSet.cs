@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using Entity = devDept.Eyeshot.Entities.Entity;
 using QuaviRio.Utility;
 using QuaviRio.Data;
-using static QuaviRio.Utility.Data;
+using QuaviRio.Utility.Data;
 
 namespace QuaviRio
 {
