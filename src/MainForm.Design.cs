@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
 using QuaviRio.Utility;    
+using Point = System.Drawing.Point;
 
 namespace QuaviRio
 {

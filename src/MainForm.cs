@@ -23,6 +23,7 @@ using System.Threading.Tasks;
 using static System.Math;
 using U = QuaviRio.Utility.Utils;
 using QuaviRio.Special;
+using Point = System.Drawing.Point;
 
 namespace QuaviRio
 {
