@@ -26,7 +26,7 @@ namespace QuaviRio.Special
     /// as a per-vertex delta, so the edit can be confirmed, cancelled or replayed through Apply.
     /// </summary>
     [ModifierAgent("Smooth")]
-    public class Smooth: Form, ISpecialForm, IModifierAgent
+    public class Smooth: Form, ISpecialForm, IModifierAgent, IMyElement<IModifierAgent>
     {
         private MainForm _mf;
         public MainForm HostForm
@@ -535,7 +535,7 @@ namespace QuaviRio.Special
         {
             if (e.Button == MouseButtons.Left)
             {
-                SettingsMenu.Show(SettingsMenuButton, new Point(0, SettingsMenuButton.Height));
+                SettingsMenu.Show(SettingsMenuButton, new System.Drawing.Point(0, SettingsMenuButton.Height));
             }
         }
         private ToolStripItem clickedSMenuItem = null;
