@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QuaviRio.Utility;    
 using Point = System.Drawing.Point;
+using InputUnits = QuaviRio.Utility.Data.LUnit;
 
 namespace QuaviRio
 {

@@ -13,7 +13,7 @@ using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using QuaviRio.Utility.Data;
 using QuaviRio.Forms;
-using static QuaviRio.Constants;
+using static QuaviRio.Utility.Constants;
 using static QuaviRio.Utility.SharedResources;
 using Ionic.Zip;
 using QuaviRio.Data;
