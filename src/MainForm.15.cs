@@ -22,7 +22,8 @@ public partial class MainForm : Form
         None,
         Translate,
         Rotate,
-        Scale
+        Scale,
+        RestoreToInitial = None
     }
     #region Threading
 

@@ -13,6 +13,7 @@ using devDept.Graphics;
 using QuaviRio.Data;
 using QuaviRio.Forms;
 using QuaviRio.Utility;
+using QuaviRio.Utility.Data;
 using LogicNP.CryptoLicensing;
 using ZipEntry = Ionic.Zip.ZipEntry;
 
@@ -315,6 +316,29 @@ namespace QuaviRio
 				TargetPiece.Mesh = mesh;
 				Owner2.UpdateViewport();
 			}
+		}
+
+		/// <summary>
+		/// Keeps the pieces of a split mesh that lie below the trimming plane (against its normal).
+		/// </summary>
+		private sealed class PlaneDistanceFilter
+		{
+			public Plane Plane;
+
+			internal bool IsBelowPlane(Mesh mesh)
+			{
+				var n = Plane.AxisZ;
+				var o = Plane.Origin;
+				return mesh.Vertices.Average(p => (p.X - o.X) * n.X + (p.Y - o.Y) * n.Y + (p.Z - o.Z) * n.Z) < 0;
+			}
+		}
+
+		/// <summary>
+		/// The variant of the tilt buttons' own Twist modifier: a new TiltParams holds it.
+		/// </summary>
+		private static class MirrorVariant
+		{
+			public const QuaviRio.Special.Twist.WedgeType Arch = default;
 		}
 
 		private sealed partial class DelegateCache

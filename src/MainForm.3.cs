@@ -502,7 +502,7 @@ namespace QuaviRio
                 return false;
             }
 
-            var holes = topo.Holes.OrderBy(hole => hole.CVertices.Count);
+            IEnumerable<Hole> holes = topo.Holes.OrderBy(hole => hole.CVertices.Count);
             if (!fixBigHoles)
             {
                 holes = holes.Where(hole => hole.CVertices.Count <= 12);

@@ -9,6 +9,7 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using QuaviRio.Utility;
 using Vector3D = devDept.Geometry.Vector3D;
+using Point = System.Drawing.Point;
 using MainForm = QuaviRio.MainForm;
 using QuaviRio.Forms;
 using QuaviRio.Modification;
