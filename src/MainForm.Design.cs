@@ -7,6 +7,8 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
 using QuaviRio.Utility;    
+using Point = System.Drawing.Point;
+using InputUnits = QuaviRio.Utility.Data.LUnit;
 
 namespace QuaviRio
 {

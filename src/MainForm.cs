@@ -13,7 +13,7 @@ using devDept.Geometry;
 using devDept.Eyeshot.Entities;
 using QuaviRio.Utility.Data;
 using QuaviRio.Forms;
-using static QuaviRio.Constants;
+using static QuaviRio.Utility.Constants;
 using static QuaviRio.Utility.SharedResources;
 using Ionic.Zip;
 using QuaviRio.Data;
@@ -23,6 +23,7 @@ using System.Threading.Tasks;
 using static System.Math;
 using U = QuaviRio.Utility.Utils;
 using QuaviRio.Special;
+using Point = System.Drawing.Point;
 
 namespace QuaviRio
 {
