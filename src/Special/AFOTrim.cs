@@ -126,6 +126,8 @@ namespace QuaviRio.Special
 
         public Silencer Silent;
 
+        public ModifierFlags Flags => ModifierFlags.None;
+
         Parameters _parameters;
         IRegion _selected;
 

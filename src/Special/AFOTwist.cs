@@ -13,6 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using Vec3D = QuaviRio.Utility.Vec3;
 
 namespace QuaviRio.Special
 {
@@ -190,6 +191,12 @@ namespace QuaviRio.Special
 				base.Owner = _mf;
 			}
 		}
+
+		public ModifierFlags Flags => ModifierFlags.None;
+
+		MainForm ISpecialForm.HostForm { get => mf; set => mf = value; }
+
+		MyViewportLayout ISpecialForm.Viewport { get => vp; set => vp = value; }
 
 		public MyViewportLayout vp
 		{
@@ -1156,7 +1163,7 @@ namespace QuaviRio.Special
 				}
 				// Topology is built once from OriginalMesh and cached; Apply and BeginEdit clear
 				// it so a new mesh gets fresh topology.
-				topo = topo ?? new TopologyData(OriginalMesh, vp, supportsAnimation: false);
+				topo = topo ?? new TopologyData(OriginalMesh, vp, false);
 				vertices = topo.SmoothSpecificVerticesWeighted(vertices, num3, smoothingWeights, SmoothingVariant.Geometric, null, null);
 			}
 			else

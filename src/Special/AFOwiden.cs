@@ -38,6 +38,8 @@ namespace QuaviRio.Special
 
         IModifierCallback Modifier;
 
+        public ModifierFlags Flags => ModifierFlags.None;
+
         bool isSetting;
 
         [JsonProperty]

@@ -26,6 +26,7 @@ namespace QuaviRio.Special
 		private Point3D trackedPoint = new Point3D();
 
 		public enum expansionMethod {Scale, ByNormals};
+		public ModifierFlags Flags => ModifierFlags.None;
 		public MainForm mf {
 			get { return this.mainForm; }
 			set {
