@@ -237,8 +237,8 @@ namespace QuaviRio.Special
 
 		public void SpecialStart()
 		{
-			HostForm.UpdateViewport(null, orthoView: false);
-			HostForm.makeGridVisible(GridVisibility.Visible);
+			HostForm.UpdateViewport(null, false);
+			HostForm.makeGridVisible(1);
 
 			Viewport.Entities.Regen();
 			Viewport.Refresh();
@@ -253,7 +253,7 @@ namespace QuaviRio.Special
 				axle = null;
 			}
 
-			HostForm.makeGridVisible(GridVisibility.Hidden);
+			HostForm.makeGridVisible(3);
 		}
 
 		#endregion
@@ -379,7 +379,7 @@ namespace QuaviRio.Special
 
 		private void uiSave_Click(object sender, EventArgs e)
 		{
-			this.ctxSave.Show(uiSave, new Point(uiSave.Width, 0));
+			this.ctxSave.Show(uiSave, new System.Drawing.Point(uiSave.Width, 0));
 		}
 
 		#region Business logic
@@ -479,7 +479,7 @@ namespace QuaviRio.Special
 
 			if (Visible)
 			{
-				this.HostForm.UpdateViewport(null, refreshBrep: false);
+				this.HostForm.UpdateViewport(null, false);
 			}
 		}
 		#endregion

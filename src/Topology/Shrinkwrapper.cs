@@ -105,6 +105,53 @@ namespace QuaviRio.Topology
         }
 
         /// <summary>
+        /// A shrinkwrapper onto the mesh alone, for projecting points onto it.
+        /// </summary>
+        public Shrinkwrapper(Mesh target, double cellSize) : this(null, target.Triangles, target.Vertices, target.Vertices, cellSize)
+        {
+            targetMesh = target;
+        }
+
+        /// <summary>
+        /// Casts a ray from origin along direction onto the target and returns the nearest hit, or
+        /// null. triangle and hit get the triangle index and the hit point, inside tells whether
+        /// origin lies behind the triangle hit; locus is left as given.
+        /// </summary>
+        public Point3D Project3D(Point3D origin, Vector3D direction, ref int triangle, ref Point3D hit, ref bool inside, ref QuaviRio.Utility.Topology.Locus locus)
+        {
+            double best = double.MaxValue;
+            Point3D result = null;
+            for (int i = 0; i < tris.Length; i++)
+            {
+                var t = tris[i];
+                Point3D a = vertices[t.V1], b = vertices[t.V2], c = vertices[t.V3];
+                Vector3D e1 = new Vector3D(a, b), e2 = new Vector3D(a, c);
+                var pv = Vector3D.Cross(direction, e2);
+                double det = e1 * pv;
+                if (Math.Abs(det) < 1e-12)
+                    continue;
+                var tv = new Vector3D(a, origin);
+                double u = (tv * pv) / det;
+                if (u < 0 || u > 1)
+                    continue;
+                var qv = Vector3D.Cross(tv, e1);
+                double v = (direction * qv) / det;
+                if (v < 0 || u + v > 1)
+                    continue;
+                double dist = (e2 * qv) / det;
+                if (dist < 0 || dist >= best)
+                    continue;
+                best = dist;
+                result = origin + direction * dist;
+                triangle = i;
+                inside = Vector3D.Cross(e1, e2) * tv < 0;
+            }
+            if (result != null)
+                hit = result;
+            return result;
+        }
+
+        /// <summary>
         /// Returns one world-to-local transform per triangle, indexed like the input array.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -581,6 +628,53 @@ namespace QuaviRio.Topology
 
                 return zMax;
             }
+        }
+
+        /// <summary>
+        /// Moves a point along Y onto the lowest target triangle above or below it, as GetHeightMapY
+        /// samples; null where no triangle covers the point in XZ.
+        /// </summary>
+        public Point3D ShrinkwrapInY(Point3D point)
+        {
+            int triangle = -1;
+            Point3D hit = null;
+            return ShrinkwrapInY(point, ref triangle, ref hit);
+        }
+
+        /// <summary>
+        /// As ShrinkwrapInY(point), also giving the index of the triangle hit (-1 for none) and the
+        /// hit point.
+        /// </summary>
+        public Point3D ShrinkwrapInY(Point3D point, ref int triangle, ref Point3D hit)
+        {
+            if (cellGrid == null || xforms == null)
+            {
+                xforms = GetTriangleAlignmentTransforms(tris, vertices);
+                cellGrid = new Partitioning(tris, vertices, CellSize, Partitioning.Mode.XZ);
+            }
+            triangle = -1;
+            hit = null;
+            if (!point.X.Within(cellGrid.BoxMin.X, cellGrid.BoxMax.X) || !point.Z.Within(cellGrid.BoxMin.Z, cellGrid.BoxMax.Z))
+                return null;
+            int cellX = cellGrid.Cells.ClampIndex(U.floor(point.X * cellGrid.ScaleFactor), 0);
+            int cellY = cellGrid.Cells.ClampIndex(U.floor(point.Z * cellGrid.ScaleFactor), 1);
+            List<int> ts = cellGrid.Cells[cellX, cellY];
+            if (ts == null)
+                return null;
+            foreach (var triIndex in ts)
+            {
+                var tri = xforms[triIndex];
+                if (tri == null || tri[2, 1] == 0)
+                    continue;
+                double y = -(tri[2, 0] * point.X + tri[2, 2] * point.Z + tri[2, 3]) / tri[2, 1];
+                Point3D pm = tri * new Point3D(point.X, y, point.Z);
+                if (pm[0] > -0.000001 && pm[1] > -0.000001 && pm[0] + pm[1] < 1.000001 && (hit == null || y < hit.Y))
+                {
+                    hit = new Point3D(point.X, y, point.Z);
+                    triangle = triIndex;
+                }
+            }
+            return hit == null ? null : new Point3D(hit.X, hit.Y, hit.Z);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
