@@ -14,8 +14,6 @@ using static QuaviRio.Special.AFODeformation.Variants;
 using QuaviRio.Special;
 using MathNet.Numerics.LinearAlgebra;
 
-using QuaviRio.LAB;
-using static QuaviRio.LAB.Algebra;
 
 namespace QuaviRio.Special
 {

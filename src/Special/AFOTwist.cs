@@ -14,6 +14,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Vec3D = QuaviRio.Utility.Vec3;
+using Point = System.Drawing.Point;
 
 namespace QuaviRio.Special
 {

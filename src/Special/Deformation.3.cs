@@ -17,7 +17,8 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using Segment3D = devDept.Geometry.Segment3D;
 using static System.Drawing.Color;
-using static QuaviRio.Utility.Data;
+using QuaviRio.Utility.Data;
+using Point = System.Drawing.Point;
 
 #endregion
 #endregion
@@ -392,7 +393,7 @@ _DisplacementLine{3:N2},{1:N2},{5:N2}
             .Select(j => new Couple<Joint, EdgeNode>(j, (EdgeNode) j.EntityData))
             .Select(CreateAngleEntry)
             .OrderBy(d => d.Second)
-            .Select(d => d.First.First)
+            .Select(d => d.GetFirst().First)
             .ToList();
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -7,7 +7,6 @@ using System.Globalization;
 
 using devDept.Eyeshot;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Control;
 using devDept.Graphics;
 using devDept.Geometry;
 

@@ -86,6 +86,12 @@ namespace QuaviRio.Special
 
 			LoadParameters(serializedParams);
 
+			// The same fixed point as an edit uses, so a replayed stack heightens as the edit did.
+			if (mf.workset.IsAFO) {
+				fixedPoint = FindTopPoint();
+				trackedPoint = fixedPoint.cc();
+			}
+
 			UpdateMesh();
 			return System.Threading.Tasks.Task.FromResult(0);
 		}
