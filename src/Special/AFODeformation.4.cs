@@ -183,7 +183,7 @@ namespace QuaviRio.Special
                     var other = center + translation;
                     // Wrapped X is an angle in degrees, so the moved point is folded back into [0,
                     // 360). Example: 350 + 20 gives 10.
-                    other.X = Extensions.mod( other.X, 360 );
+                    other.X = Utils.mod( other.X, 360 );
                     this.GetSurfaceFrame( other, out origin1, out direction1 );
 
                     var plane0 = this.CreateFramePlane( origin0, direction0 );
@@ -633,7 +633,7 @@ namespace QuaviRio.Special
             var pointsRGB = new PointRGB[V.Length];
             // C must hold at least as many colors as V has vertices, because it is indexed by
             // vertex position.
-            foreach ( var (v, i) in V.Indexed() )
+            foreach ( var (v, i) in V.WithIndex() )
                 pointsRGB[i] = new PointRGB( v.X, v.Y, v.Z, C[i] );
 
             return pointsRGB;
@@ -687,14 +687,14 @@ namespace QuaviRio.Special
             {
                 // In wrapped mode X holds an angle in degrees, so the apex is folded into [0, 360)
                 // first and written back, keeping later comparisons on the same range.
-                this.ApexNode.Position.X = Extensions.mod( this.ApexNode.Position.X, 360 );
+                this.ApexNode.Position.X = Utils.mod( this.ApexNode.Position.X, 360 );
                 var apex = this.ApexNode.Position;
                 // Ordering starts half a turn before the apex, so the apex sorts to the middle.
                 // Example: apex at 30 gives start -150; a node at 200 keys as mod(350, 360) = 350
                 // and the apex itself keys as 180.
                 var start = apex.X - 180;
 
-                return EdgeNodes.OrderBy( n => Extensions.mod( n.Position.X - start, 360 ) ).ToList();
+                return EdgeNodes.OrderBy( n => Utils.mod( n.Position.X - start, 360 ) ).ToList();
             }
             else
             {

@@ -437,7 +437,7 @@ namespace QuaviRio.Special
                 hmOut.MarkTrianglesAsAncestors();
                 var meshCurrentOut = Results.MeshIn.cc();
                 var tidsGrossTrims = new List<int>();
-                foreach (var (r, i) in _parameters.TrimRegions.Indexed())
+                foreach (var (r, i) in _parameters.TrimRegions.WithIndex())
                 {
                     // Each region sees the output of the regions before it, so the order of the
                     // list decides the order of the cuts.

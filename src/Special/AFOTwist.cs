@@ -13,7 +13,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using Vec3D = QuaviRio.Utility.Vec3;
 using Point = System.Drawing.Point;
 
 namespace QuaviRio.Special
@@ -840,7 +839,7 @@ namespace QuaviRio.Special
 			vector3D.Normalize();
 			// Screw about the heel-to-distal axis through the raised heel, with no translation
 			// along the axis.
-			DQuat quaternion = DQuat.Screw((Vec3D)vector3D, (Vec3D)point3D9, num2, 0.0);
+			DQuat quaternion = DQuat.Screw((Vec3)vector3D, (Vec3)point3D9, num2, 0.0);
 			mf.vp.Layers.Empty(mf.DotsLayer.Index);
 			// Shift, tilt and the drawn axis apply only while the dialog is shown; Apply runs with
 			// the form hidden, so it skips them.
@@ -869,7 +868,7 @@ namespace QuaviRio.Special
 				if (shift != 0.0)
 				{
 					Vector3D delta = new Vector3D(0.0, shift, 0.0);
-					foreach (var (point3D10, num4) in array.Indexed())
+					foreach (var (point3D10, num4) in array.WithIndex())
 					{
 						array[num4] = point3D10 + delta;
 					}
@@ -879,8 +878,8 @@ namespace QuaviRio.Special
 				{
 					// Tilt axis is perpendicular both to the heel-to-mid-MTP direction and to Y,
 					// and it passes through the origin.
-					DQuat quaternion2 = DQuat.Rotation(Vec3D.Cross(new Vec3D(point3D9, point3D3 + 0.5 * (point3D2 - point3D3)), new Vec3D(0.0, 1.0, 0.0)).Normalize(), tilt);
-					foreach (var (point3D11, num5) in array.Indexed())
+					DQuat quaternion2 = DQuat.Rotation(Vec3.Cross(new Vec3(point3D9, point3D3 + 0.5 * (point3D2 - point3D3)), new Vec3(0.0, 1.0, 0.0)).Normalize(), tilt);
+					foreach (var (point3D11, num5) in array.WithIndex())
 					{
 						array[num5] = quaternion2.ApplyTo(point3D11);
 					}
@@ -891,7 +890,7 @@ namespace QuaviRio.Special
 			switch (Variant)
 			{
 			case WedgeType.Wedge:
-				foreach (var (point3D12, num6) in array.Indexed())
+				foreach (var (point3D12, num6) in array.WithIndex())
 				{
 					array[num6] = quaternion.ApplyTo(point3D12);
 				}
@@ -973,10 +972,10 @@ namespace QuaviRio.Special
 			Point3D ankleCenter = mf.foot.Points.BackAnkle + (mf.foot.Points.FrontAnkle - mf.foot.Points.BackAnkle) * 0.5;
 			Vector3D vector3D = new Vector3D(mf.foot.Points.BackAnkle, mf.foot.Points.FrontAnkle);
 			vector3D.Normalize();
-			DQuat quaternion = DQuat.Screw((Vec3D)vector3D, (Vec3D)mf.foot.Points.BackAnkle, varAngle, 0.0);
+			DQuat quaternion = DQuat.Screw((Vec3)vector3D, (Vec3)mf.foot.Points.BackAnkle, varAngle, 0.0);
 			Vector3D vector3D2 = new Vector3D(mf.foot.Points.MedMalleolus, mf.foot.Points.LatMalleolus);
 			vector3D2.Normalize();
-			DQuat quaternion2 = DQuat.Screw((Vec3D)vector3D2, (Vec3D)mf.foot.Points.MedMalleolus, invAngle, 0.0);
+			DQuat quaternion2 = DQuat.Screw((Vec3)vector3D2, (Vec3)mf.foot.Points.MedMalleolus, invAngle, 0.0);
 			// Blend direction is normal to both ankle axes and is flipped to point up (positive
 			// Y), so the blend runs along the vertical.
 			Vector3D vector3D3 = Vector3D.Cross(vector3D2, vector3D).Normalized();
@@ -1052,14 +1051,14 @@ namespace QuaviRio.Special
 				}
 				Vector3D vector3D = new Vector3D(p, conf.end);
 				vector3D.Normalize();
-				box.midfootRotation = DQuat.Screw((Vec3D)vector3D, (Vec3D)conf.end, invAngle, 0.0);
+				box.midfootRotation = DQuat.Screw((Vec3)vector3D, (Vec3)conf.end, invAngle, 0.0);
 				vertices = ApplyBoxBlend(vertices, false, ref conf, ref box).refPoints;
 				(bool result, Point3D[] refPoints) blended = ApplyBoxBlend(updatedRefPoints, showRefPoints, ref conf, ref box);
 				updatedRefPoints = blended.refPoints;
 			}
 			else
 			{
-				foreach (var (point3D3, num6) in vertices.Indexed())
+				foreach (var (point3D3, num6) in vertices.WithIndex())
 				{
 					// Weight along Z. It is 0 at the distal end, rises by scale per unit toward
 					// the heel and is clamped to [0, 1].
@@ -1072,7 +1071,7 @@ namespace QuaviRio.Special
 					DQuat dQuat = DQuat.LinearBlend(num7, q);
 					vertices[num6] = dQuat.ApplyTo(point3D3);
 				}
-				foreach (var (point3D4, num8) in updatedRefPoints.Indexed())
+				foreach (var (point3D4, num8) in updatedRefPoints.WithIndex())
 				{
 					if (!(point3D4 == null))
 					{
@@ -1115,7 +1114,7 @@ namespace QuaviRio.Special
 				vector3D2.Normalize();
 				// The rotation is reversed and pivots about BackAnkle, the opposite sign to the
 				// forefoot case.
-				DQuat q2 = DQuat.Screw((Vec3D)vector3D2, (Vec3D)mf.foot.Points.BackAnkle, 0.0 - invAngle, 0.0);
+				DQuat q2 = DQuat.Screw((Vec3)vector3D2, (Vec3)mf.foot.Points.BackAnkle, 0.0 - invAngle, 0.0);
 				Point3D min = boxCenter - new Vector3D(boxRadius, boxRadius, boxRadius);
 				Point3D max = boxCenter + new Vector3D(boxRadius, boxRadius, boxRadius);
 				// Weights are reused between calls and reallocated only when the vertex count
@@ -1133,7 +1132,7 @@ namespace QuaviRio.Special
 					num3 = (int)Math.Ceiling(smoothingFactor);
 					smoothingFactor /= num3;
 				}
-				foreach (var (point3D, num4) in array.Indexed())
+				foreach (var (point3D, num4) in array.WithIndex())
 				{
 					if (IsPointInBox(point3D, min, max))
 					{
@@ -1169,7 +1168,7 @@ namespace QuaviRio.Special
 			}
 			else
 			{
-				foreach (var (point3D3, num7) in vertices.Indexed())
+				foreach (var (point3D3, num7) in vertices.WithIndex())
 				{
 					double num8 = (end.Z - point3D3.Z) * num;
 					num8 = Utils.Clamp(num8, 0.0, 1.0);
@@ -1182,7 +1181,7 @@ namespace QuaviRio.Special
 					DQuat dQuat = DQuat.LinearBlend(num8, q);
 					vertices[num7] = dQuat.ApplyTo(point3D3);
 				}
-				foreach (var (point3D4, num9) in updatedRefPoints.Indexed())
+				foreach (var (point3D4, num9) in updatedRefPoints.WithIndex())
 				{
 					if (!(point3D4 == null))
 					{
@@ -1205,7 +1204,7 @@ namespace QuaviRio.Special
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void FootPostingContinuousBlending(Point3D[] vertices, Vector3D norm, Point3D anchor, double maxDist, DQuat q, bool starAnterior, bool applyCurve)
 		{
-			foreach (var (point3D, num) in vertices.Indexed())
+			foreach (var (point3D, num) in vertices.WithIndex())
 			{
 				// Same clamped axial weight as MoveVertexMovement, optionally reshaped by QWF
 				// after the reversal.
