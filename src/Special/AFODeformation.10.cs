@@ -484,8 +484,13 @@ namespace QuaviRio.Special
 			Surf = null;
 		}
 
+		/// <summary> Puts the joints of nodes a preset made into the viewport, then redraws. </summary>
 		void RefreshPreview()
 		{
+			foreach (var edge in EdgeNodes)
+				foreach (var joint in new[] { edge.Joint }.Concat(edge.Children.Select(c => c.Joint)))
+					if (joint != null && !vp.Entities.Contains(joint))
+						DrawEntity(joint, 1, true);
 			vp.Entities.Regen();
 			vp.Invalidate();
 		}
@@ -514,11 +519,9 @@ namespace QuaviRio.Special
 				var p = WrappedMode
 					? new Point3D(c.X + 60 * Math.Sin(a), 0, c.Z + 25 * Math.Cos(a))
 					: new Point3D(c.X + 25 * Math.Sin(a), 0, c.Z + 25 * Math.Cos(a));
-				var node = CreateEdgeNode(p);
-				DrawEntity(node.Joint, 1, true);
-				foreach (var child in node.Children)
-					DrawEntity(child.Joint, 1, true);
+				CreateEdgeNode(p);
 			}
+			RefreshPreview();
 		}
 
 		void MoveApex(Point3D position) => ApexNode.Position = position;
