@@ -400,6 +400,29 @@ namespace QuaviRio.Special
 			}
 		}
 
+		/// <summary>
+		/// What an edit needs before the editor shows: the piece, a copy of its mesh, the cage and
+		/// the modifier's preset; the shrinkwrap variant keeps the data that a cancel puts back.
+		/// </summary>
+		void PrepareEdit(WorkPiece piece, IModifierCallback callback, string serializedParams)
+		{
+			Piece = piece;
+			modifier = callback;
+			OriginalMesh = Piece.Mesh.cc();
+			ResetMesh();
+			layer.Visible = true;
+			if (!vp.Entities.Contains(ApexJoint))
+				DrawEntity(ApexJoint, 1, true);
+			if (variant == Variants.Shrinkwrap)
+			{
+				inputDataBeforeEdit = (RswModifierData)shrinkwrapInputData.Clone();
+				ogMetaWeights = mf.Pfd.RswMetaWeights;
+				ogTargetWeight = mf.Pfd.RswTargetWeight;
+			}
+			CalculateCageAndDeform();
+			LoadPresetString(serializedParams, out _);
+		}
+
 		/// <summary> Starts from the piece's current mesh: fresh layer, snap target and caches. </summary>
 		void ResetMesh()
 		{

@@ -443,6 +443,7 @@ namespace QuaviRio.Special
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BeginEdit(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
         {
+            PrepareEdit(piece, modifier, serializedParams);
             this.InvokeAsRequired(new Action(() => {
                 foreach (var edgeNode in EdgeNodes)
                     edgeNode.EntitiesAreVisible = true;
@@ -453,6 +454,7 @@ namespace QuaviRio.Special
             UpdateCageAndDeform(force: true, immediateRender: true);
 
             this.InvokeAsRequired(new Action(() => {
+                Show(mf);
                 Application.DoEvents();
             }));
         }
