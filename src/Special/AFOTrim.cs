@@ -362,7 +362,7 @@ namespace QuaviRio.Special
         [MethodImpl(MethodImplOptions.NoInlining)]
         void DeserializeParams(string serializedParams)
         {
-            _parameters = JsonConvert.DeserializeObject<Parameters>(serializedParams);
+            _parameters = JsonConvert.DeserializeObject<Parameters>(serializedParams) ?? new Parameters();
             Mesh mesh = Results.MeshIn;
             // Mirroring is needed when the saved regions were drawn for the other side; scaling X
             // by -1 maps left regions onto a right workpiece and back.
