@@ -126,6 +126,8 @@ namespace QuaviRio.Special
 
         public Silencer Silent;
 
+        public ModifierFlags Flags => ModifierFlags.None;
+
         Parameters _parameters;
         IRegion _selected;
 
@@ -360,7 +362,7 @@ namespace QuaviRio.Special
         [MethodImpl(MethodImplOptions.NoInlining)]
         void DeserializeParams(string serializedParams)
         {
-            _parameters = JsonConvert.DeserializeObject<Parameters>(serializedParams);
+            _parameters = JsonConvert.DeserializeObject<Parameters>(serializedParams) ?? new Parameters();
             Mesh mesh = Results.MeshIn;
             // Mirroring is needed when the saved regions were drawn for the other side; scaling X
             // by -1 maps left regions onto a right workpiece and back.
@@ -435,7 +437,7 @@ namespace QuaviRio.Special
                 hmOut.MarkTrianglesAsAncestors();
                 var meshCurrentOut = Results.MeshIn.cc();
                 var tidsGrossTrims = new List<int>();
-                foreach (var (r, i) in _parameters.TrimRegions.Indexed())
+                foreach (var (r, i) in _parameters.TrimRegions.WithIndex())
                 {
                     // Each region sees the output of the regions before it, so the order of the
                     // list decides the order of the cuts.
