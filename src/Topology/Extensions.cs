@@ -382,7 +382,7 @@ namespace QuaviRio.Topology
             // The loop below relies on the extruded copies sitting at indices nVert to 2*nVert-1.
             // This direction only matters until those positions are overwritten.
             mesh.ExtrudePlanar(new Vector3D(0, 1000, 0));
-            var ar = mesh.Vertices.copy<Point3D>();
+            var ar = mesh.Vertices.ccItems();
             for (int i = 0; i < nVert; ++i)
             {
 

@@ -636,16 +636,14 @@ namespace QuaviRio.Topology
         /// </summary>
         public Point3D ShrinkwrapInY(Point3D point)
         {
-            int triangle = -1;
-            Point3D hit = null;
-            return ShrinkwrapInY(point, ref triangle, ref hit);
+            return ShrinkwrapInY(point, out _, out _);
         }
 
         /// <summary>
-        /// As ShrinkwrapInY(point), also giving the index of the triangle hit (-1 for none) and the
-        /// hit point.
+        /// As ShrinkwrapInY(point), also giving the index of the triangle hit and the hit's
+        /// barycentric weights of that triangle's V1, V2, V3 (-1 and null on a miss).
         /// </summary>
-        public Point3D ShrinkwrapInY(Point3D point, ref int triangle, ref Point3D hit)
+        public Point3D ShrinkwrapInY(Point3D point, out int triangle, out Point3D weights)
         {
             if (cellGrid == null || xforms == null)
             {
@@ -653,7 +651,8 @@ namespace QuaviRio.Topology
                 cellGrid = new Partitioning(tris, vertices, CellSize, Partitioning.Mode.XZ);
             }
             triangle = -1;
-            hit = null;
+            weights = null;
+            Point3D hit = null;
             if (!point.X.Within(cellGrid.BoxMin.X, cellGrid.BoxMax.X) || !point.Z.Within(cellGrid.BoxMin.Z, cellGrid.BoxMax.Z))
                 return null;
             int cellX = cellGrid.Cells.ClampIndex(U.floor(point.X * cellGrid.ScaleFactor), 0);
@@ -672,9 +671,10 @@ namespace QuaviRio.Topology
                 {
                     hit = new Point3D(point.X, y, point.Z);
                     triangle = triIndex;
+                    weights = new Point3D(1 - pm[0] - pm[1], pm[0], pm[1]);
                 }
             }
-            return hit == null ? null : new Point3D(hit.X, hit.Y, hit.Z);
+            return hit;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -704,6 +704,17 @@ namespace QuaviRio.Topology
             return prev;
         }
         
+        /// <summary>
+        /// Smooths every vertex with a positive weight (or the given indices) over the neighbours the
+        /// variant names: the one-ring for Vertex, GetSmoothingNeighbors for Geometric.
+        /// </summary>
+        public Point3D[] SmoothSpecificVerticesWeighted(Point3D[] vertices, int times, double[] alphas, SmoothingVariant variant, IEnumerable<int> indices = null, SortedSet<int>[] neighbors = null)
+        {
+            neighbors = neighbors ?? (variant == SmoothingVariant.Geometric ? GetSmoothingNeighbors() : R1Vertices.ToArray());
+            indices = indices ?? Utils.range(0, vertices.Length).Where(i => alphas[i] > 0).ToArray();
+            return SmoothSpecificVerticesWeighted(neighbors, vertices, null, indices, times, alphas, SmoothingVariant.Smooth);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Point3D[] SmoothSpecificVerticesWeighted_2(SortedSet<int>[] neighbors, Point3D[] vertices, Point3D[] vertexNormals, int times, double[] alphas, SmoothingVariant variant = SmoothingVariant.Smooth)
         {
