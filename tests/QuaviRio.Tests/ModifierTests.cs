@@ -45,7 +45,13 @@ namespace QuaviRio.Tests
 		static async Task ApplyAndRemove(Type agent, string parameters, Action<Point3D[], Point3D[]> check)
 		{
 			mf = mf ?? new MainForm();
-			var piece = new WorkPiece(mf) { Mesh = Insole() };
+			// A right foot: heel at the back, the metatarsal heads 150 to 160 further on.
+			mf.workset = mf.workset ?? new WorkSet(mf) { IsRight = true };
+			mf.foot = new WorkPiece(mf);
+			mf.foot[RefPoint.Heel] = new Point3D(0, 0, 20);
+			mf.foot[RefPoint.Mtp1] = new Point3D(-30, 0, 180);
+			mf.foot[RefPoint.Mtp5] = new Point3D(30, 0, 170);
+			var piece = mf.insole = new WorkPiece(mf) { Mesh = Insole() };
 			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
 			var stack = new ModifierStack(mf, piece, "");
 			await stack.AddModifier(agent, parameters, false);
@@ -111,6 +117,64 @@ namespace QuaviRio.Tests
 				int at = Array.FindIndex(b, p => p.X == 0 && p.Z == 100);
 				Assert.Equal(b[at].Y - 2, a[at].Y, 6);
 				Assert.Equal(b[0].Y, a[0].Y, 6);
+			});
+	
+		[Fact]
+		public Task Freeform_moves_the_point_at_its_position_by_its_displacement() => ApplyAndRemove(typeof(Freeform),
+			"{\"position\":{\"X\":0,\"Y\":0,\"Z\":100},\"displacement\":{\"X\":0,\"Y\":3,\"Z\":0},\"limit_distance\":false,\"max_distance\":10,\"radius\":15}",
+			(b, a) =>
+			{
+				int at = Array.FindIndex(b, p => p.X == 0 && p.Z == 100);
+				Assert.Equal(b[at].Y + 3, a[at].Y, 6);
+				Assert.Equal(b[0].Y, a[0].Y, 6);
+			});
+
+		[Fact]
+		public Task Smooth_replays_its_recorded_offsets()
+		{
+			// One vertex (index 4) recorded 1 mm lower; every other offset zero.
+			var delta = new byte[Insole().Vertices.Length * 12];
+			BitConverter.GetBytes(-1f).CopyTo(delta, 4 * 12 + 4);
+			var parameters = Newtonsoft.Json.JsonConvert.SerializeObject(QuaviRio.Utility.Utils.Zip(delta));
+			return ApplyAndRemove(typeof(Smooth), parameters, (b, a) =>
+			{
+				Assert.Equal(b[4].Y - 1, a[4].Y, 5);
+				Assert.Equal(b[5].Y, a[5].Y, 6);
+			});
+		}
+
+		[Fact]
+		public Task Twist_wedge_turns_the_insole_by_its_angle_about_its_axis() => ApplyAndRemove(typeof(Twist),
+			"{\"Angle\":0.17453292519943295,\"Elevation\":0,\"Variant\":0,\"IsLateral\":false,\"DistalEndLaterality\":0.5}",
+			(b, a) =>
+			{
+				// The axis runs from under the heel (Z = 0) to the middle of the metatarsal heads.
+				var o = new Point3D(0, 0, 0);
+				var axis = new Vector3D(o, new Point3D(0, 0, 175));
+				axis.Normalize();
+				Vector3D Radial(Point3D p) { var v = new Vector3D(o, p); return v - axis * (v * axis); }
+				int i = Array.FindIndex(b, p => p.X == -40 && p.Z == 100);
+				Vector3D rb = Radial(b[i]), ra = Radial(a[i]);
+				Assert.Equal(rb.Length, ra.Length, 6);
+				Assert.Equal(10, Vector3D.AngleBetween(rb, ra) * 180 / Math.PI, 4);
+			});
+
+		[Fact]
+		public Task Widen_adds_its_value_to_the_width() => ApplyAndRemove(typeof(Widen), "{\"BackSameAsFront\":true,\"FrontValue\":4}",
+			(b, a) =>
+			{
+				Assert.Equal(Extent(b, p => p.X) + 4, Extent(a, p => p.X), 4);
+				Assert.Equal(Extent(b, p => p.Z), Extent(a, p => p.Z), 6);
+			});
+
+		[Fact]
+		public Task Skive_builds_up_the_rearfoot_only() => ApplyAndRemove(typeof(Skive),
+			"{\"RollDegrees\":15,\"PitchDegrees\":0,\"SkiveDepth\":4,\"FadeDepth\":2,\"IsMedial\":true}",
+			(b, a) =>
+			{
+				// The forefoot (in front of the midpoint of heel and fifth metatarsal) keeps its shape.
+				Assert.All(Enumerable.Range(0, b.Length).Where(i => b[i].Z >= 95), i => Assert.Equal(b[i].Y, a[i].Y, 6));
+				Assert.Contains(Enumerable.Range(0, b.Length), i => a[i].Y > b[i].Y + 1);
 			});
 	}
 }
