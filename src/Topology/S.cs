@@ -6,6 +6,6 @@ namespace QuaviRio.Topology
     static class S
     {
         public const string no_sections_pl_mesh = "The plane does not cut the mesh.";
-        public const string idk_wat_mesh = "The mesh is of a kind that cannot be handled.";
+        public const string idk_wat_mesh = "No mesh lies under all of the points.";
     }
 }
