@@ -400,6 +400,29 @@ namespace QuaviRio.Special
 			}
 		}
 
+		/// <summary>
+		/// What an edit needs before the editor shows: the piece, a copy of its mesh, the cage and
+		/// the modifier's preset; the shrinkwrap variant keeps the data that a cancel puts back.
+		/// </summary>
+		void PrepareEdit(WorkPiece piece, IModifierCallback callback, string serializedParams)
+		{
+			Piece = piece;
+			modifier = callback;
+			OriginalMesh = Piece.Mesh.cc();
+			ResetMesh();
+			layer.Visible = true;
+			if (!vp.Entities.Contains(ApexJoint))
+				DrawEntity(ApexJoint, 1, true);
+			if (variant == Variants.Shrinkwrap)
+			{
+				inputDataBeforeEdit = (RswModifierData)shrinkwrapInputData.Clone();
+				ogMetaWeights = mf.Pfd.RswMetaWeights;
+				ogTargetWeight = mf.Pfd.RswTargetWeight;
+			}
+			CalculateCageAndDeform();
+			LoadPresetString(serializedParams, out _);
+		}
+
 		/// <summary> Starts from the piece's current mesh: fresh layer, snap target and caches. </summary>
 		void ResetMesh()
 		{
@@ -484,8 +507,13 @@ namespace QuaviRio.Special
 			Surf = null;
 		}
 
+		/// <summary> Puts the joints of nodes a preset made into the viewport, then redraws. </summary>
 		void RefreshPreview()
 		{
+			foreach (var edge in EdgeNodes)
+				foreach (var joint in new[] { edge.Joint }.Concat(edge.Children.Select(c => c.Joint)))
+					if (joint != null && !vp.Entities.Contains(joint))
+						DrawEntity(joint, 1, true);
 			vp.Entities.Regen();
 			vp.Invalidate();
 		}
@@ -514,11 +542,9 @@ namespace QuaviRio.Special
 				var p = WrappedMode
 					? new Point3D(c.X + 60 * Math.Sin(a), 0, c.Z + 25 * Math.Cos(a))
 					: new Point3D(c.X + 25 * Math.Sin(a), 0, c.Z + 25 * Math.Cos(a));
-				var node = CreateEdgeNode(p);
-				DrawEntity(node.Joint, 1, true);
-				foreach (var child in node.Children)
-					DrawEntity(child.Joint, 1, true);
+				CreateEdgeNode(p);
 			}
+			RefreshPreview();
 		}
 
 		void MoveApex(Point3D position) => ApexNode.Position = position;

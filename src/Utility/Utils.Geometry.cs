@@ -23,7 +23,7 @@ namespace QuaviRio.Utility
         }
 
         /// <summary>Corners (min, max) of the axis-aligned box around the points.</summary>
-        public static (Point3D, Point3D) GetBoundingBox(this IEnumerable<Point3D> points)
+        public static (Point3D, Point3D) GetBoundingBox(IEnumerable<Point3D> points)
         {
             Point3D min = null, max = null;
             foreach (var p in points)
@@ -103,6 +103,11 @@ namespace QuaviRio.Utility
             }
             return true;
         }
+
+        /// <summary>Reads a mesh from a Vorum DAT file. The layout of that format is not known to this program,
+        /// so no file is recognised and the result is null (the caller then reports unsupported content); the
+        /// caller reaches this only behind the ImportVorumDAT licence feature.</summary>
+        public static Mesh LoadMeshFromVorumDatFile(string path) => null;
 
         /// <summary>Factor that turns a length in unit from into one in unit to (for example INCH to mm is 25.4).</summary>
         public static double GetUnitScaleFactor(Enum from, Enum to) => MillimetresPer(from) / MillimetresPer(to);
