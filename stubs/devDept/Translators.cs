@@ -38,7 +38,7 @@ namespace devDept.Eyeshot.Translators
 		protected override void Read()
 		{
 			var ms = new MemoryStream();
-			Stream.Position = 0;
+			if (Stream.CanSeek) Stream.Position = 0;
 			Stream.CopyTo(ms);
 			var bytes = ms.ToArray();
 			var pts = new List<Point3D>();
@@ -88,7 +88,7 @@ namespace devDept.Eyeshot.Translators
 			var tris = new List<IndexTriangle>();
 			var normals = new Dictionary<int, Vector3D>();
 			string material = null;
-			Stream.Position = 0;
+			if (Stream.CanSeek) Stream.Position = 0;
 			var reader = new StreamReader(Stream);
 			string line;
 			while ((line = reader.ReadLine()) != null)
