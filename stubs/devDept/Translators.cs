@@ -113,12 +113,16 @@ namespace devDept.Eyeshot.Translators
 						{
 							var (a, b, c) = (corners[0], corners[k], corners[k + 1]);
 							foreach (var x in new[] { a, b, c }) if (x.n >= 0) normals[x.v] = vn[x.n];
-							tris.Add(a.t >= 0 ? new RichTriangle(a.v, b.v, c.v, a.t, b.t, c.t) : new IndexTriangle(a.v, b.v, c.v));
+							bool hasN = a.n >= 0 && b.n >= 0 && c.n >= 0, hasT = a.t >= 0 && b.t >= 0 && c.t >= 0;
+							tris.Add(hasN && hasT ? new RichSmoothTriangle(a.v, b.v, c.v, a.v, b.v, c.v, a.t, b.t, c.t)
+								: hasT ? new RichTriangle(a.v, b.v, c.v, a.t, b.t, c.t)
+								: hasN ? new SmoothTriangle(a.v, b.v, c.v) : new IndexTriangle(a.v, b.v, c.v));
 						}
 						break;
 				}
 			}
-			var mesh = new Mesh(v.ToArray(), tris.ToArray(), vt.Count > 0 ? Mesh.natureType.RichSmooth : Mesh.natureType.Smooth) { EdgeStyle = edgeStyle, MaterialName = material };
+			var nature = vt.Count > 0 ? (vn.Count > 0 ? Mesh.natureType.RichSmooth : Mesh.natureType.RichPlain) : vn.Count > 0 ? Mesh.natureType.Smooth : Mesh.natureType.Plain;
+			var mesh = new Mesh(v.ToArray(), tris.ToArray(), nature) { EdgeStyle = edgeStyle, MaterialName = material };
 			if (vt.Count > 0) mesh.TextureCoords = vt.ToArray();
 			mesh.UpdateNormals();
 			foreach (var kv in normals) { var n = (Vector3D)kv.Value.Clone(); n.Normalize(); mesh.Normals[kv.Key] = n; }
