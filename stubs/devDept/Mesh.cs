@@ -27,7 +27,7 @@ namespace devDept.Eyeshot.Entities
 		public natureType MeshNature { get; set; } = natureType.Plain;
 		public edgeStyleType EdgeStyle { get; set; } = edgeStyleType.Free;
 		public IndexTriangle[] Triangles { get; set; } = new IndexTriangle[0];
-		/// <summary>The normals that smooth triangles index (N1..N3); UpdateNormals makes one per vertex.</summary>
+		/// <summary>The normals: indexed by N1..N3 of smooth triangles, otherwise one per triangle (see UpdateNormals).</summary>
 		public Vector3D[] Normals { get; set; }
 		public PointF[] TextureCoords { get; set; }
 		public IndexLine[] Edges { get; private set; }
@@ -52,9 +52,17 @@ namespace devDept.Eyeshot.Entities
 		/// <summary>Unit normal of triangle <paramref name="i"/> (from its winding).</summary>
 		public Vector3D GetTriangleNormal(int i) { var n = FaceNormalRaw(Triangles[i]); n.Normalize(); return n; }
 
-		/// <summary>Per-vertex normals: the area-weighted average of the faces around each vertex.</summary>
+		/// <summary>
+		/// Fills Normals. Triangles with normal indices (smooth kinds) get per-vertex normals, the area-weighted average of
+		/// the faces around each vertex, indexed like the vertices; otherwise Normals holds one face normal per triangle.
+		/// </summary>
 		public void UpdateNormals()
 		{
+			if (!Triangles.Any(t => t is ITriangleSupportsNormals))
+			{
+				Normals = Triangles.Select(t => { var f = FaceNormalRaw(t); f.Normalize(); return f; }).ToArray();
+				return;
+			}
 			var n = new Vector3D[Vertices.Length];
 			for (int i = 0; i < n.Length; i++) n[i] = new Vector3D();
 			foreach (var t in Triangles)
@@ -136,12 +144,11 @@ namespace devDept.Eyeshot.Entities
 			var map = new Dictionary<(double, double, double), int>();
 			var remap = new int[Vertices.Length];
 			var nv = new List<Point3D>();
-			var nn = Normals != null && Normals.Length == Vertices.Length ? new List<Vector3D>() : null;
 			for (int i = 0; i < Vertices.Length; i++)
 			{
 				var p = Vertices[i];
 				var k = (p.X, p.Y, p.Z);
-				if (!map.TryGetValue(k, out var j)) { j = nv.Count; map[k] = j; nv.Add(p); nn?.Add(Normals[i]); }
+				if (!map.TryGetValue(k, out var j)) { j = nv.Count; map[k] = j; nv.Add(p); }
 				remap[i] = j;
 			}
 			var tris = new List<IndexTriangle>();
@@ -152,8 +159,8 @@ namespace devDept.Eyeshot.Entities
 			}
 			Vertices = nv.ToArray();
 			Triangles = tris.ToArray();
-			Normals = nn?.ToArray();
 			Edges = null;
+			if (Normals != null) UpdateNormals();
 			UpdateBoundingBox();
 		}
 
@@ -185,8 +192,17 @@ namespace devDept.Eyeshot.Entities
 		public override void TransformBy(Transformation t)
 		{
 			foreach (var p in Vertices) p.TransformBy(t);
-			var lin = t.Clone(); lin[0, 3] = lin[1, 3] = lin[2, 3] = 0;
-			if (Normals != null) foreach (var n in Normals) { if (n == null) continue; var r = lin * n; r.Normalize(); n.X = r.X; n.Y = r.Y; n.Z = r.Z; }
+			// Normals follow the inverse transpose of the linear part, so they stay perpendicular under uneven scaling.
+			var inv = t.Clone(); inv[0, 3] = inv[1, 3] = inv[2, 3] = 0; inv[3, 0] = inv[3, 1] = inv[3, 2] = 0; inv[3, 3] = 1;
+			if (Normals != null && Transformation.Invert4(inv.Matrix, out var m))
+				for (int i = 0; i < Normals.Length; i++)
+				{
+					var n = Normals[i];
+					if (n == null) continue;
+					var r = new Vector3D(m[0, 0] * n.X + m[1, 0] * n.Y + m[2, 0] * n.Z, m[0, 1] * n.X + m[1, 1] * n.Y + m[2, 1] * n.Z, m[0, 2] * n.X + m[1, 2] * n.Y + m[2, 2] * n.Z);
+					r.Normalize();
+					Normals[i] = r;
+				}
 			// A mirroring transformation reverses the winding, so the faces are turned back outward.
 			double det = t[0, 0] * (t[1, 1] * t[2, 2] - t[1, 2] * t[2, 1]) - t[0, 1] * (t[1, 0] * t[2, 2] - t[1, 2] * t[2, 0]) + t[0, 2] * (t[1, 0] * t[2, 1] - t[1, 1] * t[2, 0]);
 			if (det < 0) foreach (var tr in Triangles) tr.Flip();
@@ -305,14 +321,16 @@ namespace devDept.Eyeshot.Entities
 				verts.Add(p); dist.Add(0);
 				return cut[k] = verts.Count - 1;
 			}
+			bool smooth = Triangles.Any(t => t is ITriangleSupportsNormals);
+			IndexTriangle Tri(int a, int b, int c) => smooth ? new SmoothTriangle(a, b, c) : new IndexTriangle(a, b, c);
 			var above = new List<IndexTriangle>();
 			var below = new List<IndexTriangle>();
 			foreach (var t in Triangles)
 			{
 				var ids = new[] { t.V1, t.V2, t.V3 };
 				var side = ids.Select(i => Math.Sign(dist[i])).ToArray();
-				if (side.All(s => s >= 0)) { above.Add(new IndexTriangle(t.V1, t.V2, t.V3)); continue; }
-				if (side.All(s => s <= 0)) { below.Add(new IndexTriangle(t.V1, t.V2, t.V3)); continue; }
+				if (side.All(s => s >= 0)) { above.Add(Tri(t.V1, t.V2, t.V3)); continue; }
+				if (side.All(s => s <= 0)) { below.Add(Tri(t.V1, t.V2, t.V3)); continue; }
 				// Walk the triangle's outline, inserting cut points, and split it into its two sides.
 				var pos = new List<int>();
 				var neg = new List<int>();
@@ -323,14 +341,14 @@ namespace devDept.Eyeshot.Entities
 					if (dist[a] <= 0) neg.Add(a);
 					if (dist[a] * dist[b] < 0) { var c = CutPoint(a, b); pos.Add(c); neg.Add(c); }
 				}
-				for (int k = 1; k + 1 < pos.Count; k++) above.Add(new IndexTriangle(pos[0], pos[k], pos[k + 1]));
-				for (int k = 1; k + 1 < neg.Count; k++) below.Add(new IndexTriangle(neg[0], neg[k], neg[k + 1]));
+				for (int k = 1; k + 1 < pos.Count; k++) above.Add(Tri(pos[0], pos[k], pos[k + 1]));
+				for (int k = 1; k + 1 < neg.Count; k++) below.Add(Tri(neg[0], neg[k], neg[k + 1]));
 			}
 			Mesh Part(List<IndexTriangle> tris)
 			{
 				var m = new Mesh(verts.Select(p => (Point3D)p.Clone()).ToArray(), tris.ToArray());
 				m.CopyAttributes(this);
-				m.MeshNature = MeshNature == natureType.Smooth || MeshNature == natureType.RichSmooth ? natureType.Smooth : natureType.Plain;
+				m.MeshNature = smooth ? natureType.Smooth : natureType.Plain;
 				m.RemoveUnusedVertices();
 				if (closeHoles) m = m.CapOpenings();
 				m.UpdateNormals();
