@@ -1,8 +1,7 @@
-// Stand-in for the viewport control of the devDept Eyeshot CAD control (devDept.Eyeshot.ViewportLayout, Viewport,
-// Camera, the settings, toolbars and icons, work units, labels; devDept.Graphics settings and materials). Not served
-// by any registry. A plain UserControl: it keeps the scene (entities, layers, materials, blocks, labels) and the
-// settings, raises its events, runs work units on a BackgroundWorker, and paints only its background and the
-// triangle edges of the visible meshes projected through the camera. Picking projects triangles the same way.
+// Stand-in for the parts of the devDept Eyeshot CAD control around its view control (not served by any registry):
+// Viewport, Camera (a look-at camera with the matrices it reports), the navigation, grid, toolbar, icon and display
+// settings, work units, labels, and the devDept.Graphics settings and materials. Plain data holders with the members
+// QuaviRio calls; the drawing is in ViewportLayout.cs.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

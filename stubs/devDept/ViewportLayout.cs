@@ -1,7 +1,8 @@
 // Stand-in for devDept.Eyeshot.ViewportLayout, the 3D view control of the devDept Eyeshot CAD control (not served
 // by any registry). A plain UserControl: it keeps entities, layers, materials, blocks, labels and settings, raises
 // its events, runs work units on a BackgroundWorker (WorkCompleted on the UI thread), and paints only its background
-// and the triangle edges of visible meshes projected through the current camera. Picking projects the triangles.
+// and the triangle edges of visible meshes projected through the current camera. Picking casts the eye ray through
+// the pixel at the triangles.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
