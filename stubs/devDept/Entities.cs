@@ -73,6 +73,15 @@ namespace devDept.Eyeshot.Entities
 		public abstract object Clone();
 	}
 
+	/// <summary>A point entity drawn with a size in pixels.</summary>
+	public class Point : Entity
+	{
+		public Point(Point3D position, float size) { Vertices = new[] { position }; Size = size; UpdateBoundingBox(); }
+		public Point3D Position { get => Vertices[0]; set { Vertices[0] = value; UpdateBoundingBox(); } }
+		public float Size { get; set; }
+		public override object Clone() { var c = new Point((Point3D)Position.Clone(), Size); c.CopyAttributes(this); return c; }
+	}
+
 	public class PointCloud : Entity
 	{
 		public enum drawingStyleType { Points, SimpleBalls, UserStyle }
@@ -644,6 +653,7 @@ namespace devDept.Eyeshot
 			return true;
 		}
 		public bool Remove(Layer l) => Remove(l.Name);
+		public void Empty(string name) { var i = IndexOf(name); if (i >= 0) Empty(i); }
 		/// <summary>Removes every entity that lies on the layer.</summary>
 		public void Empty(int index)
 		{

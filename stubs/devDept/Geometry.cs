@@ -20,6 +20,7 @@ namespace devDept.Geometry
 		public double DistanceTo(Point2D p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
 		public virtual object Clone() => new Point2D(X, Y);
 		public Point2D ToPoint2D() => new Point2D(X, Y);
+		public virtual double[] ToArray() => new[] { X, Y };
 		public Point3D ToPoint3D() => new Point3D(X, Y, 0);
 		public static Point2D operator +(Point2D a, Point2D b) => new Point2D(a.X + b.X, a.Y + b.Y);
 		public static Point2D operator -(Point2D a, Point2D b) => new Point2D(a.X - b.X, a.Y - b.Y);
@@ -46,7 +47,7 @@ namespace devDept.Geometry
 		public double DistanceTo(Point3D p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y) + (Z - p.Z) * (Z - p.Z));
 		public static double Distance(Point3D a, Point3D b) => a.DistanceTo(b);
 		public static Point3D MidPoint(Point3D a, Point3D b) => new Point3D((a.X + b.X) / 2, (a.Y + b.Y) / 2, (a.Z + b.Z) / 2);
-		public double[] ToArray() => new[] { X, Y, Z };
+		public override double[] ToArray() => new[] { X, Y, Z };
 		/// <summary>False when a coordinate is NaN or infinite.</summary>
 		public bool IsValid() => !(double.IsNaN(X) || double.IsNaN(Y) || double.IsNaN(Z) || double.IsInfinity(X) || double.IsInfinity(Y) || double.IsInfinity(Z));
 		public double MaximumCoordinate => Math.Max(X, Math.Max(Y, Z));

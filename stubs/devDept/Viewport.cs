@@ -229,7 +229,11 @@ namespace devDept.Eyeshot
 	}
 	public class BorderSettings { public BorderSettings(Color color, int thickness, bool visible) { } }
 	public class Legend { }
-	public class BackfaceSettings { public Color Color { get; set; } = Color.Gray; }
+	public class BackfaceSettings
+	{
+		public Color Color { get; set; } = Color.Gray;
+		public backfaceColorMethodType ColorMethod { get; set; }
+	}
 	public class ButtonStyleSettings { public int Size { get; set; } = 24; }
 	public class BoundingBoxSettings
 	{
