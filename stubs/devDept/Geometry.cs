@@ -56,7 +56,8 @@ namespace devDept.Geometry
 		public virtual void TransformBy(Transformation t) { var p = t.Apply(X, Y, Z, 1); X = p[0]; Y = p[1]; Z = p[2]; }
 		public override object Clone() => new Point3D(X, Y, Z);
 		public override bool Equals(object obj) => obj is Point3D p && p.X == X && p.Y == Y && p.Z == Z;
-		public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
+		// 0.0 and -0.0 are equal, so both hash as 0.0.
+		public override int GetHashCode() => (X == 0 ? 0.0 : X).GetHashCode() ^ ((Y == 0 ? 0.0 : Y).GetHashCode() * 397) ^ ((Z == 0 ? 0.0 : Z).GetHashCode() * 7919);
 		public static Point3D operator +(Point3D a, Point3D b) => new Point3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 		public static Point3D operator +(Point3D a, Vector3D b) => new Point3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 		public static Vector3D operator -(Point3D a, Point3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
