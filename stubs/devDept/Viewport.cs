@@ -81,17 +81,15 @@ namespace devDept.Graphics
 	{
 		readonly Stack<depthStencilStateType> states = new Stack<depthStencilStateType>();
 		public depthStencilStateType State { get; private set; }
-		public double[] ModelView { get; set; } = new Transformation().Matrix.Cast<double>().ToArray();
+		/// <summary>The model-view matrix, 16 values column by column (as Camera.ModelViewMatrix).</summary>
+		public double[] ModelView { get; set; } = ColumnMajor(new Transformation());
+		static double[] ColumnMajor(Transformation t) { var m = new double[16]; for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[c * 4 + r] = t[r, c]; return m; }
 		public double[] CurrentModelViewMatrix() => (double[])ModelView.Clone();
 		public void PushDepthStencilState() => states.Push(State);
 		public void PopDepthStencilState() { if (states.Count > 0) State = states.Pop(); }
 		public void SetState(depthStencilStateType s) => State = s;
-		/// <summary>Post-multiplies the model-view matrix (row-major) by a translation.</summary>
-		public void TranslateMatrixModelView(double x, double y, double z)
-		{
-			var t = new Transformation(ModelView, true) * new Translation(x, y, z);
-			ModelView = t.Matrix.Cast<double>().ToArray();
-		}
+		/// <summary>Post-multiplies the model-view matrix by a translation.</summary>
+		public void TranslateMatrixModelView(double x, double y, double z) => ModelView = ColumnMajor(new Transformation(ModelView, false) * new Translation(x, y, z));
 	}
 }
 
