@@ -119,6 +119,7 @@ namespace devDept.Eyeshot.Labels
 	public class LabelList : List<Label>
 	{
 		public void ClearSelection() { foreach (var l in this) l.Selected = false; }
+		/// <summary>Labels hold no derived data: their screen positions are computed when the viewport draws them.</summary>
 		public void Regen() { }
 	}
 }
