@@ -24,6 +24,11 @@ namespace QuaviRio.Utility
         {
             return  new DropboxClient(SharedKeyStrings.QuavirioDropBoxAccessToken);
         }
+        // MainForm's field initializer; OnLoad replaces it with one bound to the form.
+        public DropboxUtil()
+        {
+            UploadName = "";
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DropboxUtil(MainForm mf)
         {
