@@ -175,6 +175,16 @@ namespace QuaviRio.Utility
             return f != c && (f is TextBoxBase || f is UpDownBase || f.Parent is UpDownBase || (f is ComboBox cb && cb.DropDownStyle != ComboBoxStyle.DropDownList));
         }
 
+        public static void Deconstruct<TKey, TValue>(this KeyValuePair<TKey, TValue> kv, out TKey key, out TValue value)
+        {
+            key = kv.Key;
+            value = kv.Value;
+        }
+
+        /// <summary>Calls onShown each time the control becomes visible and onHidden each time it is hidden.</summary>
+        public static void MyOnShowHide(this Control c, EventHandler onShown, EventHandler onHidden)
+            => c.VisibleChanged += (s, e) => (c.Visible ? onShown : onHidden)?.Invoke(s, e);
+
         public static void SuspendDrawing(this Control c) => c.SuspendLayout();
 
         public static void ResumeDrawing(this Control c)

@@ -34,6 +34,29 @@ namespace QuaviRio.Utility
             return n;
         }
 
+        /// <summary>A copy of p with the given coordinates replaced (null keeps the old one).</summary>
+        public static T With<T>(this T p, double? x = null, double? y = null, double? z = null) where T : Point3D
+        {
+            var q = (T)p.Clone();
+            q.X = x ?? p.X;
+            q.Y = y ?? p.Y;
+            q.Z = z ?? p.Z;
+            return q;
+        }
+
+        /// <summary>Length of the vector.</summary>
+        public static double Module(this Vector3D v) => v.Length;
+
+        /// <summary>Unit copy of v (v itself is left as it is).</summary>
+        public static Vector3D Normalized(this Vector3D v)
+        {
+            var n = new Vector3D(v.X, v.Y, v.Z);
+            n.Normalize();
+            return n;
+        }
+
+        public static int[] ToArray(this IndexTriangle t) => new[] { t.V1, t.V2, t.V3 };
+
         public static Point4D ToPoint4D(this Point3D p, double w) => new Point4D(p.X, p.Y, p.Z, w);
 
         public static PointRGB ToPointRGB(this Point3D p, Color c) => new PointRGB(p.X, p.Y, p.Z, c);

@@ -249,6 +249,47 @@ namespace QuaviRio.Utility
         }
     }
 
+    public static class Matrix
+    {
+        /// <summary>Inverse of the 4x4 matrix m by Gauss-Jordan elimination; false (and no inverse) when m is singular.</summary>
+        public static bool Inverse4(double[,] m, out double[,] inverse)
+        {
+            var a = new double[4, 8];
+            for (int i = 0; i < 4; i++)
+            {
+                for (int j = 0; j < 4; j++) a[i, j] = m[i, j];
+                a[i, 4 + i] = 1;
+            }
+            inverse = null;
+            for (int c = 0; c < 4; c++)
+            {
+                int p = c;
+                for (int r = c + 1; r < 4; r++)
+                    if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+                if (Math.Abs(a[p, c]) < 1e-12) return false;
+                for (int j = 0; j < 8; j++) Utils.Swap(ref a[c, j], ref a[p, j]);
+                double d = a[c, c];
+                for (int j = 0; j < 8; j++) a[c, j] /= d;
+                for (int r = 0; r < 4; r++)
+                {
+                    if (r == c) continue;
+                    double f = a[r, c];
+                    for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j];
+                }
+            }
+            inverse = new double[4, 4];
+            for (int i = 0; i < 4; i++)
+                for (int j = 0; j < 4; j++) inverse[i, j] = a[i, 4 + j];
+            return true;
+        }
+    }
+
+    public static class Unsafe
+    {
+        /// <summary>Writes the 4 bytes of value into buffer at offset (machine byte order, as BitConverter reads them back).</summary>
+        public static void ToBytes(float value, byte[] buffer, int offset) => Array.Copy(BitConverter.GetBytes(value), 0, buffer, offset, 4);
+    }
+
     /// <summary>Integer 3-vector (cell counts and cell indices of a lattice).</summary>
     public struct Vec3I
     {
