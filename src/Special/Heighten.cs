@@ -26,6 +26,7 @@ namespace QuaviRio.Special
 		private Point3D trackedPoint = new Point3D();
 
 		public enum expansionMethod {Scale, ByNormals};
+		public ModifierFlags Flags => ModifierFlags.None;
 		public MainForm mf {
 			get { return this.mainForm; }
 			set {
@@ -84,6 +85,12 @@ namespace QuaviRio.Special
 			OriginalMesh = (Mesh) Piece.Mesh;
 
 			LoadParameters(serializedParams);
+
+			// The same fixed point as an edit uses, so a replayed stack heightens as the edit did.
+			if (mf.workset.IsAFO) {
+				fixedPoint = FindTopPoint();
+				trackedPoint = fixedPoint.cc();
+			}
 
 			UpdateMesh();
 			return System.Threading.Tasks.Task.FromResult(0);

@@ -49,7 +49,7 @@ namespace devDept.Eyeshot
 		public List<Viewport> Viewports { get; } = new List<Viewport>();
 		public Viewport ActiveViewport => Viewports.Count > 0 ? Viewports[0] : defaultViewport ?? (defaultViewport = new Viewport());
 		public Camera Camera { get => ActiveViewport.Camera; set => ActiveViewport.Camera = value; }
-		public BackgroundSettings Background => ActiveViewport.Background;
+		public BackgroundSettings Background { get => ActiveViewport.Background; set => ActiveViewport.Background = value; }
 		public Grid[] Grids { get => ActiveViewport.Grids; set => ActiveViewport.Grids = value; }
 		public ZoomSettings Zoom => ActiveViewport.Zoom;
 		public RotateSettings Rotate => ActiveViewport.Rotate;
@@ -238,35 +238,38 @@ namespace devDept.Eyeshot
 
 		// ---- picking ----
 
-		IEnumerable<(Mesh mesh, Transformation t, Stack<BlockReference> parents)> VisibleMeshes()
+		/// <summary>The visible meshes of an entity (itself, or inside a block reference) with their placement.</summary>
+		IEnumerable<(Mesh mesh, Transformation t, Stack<BlockReference> parents)> MeshesOf(Entity e, Transformation t, Stack<BlockReference> parents)
 		{
-			IEnumerable<(Mesh, Transformation, Stack<BlockReference>)> Walk(IEnumerable<Entity> list, Transformation t, Stack<BlockReference> parents)
+			if (!e.Visible || !IsLayerVisible(e)) yield break;
+			if (e is Mesh m) yield return (m, t, parents);
+			else if (e is BlockReference br && br.Block != null)
 			{
-				foreach (var e in list.ToList())
-				{
-					if (!e.Visible || !IsLayerVisible(e)) continue;
-					if (e is Mesh m) yield return (m, t, parents);
-					else if (e is BlockReference br && br.Block != null)
-					{
-						var p = new Stack<BlockReference>(parents.Reverse()); p.Push(br);
-						foreach (var x in Walk(br.Block.Entities.RootItems, t * br.Transformation, p)) yield return x;
-					}
-				}
+				var p = new Stack<BlockReference>(parents.Reverse()); p.Push(br);
+				foreach (var c in br.Block.Entities.RootItems.ToList())
+					foreach (var x in MeshesOf(c, t * br.Transformation, p)) yield return x;
 			}
-			return Walk(Entities.RootItems, new Identity(), new Stack<BlockReference>());
 		}
+		IEnumerable<(Mesh mesh, Transformation t, Stack<BlockReference> parents)> VisibleMeshes() =>
+			Entities.RootItems.ToList().SelectMany(e => MeshesOf(e, new Identity(), new Stack<BlockReference>()));
 
-		/// <summary>All entities whose triangles (or points) lie under the pixel, nearest first.</summary>
+		/// <summary>
+		/// The entities of the current level (the root, or the block of the current block reference) whose triangles lie
+		/// under the pixel, nearest first; a block reference stands for the meshes inside it.
+		/// </summary>
 		public IList<SelectedItem> GetAllItemsUnderMouseCursor(System.Drawing.Point pt, bool firstOnly = false)
 		{
 			ScreenRay(pt, out var o, out var d);
 			var seg = new Segment3D(o, o + d * 1e7);
+			Transformation placement = new Identity();
+			foreach (var br in Entities.Parents) placement = placement * br.Transformation;
+			var parents = new Stack<BlockReference>(Entities.Parents);
 			var hits = new List<(double, SelectedItem)>();
-			foreach (var (m, t, parents) in VisibleMeshes())
+			foreach (var e in Entities.ToList())
 			{
-				if (!m.Selectable) continue;
-				var h = m.FindClosestTriangle(t, seg);
-				if (h.Length > 0) hits.Add((h[0].Distance, new SelectedItem(m, parents, h[0].TriangleIndex)));
+				if (!e.Selectable) continue;
+				var best = MeshesOf(e, placement, parents).Select(x => x.mesh.FindClosestTriangle(x.t, seg)).Where(h => h.Count > 0).Select(h => h[0]).OrderBy(h => h.Distance).FirstOrDefault();
+				if (best != null) hits.Add((best.Distance, new SelectedItem(e, parents, e is Mesh ? best.TriangleIndex : -1)));
 			}
 			return hits.OrderBy(h => h.Item1).Select(h => h.Item2).ToList();
 		}
@@ -291,14 +294,82 @@ namespace devDept.Eyeshot
 			var size = l.Size;
 			return new RectangleF(s.X - size.Width / 2f, s.Y - size.Height / 2f, size.Width, size.Height);
 		}
+		/// <summary>The triangles of the mesh under the pixel, nearest first.</summary>
+		public List<HitTriangle> FindClosestTriangle(IFace face, System.Drawing.Point pt)
+		{
+			ScreenRay(pt, out var o, out var d);
+			Transformation placement = new Identity();
+			foreach (var br in Entities.Parents) placement = placement * br.Transformation;
+			return ((Mesh)face).FindClosestTriangle(placement, new Segment3D(o, o + d * 1e7));
+		}
 		/// <summary>Ray-casts the pixel into the mesh: the number of triangles hit (0 for none), the nearest point and triangle.</summary>
 		public int FindClosestTriangle(IFace face, System.Drawing.Point pt, out Point3D point, out int triangleIndex)
 		{
-			ScreenRay(pt, out var o, out var d);
-			var hits = ((Mesh)face).FindClosestTriangle(new Identity(), new Segment3D(o, o + d * 1e7));
-			point = hits.Length > 0 ? hits[0].IntersectionPoint : null;
-			triangleIndex = hits.Length > 0 ? hits[0].TriangleIndex : -1;
-			return hits.Length;
+			var hits = FindClosestTriangle(face, pt);
+			point = hits.Count > 0 ? hits[0].IntersectionPoint : null;
+			triangleIndex = hits.Count > 0 ? hits[0].TriangleIndex : -1;
+			return hits.Count;
+		}
+
+		/// <summary>
+		/// Solids of the text's glyphs (outlines of the system sans-serif font) swept by <paramref name="amount"/> along the text
+		/// plane's normal; the counters of letters are cut out of them.
+		/// </summary>
+		public Entity[] ExtrudeText(Text text, double deviation, double amount, bool x)
+		{
+			var figures = new List<List<Point2D>>();
+			using (var path = new System.Drawing.Drawing2D.GraphicsPath())
+			using (var family = new FontFamily(System.Drawing.Text.GenericFontFamilies.SansSerif))
+			{
+				path.AddString(text.TextString ?? "", family, (int)FontStyle.Regular, 100f, new PointF(0, 0), StringFormat.GenericTypographic);
+				path.Flatten(null, 0.5f);
+				if (path.PointCount == 0) return new Entity[0];
+				var b = path.GetBounds();
+				double s = text.Height / 100.0, cx, cy;
+				var al = text.Alignment.ToString();
+				if (al.Contains("Center")) cx = b.X + b.Width / 2; else if (al.Contains("Right")) cx = b.Right; else cx = b.X;
+				if (al.StartsWith("Middle")) cy = b.Y + b.Height / 2; else if (al.StartsWith("Top")) cy = b.Y; else cy = b.Bottom;
+				var pts = path.PathPoints;
+				var types = path.PathTypes;
+				for (int i = 0; i < pts.Length; i++)
+				{
+					if ((types[i] & 0x7) == 0) figures.Add(new List<Point2D>());
+					figures[figures.Count - 1].Add(new Point2D((pts[i].X - cx) * s, (cy - pts[i].Y) * s));
+				}
+			}
+			figures.RemoveAll(f => f.Count < 3);
+			bool Inside(Point2D p, List<Point2D> poly)
+			{
+				bool c = false;
+				for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
+					if ((poly[i].Y > p.Y) != (poly[j].Y > p.Y) && p.X < (poly[j].X - poly[i].X) * (p.Y - poly[i].Y) / (poly[j].Y - poly[i].Y) + poly[i].X) c = !c;
+				return c;
+			}
+			Solid Prism(List<Point2D> f, double lift, double depth)
+			{
+				var plane = (Plane)text.Plane.Clone();
+				plane.Translate(plane.AxisZ * lift);
+				var m = Mesh.CreatePlanar(plane, f, Mesh.natureType.Plain);
+				if (m.Triangles.Length == 0) return null;
+				m.ExtrudePlanar(plane.AxisZ * depth);
+				return m.ConvertToSolid();
+			}
+			// A figure inside an odd number of others is a counter (a hole of the figure around it).
+			var depthOf = figures.Select(f => figures.Count(g => g != f && Inside(f[0], g))).ToList();
+			var res = new List<Entity>();
+			for (int i = 0; i < figures.Count; i++)
+			{
+				if (depthOf[i] % 2 == 1) continue;
+				var solid = Prism(figures[i], 0, amount);
+				if (solid == null) continue;
+				var margin = Math.Abs(amount) * 0.01;
+				for (int j = 0; j < figures.Count; j++)
+					if (depthOf[j] == depthOf[i] + 1 && Inside(figures[j][0], figures[i]) && Prism(figures[j], -Math.Sign(amount) * margin, amount + 2 * Math.Sign(amount) * margin) is Solid hole)
+						solid = Solid.Difference(solid, hole, 0)[0];
+				solid.CopyAttributes(text);
+				res.Add(solid);
+			}
+			return res.ToArray();
 		}
 
 		// ---- work units ----
@@ -309,14 +380,14 @@ namespace devDept.Eyeshot
 		{
 			var w = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
 			worker = w;
-			w.DoWork += (s, e) => unit.DoWork(w, e);
+			w.DoWork += (s, e) => unit.RunDoWork(w, e);
 			w.RunWorkerCompleted += (s, e) =>
 			{
 				worker = null;
 				unit.Cancelled = e.Cancelled;
 				unit.Error = e.Error;
-				if (e.Error != null) { unit.WorkFailed(e.Error); return; }
-				if (!e.Cancelled) unit.WorkCompleted(this);
+				if (e.Error != null) { unit.RunWorkFailed(e.Error); return; }
+				if (!e.Cancelled) unit.RunWorkCompleted(this);
 				WorkCompleted?.Invoke(this, new WorkCompletedEventArgs(unit));
 				Invalidate();
 			};
@@ -327,9 +398,9 @@ namespace devDept.Eyeshot
 		{
 			var w = new BackgroundWorker();
 			var e = new DoWorkEventArgs(null);
-			unit.DoWork(w, e);
+			unit.RunDoWork(w, e);
 			unit.Cancelled = e.Cancel;
-			if (!e.Cancel) unit.WorkCompleted(this);
+			if (!e.Cancel) unit.RunWorkCompleted(this);
 			WorkCompleted?.Invoke(this, new WorkCompletedEventArgs(unit));
 		}
 		public void CancelWork() => worker?.CancelAsync();
@@ -351,6 +422,34 @@ namespace devDept.Eyeshot
 		public Bitmap RenderToBitmap(RectangleF region, Size size, bool transparentBackground, bool x) => RenderToBitmap(Rectangle.Round(region), size, transparentBackground, x);
 
 		protected override void OnPaintBackground(PaintEventArgs e) { }
+
+		// Plain navigation: the wheel zooms, the middle button turns the view about the target.
+		System.Drawing.Point? dragFrom;
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			if (Zoom.Enabled) { Camera.Distance *= Math.Pow(0.9, e.Delta / 120.0); OnCameraMoved(); }
+			base.OnMouseWheel(e);
+		}
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			if (e.Button == MouseButtons.Middle) dragFrom = e.Location;
+			base.OnMouseDown(e);
+		}
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			if (dragFrom is System.Drawing.Point from && e.Button == MouseButtons.Middle && Rotate.Enabled)
+			{
+				var turn = new Rotation(-(e.X - from.X) * 0.01, Camera.Up) * new Rotation(-(e.Y - from.Y) * 0.01, Camera.Right);
+				SetView(turn * Camera.ViewNormal, turn * Camera.Up, false, false, 0, false);
+				dragFrom = e.Location;
+			}
+			base.OnMouseMove(e);
+		}
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			dragFrom = null;
+			base.OnMouseUp(e);
+		}
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			DrawScene(e.Graphics, ClientSize, true);
@@ -366,23 +465,60 @@ namespace devDept.Eyeshot
 				if (bg.StyleMode == backgroundStyleType.Solid) using (var b = new SolidBrush(bg.TopColor)) g.FillRectangle(b, rect);
 				else using (var b = new System.Drawing.Drawing2D.LinearGradientBrush(rect, bg.TopColor, bg.BottomColor, 90f)) g.FillRectangle(b, rect);
 			}
-			foreach (var (m, t, _) in VisibleMeshes())
+			// The edges are rasterised straight into a pixel buffer: GDI+ calls per triangle are too slow for scans.
+			if (size.Width > 0 && size.Height > 0)
 			{
-				var color = m.ColorMethod == colorMethodType.byEntity ? m.Color : Layers[m.LayerName]?.Color ?? Color.Black;
-				if (color.A == 0) continue;
-				var v = m.Vertices;
-				var s = new PointF[v.Length];
-				var front = new bool[v.Length];
-				for (int i = 0; i < v.Length; i++) { s[i] = WorldToScreen(t * v[i], size, out var depth); front[i] = depth > 0; }
-				using (var pen = new Pen(Color.FromArgb(Math.Max((int)color.A, 60), color), 1f))
+				int w = size.Width, h = size.Height;
+				var buf = new int[w * h];
+				foreach (var (m, t, _) in VisibleMeshes().OrderBy(x => x.mesh.GetEntityInfo().DrawPass))
+				{
+					var color = m.ColorMethod == colorMethodType.byEntity ? m.Color : Layers[m.LayerName]?.Color ?? Color.Black;
+					if (color.A == 0) continue;
+					int argb = Color.FromArgb(255, color).ToArgb();
+					var v = m.Vertices;
+					var sx = new int[v.Length]; var sy = new int[v.Length];
+					var front = new bool[v.Length];
+					for (int i = 0; i < v.Length; i++)
+					{
+						var p = WorldToScreen(t * v[i], size, out var depth);
+						front[i] = depth > 0 && Math.Abs(p.X) < 1e6 && Math.Abs(p.Y) < 1e6;
+						sx[i] = (int)p.X; sy[i] = (int)p.Y;
+					}
 					foreach (var tri in m.Triangles)
 					{
 						if (!front[tri.V1] || !front[tri.V2] || !front[tri.V3]) continue;
-						g.DrawPolygon(pen, new[] { s[tri.V1], s[tri.V2], s[tri.V3] });
+						Line(tri.V1, tri.V2); Line(tri.V2, tri.V3); Line(tri.V3, tri.V1);
 					}
+					void Line(int a, int b)
+					{
+						int x0 = sx[a], y0 = sy[a], x1 = sx[b], y1 = sy[b];
+						if ((x0 < 0 && x1 < 0) || (y0 < 0 && y1 < 0) || (x0 >= w && x1 >= w) || (y0 >= h && y1 >= h)) return;
+						int dx = Math.Abs(x1 - x0), dy = -Math.Abs(y1 - y0), stx = x0 < x1 ? 1 : -1, sty = y0 < y1 ? 1 : -1, err = dx + dy;
+						while (true)
+						{
+							if (x0 >= 0 && y0 >= 0 && x0 < w && y0 < h) buf[y0 * w + x0] = argb;
+							if (x0 == x1 && y0 == y1) break;
+							int e2 = 2 * err;
+							if (e2 >= dy) { err += dy; x0 += stx; }
+							if (e2 <= dx) { err += dx; y0 += sty; }
+						}
+					}
+				}
+				using (var bmp = new Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+				{
+					var data = bmp.LockBits(new Rectangle(0, 0, w, h), System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
+					for (int y = 0; y < h; y++) System.Runtime.InteropServices.Marshal.Copy(buf, y * w, data.Scan0 + y * data.Stride, w);
+					bmp.UnlockBits(data);
+					g.DrawImageUnscaled(bmp, 0, 0);
+				}
 			}
 			if (ShowLabels)
-				foreach (var l in Labels.Where(l => l.Visible)) l.Draw(g, LabelRect(l).Location);
+				foreach (var l in Labels.Where(l => l.Visible))
+				{
+					var r = LabelRect(l);
+					l.OnScreenPosition = new PointF(r.X + r.Width / 2, size.Height - (r.Y + r.Height / 2));
+					l.Draw(g, r.Location);
+				}
 		}
 	}
 }
