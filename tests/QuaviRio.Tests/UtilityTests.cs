@@ -7,6 +7,7 @@ using devDept.Geometry;
 using MeshReindexing;
 using PolygonPartitioning;
 using QuaviRio.Utility;
+using QuaviRio.Utility.HalfEdgeMeshes;
 using Xunit;
 
 namespace QuaviRio.Tests
@@ -76,6 +77,34 @@ namespace QuaviRio.Tests
             // The fans keep the winding of the triangle they come from (normal +Z).
             Assert.True(Utils.TryCalculateTriangleNormal(m.Triangles[0], m.Vertices, out var n));
             Assert.Equal(1, n.Z, 9);
+        }
+    
+        // AFOTrim cuts with a closed line, smooths the cut and keeps the part holding the chosen triangle.
+        [Fact]
+        public void TrimKeepsThePartInsideTheClosedLine()
+        {
+            var v = new List<Point3D>();
+            var t = new List<IndexTriangle>();
+            for (int y = 0; y <= 10; y++)
+                for (int x = 0; x <= 10; x++) v.Add(new Point3D(x, y, 0));
+            for (int y = 0; y < 10; y++)
+                for (int x = 0; x < 10; x++)
+                {
+                    int a = y * 11 + x;
+                    t.Add(new IndexTriangle(a, a + 1, a + 12));
+                    t.Add(new IndexTriangle(a, a + 12, a + 11));
+                }
+            var hm = new HalfEdgeMesh(new Mesh(v.ToArray(), t.ToArray()));
+            var loop = new[] { new Point3D(3, 3, 0), new Point3D(7, 3, 0), new Point3D(7, 7, 0), new Point3D(3, 7, 0) };
+            var (cut, inside, outside, far) = HalfEdgeMesh.SetupForTrim(new PLine(hm, loop));
+            Assert.True(far != outside);
+            cut.SmoothTrimlines(10, 1);
+            var (map, root) = cut.KeepComponentsOfTriangles(new List<int> { inside });
+            var m = cut.ToMesh();
+            Assert.Equal(-1, map.NewIndex[far]);
+            Assert.True(root >= 0);
+            Assert.InRange(m.Triangles.Length, 32, 72);
+            Assert.All(m.Vertices, p => Assert.InRange(p.X, 2, 8));
         }
     }
 }
