@@ -80,6 +80,14 @@ namespace QuaviRio.Utility
             return n;
         }
 
+        /// <summary>The inverse of t (t itself is left as it is).</summary>
+        public static Transformation Inverted(this Transformation t)
+        {
+            var r = t.Clone();
+            r.Invert();
+            return r;
+        }
+
         /// <summary>The rotation part of t: its 3x3 block with each column scaled to unit length, no translation.</summary>
         public static Transformation GetPrincipalRotation(this Transformation t)
         {

@@ -11,14 +11,16 @@ namespace Duos
     /// <summary>A pair of values.</summary>
     public class Duo<T1, T2>
     {
-        public readonly T1 First;
+        readonly T1 first;
         public readonly T2 Second;
 
         public Duo(T1 first, T2 second)
         {
-            First = first;
+            this.first = first;
             Second = second;
         }
+
+        public T1 GetFirst() => first;
     }
 }
 

@@ -38,10 +38,10 @@ namespace QuaviRio.Utility
         public static Point3D ElementWise(Func<double, double, double> f, Point3D a, Point3D b)
             => a == null ? new Point3D(b.X, b.Y, b.Z) : new Point3D(f(a.X, b.X), f(a.Y, b.Y), f(a.Z, b.Z));
 
-        public static double Dot(Vector3D a, Vector3D b) => Vector3D.Dot(a, b);
+        public static double Dot(this Point3D a, Point3D b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
 
         /// <summary>The signed unit axis nearest to v (its largest component).</summary>
-        public static Vector3D PrincipalAxis(Vector3D v)
+        public static Vector3D PrincipalAxis(this Vector3D v)
         {
             int i = new[] { Math.Abs(v.X), Math.Abs(v.Y), Math.Abs(v.Z) }.IndexOfMax();
             var a = new double[3];
