@@ -44,6 +44,9 @@ namespace QuaviRio.Utility
             return q;
         }
 
+        /// <summary>Distance of p from the origin.</summary>
+        public static double Length(this Point3D p) => Math.Sqrt(p.X * p.X + p.Y * p.Y + p.Z * p.Z);
+
         /// <summary>Length of the vector.</summary>
         public static double Module(this Vector3D v) => v.Length;
 

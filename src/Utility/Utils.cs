@@ -34,6 +34,8 @@ namespace QuaviRio.Utility
         public static T Clamp<T>(this T value, T min, T max) where T : IComparable<T>
             => value.CompareTo(min) < 0 ? min : value.CompareTo(max) > 0 ? max : value;
 
+        public static int Clamp(this int value, (int, int) range) => Clamp(value, range.Item1, range.Item2);
+
         public static bool Within(this double value, double min, double max) => value >= min && value <= max;
 
         public static bool IsWithin(this int value, int min, int max) => value >= min && value <= max;
