@@ -12,6 +12,7 @@ namespace QuaviRio.Utility.Data
 	{
 		public string ImageFile;
 		public bool IsActive;
+		public double ImageDPI;
 		public TextureMappingData TextureMappingData;
 		public Transformation TextureTransformation;
 		public Image Image;
