@@ -309,11 +309,15 @@ namespace QuaviRio
         /// <summary>
         /// The reference points by name.
         /// </summary>
-        public class RefPointSet
+        public class RefPointSet : IEnumerable<Point3D>
         {
             private readonly WorkPiece piece;
 
             public RefPointSet(WorkPiece piece) { this.piece = piece; }
+
+            public IEnumerator<Point3D> GetEnumerator() => ((IEnumerable<Point3D>)piece.RefPoints).GetEnumerator();
+
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
             public Point3D[] Items { get => piece.RefPoints; set => piece.RefPoints = value; }
             public Point3D Mtp1 { get => piece[RefPoint.Mtp1]; set => piece[RefPoint.Mtp1] = value; }
