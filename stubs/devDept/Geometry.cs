@@ -16,8 +16,11 @@ namespace devDept.Geometry
 		public Point2D() { }
 		public Point2D(double x, double y) { X = x; Y = y; }
 		public static Point2D Origin => new Point2D();
+		public void Deconstruct(out double x, out double y) { x = X; y = Y; }
 		public double DistanceTo(Point2D p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
 		public virtual object Clone() => new Point2D(X, Y);
+		public Point2D ToPoint2D() => new Point2D(X, Y);
+		public Point3D ToPoint3D() => new Point3D(X, Y, 0);
 		public static Point2D operator +(Point2D a, Point2D b) => new Point2D(a.X + b.X, a.Y + b.Y);
 		public static Point2D operator -(Point2D a, Point2D b) => new Point2D(a.X - b.X, a.Y - b.Y);
 		public static Point2D operator *(Point2D a, double s) => new Point2D(a.X * s, a.Y * s);
@@ -26,7 +29,7 @@ namespace devDept.Geometry
 		public override string ToString() => X + ", " + Y;
 	}
 
-	public class Point3D : Point2D, IComparable<Point3D>
+	public class Point3D : Point2D
 	{
 		public double Z { get; set; }
 		public Point3D() { }
@@ -34,6 +37,7 @@ namespace devDept.Geometry
 		public Point3D(double x, double y, double z) : base(x, y) { Z = z; }
 		public Point3D(double[] xyz) : this(xyz[0], xyz[1], xyz.Length > 2 ? xyz[2] : 0) { }
 		public static Point3D Origin => new Point3D();
+		public void Deconstruct(out double x, out double y, out double z) { x = X; y = Y; z = Z; }
 		public double this[int i]
 		{
 			get => i == 0 ? X : i == 1 ? Y : i == 2 ? Z : throw new IndexOutOfRangeException();
@@ -43,11 +47,13 @@ namespace devDept.Geometry
 		public static double Distance(Point3D a, Point3D b) => a.DistanceTo(b);
 		public static Point3D MidPoint(Point3D a, Point3D b) => new Point3D((a.X + b.X) / 2, (a.Y + b.Y) / 2, (a.Z + b.Z) / 2);
 		public double[] ToArray() => new[] { X, Y, Z };
+		/// <summary>False when a coordinate is NaN or infinite.</summary>
+		public bool IsValid() => !(double.IsNaN(X) || double.IsNaN(Y) || double.IsNaN(Z) || double.IsInfinity(X) || double.IsInfinity(Y) || double.IsInfinity(Z));
+		public double MaximumCoordinate => Math.Max(X, Math.Max(Y, Z));
 		public Vector3D AsVector => new Vector3D(X, Y, Z);
+		public Vector3D ToVector3D() => new Vector3D(X, Y, Z);
 		public virtual void TransformBy(Transformation t) { var p = t.Apply(X, Y, Z, 1); X = p[0]; Y = p[1]; Z = p[2]; }
 		public override object Clone() => new Point3D(X, Y, Z);
-		public bool EqualsWithTolerance(Point3D p, double tol) => DistanceTo(p) <= tol;
-		public int CompareTo(Point3D o) => X != o.X ? X.CompareTo(o.X) : Y != o.Y ? Y.CompareTo(o.Y) : Z.CompareTo(o.Z);
 		public override bool Equals(object obj) => obj is Point3D p && p.X == X && p.Y == Y && p.Z == Z;
 		public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
 		public static Point3D operator +(Point3D a, Point3D b) => new Point3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -75,8 +81,14 @@ namespace devDept.Geometry
 		public static Vector3D AxisMinusX => new Vector3D(-1, 0, 0);
 		public static Vector3D AxisMinusY => new Vector3D(0, -1, 0);
 		public static Vector3D AxisMinusZ => new Vector3D(0, 0, -1);
-		public static Vector3D Zero => new Vector3D();
-		public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
+		/// <summary>Sets all components to zero.</summary>
+		public void Zero() { X = Y = Z = 0; }
+		/// <summary>The vector's length; setting it rescales the vector along its direction.</summary>
+		public double Length
+		{
+			get => Math.Sqrt(X * X + Y * Y + Z * Z);
+			set { var l = Length; if (l == 0) return; X *= value / l; Y *= value / l; Z *= value / l; }
+		}
 		public bool IsZero => X == 0 && Y == 0 && Z == 0;
 		public bool IsUnit => Math.Abs(Length - 1) < 1e-9;
 		/// <summary>Angle of the XY projection from the X axis, radians.</summary>
@@ -90,10 +102,12 @@ namespace devDept.Geometry
 			return true;
 		}
 		public void Negate() { X = -X; Y = -Y; Z = -Z; }
+		/// <summary>The part of this vector perpendicular to <paramref name="v"/>.</summary>
+		public Vector3D NormalTo(Vector3D v) { var l2 = Dot(v, v); return l2 == 0 ? new Vector3D(X, Y, Z) : this - v * (Dot(this, v) / l2); }
 		public override void TransformBy(Transformation t) { var p = t.Apply(X, Y, Z, 0); X = p[0]; Y = p[1]; Z = p[2]; }
 		public override object Clone() => new Vector3D(X, Y, Z);
 		public static Vector3D Cross(Vector3D a, Vector3D b) => new Vector3D(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-		public static double Dot(Vector3D a, Vector3D b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+		public static double Dot(Point3D a, Point3D b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
 		public static double AngleBetween(Vector3D a, Vector3D b)
 		{
 			var d = Dot(a, b) / (a.Length * b.Length);
@@ -117,6 +131,7 @@ namespace devDept.Geometry
 		public Point4D(double x, double y, double z) : base(x, y, z) { }
 		public Point4D(Point3D p, double w) : base(p.X, p.Y, p.Z) { W = w; }
 		public Point4D(Point3D p) : base(p.X, p.Y, p.Z) { }
+		public Point4D(double x, double y) : base(x, y) { }
 		public override object Clone() => new Point4D(X, Y, Z, W);
 	}
 
@@ -162,7 +177,7 @@ namespace devDept.Geometry
 	}
 
 	/// <summary>A 4x4 affine/projective transformation acting on column vectors.</summary>
-	public class Transformation
+	public class Transformation : ICloneable
 	{
 		public double[,] Matrix = new double[4, 4];
 		public Transformation() { Identity(); }
@@ -249,6 +264,7 @@ namespace devDept.Geometry
 		}
 
 		public Transformation Clone() => new Transformation(Matrix);
+		object ICloneable.Clone() => Clone();
 
 		public static Transformation operator *(Transformation a, Transformation b)
 		{
@@ -337,6 +353,8 @@ namespace devDept.Geometry
 	{
 		public double A, B, C, D;
 		public PlaneEquation(double a, double b, double c, double d) { A = a; B = b; C = c; D = d; }
+		/// <summary>A x + B y + C z + D: the signed distance for a unit normal.</summary>
+		public double ValueAt(Point3D p) => A * p.X + B * p.Y + C * p.Z + D;
 	}
 
 	/// <summary>A plane with an orthonormal frame: origin, AxisX, AxisY and normal AxisZ.</summary>
@@ -345,9 +363,23 @@ namespace devDept.Geometry
 		public Point3D Origin { get; set; }
 		public Vector3D AxisX { get; private set; }
 		public Vector3D AxisY { get; private set; }
-		public Vector3D AxisZ { get; private set; }
+		Vector3D axisZ;
+		/// <summary>The normal; setting it turns AxisY to keep the frame right-handed with AxisX.</summary>
+		public Vector3D AxisZ
+		{
+			get => axisZ;
+			set
+			{
+				axisZ = new Vector3D(value.X, value.Y, value.Z); axisZ.Normalize();
+				if (AxisX == null) return;
+				AxisY = Vector3D.Cross(axisZ, AxisX);
+				if (!AxisY.Normalize()) { AxisY = Vector3D.Cross(axisZ, Math.Abs(axisZ.X) < 0.9 ? Vector3D.AxisX : Vector3D.AxisY); AxisY.Normalize(); }
+				AxisX = Vector3D.Cross(AxisY, axisZ); AxisX.Normalize();
+			}
+		}
 		public Vector3D Normal => AxisZ;
 
+		public Plane(Vector3D normal) : this(new Point3D(), normal) { }
 		public Plane(Point3D origin, Vector3D normal)
 		{
 			Origin = (Point3D)origin.Clone();
@@ -358,7 +390,7 @@ namespace devDept.Geometry
 			if (Math.Abs(z.Z) > 0.99 || (Math.Abs(z.X) < 1e-12 && Math.Abs(z.Y) < 1e-12)) seed = Vector3D.AxisX;
 			var y = Vector3D.Cross(z, seed); y.Normalize();
 			var x = Vector3D.Cross(y, z); x.Normalize();
-			AxisX = x; AxisY = y; AxisZ = z;
+			AxisX = x; AxisY = y; axisZ = z;
 		}
 		public Plane(Point3D origin, Vector3D xAxis, Vector3D yAxis)
 		{
@@ -366,10 +398,10 @@ namespace devDept.Geometry
 			var x = new Vector3D(xAxis.X, xAxis.Y, xAxis.Z); x.Normalize();
 			var z = Vector3D.Cross(xAxis, yAxis); z.Normalize();
 			var y = Vector3D.Cross(z, x); y.Normalize();
-			AxisX = x; AxisY = y; AxisZ = z;
+			AxisX = x; AxisY = y; axisZ = z;
 		}
 		public Plane(Point3D p1, Point3D p2, Point3D p3) : this(p1, p2 - p1, p3 - p1) { }
-		Plane(Point3D o, Vector3D x, Vector3D y, Vector3D z) { Origin = o; AxisX = x; AxisY = y; AxisZ = z; }
+		Plane(Point3D o, Vector3D x, Vector3D y, Vector3D z) { Origin = o; AxisX = x; AxisY = y; axisZ = z; }
 
 		public static Plane XY => new Plane(new Point3D(), Vector3D.AxisX, Vector3D.AxisY, Vector3D.AxisZ);
 		public static Plane YX => new Plane(new Point3D(), Vector3D.AxisY, Vector3D.AxisX, Vector3D.AxisMinusZ);
@@ -388,14 +420,23 @@ namespace devDept.Geometry
 		public Point3D PointAt(double u, double v) => Origin + AxisX * u + AxisY * v;
 		public void Translate(Vector3D v) => Origin = Origin + v;
 		public void Translate(double dx, double dy, double dz) => Origin = new Point3D(Origin.X + dx, Origin.Y + dy, Origin.Z + dz);
-		public void Flip() { AxisZ = -AxisZ; AxisY = -AxisY; }
+		public void Flip() { axisZ = -axisZ; AxisY = -AxisY; }
+		/// <summary>Signed angle (radians, counterclockwise about the normal) from a to b as seen from the origin; false when either is at the origin.</summary>
+		public bool GetAngleBetween(Point3D a, Point3D b, ref double angle)
+		{
+			Vector3D va = a - Origin, vb = b - Origin;
+			va -= AxisZ * Vector3D.Dot(va, AxisZ); vb -= AxisZ * Vector3D.Dot(vb, AxisZ);
+			if (va.IsZero || vb.IsZero) return false;
+			angle = Math.Atan2(Vector3D.Dot(AxisZ, Vector3D.Cross(va, vb)), Vector3D.Dot(va, vb));
+			return true;
+		}
 		public void TransformBy(Transformation t)
 		{
 			Origin = t * Origin;
 			var x = t * AxisX; var y = t * AxisY;
 			x.Normalize();
-			AxisZ = Vector3D.Cross(x, y); AxisZ.Normalize();
-			AxisY = Vector3D.Cross(AxisZ, x); AxisX = x;
+			axisZ = Vector3D.Cross(x, y); axisZ.Normalize();
+			AxisY = Vector3D.Cross(axisZ, x); AxisX = x;
 		}
 		/// <summary>Intersection with the line through the segment; false when parallel.</summary>
 		public bool Intersection(Segment3D s, out Point3D p)
@@ -409,6 +450,15 @@ namespace devDept.Geometry
 			return true;
 		}
 		public object Clone() => new Plane((Point3D)Origin.Clone(), (Vector3D)AxisX.Clone(), (Vector3D)AxisY.Clone(), (Vector3D)AxisZ.Clone());
+	}
+
+	/// <summary>A tessellation point of a surface with its (U, V) parameters.</summary>
+	public class PointUv : Point3D
+	{
+		public double U { get; set; }
+		public double V { get; set; }
+		public PointUv(double x, double y, double z, double u, double v) : base(x, y, z) { U = u; V = v; }
+		public override object Clone() => new PointUv(X, Y, Z, U, V);
 	}
 
 	public class Segment2D
@@ -446,12 +496,11 @@ namespace devDept.Geometry
 			t = l2 == 0 ? 0 : Vector3D.Dot(p - P0, d) / l2;
 			return t >= 0 && t <= 1;
 		}
-		/// <summary>The point of the segment nearest <paramref name="p"/>.</summary>
-		public Point3D ClosestPointTo(Point3D p)
+		/// <summary>Parameter (0 at P0, 1 at P1) of the segment point nearest <paramref name="p"/>.</summary>
+		public double ClosestPointTo(Point3D p)
 		{
 			Project(p, out var t);
-			t = Math.Max(0, Math.Min(1, t));
-			return P0 + (P1 - P0) * t;
+			return Math.Max(0, Math.Min(1, t));
 		}
 	}
 
@@ -460,16 +509,16 @@ namespace devDept.Geometry
 	{
 		public double t0, t1;
 		public Interval(double t0, double t1) { this.t0 = t0; this.t1 = t1; }
+		public void Deconstruct(out double t0, out double t1) { t0 = this.t0; t1 = this.t1; }
 		public double Length => t1 - t0;
-		public double Mid => (t0 + t1) / 2;
-		public bool Includes(double t) => t >= Math.Min(t0, t1) && t <= Math.Max(t0, t1);
 	}
 
+	/// <summary>A triangle with its own normal indices (into Mesh.Normals).</summary>
 	public interface ITriangleSupportsNormals
 	{
-		Vector3D N1 { get; set; }
-		Vector3D N2 { get; set; }
-		Vector3D N3 { get; set; }
+		int N1 { get; set; }
+		int N2 { get; set; }
+		int N3 { get; set; }
 	}
 
 	public interface ITriangleSupportsTextureCoords
@@ -494,12 +543,13 @@ namespace devDept.Geometry
 
 	public class SmoothTriangle : IndexTriangle, ITriangleSupportsNormals
 	{
-		public Vector3D N1 { get; set; }
-		public Vector3D N2 { get; set; }
-		public Vector3D N3 { get; set; }
+		public int N1 { get; set; }
+		public int N2 { get; set; }
+		public int N3 { get; set; }
 		public SmoothTriangle() { }
-		public SmoothTriangle(int v1, int v2, int v3) : base(v1, v2, v3) { }
-		public SmoothTriangle(int v1, int v2, int v3, Vector3D n1, Vector3D n2, Vector3D n3) : base(v1, v2, v3) { N1 = n1; N2 = n2; N3 = n3; }
+		/// <summary>A triangle whose normal indices are its vertex indices.</summary>
+		public SmoothTriangle(int v1, int v2, int v3) : this(v1, v2, v3, v1, v2, v3) { }
+		public SmoothTriangle(int v1, int v2, int v3, int n1, int n2, int n3) : base(v1, v2, v3) { N1 = n1; N2 = n2; N3 = n3; }
 		public override void Flip() { base.Flip(); var t = N2; N2 = N3; N3 = t; }
 		public override object Clone() => new SmoothTriangle(V1, V2, V3, N1, N2, N3);
 	}
@@ -521,7 +571,7 @@ namespace devDept.Geometry
 		public int T2 { get; set; }
 		public int T3 { get; set; }
 		public RichSmoothTriangle() { }
-		public RichSmoothTriangle(int v1, int v2, int v3, Vector3D n1, Vector3D n2, Vector3D n3, int t1, int t2, int t3) : base(v1, v2, v3, n1, n2, n3) { T1 = t1; T2 = t2; T3 = t3; }
+		public RichSmoothTriangle(int v1, int v2, int v3, int n1, int n2, int n3, int t1, int t2, int t3) : base(v1, v2, v3, n1, n2, n3) { T1 = t1; T2 = t2; T3 = t3; }
 		public override void Flip() { base.Flip(); var t = T2; T2 = T3; T3 = t; }
 		public override object Clone() => new RichSmoothTriangle(V1, V2, V3, N1, N2, N3, T1, T2, T3);
 	}
@@ -536,12 +586,11 @@ namespace devDept.Geometry
 
 	public static class Utility
 	{
-		/// <summary>Angle between two vectors, radians in [0, pi].</summary>
-		public static double VectorsAngle(Vector3D a, Vector3D b) => Vector3D.AngleBetween(a, b);
-		public static double DegToRad(double d) => d * Math.PI / 180;
-		public static double RadToDeg(double r) => r * 180 / Math.PI;
+		/// <summary>Signed angle in degrees from <paramref name="a"/> to <paramref name="b"/>, counterclockwise about <paramref name="normal"/>, in (-180, 180].</summary>
+		public static double VectorsAngle(Vector3D a, Vector3D b, Vector3D normal) =>
+			Math.Atan2(Vector3D.Dot(normal, Vector3D.Cross(a, b)) / normal.Length, Vector3D.Dot(a, b)) * 180 / Math.PI;
 		/// <summary>Axis-aligned bounds of a point set.</summary>
-		public static void BoundingBox(IList<Point3D> pts, out Point3D min, out Point3D max)
+		internal static void BoundingBox(IList<Point3D> pts, out Point3D min, out Point3D max)
 		{
 			min = new Point3D(double.MaxValue, double.MaxValue, double.MaxValue);
 			max = new Point3D(double.MinValue, double.MinValue, double.MinValue);
