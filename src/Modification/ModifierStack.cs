@@ -328,7 +328,7 @@ namespace QuaviRio.Modification {
 			int pos = n;
 			// Going backwards, each terminating type already present pulls the insert position
 			// down to just before it, so a non-terminating modifier lands ahead of all of them.
-			foreach (Type type in terminatingModTypes.Reverse()) {
+			foreach (Type type in Enumerable.Reverse(terminatingModTypes)) {
 				int j = Modifiers.FindLastIndex(a => a.AgentType == type);
 				if (type == agentType) {
 					if (j != -1) {
