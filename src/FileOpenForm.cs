@@ -14,6 +14,7 @@ using devDept.Graphics;
 using devDept.Eyeshot.Entities;
 using Ionic.Zip;
 using Newtonsoft.Json;
+using Point = System.Drawing.Point;
 
 namespace QuaviRio
 {
