@@ -6,17 +6,15 @@ namespace QuaviRio.Forms
 {
     /// <summary>
     /// Tool window listing the modifier stack of the active piece: each row can be enabled or
-    /// disabled, edited, moved up or down, or removed, all through the ModifierStack's own methods.
+    /// disabled (its box), edited, moved up or down, or removed, all through the ModifierStack's own
+    /// members.
     /// Closing only hides it, since MainForm toggles Visible.
     /// </summary>
     public class ModifierStackForm : Form
     {
         private System.ComponentModel.IContainer components = null;
         public Panel MainPanel;
-        private DataGridView modifiersGrid;
-        private DataGridViewCheckBoxColumn enabledColumn;
-        private DataGridViewTextBoxColumn nameColumn;
-        private DataGridViewTextBoxColumn descriptionColumn;
+        private CheckedListBox modifiersList;
         private FlowLayoutPanel buttonPanel;
         private Button editButton;
         private Button upButton;
@@ -24,6 +22,7 @@ namespace QuaviRio.Forms
         private Button removeButton;
 
         private ModifierStack modifierStack;
+        private bool filling;
 
         public ModifierStack ModifierStack
         {
@@ -35,12 +34,11 @@ namespace QuaviRio.Forms
                 modifierStack = value;
                 if (modifierStack != null)
                     modifierStack.ModifiersChanged += ModifierStack_ModifiersChanged;
-                modifiersGrid.DataSource = modifierStack?.Modifiers;
-                UpdateButtons();
+                UpdateModifiersView();
             }
         }
 
-        public int RowCount => modifiersGrid.RowCount;
+        public int RowCount => modifiersList.Items.Count;
 
         public ModifierStackForm(MainForm mf)
         {
@@ -48,27 +46,31 @@ namespace QuaviRio.Forms
             Owner = mf;
         }
 
-        /// <summary>Re-reads the rows from the stack, e.g. after the list was changed without events.</summary>
+        /// <summary>Re-reads the rows from the stack: name, description and the enabled box of each modifier.</summary>
         public void UpdateModifiersView()
         {
-            int index = SelectedIndex;
-            modifiersGrid.DataSource = null;
-            modifiersGrid.DataSource = modifierStack?.Modifiers;
-            Select(index);
+            int index = modifiersList.SelectedIndex;
+            filling = true;
+            modifiersList.BeginUpdate();
+            modifiersList.Items.Clear();
+            if (modifierStack != null)
+                foreach (Modifier m in modifierStack.Modifiers)
+                    modifiersList.Items.Add(string.IsNullOrEmpty(m.Description) ? m.AgentDisplayName : m.AgentDisplayName + " - " + m.Description, m.Enabled);
+            modifiersList.EndUpdate();
+            filling = false;
+            Select(Math.Min(index, modifiersList.Items.Count - 1));
         }
-
-        private int SelectedIndex => modifiersGrid.CurrentRow?.Index ?? -1;
 
         private void Select(int index)
         {
-            if (index >= 0 && index < modifiersGrid.RowCount)
-                modifiersGrid.CurrentCell = modifiersGrid.Rows[index].Cells[nameColumn.Index];
+            if (index >= 0 && index < modifiersList.Items.Count)
+                modifiersList.SelectedIndex = index;
             UpdateButtons();
         }
 
         private void UpdateButtons()
         {
-            int i = SelectedIndex;
+            int i = modifiersList.SelectedIndex;
             int count = modifierStack?.Modifiers.Count ?? 0;
             bool movable = modifierStack != null && i >= modifierStack.FirstMovable && i < count;
             editButton.Enabled = i >= 0 && i < count && (modifierStack.Modifiers[i].Flags & ModifierFlags.NotEditable) == 0;
@@ -84,38 +86,38 @@ namespace QuaviRio.Forms
 
         private async void removeButton_Click(object sender, EventArgs e)
         {
-            int i = SelectedIndex;
+            int i = modifiersList.SelectedIndex;
             await modifierStack.RemoveAt(i);
-            Select(Math.Min(i, modifiersGrid.RowCount - 1));
+            Select(Math.Min(i, modifiersList.Items.Count - 1));
         }
 
         private async void upButton_Click(object sender, EventArgs e)
         {
-            int i = SelectedIndex;
+            int i = modifiersList.SelectedIndex;
             await modifierStack.InsertionMove(i, i - 1);
             Select(i - 1);
         }
 
         private async void downButton_Click(object sender, EventArgs e)
         {
-            int i = SelectedIndex;
+            int i = modifiersList.SelectedIndex;
             await modifierStack.InsertionMove(i, i + 1);
             Select(i + 1);
         }
 
         private void editButton_Click(object sender, EventArgs e)
         {
-            modifierStack.BeginEdit(SelectedIndex);
+            modifierStack.BeginEdit(modifiersList.SelectedIndex);
         }
 
-        private void modifiersGrid_CurrentCellDirtyStateChanged(object sender, EventArgs e)
+        private void modifiersList_ItemCheck(object sender, ItemCheckEventArgs e)
         {
-            // The Enabled box is committed at once, so the stack sees the toggle on the click.
-            if (modifiersGrid.IsCurrentCellDirty && modifiersGrid.CurrentCell.OwningColumn == enabledColumn)
-                modifiersGrid.CommitEdit(DataGridViewDataErrorContexts.Commit);
+            // The stack reacts to the modifier's own Enabled change.
+            if (!filling)
+                modifierStack.Modifiers[e.Index].Enabled = e.NewValue == CheckState.Checked;
         }
 
-        private void modifiersGrid_SelectionChanged(object sender, EventArgs e)
+        private void modifiersList_SelectedIndexChanged(object sender, EventArgs e)
         {
             UpdateButtons();
         }
@@ -143,68 +145,33 @@ namespace QuaviRio.Forms
         private void InitializeComponent()
         {
             this.MainPanel = new System.Windows.Forms.Panel();
-            this.modifiersGrid = new System.Windows.Forms.DataGridView();
-            this.enabledColumn = new System.Windows.Forms.DataGridViewCheckBoxColumn();
-            this.nameColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.descriptionColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.modifiersList = new System.Windows.Forms.CheckedListBox();
             this.buttonPanel = new System.Windows.Forms.FlowLayoutPanel();
             this.editButton = new System.Windows.Forms.Button();
             this.upButton = new System.Windows.Forms.Button();
             this.downButton = new System.Windows.Forms.Button();
             this.removeButton = new System.Windows.Forms.Button();
             this.MainPanel.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.modifiersGrid)).BeginInit();
             this.buttonPanel.SuspendLayout();
             this.SuspendLayout();
             // 
             // MainPanel
             // 
-            this.MainPanel.Controls.Add(this.modifiersGrid);
+            this.MainPanel.Controls.Add(this.modifiersList);
             this.MainPanel.Controls.Add(this.buttonPanel);
             this.MainPanel.Dock = System.Windows.Forms.DockStyle.Fill;
             this.MainPanel.Name = "MainPanel";
             this.MainPanel.TabIndex = 0;
             // 
-            // modifiersGrid
+            // modifiersList
             // 
-            this.modifiersGrid.AllowUserToAddRows = false;
-            this.modifiersGrid.AllowUserToDeleteRows = false;
-            this.modifiersGrid.AllowUserToResizeRows = false;
-            this.modifiersGrid.AutoGenerateColumns = false;
-            this.modifiersGrid.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
-            this.modifiersGrid.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
-            this.enabledColumn,
-            this.nameColumn,
-            this.descriptionColumn});
-            this.modifiersGrid.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.modifiersGrid.MultiSelect = false;
-            this.modifiersGrid.Name = "modifiersGrid";
-            this.modifiersGrid.RowHeadersVisible = false;
-            this.modifiersGrid.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
-            this.modifiersGrid.TabIndex = 0;
-            this.modifiersGrid.CurrentCellDirtyStateChanged += new System.EventHandler(this.modifiersGrid_CurrentCellDirtyStateChanged);
-            this.modifiersGrid.SelectionChanged += new System.EventHandler(this.modifiersGrid_SelectionChanged);
-            // 
-            // enabledColumn
-            // 
-            this.enabledColumn.DataPropertyName = "Enabled";
-            this.enabledColumn.FillWeight = 20F;
-            this.enabledColumn.HeaderText = "On";
-            this.enabledColumn.Name = "enabledColumn";
-            // 
-            // nameColumn
-            // 
-            this.nameColumn.DataPropertyName = "AgentDisplayName";
-            this.nameColumn.FillWeight = 80F;
-            this.nameColumn.HeaderText = "Modifier";
-            this.nameColumn.Name = "nameColumn";
-            this.nameColumn.ReadOnly = true;
-            // 
-            // descriptionColumn
-            // 
-            this.descriptionColumn.DataPropertyName = "Description";
-            this.descriptionColumn.HeaderText = "Description";
-            this.descriptionColumn.Name = "descriptionColumn";
+            this.modifiersList.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.modifiersList.FormattingEnabled = true;
+            this.modifiersList.IntegralHeight = false;
+            this.modifiersList.Name = "modifiersList";
+            this.modifiersList.TabIndex = 0;
+            this.modifiersList.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.modifiersList_ItemCheck);
+            this.modifiersList.SelectedIndexChanged += new System.EventHandler(this.modifiersList_SelectedIndexChanged);
             // 
             // buttonPanel
             // 
@@ -264,7 +231,6 @@ namespace QuaviRio.Forms
             this.Text = "Modifiers";
             this.MainPanel.ResumeLayout(false);
             this.MainPanel.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.modifiersGrid)).EndInit();
             this.buttonPanel.ResumeLayout(false);
             this.ResumeLayout(false);
         }

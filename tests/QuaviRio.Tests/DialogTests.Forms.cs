@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
@@ -36,26 +37,35 @@ namespace QuaviRio.Tests
 			stack.AddModifier(typeof(Lengthen), "{\"Value\":10}", false, "a").Wait();
 			stack.AddModifier(typeof(Expand), "{\"Value\":10,\"Method\":0}", false, "b").Wait();
 			stack.AddModifier(typeof(Lengthen), "{\"Value\":5}", false, "c").Wait();
-			using (var form = new ModifierStackForm(mf) { ModifierStack = stack })
+			var context = SynchronizationContext.Current;
+			// As in the program, the buttons' awaits come back on the window's message loop.
+			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+			try
 			{
-				form.Show();
-				Assert.Equal(3, form.RowCount);
-				var grid = Field<DataGridView>(form, "modifiersGrid");
-				string Order() => string.Concat(stack.Modifiers.Select(m => m.Description));
+				using (var form = new ModifierStackForm(mf) { ModifierStack = stack })
+				{
+					form.Show();
+					Assert.Equal(3, form.RowCount);
+					var list = Field<CheckedListBox>(form, "modifiersList");
+					string Stack() => string.Concat(stack.Modifiers.Select(m => m.Description));
+					string Rows() => string.Concat(list.Items.Cast<string>().Select(t => t.Substring(t.Length - 1)));
+					// Each button ends by selecting the row the modifier went to (after a remove, the next one).
+					void Click(int row, string button, string expected, int selectedAfter)
+					{
+						list.SelectedIndex = row;
+						Field<Button>(form, button).PerformClick();
+						WaitFor(() => Stack() == expected && Rows() == expected && list.SelectedIndex == selectedAfter);
+					}
 
-				grid.CurrentCell = grid.Rows[2].Cells[1];
-				Field<Button>(form, "upButton").PerformClick();
-				WaitFor(() => Order() == "acb");
-
-				grid.CurrentCell = grid.Rows[0].Cells[1];
-				Field<Button>(form, "downButton").PerformClick();
-				WaitFor(() => Order() == "cab");
-
-				grid.CurrentCell = grid.Rows[1].Cells[1];
-				Field<Button>(form, "removeButton").PerformClick();
-				WaitFor(() => Order() == "cb");
-				Assert.Equal(2, form.RowCount);
-				Assert.Equal("c", grid.Rows[0].Cells[2].Value);
+					Click(2, "upButton", "acb", 1);
+					Click(0, "downButton", "cab", 1);
+					Click(1, "removeButton", "cb", 1);
+					Assert.Equal(2, form.RowCount);
+				}
+			}
+			finally
+			{
+				SynchronizationContext.SetSynchronizationContext(context);
 			}
 		}
 	}
