@@ -1218,7 +1218,7 @@ namespace QuaviRio
 		        restoringInsolePreset = true;
 		        string presetId = Properties.Settings.Default.InsolePreset;
 		        var index = comboBox.Items.Cast<InsolePresetItem>().FindZeroBasedIndex(item => item.Id == presetId);
-		        comboBox.SelectedIndex = index != -1 ? index : 0;
+		        comboBox.SelectedIndex = index != -1 ? index : Math.Min(0, comboBox.Items.Count - 1);
 		        restoringInsolePreset = false;
 	        }
         }

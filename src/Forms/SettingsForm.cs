@@ -67,7 +67,7 @@ namespace QuaviRio.Forms
             // 
             this.AcceptButton = this.closeButton;
             this.CancelButton = this.closeButton;
-            this.ClientSize = new System.Drawing.Size(464, 560);
+            this.ClientSize = new System.Drawing.Size(464, 630);
             this.Controls.Add(this.settingsTab);
             this.Controls.Add(this.buttonPanel);
             this.MinimizeBox = false;
