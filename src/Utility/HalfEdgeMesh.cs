@@ -312,8 +312,8 @@ namespace QuaviRio.Utility.HalfEdgeMeshes
     /// <summary>Where each triangle of a mesh went when triangles were removed: its new index, or -1.</summary>
     public class IndexMapping
     {
-        public readonly int[] NewIndex;
+        public readonly int[] ToOutput;
 
-        public IndexMapping(int[] newIndex) => NewIndex = newIndex;
+        public IndexMapping(int[] newIndex) => ToOutput = newIndex;
     }
 }

@@ -101,7 +101,7 @@ namespace QuaviRio.Tests
             cut.SmoothTrimlines(10, 1);
             var (map, root) = cut.KeepComponentsOfTriangles(new List<int> { inside });
             var m = cut.ToMesh();
-            Assert.Equal(-1, map.NewIndex[far]);
+            Assert.Equal(-1, map.ToOutput[far]);
             Assert.True(root >= 0);
             Assert.InRange(m.Triangles.Length, 32, 72);
             Assert.All(m.Vertices, p => Assert.InRange(p.X, 2, 8));
