@@ -20,6 +20,7 @@ namespace devDept.Geometry
 		public double DistanceTo(Point2D p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
 		public virtual object Clone() => new Point2D(X, Y);
 		public Point2D ToPoint2D() => new Point2D(X, Y);
+		public virtual double[] ToArray() => new[] { X, Y };
 		public Point3D ToPoint3D() => new Point3D(X, Y, 0);
 		public static Point2D operator +(Point2D a, Point2D b) => new Point2D(a.X + b.X, a.Y + b.Y);
 		public static Point2D operator -(Point2D a, Point2D b) => new Point2D(a.X - b.X, a.Y - b.Y);
@@ -46,7 +47,7 @@ namespace devDept.Geometry
 		public double DistanceTo(Point3D p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y) + (Z - p.Z) * (Z - p.Z));
 		public static double Distance(Point3D a, Point3D b) => a.DistanceTo(b);
 		public static Point3D MidPoint(Point3D a, Point3D b) => new Point3D((a.X + b.X) / 2, (a.Y + b.Y) / 2, (a.Z + b.Z) / 2);
-		public double[] ToArray() => new[] { X, Y, Z };
+		public override double[] ToArray() => new[] { X, Y, Z };
 		/// <summary>False when a coordinate is NaN or infinite.</summary>
 		public bool IsValid() => !(double.IsNaN(X) || double.IsNaN(Y) || double.IsNaN(Z) || double.IsInfinity(X) || double.IsInfinity(Y) || double.IsInfinity(Z));
 		public double MaximumCoordinate => Math.Max(X, Math.Max(Y, Z));
@@ -55,7 +56,8 @@ namespace devDept.Geometry
 		public virtual void TransformBy(Transformation t) { var p = t.Apply(X, Y, Z, 1); X = p[0]; Y = p[1]; Z = p[2]; }
 		public override object Clone() => new Point3D(X, Y, Z);
 		public override bool Equals(object obj) => obj is Point3D p && p.X == X && p.Y == Y && p.Z == Z;
-		public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
+		// 0.0 and -0.0 are equal, so both hash as 0.0.
+		public override int GetHashCode() => (X == 0 ? 0.0 : X).GetHashCode() ^ ((Y == 0 ? 0.0 : Y).GetHashCode() * 397) ^ ((Z == 0 ? 0.0 : Z).GetHashCode() * 7919);
 		public static Point3D operator +(Point3D a, Point3D b) => new Point3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 		public static Point3D operator +(Point3D a, Vector3D b) => new Point3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 		public static Vector3D operator -(Point3D a, Point3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);

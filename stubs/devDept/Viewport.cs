@@ -1,8 +1,7 @@
-// Stand-in for the viewport control of the devDept Eyeshot CAD control (devDept.Eyeshot.ViewportLayout, Viewport,
-// Camera, the settings, toolbars and icons, work units, labels; devDept.Graphics settings and materials). Not served
-// by any registry. A plain UserControl: it keeps the scene (entities, layers, materials, blocks, labels) and the
-// settings, raises its events, runs work units on a BackgroundWorker, and paints only its background and the
-// triangle edges of the visible meshes projected through the camera. Picking projects triangles the same way.
+// Stand-in for the parts of the devDept Eyeshot CAD control around its view control (not served by any registry):
+// Viewport, Camera (a look-at camera with the matrices it reports), the navigation, grid, toolbar, icon and display
+// settings, work units, labels, and the devDept.Graphics settings and materials. Plain data holders with the members
+// QuaviRio calls; the drawing is in ViewportLayout.cs.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -82,17 +81,15 @@ namespace devDept.Graphics
 	{
 		readonly Stack<depthStencilStateType> states = new Stack<depthStencilStateType>();
 		public depthStencilStateType State { get; private set; }
-		public double[] ModelView { get; set; } = new Transformation().Matrix.Cast<double>().ToArray();
+		/// <summary>The model-view matrix, 16 values column by column (as Camera.ModelViewMatrix).</summary>
+		public double[] ModelView { get; set; } = ColumnMajor(new Transformation());
+		static double[] ColumnMajor(Transformation t) { var m = new double[16]; for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[c * 4 + r] = t[r, c]; return m; }
 		public double[] CurrentModelViewMatrix() => (double[])ModelView.Clone();
 		public void PushDepthStencilState() => states.Push(State);
 		public void PopDepthStencilState() { if (states.Count > 0) State = states.Pop(); }
 		public void SetState(depthStencilStateType s) => State = s;
-		/// <summary>Post-multiplies the model-view matrix (row-major) by a translation.</summary>
-		public void TranslateMatrixModelView(double x, double y, double z)
-		{
-			var t = new Transformation(ModelView, true) * new Translation(x, y, z);
-			ModelView = t.Matrix.Cast<double>().ToArray();
-		}
+		/// <summary>Post-multiplies the model-view matrix by a translation.</summary>
+		public void TranslateMatrixModelView(double x, double y, double z) => ModelView = ColumnMajor(new Transformation(ModelView, false) * new Translation(x, y, z));
 	}
 }
 
@@ -122,6 +119,7 @@ namespace devDept.Eyeshot.Labels
 	public class LabelList : List<Label>
 	{
 		public void ClearSelection() { foreach (var l in this) l.Selected = false; }
+		/// <summary>Labels hold no derived data: their screen positions are computed when the viewport draws them.</summary>
 		public void Regen() { }
 	}
 }
@@ -230,7 +228,11 @@ namespace devDept.Eyeshot
 	}
 	public class BorderSettings { public BorderSettings(Color color, int thickness, bool visible) { } }
 	public class Legend { }
-	public class BackfaceSettings { public Color Color { get; set; } = Color.Gray; }
+	public class BackfaceSettings
+	{
+		public Color Color { get; set; } = Color.Gray;
+		public backfaceColorMethodType ColorMethod { get; set; }
+	}
 	public class ButtonStyleSettings { public int Size { get; set; } = 24; }
 	public class BoundingBoxSettings
 	{
