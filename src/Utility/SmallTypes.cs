@@ -11,16 +11,14 @@ namespace Duos
     /// <summary>A pair of values.</summary>
     public class Duo<T1, T2>
     {
-        readonly T1 first;
+        public readonly T1 First;
         public readonly T2 Second;
 
         public Duo(T1 first, T2 second)
         {
-            this.first = first;
+            First = first;
             Second = second;
         }
-
-        public T1 GetFirst() => first;
     }
 }
 
