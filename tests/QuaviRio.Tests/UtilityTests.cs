@@ -12,7 +12,7 @@ using Xunit;
 
 namespace QuaviRio.Tests
 {
-    // The outline helpers of the utility area: hulls, partitioning and re-indexing of meshes.
+    // The mesh and outline helpers of the utility area: hulls, partitioning, re-indexing and trimming.
     public class UtilityTests
     {
         static List<Point3D> Square() => new List<Point3D>
