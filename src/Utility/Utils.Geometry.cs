@@ -36,9 +36,17 @@ namespace QuaviRio.Utility
             return (min, max);
         }
 
-        /// <summary>The point (f(a.X, b.X), f(a.Y, b.Y), f(a.Z, b.Z)); when a is null, a copy of b.</summary>
+        /// <summary>The point (f(a.X, b.X), f(a.Y, b.Y), f(a.Z, b.Z)); a null point counts as absent, so
+        /// the result is a copy of the other one (null when both are null).</summary>
         public static Point3D ElementWise(Func<double, double, double> f, Point3D a, Point3D b)
-            => a == null ? new Point3D(b.X, b.Y, b.Z) : new Point3D(f(a.X, b.X), f(a.Y, b.Y), f(a.Z, b.Z));
+        {
+            if (a == null || b == null)
+            {
+                var p = a ?? b;
+                return p == null ? null : new Point3D(p.X, p.Y, p.Z);
+            }
+            return new Point3D(f(a.X, b.X), f(a.Y, b.Y), f(a.Z, b.Z));
+        }
 
         public static double Dot(this Point3D a, Point3D b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
 
