@@ -771,8 +771,15 @@ namespace QuaviRio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void UpdateViewport(viewType? view = null, bool fit = false, bool? animate = null)
+        public void UpdateViewport(viewType? view = null, bool fit = false, bool? animate = null, bool disableSelectedFaces = false)
         {
+            // The faces picked on the foot mesh stop being shown as selected.
+            if (disableSelectedFaces && foot?.Mesh is MyMesh picked)
+            {
+                picked.SelectedTriangles.Clear();
+                picked.CompileSelected(Viewport.renderContext);
+            }
+
             // Null-conditional calls let the viewport update before either piece exists.
             insole?.EnableDisableMaterial(InsoleTextureCheckBox.Checked);
             foot?.EnableDisableMaterial(FootTextureCheckBox.Checked);
