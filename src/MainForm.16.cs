@@ -63,12 +63,25 @@ namespace QuaviRio
 
 		private const string AS_IMAGE_MATERIAL_NAME = "image";
 
+		private static string UploadMenuItem_Text => "Upload to Dropbox";
+
 		public MyViewportLayout vp => Viewport;
 
 		public CryptoLicense Lic => License;
 		#endregion
 
 		#region Helpers of the open, import and export code
+		/// <summary>
+		/// A plain material of one colour: its ambient, specular and diffuse parts are the colour
+		/// scaled by the given factors (the stand-in renderer has no shininess to set).
+		/// </summary>
+		private static Material Simple_Material(System.Drawing.Color color, double ambient, double specular, double diffuse, int shininess)
+		{
+			System.Drawing.Color Scaled(double k) => System.Drawing.Color.FromArgb(color.A,
+				Math.Min(255, (int)(color.R * k)), Math.Min(255, (int)(color.G * k)), Math.Min(255, (int)(color.B * k)));
+			return new Material { Diffuse = Scaled(diffuse), Ambient = Scaled(ambient), Specular = Scaled(specular) };
+		}
+
 		private static bool CompareFileNames(string a, string b, bool caseSensitive)
 		{
 			return string.Equals(a, b, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
