@@ -11,25 +11,6 @@ using QuaviRio.Utility;
 
 namespace QuaviRio.Entities
 {
-	/// <summary>
-	/// Which triangle of the output mesh each triangle of a refined mesh became (-1 where it was
-	/// removed), and which refined triangle each output triangle came from.
-	/// </summary>
-	public class IndexMapping
-	{
-		public readonly int[] ToOutput;
-		public readonly int[] ToRefined;
-
-		public IndexMapping(int[] toOutput)
-		{
-			ToOutput = toOutput;
-			ToRefined = new int[toOutput.Count(i => i >= 0)];
-			for (int i = 0; i < toOutput.Length; i++)
-				if (toOutput[i] >= 0)
-					ToRefined[toOutput[i]] = i;
-		}
-	}
-
 	/// <summary> Colours of a thing in its states. </summary>
 	public class ColorSet
 	{

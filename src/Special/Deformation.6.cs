@@ -190,7 +190,7 @@ namespace QuaviRio.Special
 
             internal Joint GetJoint(Duo<Couple<Joint, EdgeNode>, double> entry)
             {
-                return entry.First.First;
+                return entry.GetFirst().First;
             }
 
             internal Point3D GetPosition(Joint joint)
