@@ -204,8 +204,8 @@ namespace QuaviRio.Special
 		double[] ogMetaWeights;
 		double ogTargetWeight;
 
-		// Displacement of the apex and the drag that sets it.
-		Vector3D DisplacementVector = new Vector3D(0, 0, 0);
+		// Displacement of the apex (the preset's DefPlane vector) and the drag that sets it.
+		Vector3D DisplacementVector { get => defPlaneNormal; set => defPlaneNormal = value; }
 		Vector3D ORLdBqh9QM => DisplacementVector;
 		Vector3D mainDirection { get => DisplacementVector; set => DisplacementVector = value; }
 		Vector3D fgRd6PX3I4 = new Vector3D(0, 0, 0);
@@ -423,10 +423,11 @@ namespace QuaviRio.Special
 			LoadPresetString(serializedParams, out _);
 		}
 
-		/// <summary> Starts from the piece's current mesh: fresh layer, snap target and caches. </summary>
+		/// <summary> Starts from the piece's current mesh: fresh layer, no displacement, snap target and caches. </summary>
 		void ResetMesh()
 		{
 			EnsureLayer();
+			defPlaneNormal = new Vector3D(0, 0, 0);
 			snapMesh = OriginalMesh;
 			wC2dGKiSPS = false;
 			IuHdnkUWTg = null;

@@ -48,6 +48,9 @@ namespace QuaviRio.Tests
 			mf.workset = mf.workset ?? new WorkSet(mf);
 			mf.workset.IsAFO = true;
 			mf.insole = mf.foot = piece;
+			// The working layers, as MainForm.OnLoad makes them.
+			mf.TempLayer = new MainForm.VpLayer(mf, "Temp", false, false, System.Drawing.Color.Black);
+			mf.DotsLayer = new MainForm.VpLayer(mf, "Dots", true, false, System.Drawing.Color.Black);
 			return piece;
 		}
 
@@ -79,7 +82,7 @@ namespace QuaviRio.Tests
 			(b, a) => Assert.Equal(70, Extent(a.Where(p => Math.Abs(p.Y - 90) < 1e-9), p => p.X), 3));
 
 		[Fact]
-		public Task AFOTwist_turns_the_foot_by_its_angle() => ApplyAndRemove(typeof(AFOTwist), "{\"Angle\":10}",
+		public Task AFOTwist_turns_the_foot_by_its_angle() => ApplyAndRemove(typeof(AFOTwist), "{\"Angle\":0.1}",
 			(b, a) => Assert.Contains(b.Zip(a, (p, q) => p.DistanceTo(q)), d => d > 0.1));
 
 		[Fact]
