@@ -21,7 +21,15 @@ namespace QuaviRio.Entities
 	[JsonObject(MemberSerialization.OptIn)]
 	public class CurveControlPoint
 	{
-		[JsonProperty] public Point3D Position;
+		public Point3D Position;
+
+		/// <summary> The position as written in a preset: its three coordinates. </summary>
+		[JsonProperty(nameof(Position))]
+		double[] Coordinates
+		{
+			get => Position == null ? null : new[] { Position.X, Position.Y, Position.Z };
+			set => Position = value == null ? null : new Point3D(value[0], value[1], value[2]);
+		}
 		[JsonProperty] public int Triangle = -1;
 		[JsonProperty] public double U, V;
 

@@ -59,7 +59,7 @@ namespace QuaviRio.Tests
 		{
 			var piece = Afo();
 			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
-			var stack = new ModifierStack(mf, piece, "");
+			var stack = piece.ModifierStack = new ModifierStack(mf, piece, "");
 			await stack.AddModifier(agent, parameters, false);
 			check(before, piece.Mesh.Vertices);
 			await stack.RemoveAt(0);
@@ -95,6 +95,16 @@ namespace QuaviRio.Tests
 				var dy = b.Zip(a, (p, q) => q.Y - p.Y).ToArray();
 				Assert.Contains(dy, d => d > 0.1);
 				Assert.All(dy, d => Assert.InRange(d, -1e-9, 4 + 1e-9));
+			});
+
+		[Fact]
+		public Task AFOTrim_cuts_the_shell_along_its_closed_region() => ApplyAndRemove(typeof(AFOTrim),
+			"{\"TrimRegions\":[{\"ControlPoints\":[" + string.Join(",", Enumerable.Range(0, 8).Select(i =>
+				FormattableString.Invariant($"{{\"Position\":[{30 * Math.Sin(i * Math.PI / 4):0.###},155,{30 * Math.Cos(i * Math.PI / 4):0.###}]}}"))) + "]}],\"PresetName\":\"\",\"IsRight\":false}",
+			(b, a) =>
+			{
+				Assert.True(a.Length < b.Length);
+				Assert.True(a.All(p => p.Y > 140) || a.All(p => p.Y < 170));
 			});
 
 		[Fact]
