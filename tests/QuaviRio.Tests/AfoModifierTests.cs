@@ -85,6 +85,12 @@ namespace QuaviRio.Tests
 		public Task AFOTwist_turns_the_foot_by_its_angle() => ApplyAndRemove(typeof(AFOTwist), "{\"Angle\":0.1}",
 			(b, a) => Assert.Contains(b.Zip(a, (p, q) => p.DistanceTo(q)), d => d > 0.1));
 
+		// Deformation's preset keys are hidden strings, so only its empty preset can be given: the
+		// default cage with no displacement leaves the shell as it is.
+		[Fact]
+		public Task Deformation_without_a_displacement_keeps_the_shell() => ApplyAndRemove(typeof(Deformation), "",
+			(b, a) => Assert.Equal(b.Select(p => (p.X, p.Y, p.Z)), a.Select(p => (p.X, p.Y, p.Z))));
+
 		[Fact]
 		public Task AFODeformation_displaces_the_region_under_its_cage() => ApplyAndRemove(typeof(AFODeformation),
 			"Common + Mtp1 = 20 , 0 , 30 Ordinates\nCommon + Mtp5 = 5 , 0 , 30 Ordinates\nCommon + Heel = 0 , 0 , 0 Ordinates\n" +
