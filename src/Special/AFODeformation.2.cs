@@ -311,7 +311,7 @@ namespace QuaviRio.Special
             }
             else
             {
-                mf.InitVerb(Verb.EditModifier, null);
+                mf.InitVerb(Verb.AFODeform, null);
                 vp.MouseDown += vp_MouseDown;
                 vp.MouseMove += vp_MouseMove;
                 vp.MouseUp += vp_MouseUp;

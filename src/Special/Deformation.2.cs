@@ -122,7 +122,7 @@ namespace QuaviRio.Special
             }
             else
             {
-                HostForm.InitVerb(Verb.Move, null);
+                HostForm.InitVerb(Verb.Deform, null);
                 Viewport.MouseDown += vp_MouseDown;
                 Viewport.MouseMove += vp_MouseMove;
                 Viewport.MouseUp += vp_MouseUp;
@@ -432,7 +432,7 @@ namespace QuaviRio.Special
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void vp_MouseDown(object sender, MouseEventArgs e)
         {
-            if (HostForm.TopVerb != Verb.Move)
+            if (HostForm.TopVerb != Verb.Deform)
             {
                 return;
             }
@@ -604,7 +604,7 @@ namespace QuaviRio.Special
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void vp_MouseUp(object sender, MouseEventArgs e)
         {
-            if (HostForm.TopVerb != Verb.Move)
+            if (HostForm.TopVerb != Verb.Deform)
             {
                 return;
             }
