@@ -13,7 +13,7 @@ using devDept.Geometry;
 using Newtonsoft.Json;
 using QuaviRio.Topology;
 using static QuaviRio.Utility.Extensions;
-using Point = devDept.Eyeshot.Entities.Joint;
+using Point = devDept.Eyeshot.Entities.Point;
 using Region = devDept.Eyeshot.Entities.Region;
 
 namespace QuaviRio.Special
@@ -603,7 +603,7 @@ namespace QuaviRio.Special
 
       for (int i = 0; i < verts.Count; i++)
       {
-        var p = new Point(verts[i], 16, 1);
+        var p = new Point(verts[i], 16);
         c.Entities.Add(p);
       }
       controlBlockRef.RegenMode = regenType.AlwaysRegen;
