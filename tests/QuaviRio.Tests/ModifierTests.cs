@@ -74,11 +74,15 @@ namespace QuaviRio.Tests
 				["TrimLineTool"] = typeof(TrimLineTool), ["Widen"] = typeof(Widen), ["Lengthen"] = typeof(Lengthen),
 				["Freeform"] = typeof(Freeform), ["AFOTrim"] = typeof(AFOTrim), ["HeelRaise"] = typeof(HeelRaise), ["Relief"] = typeof(Relief),
 				["AFOWiden"] = typeof(AFOwiden), ["RegionShrinkwrap"] = typeof(RegionShrinkwrap), ["Solidify"] = typeof(Solidify), ["Expand"] = typeof(Expand),
+				["AFORegionShrinkwrap"] = typeof(AFORegionShrinkwrap),
 			};
+			mf = mf ?? new MainForm();
 			foreach (var n in names)
 				Assert.Equal(n.Value, ModifierAgents.GetAgentType(n.Key));
 			Assert.Equal("Deform", ModifierAgents.GetName(typeof(Deformation)));
 			Assert.Equal(typeof(Expand), ModifierAgents.GetAgentTypeFromFolderName("Expand_presets"));
+			// Every registered agent can be made, and is made once.
+			Assert.All(names.Values.Distinct(), t => Assert.Same(ModifierAgents.GetAgent(t), ModifierAgents.GetAgent(t)));
 		}
 
 		[Fact]
