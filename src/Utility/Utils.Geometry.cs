@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
+using devDept.Graphics;
+using System.Drawing;
 
 namespace QuaviRio.Utility
 {
@@ -34,9 +36,17 @@ namespace QuaviRio.Utility
             return (min, max);
         }
 
-        /// <summary>The point (f(a.X, b.X), f(a.Y, b.Y), f(a.Z, b.Z)); when a is null, a copy of b.</summary>
+        /// <summary>The point (f(a.X, b.X), f(a.Y, b.Y), f(a.Z, b.Z)); a null point counts as absent, so
+        /// the result is a copy of the other one (null when both are null).</summary>
         public static Point3D ElementWise(Func<double, double, double> f, Point3D a, Point3D b)
-            => a == null ? new Point3D(b.X, b.Y, b.Z) : new Point3D(f(a.X, b.X), f(a.Y, b.Y), f(a.Z, b.Z));
+        {
+            if (a == null || b == null)
+            {
+                var p = a ?? b;
+                return p == null ? null : new Point3D(p.X, p.Y, p.Z);
+            }
+            return new Point3D(f(a.X, b.X), f(a.Y, b.Y), f(a.Z, b.Z));
+        }
 
         public static double Dot(this Point3D a, Point3D b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
 
@@ -108,6 +118,14 @@ namespace QuaviRio.Utility
         /// so no file is recognised and the result is null (the caller then reports unsupported content); the
         /// caller reaches this only behind the ImportVorumDAT licence feature.</summary>
         public static Mesh LoadMeshFromVorumDatFile(string path) => null;
+
+        /// <summary>A plain material of colour c: ambient and diffuse are c scaled by their factors, specular is
+        /// white scaled by its factor. The stand-in material has no highlight size, so shininess is not kept.</summary>
+        public static Material Simple_Material(Color c, double ambient, double specular, double diffuse, int shininess)
+        {
+            Color Scale(Color x, double f) => Color.FromArgb(x.A, (int)(x.R * f), (int)(x.G * f), (int)(x.B * f));
+            return new Material { Ambient = Scale(c, ambient), Diffuse = Scale(c, diffuse), Specular = Scale(Color.White, specular) };
+        }
 
         /// <summary>Factor that turns a length in unit from into one in unit to (for example INCH to mm is 25.4).</summary>
         public static double GetUnitScaleFactor(Enum from, Enum to) => MillimetresPer(from) / MillimetresPer(to);
