@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
@@ -29,14 +30,14 @@ namespace QuaviRio.Tests
 		}
 
 		[Fact]
-		public void ModifierStackFormRemovesAndReordersTheModifiersOfAStack()
+		public async Task ModifierStackFormRemovesAndReordersTheModifiersOfAStack()
 		{
 			var mf = new MainForm();
 			var piece = new WorkPiece(mf) { Mesh = Plate() };
 			var stack = new ModifierStack(mf, piece, "");
-			stack.AddModifier(typeof(Lengthen), "{\"Value\":10}", false, "a").Wait();
-			stack.AddModifier(typeof(Expand), "{\"Value\":10,\"Method\":0}", false, "b").Wait();
-			stack.AddModifier(typeof(Lengthen), "{\"Value\":5}", false, "c").Wait();
+			await stack.AddModifier(typeof(Lengthen), "{\"Value\":10}", false, "a");
+			await stack.AddModifier(typeof(Expand), "{\"Value\":10,\"Method\":0}", false, "b");
+			await stack.AddModifier(typeof(Lengthen), "{\"Value\":5}", false, "c");
 			var context = SynchronizationContext.Current;
 			// As in the program, the buttons' awaits come back on the window's message loop.
 			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
