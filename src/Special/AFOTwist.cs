@@ -595,7 +595,7 @@ namespace QuaviRio.Special
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SpecialStart()
 		{
-			mf.UpdateViewport(null, true, false);
+			mf.UpdateViewport(null, false, false, disableSelectedFaces: true);
 			mf.makeGridVisible(1);
 			vp.Entities.Regen();
 			vp.Refresh();
@@ -615,7 +615,7 @@ namespace QuaviRio.Special
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void buttonOK_Click(object sender, EventArgs e)
 		{
-			mf.UpdateViewport(null, false);
+			mf.UpdateViewport(null, disableSelectedFaces: false);
 			// With focus in a text input, the first press only moves focus so the typed value is
 			// committed before confirming.
 			if (this.FocusIsTextInput())
@@ -923,7 +923,7 @@ namespace QuaviRio.Special
 			Piece.Mesh.UpdateNormals();
 			if (Visible)
 			{
-				mf.UpdateViewport(null, false);
+				mf.UpdateViewport(null, disableSelectedFaces: false);
 			}
 		}
 

@@ -393,7 +393,7 @@ _DisplacementLine{3:N2},{1:N2},{5:N2}
             .Select(j => new Couple<Joint, EdgeNode>(j, (EdgeNode) j.EntityData))
             .Select(CreateAngleEntry)
             .OrderBy(d => d.Second)
-            .Select(d => d.GetFirst().First)
+            .Select(d => d.First.First)
             .ToList();
 
         [MethodImpl(MethodImplOptions.NoInlining)]

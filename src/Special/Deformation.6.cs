@@ -190,7 +190,7 @@ namespace QuaviRio.Special
 
             internal Joint GetJoint(Duo<Couple<Joint, EdgeNode>, double> entry)
             {
-                return entry.GetFirst().First;
+                return entry.First.First;
             }
 
             internal Point3D GetPosition(Joint joint)
