@@ -400,6 +400,13 @@ namespace QuaviRio.Special
 			}
 		}
 
+		/// <summary> Works in the host form (and its viewport) that the stack passes. </summary>
+		void UseHost(MainForm host)
+		{
+			mf = host;
+			vp = host.vp;
+		}
+
 		/// <summary>
 		/// What an edit needs before the editor shows: the piece, a copy of its mesh, the cage and
 		/// the modifier's preset; the shrinkwrap variant keeps the data that a cancel puts back.

@@ -443,6 +443,7 @@ namespace QuaviRio.Special
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void BeginEdit(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
         {
+            UseHost(mf);
             PrepareEdit(piece, modifier, serializedParams);
             this.InvokeAsRequired(new Action(() => {
                 foreach (var edgeNode in EdgeNodes)
@@ -505,6 +506,7 @@ namespace QuaviRio.Special
         [MethodImpl(MethodImplOptions.NoInlining)]
         public System.Threading.Tasks.Task Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece, string serializedParams)
         {
+            UseHost(mf);
             Piece = piece;
             // The edit works on a copy of the piece's mesh, so cancelling leaves the piece's own
             // mesh untouched.

@@ -292,6 +292,8 @@ namespace QuaviRio.Special
         System.Threading.Tasks.Task IModifierAgent.Apply(MainForm mf, IModifierCallback modifier, WorkPiece piece,
             string serializedParams)
         {
+            this.HostForm = mf;
+            this.Viewport = mf.Viewport;
             this.Piece = piece;
             // A copy of the mesh is kept so that SpecialStop can put its triangles back on the
             // workpiece.

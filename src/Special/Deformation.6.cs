@@ -240,6 +240,8 @@ namespace QuaviRio.Special
 
             internal void Initialize()
             {
+                Owner.HostForm = HostForm;
+                Owner.Viewport = HostForm.Viewport;
                 Owner.callback = Callback;
                 Owner.EnsureLayer();
                 Owner.layer.Visible = true;
