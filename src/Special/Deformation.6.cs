@@ -190,7 +190,7 @@ namespace QuaviRio.Special
 
             internal Joint GetJoint(Duo<Couple<Joint, EdgeNode>, double> entry)
             {
-                return entry.GetFirst().First;
+                return entry.First.First;
             }
 
             internal Point3D GetPosition(Joint joint)
@@ -240,6 +240,8 @@ namespace QuaviRio.Special
 
             internal void Initialize()
             {
+                Owner.HostForm = HostForm;
+                Owner.Viewport = HostForm.Viewport;
                 Owner.callback = Callback;
                 Owner.EnsureLayer();
                 Owner.layer.Visible = true;
