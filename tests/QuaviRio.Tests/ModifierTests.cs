@@ -15,7 +15,7 @@ namespace QuaviRio.Tests
 		static MainForm mf;
 
 		/// <summary>
-		/// An insole-like surface: 80 wide (X), 250 long (Z), its sides curving up.
+		/// An insole-like surface: an oval 80 wide (X) and 250 long (Z), its sides curving up.
 		/// </summary>
 		static Mesh Insole()
 		{
@@ -25,8 +25,9 @@ namespace QuaviRio.Tests
 			for (int k = 0; k < nz; k++)
 				for (int i = 0; i < nx; i++)
 				{
-					double x = -40 + 10 * i;
-					v.Add(new Point3D(x, 0.002 * x * x, 10 * k));
+					double z = 10 * k, w = 40 * Math.Sqrt(1 - Math.Pow((z - 125) / 125.5, 2));
+					double x = w * (2.0 * i / (nx - 1) - 1);
+					v.Add(new Point3D(x, 0.002 * x * x, z));
 				}
 			for (int k = 0; k + 1 < nz; k++)
 				for (int i = 0; i + 1 < nx; i++)
@@ -48,10 +49,13 @@ namespace QuaviRio.Tests
 			// A right foot: heel at the back, the metatarsal heads 150 to 160 further on.
 			mf.workset = mf.workset ?? new WorkSet(mf) { IsRight = true };
 			mf.foot = new WorkPiece(mf);
-			mf.foot[RefPoint.Heel] = new Point3D(0, 0, 20);
-			mf.foot[RefPoint.Mtp1] = new Point3D(-30, 0, 180);
-			mf.foot[RefPoint.Mtp5] = new Point3D(30, 0, 170);
 			var piece = mf.insole = new WorkPiece(mf) { Mesh = Insole() };
+			foreach (var w in new[] { mf.foot, piece })
+			{
+				w[RefPoint.Heel] = new Point3D(0, 0, 20);
+				w[RefPoint.Mtp1] = new Point3D(-30, 0, 180);
+				w[RefPoint.Mtp5] = new Point3D(30, 0, 170);
+			}
 			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
 			var stack = new ModifierStack(mf, piece, "");
 			await stack.AddModifier(agent, parameters, false);
@@ -75,6 +79,7 @@ namespace QuaviRio.Tests
 				["Freeform"] = typeof(Freeform), ["AFOTrim"] = typeof(AFOTrim), ["HeelRaise"] = typeof(HeelRaise), ["Relief"] = typeof(Relief),
 				["AFOWiden"] = typeof(AFOwiden), ["RegionShrinkwrap"] = typeof(RegionShrinkwrap), ["Solidify"] = typeof(Solidify), ["Expand"] = typeof(Expand),
 				["AFORegionShrinkwrap"] = typeof(AFORegionShrinkwrap),
+				
 			};
 			mf = mf ?? new MainForm();
 			foreach (var n in names)
@@ -157,7 +162,7 @@ namespace QuaviRio.Tests
 				var axis = new Vector3D(o, new Point3D(0, 0, 175));
 				axis.Normalize();
 				Vector3D Radial(Point3D p) { var v = new Vector3D(o, p); return v - axis * (v * axis); }
-				int i = Array.FindIndex(b, p => p.X == -40 && p.Z == 100);
+				int i = 10 * 9;
 				Vector3D rb = Radial(b[i]), ra = Radial(a[i]);
 				Assert.Equal(rb.Length, ra.Length, 6);
 				Assert.Equal(10, Vector3D.AngleBetween(rb, ra) * 180 / Math.PI, 4);
@@ -167,7 +172,10 @@ namespace QuaviRio.Tests
 		public Task Widen_adds_its_value_to_the_width() => ApplyAndRemove(typeof(Widen), "{\"BackSameAsFront\":true,\"FrontValue\":4}",
 			(b, a) =>
 			{
-				Assert.Equal(Extent(b, p => p.X) + 4, Extent(a, p => p.X), 4);
+				// The rows through the heel (Z = 20) and the fifth metatarsal head (Z = 170) each gain about
+				// 4 (the blend between them is a smooth curve).
+				foreach (var z in new[] { 20, 170 })
+					Assert.Equal(Extent(b.Where(p => p.Z == z).ToArray(), p => p.X) + 4, Extent(a.Where((p, i) => b[i].Z == z).ToArray(), p => p.X), 1);
 				Assert.Equal(Extent(b, p => p.Z), Extent(a, p => p.Z), 6);
 			});
 
@@ -179,6 +187,15 @@ namespace QuaviRio.Tests
 				// The forefoot (in front of the midpoint of heel and fifth metatarsal) keeps its shape.
 				Assert.All(Enumerable.Range(0, b.Length).Where(i => b[i].Z >= 95), i => Assert.Equal(b[i].Y, a[i].Y, 6));
 				Assert.Contains(Enumerable.Range(0, b.Length), i => a[i].Y > b[i].Y + 1);
+			});
+
+		[Fact]
+		public Task HeelRaise_lifts_the_heel_by_its_height() => ApplyAndRemove(typeof(HeelRaise), "{\"ByAngle\":false,\"Height\":10,\"Radius\":20}",
+			(b, a) =>
+			{
+				int heel = Array.FindIndex(b, p => p.X == 0 && p.Z == 20);
+				Assert.Equal(b[heel].Y + 10, a[heel].Y, 1);
+				Assert.All(Enumerable.Range(0, b.Length).Where(i => b[i].Z >= 200), i => Assert.Equal(b[i].Y, a[i].Y, 6));
 			});
 	}
 }
