@@ -79,7 +79,6 @@ namespace QuaviRio.Tests
 				["Freeform"] = typeof(Freeform), ["AFOTrim"] = typeof(AFOTrim), ["HeelRaise"] = typeof(HeelRaise), ["Relief"] = typeof(Relief),
 				["AFOWiden"] = typeof(AFOwiden), ["RegionShrinkwrap"] = typeof(RegionShrinkwrap), ["Solidify"] = typeof(Solidify), ["Expand"] = typeof(Expand),
 				["AFORegionShrinkwrap"] = typeof(AFORegionShrinkwrap),
-				
 			};
 			mf = mf ?? new MainForm();
 			foreach (var n in names)
