@@ -48,6 +48,9 @@ namespace QuaviRio.Tests
 			mf.workset = mf.workset ?? new WorkSet(mf);
 			mf.workset.IsAFO = true;
 			mf.insole = mf.foot = piece;
+			// The working layers, as MainForm.OnLoad makes them.
+			mf.TempLayer = new MainForm.VpLayer(mf, "Temp", false, false, System.Drawing.Color.Black);
+			mf.DotsLayer = new MainForm.VpLayer(mf, "Dots", true, false, System.Drawing.Color.Black);
 			return piece;
 		}
 
@@ -56,7 +59,7 @@ namespace QuaviRio.Tests
 		{
 			var piece = Afo();
 			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
-			var stack = new ModifierStack(mf, piece, "");
+			var stack = piece.ModifierStack = new ModifierStack(mf, piece, "");
 			await stack.AddModifier(agent, parameters, false);
 			check(before, piece.Mesh.Vertices);
 			await stack.RemoveAt(0);
@@ -79,8 +82,14 @@ namespace QuaviRio.Tests
 			(b, a) => Assert.Equal(70, Extent(a.Where(p => Math.Abs(p.Y - 90) < 1e-9), p => p.X), 3));
 
 		[Fact]
-		public Task AFOTwist_turns_the_foot_by_its_angle() => ApplyAndRemove(typeof(AFOTwist), "{\"Angle\":10}",
+		public Task AFOTwist_turns_the_foot_by_its_angle() => ApplyAndRemove(typeof(AFOTwist), "{\"Angle\":0.1}",
 			(b, a) => Assert.Contains(b.Zip(a, (p, q) => p.DistanceTo(q)), d => d > 0.1));
+
+		// Deformation's preset keys are hidden strings, so only its empty preset can be given: the
+		// default cage with no displacement leaves the shell as it is.
+		[Fact]
+		public Task Deformation_without_a_displacement_keeps_the_shell() => ApplyAndRemove(typeof(Deformation), "",
+			(b, a) => Assert.Equal(b.Select(p => (p.X, p.Y, p.Z)), a.Select(p => (p.X, p.Y, p.Z))));
 
 		[Fact]
 		public Task AFODeformation_displaces_the_region_under_its_cage() => ApplyAndRemove(typeof(AFODeformation),
@@ -92,6 +101,16 @@ namespace QuaviRio.Tests
 				var dy = b.Zip(a, (p, q) => q.Y - p.Y).ToArray();
 				Assert.Contains(dy, d => d > 0.1);
 				Assert.All(dy, d => Assert.InRange(d, -1e-9, 4 + 1e-9));
+			});
+
+		[Fact]
+		public Task AFOTrim_cuts_the_shell_along_its_closed_region() => ApplyAndRemove(typeof(AFOTrim),
+			"{\"TrimRegions\":[{\"ControlPoints\":[" + string.Join(",", Enumerable.Range(0, 8).Select(i =>
+				FormattableString.Invariant($"{{\"Position\":[{30 * Math.Sin(i * Math.PI / 4):0.###},155,{30 * Math.Cos(i * Math.PI / 4):0.###}]}}"))) + "]}],\"PresetName\":\"\",\"IsRight\":false}",
+			(b, a) =>
+			{
+				Assert.True(a.Length < b.Length);
+				Assert.True(a.All(p => p.Y > 140) || a.All(p => p.Y < 170));
 			});
 
 		[Fact]

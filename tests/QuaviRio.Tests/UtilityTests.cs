@@ -12,7 +12,7 @@ using Xunit;
 
 namespace QuaviRio.Tests
 {
-    // The outline helpers of the utility area: hulls, partitioning and re-indexing of meshes.
+    // The mesh and outline helpers of the utility area: hulls, partitioning, re-indexing and trimming.
     public class UtilityTests
     {
         static List<Point3D> Square() => new List<Point3D>
@@ -101,7 +101,7 @@ namespace QuaviRio.Tests
             cut.SmoothTrimlines(10, 1);
             var (map, root) = cut.KeepComponentsOfTriangles(new List<int> { inside });
             var m = cut.ToMesh();
-            Assert.Equal(-1, map.NewIndex[far]);
+            Assert.Equal(-1, map.ToOutput[far]);
             Assert.True(root >= 0);
             Assert.InRange(m.Triangles.Length, 32, 72);
             Assert.All(m.Vertices, p => Assert.InRange(p.X, 2, 8));
