@@ -69,5 +69,37 @@ namespace QuaviRio.Tests
 				SynchronizationContext.SetSynchronizationContext(context);
 			}
 		}
+
+		/// <summary>Every shown control has a size and lies inside its parent, unless the parent scrolls.</summary>
+		static void AssertLaidOut(Control c)
+		{
+			foreach (Control k in c.Controls)
+			{
+				if (!k.Visible)
+					continue;
+				Assert.True(k.Width > 0 && k.Height > 0, k.Name);
+				if (!(c is ScrollableControl sc && sc.AutoScroll) && k.Dock == DockStyle.None)
+					Assert.True(k.Left >= 0 && k.Top >= 0 && k.Right <= c.ClientSize.Width + 2 && k.Bottom <= c.ClientSize.Height + 2, c.Name + "/" + k.Name + " " + k.Bounds);
+				AssertLaidOut(k);
+			}
+		}
+
+		[Fact]
+		public void DialogsOpenWithTheirControlsLaidOut()
+		{
+			var mf = new MainForm();
+			var forms = new Func<Form>[] {
+				() => new FileOpenForm { Owner = mf }, () => new SettingsForm(), () => new RTFLoaderForm(),
+				() => new CreateInsolePreset(), () => new ProgressBarForm(), () => new ModifierStackForm(mf),
+			};
+			foreach (var create in forms)
+				using (var form = create())
+				{
+					form.Show();
+					Application.DoEvents();
+					Assert.True(form.Controls.Count > 0);
+					AssertLaidOut(form);
+				}
+		}
 	}
 }
