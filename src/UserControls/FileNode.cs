@@ -18,7 +18,7 @@ namespace QuaviRio.UserControls
             ShowExtension = showExtension;
             var text = fileNameOnly
                 ? Path.GetFileName(path)
-                : $"{string.Format(DirFormat, DisplayName)}{path.Substring(path.IndexOf('\\'))}";
+                : $"{string.Format(DirFormat, DisplayName)}{path.Substring(path.IndexOf(Path.DirectorySeparatorChar))}";
             // Without showExtension the text is cut at the last dot, so "a\b.txt" becomes "a\b";
             // with no dot, LastIndexOf returns -1 and Substring throws.
             text = showExtension ? text : text.Substring(0, text.LastIndexOf('.'));

@@ -393,7 +393,7 @@ namespace QuaviRio.UserControls
         string AddAgentName(string s)
         {
             string path = s;
-            int index = path.IndexOf('\\');
+            int index = path.IndexOf(Path.DirectorySeparatorChar);
             // Takes the text before the first backslash. For example, 02_body\x\y.txt gives
             // 02_body. A path with no backslash is used whole.
             string folder = index != -1 ? path.Substring(0, index) : path;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -8,6 +9,7 @@ using devDept.Geometry;
 using QuaviRio.Forms;
 using QuaviRio.Modification;
 using QuaviRio.Special;
+using QuaviRio.UserControls;
 using Xunit;
 
 namespace QuaviRio.Tests
@@ -100,6 +102,38 @@ namespace QuaviRio.Tests
 					Assert.True(form.Controls.Count > 0);
 					AssertLaidOut(form);
 				}
+		}
+
+		[Fact]
+		public void ModifierPickerListsItsCategoryPresetsAndKeepsTheOnesAdded()
+		{
+			string before = ModifierPicker.AppDataSubDir;
+			ModifierPicker.AppDataSubDir = Path.Combine(Path.GetTempPath(), "picker-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				Directory.CreateDirectory(Path.Combine(ModifierPicker.AppDataSubDir, "02_body"));
+				File.WriteAllText(Path.Combine(ModifierPicker.AppDataSubDir, "02_body", "soft.txt"), "{}");
+				using (var form = new Form())
+				{
+					var picker = new ModifierPicker();
+					form.Controls.Add(picker);
+					form.Show();
+					Application.DoEvents();
+					var available = Field<TreeView>(picker, "availableTree");
+					Assert.Equal(new[] { "01_cad", "02_body", "03_make", "04_mod" }, available.Nodes.Cast<TreeNode>().Select(n => n.Text));
+					available.SelectedNode = available.Nodes[1].Nodes[0];
+					Field<Button>(picker, "addButton").PerformClick();
+					string saved = picker.Serialize();
+					Assert.Equal(Path.Combine("02_body", "soft.txt"), saved);
+					picker.Deserialize(saved);
+					Assert.Single(Field<TreeView>(picker, "selectedTree").Nodes);
+				}
+			}
+			finally
+			{
+				Directory.Delete(ModifierPicker.AppDataSubDir, true);
+				ModifierPicker.AppDataSubDir = before;
+			}
 		}
 	}
 }
