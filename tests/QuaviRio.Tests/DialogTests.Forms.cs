@@ -135,5 +135,27 @@ namespace QuaviRio.Tests
 				ModifierPicker.AppDataSubDir = before;
 			}
 		}
+
+		[Fact]
+		public void SettingsFormWritesTheSettingsItsPageShows()
+		{
+			string before = QuaviRio.Properties.Settings.Default.ClinicID;
+			try
+			{
+				using (var form = new SettingsForm())
+				{
+					form.Show();
+					var page = Field<SettingsTab>(form, "settingsTab");
+					Field<TextBox>(page, "textBox_ClinicID").Text = "CL42";
+					Assert.Equal("CL42", QuaviRio.Properties.Settings.Default.ClinicID);
+					Field<Button>(form, "closeButton").PerformClick();
+					Assert.Equal(DialogResult.OK, form.DialogResult);
+				}
+			}
+			finally
+			{
+				QuaviRio.Properties.Settings.Default.ClinicID = before;
+			}
+		}
 	}
 }
