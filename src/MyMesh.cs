@@ -31,6 +31,12 @@ namespace QuaviRio
 
 		private void OnViewportClick(object sender, MouseEventArgs e)
 		{
+			// A mesh that is no longer the foot's (replaced or deleted) stops listening.
+			if (viewport.FindForm() is MainForm form && form.foot?.Mesh != this)
+			{
+				viewport.MouseClick -= OnViewportClick;
+				return;
+			}
 			if (e.Button != MouseButtons.Left || viewport.ActionMode != actionType.SelectVisibleByPick)
 				return;
 			viewport.FindClosestTriangle(this, e.Location, out Point3D hit, out int index);
