@@ -114,6 +114,31 @@ namespace QuaviRio.Tests
 			}
 		}
 
+		[Fact]
+		public void MouseDownOnTheWindowOpensTheFileOpenDialog()
+		{
+			var seen = new List<string>();
+			var timer = new Timer { Interval = 300 };
+			timer.Tick += (s, e) =>
+			{
+				foreach (var form in Application.OpenForms.OfType<FileOpenForm>().Where(f => f.Visible && f.Modal).ToArray())
+				{
+					seen.Add("FileOpenForm");
+					form.DialogResult = DialogResult.Cancel;
+				}
+			};
+			using (var mainForm = new MainForm())
+			using (timer)
+			{
+				timer.Start();
+				typeof(Control).GetMethod("OnMouseDown", AnyMember).Invoke(mainForm,
+					new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 700, 0) });
+				Assert.Equal(new[] { "FileOpenForm" }, seen);
+				// Cancelled: the window keeps its empty scene.
+				Assert.Null(mainForm.workset);
+			}
+		}
+
 		static readonly Point3D[][] Triangles =
 		{
 			new[] { new Point3D(-10, 0, 0), new Point3D(-20, 0, 0), new Point3D(-10, 5, 30) },
