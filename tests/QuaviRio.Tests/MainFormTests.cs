@@ -47,6 +47,7 @@ namespace QuaviRio.Tests
 
 		static List<string> startSeen;
 		static Exception startEnded;
+		static MainForm startForm;
 
 		/// <summary>
 		/// Runs the program's start (Startup.Program.Main) once, on a thread of its own so that
@@ -61,6 +62,7 @@ namespace QuaviRio.Tests
 			{
 				using (var timer = AnswerDialogs(startSeen))
 					startEnded = Record.Exception(() => Startup.Program.Main());
+				startForm = MainForm.Instance;
 			});
 			thread.SetApartmentState(System.Threading.ApartmentState.STA);
 			thread.Start();
@@ -82,8 +84,13 @@ namespace QuaviRio.Tests
 			// Main returned: the refused licence ended the program (Application.Exit in
 			// EnsureLicensed). Mono's Application.Run then meets the main form already disposed.
 			Assert.True(startEnded == null || startEnded is ObjectDisposedException, startEnded?.ToString());
+			// OnLoad of the main window created the licence form and ran the check: the dialog
+			// came first, and the key was refused with the code's own message (captioned with the
+			// licence dialog's title).
+			Assert.NotNull(startForm.licForm);
 			Assert.Equal("LicenseForm", startSeen.First());
-			Assert.Contains(startSeen, s => s.StartsWith("Message: "));
+			Assert.Contains("Message: " + startForm.licForm.Text, startSeen);
+			Assert.NotEqual(LicenseStatus.Valid, startForm.License.Status);
 		}
 
 		[Fact]
