@@ -14,6 +14,15 @@ namespace QuaviRio.Tests
 	{
 		static MainForm mf;
 
+		/// <summary>The JSON settings Startup.Program sets, in which the agents read their parameters.</summary>
+		static ModifierTests()
+		{
+			Newtonsoft.Json.JsonConvert.DefaultSettings = () => new Newtonsoft.Json.JsonSerializerSettings
+			{
+				Converters = { new QuaviRio.Utility.Data.IVertexConverter(), new QuaviRio.Utility.Data.TextureMappingDataCreationConverter(), new QuaviRio.Utility.Data.ImagePngStringConverter() }
+			};
+		}
+
 		/// <summary>
 		/// An insole-like surface: an oval 80 wide (X) and 250 long (Z), its sides curving up.
 		/// </summary>
@@ -64,6 +73,11 @@ namespace QuaviRio.Tests
 			await stack.RemoveAt(0);
 			Assert.Equal(before.Select(p => (p.X, p.Y, p.Z)), piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)));
 		}
+
+		/// <summary>
+		/// Parameters as the program writes them (points in the JSON form its settings give).
+		/// </summary>
+		static string Json(object parameters) => Newtonsoft.Json.JsonConvert.SerializeObject(parameters);
 
 		static double Extent(Point3D[] v, Func<Point3D, double> c) => v.Max(c) - v.Min(c);
 
@@ -119,7 +133,7 @@ namespace QuaviRio.Tests
 
 		[Fact]
 		public Task Relief_dips_by_its_depth_at_its_position_only() => ApplyAndRemove(typeof(Relief),
-			"{\"Position\":{\"X\":0,\"Y\":0,\"Z\":100},\"Depth\":2,\"Radius\":15,\"FlatPart\":0.5}",
+			Json(new { Position = new Point3D(0, 0, 100), Depth = 2, Radius = 15, FlatPart = 0.5 }),
 			(b, a) =>
 			{
 				int at = Array.FindIndex(b, p => p.X == 0 && p.Z == 100);
@@ -129,7 +143,7 @@ namespace QuaviRio.Tests
 	
 		[Fact]
 		public Task Freeform_moves_the_point_at_its_position_by_its_displacement() => ApplyAndRemove(typeof(Freeform),
-			"{\"position\":{\"X\":0,\"Y\":0,\"Z\":100},\"displacement\":{\"X\":0,\"Y\":3,\"Z\":0},\"limit_distance\":false,\"max_distance\":10,\"radius\":15}",
+			Json(new { position = new Point3D(0, 0, 100), displacement = new Vector3D(0, 3, 0), limit_distance = false, max_distance = 10, radius = 15 }),
 			(b, a) =>
 			{
 				int at = Array.FindIndex(b, p => p.X == 0 && p.Z == 100);
