@@ -49,13 +49,12 @@ namespace QuaviRio.Tests
 		}
 
 		/// <summary>
-		/// Applies the agent through a stack on a fresh insole, checks the result, then removes it
-		/// again and checks that the insole is back as it was.
+		/// A fresh insole on a right foot: heel at the back, the metatarsal heads 150 to 160 further
+		/// on, the reference points on both pieces.
 		/// </summary>
-		static async Task ApplyAndRemove(Type agent, string parameters, Action<Point3D[], Point3D[]> check)
+		static WorkPiece NewInsole()
 		{
 			mf = mf ?? new MainForm();
-			// A right foot: heel at the back, the metatarsal heads 150 to 160 further on.
 			mf.workset = mf.workset ?? new WorkSet(mf) { IsRight = true };
 			mf.foot = new WorkPiece(mf);
 			var piece = mf.insole = new WorkPiece(mf) { Mesh = Insole() };
@@ -65,6 +64,16 @@ namespace QuaviRio.Tests
 				w[RefPoint.Mtp1] = new Point3D(-30, 0, 180);
 				w[RefPoint.Mtp5] = new Point3D(30, 0, 170);
 			}
+			return piece;
+		}
+
+		/// <summary>
+		/// Applies the agent through a stack on a fresh insole, checks the result, then removes it
+		/// again and checks that the insole is back as it was.
+		/// </summary>
+		static async Task ApplyAndRemove(Type agent, string parameters, Action<Point3D[], Point3D[]> check)
+		{
+			var piece = NewInsole();
 			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
 			var stack = new ModifierStack(mf, piece, "");
 			await stack.AddModifier(agent, parameters, false);
@@ -210,5 +219,26 @@ namespace QuaviRio.Tests
 				Assert.Equal(b[heel].Y + 10, a[heel].Y, 1);
 				Assert.All(Enumerable.Range(0, b.Length).Where(i => b[i].Z >= 200), i => Assert.Equal(b[i].Y, a[i].Y, 6));
 			});
+
+		[Fact]
+		public async Task A_saved_stack_replays_from_the_insoles_aux_data()
+		{
+			var piece = NewInsole();
+			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
+			var aux = new QuaviRio.Data.InsoleAuxData
+			{
+				UnmodifiedInsole = new QuaviRio.Utility.Data.CompressedMesh(piece.Mesh, false, false),
+				Modifiers = new[]
+				{
+					new ModifierInfo { AgentSerializedName = "Lengthen", SerializedParams = Json(new { Value = 10 }), Enabled = true },
+					new ModifierInfo { AgentSerializedName = "Mirror", SerializedParams = "", Enabled = true },
+				},
+			};
+			var stack = new ModifierStack(mf, piece, aux);
+			await stack.UpdateAll();
+			var after = piece.Mesh.Vertices;
+			Assert.Equal(Extent(before, p => p.Z) + 10, Extent(after, p => p.Z), 6);
+			Assert.Equal(-before.Max(p => p.X), after.Min(p => p.X), 6);
+		}
 	}
 }
