@@ -240,5 +240,21 @@ namespace QuaviRio.Tests
 			Assert.Equal(Extent(before, p => p.Z) + 10, Extent(after, p => p.Z), 6);
 			Assert.Equal(-before.Max(p => p.X), after.Min(p => p.X), 6);
 		}
+
+		[Fact]
+		public async Task Each_editable_agent_opens_its_form_and_cancelling_leaves_nothing()
+		{
+			foreach (var agent in new[] { typeof(Lengthen), typeof(Widen), typeof(Expand), typeof(Skive), typeof(Smooth), typeof(Twist), typeof(HeelRaise) })
+			{
+				var piece = NewInsole();
+				var before = piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)).ToArray();
+				var stack = new ModifierStack(mf, piece, "");
+				await stack.AddModifier(agent);
+				Assert.True(((System.Windows.Forms.Form)ModifierAgents.GetAgent(agent)).Visible, agent.Name);
+				stack.EditingModifier.CancelEdit();
+				Assert.Empty(stack.Modifiers);
+				Assert.Equal(before, piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)));
+			}
+		}
 	}
 }
