@@ -14,6 +14,15 @@ namespace QuaviRio.Tests
 	{
 		static MainForm mf;
 
+		/// <summary>The JSON settings Startup.Program sets, in which the agents read their parameters.</summary>
+		static ModifierTests()
+		{
+			Newtonsoft.Json.JsonConvert.DefaultSettings = () => new Newtonsoft.Json.JsonSerializerSettings
+			{
+				Converters = { new QuaviRio.Utility.Data.IVertexConverter(), new QuaviRio.Utility.Data.TextureMappingDataCreationConverter(), new QuaviRio.Utility.Data.ImagePngStringConverter() }
+			};
+		}
+
 		/// <summary>
 		/// An insole-like surface: an oval 80 wide (X) and 250 long (Z), its sides curving up.
 		/// </summary>
@@ -40,13 +49,12 @@ namespace QuaviRio.Tests
 		}
 
 		/// <summary>
-		/// Applies the agent through a stack on a fresh insole, checks the result, then removes it
-		/// again and checks that the insole is back as it was.
+		/// A fresh insole on a right foot: heel at the back, the metatarsal heads 150 to 160 further
+		/// on, the reference points on both pieces.
 		/// </summary>
-		static async Task ApplyAndRemove(Type agent, string parameters, Action<Point3D[], Point3D[]> check)
+		static WorkPiece NewInsole()
 		{
 			mf = mf ?? new MainForm();
-			// A right foot: heel at the back, the metatarsal heads 150 to 160 further on.
 			mf.workset = mf.workset ?? new WorkSet(mf) { IsRight = true };
 			mf.foot = new WorkPiece(mf);
 			var piece = mf.insole = new WorkPiece(mf) { Mesh = Insole() };
@@ -56,6 +64,16 @@ namespace QuaviRio.Tests
 				w[RefPoint.Mtp1] = new Point3D(-30, 0, 180);
 				w[RefPoint.Mtp5] = new Point3D(30, 0, 170);
 			}
+			return piece;
+		}
+
+		/// <summary>
+		/// Applies the agent through a stack on a fresh insole, checks the result, then removes it
+		/// again and checks that the insole is back as it was.
+		/// </summary>
+		static async Task ApplyAndRemove(Type agent, string parameters, Action<Point3D[], Point3D[]> check)
+		{
+			var piece = NewInsole();
 			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
 			var stack = new ModifierStack(mf, piece, "");
 			await stack.AddModifier(agent, parameters, false);
@@ -64,6 +82,11 @@ namespace QuaviRio.Tests
 			await stack.RemoveAt(0);
 			Assert.Equal(before.Select(p => (p.X, p.Y, p.Z)), piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)));
 		}
+
+		/// <summary>
+		/// Parameters as the program writes them (points in the JSON form its settings give).
+		/// </summary>
+		static string Json(object parameters) => Newtonsoft.Json.JsonConvert.SerializeObject(parameters);
 
 		static double Extent(Point3D[] v, Func<Point3D, double> c) => v.Max(c) - v.Min(c);
 
@@ -119,7 +142,7 @@ namespace QuaviRio.Tests
 
 		[Fact]
 		public Task Relief_dips_by_its_depth_at_its_position_only() => ApplyAndRemove(typeof(Relief),
-			"{\"Position\":{\"X\":0,\"Y\":0,\"Z\":100},\"Depth\":2,\"Radius\":15,\"FlatPart\":0.5}",
+			Json(new { Position = new Point3D(0, 0, 100), Depth = 2, Radius = 15, FlatPart = 0.5 }),
 			(b, a) =>
 			{
 				int at = Array.FindIndex(b, p => p.X == 0 && p.Z == 100);
@@ -129,7 +152,7 @@ namespace QuaviRio.Tests
 	
 		[Fact]
 		public Task Freeform_moves_the_point_at_its_position_by_its_displacement() => ApplyAndRemove(typeof(Freeform),
-			"{\"position\":{\"X\":0,\"Y\":0,\"Z\":100},\"displacement\":{\"X\":0,\"Y\":3,\"Z\":0},\"limit_distance\":false,\"max_distance\":10,\"radius\":15}",
+			Json(new { position = new Point3D(0, 0, 100), displacement = new Vector3D(0, 3, 0), limit_distance = false, max_distance = 10, radius = 15 }),
 			(b, a) =>
 			{
 				int at = Array.FindIndex(b, p => p.X == 0 && p.Z == 100);
@@ -196,5 +219,42 @@ namespace QuaviRio.Tests
 				Assert.Equal(b[heel].Y + 10, a[heel].Y, 1);
 				Assert.All(Enumerable.Range(0, b.Length).Where(i => b[i].Z >= 200), i => Assert.Equal(b[i].Y, a[i].Y, 6));
 			});
+
+		[Fact]
+		public async Task A_saved_stack_replays_from_the_insoles_aux_data()
+		{
+			var piece = NewInsole();
+			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
+			var aux = new QuaviRio.Data.InsoleAuxData
+			{
+				UnmodifiedInsole = new QuaviRio.Utility.Data.CompressedMesh(piece.Mesh, false, false),
+				Modifiers = new[]
+				{
+					new ModifierInfo { AgentSerializedName = "Lengthen", SerializedParams = Json(new { Value = 10 }), Enabled = true },
+					new ModifierInfo { AgentSerializedName = "Mirror", SerializedParams = "", Enabled = true },
+				},
+			};
+			var stack = new ModifierStack(mf, piece, aux);
+			await stack.UpdateAll();
+			var after = piece.Mesh.Vertices;
+			Assert.Equal(Extent(before, p => p.Z) + 10, Extent(after, p => p.Z), 6);
+			Assert.Equal(-before.Max(p => p.X), after.Min(p => p.X), 6);
+		}
+
+		[Fact]
+		public async Task Each_editable_agent_opens_its_form_and_cancelling_leaves_nothing()
+		{
+			foreach (var agent in new[] { typeof(Lengthen), typeof(Widen), typeof(Expand), typeof(Skive), typeof(Smooth), typeof(Twist), typeof(HeelRaise) })
+			{
+				var piece = NewInsole();
+				var before = piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)).ToArray();
+				var stack = new ModifierStack(mf, piece, "");
+				await stack.AddModifier(agent);
+				Assert.True(((System.Windows.Forms.Form)ModifierAgents.GetAgent(agent)).Visible, agent.Name);
+				stack.EditingModifier.CancelEdit();
+				Assert.Empty(stack.Modifiers);
+				Assert.Equal(before, piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)));
+			}
+		}
 	}
 }
