@@ -50,7 +50,7 @@ namespace QuaviRio.Modification {
 				var notFound = 0;
 				var loadErrors = 0;
 				foreach (string n in names) {
-					var ind = n.IndexOf('\\');
+					var ind = n.IndexOf(Path.DirectorySeparatorChar);
 					// Each entry must contain a backslash; with none, IndexOf returns -1 and
 					// Substring throws.
 					string fl1 = n.Substring(0, ind);
