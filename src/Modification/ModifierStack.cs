@@ -51,7 +51,7 @@ namespace QuaviRio.Modification {
 				var loadErrors = 0;
 				foreach (string n in names) {
 					var ind = n.IndexOf(Path.DirectorySeparatorChar);
-					// Each entry must contain a backslash; with none, IndexOf returns -1 and
+					// Each entry must contain a directory separator; with none, IndexOf returns -1 and
 					// Substring throws.
 					string fl1 = n.Substring(0, ind);
 					string name = Path.GetFileNameWithoutExtension(n);
