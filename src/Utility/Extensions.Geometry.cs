@@ -76,12 +76,6 @@ namespace QuaviRio.Utility
             else if (t.V1 == oldIndex) t.V1 = newIndex;
         }
 
-        /// <summary>Unit normal of triangle t of the mesh (zero for a degenerate triangle).</summary>
-        public static Vector3D GetTriangleNormal(this Mesh m, int t)
-        {
-            Utils.TryCalculateTriangleNormal(m.Triangles[t], m.Vertices, out var n);
-            return n;
-        }
 
         /// <summary>The inverse of t (t itself is left as it is).</summary>
         public static Transformation Inverted(this Transformation t)

@@ -50,7 +50,6 @@ namespace QuaviRio.Utility.HalfEdgeMeshes
 
         public void SetPoint(int i, Point3D p) => points[i] = p;
 
-        public int Twin(int halfEdge) => twins[halfEdge];
 
         bool TryAddTriangle(int a, int b, int c)
         {

@@ -295,11 +295,5 @@ namespace QuaviRio.Utility
     {
         public int X, Y, Z;
 
-        public Vec3I(int x, int y, int z)
-        {
-            X = x;
-            Y = y;
-            Z = z;
-        }
     }
 }

@@ -119,13 +119,6 @@ namespace QuaviRio.Utility
         /// caller reaches this only behind the ImportVorumDAT licence feature.</summary>
         public static Mesh LoadMeshFromVorumDatFile(string path) => null;
 
-        /// <summary>A plain material of colour c: ambient and diffuse are c scaled by their factors, specular is
-        /// white scaled by its factor. The stand-in material has no highlight size, so shininess is not kept.</summary>
-        public static Material Simple_Material(Color c, double ambient, double specular, double diffuse, int shininess)
-        {
-            Color Scale(Color x, double f) => Color.FromArgb(x.A, (int)(x.R * f), (int)(x.G * f), (int)(x.B * f));
-            return new Material { Ambient = Scale(c, ambient), Diffuse = Scale(c, diffuse), Specular = Scale(Color.White, specular) };
-        }
 
         /// <summary>Factor that turns a length in unit from into one in unit to (for example INCH to mm is 25.4).</summary>
         public static double GetUnitScaleFactor(Enum from, Enum to) => MillimetresPer(from) / MillimetresPer(to);

@@ -224,9 +224,6 @@ namespace QuaviRio.Utility
             return Color.FromArgb(c(a), c(r), c(g), c(b));
         }
 
-        /// <summary>A hidden string of the program, looked up by its encoded text. Its plain text is not known
-        /// here: the lookup gives a placeholder token made from the encoded text.</summary>
-        public static string Base64(string encoded) => "#" + encoded;
 
         static IEnumerable<FieldInfo> CleanupFields(object o)
             => o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)

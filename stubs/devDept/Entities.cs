@@ -56,9 +56,6 @@ namespace devDept.Eyeshot.Entities
 		public void Translate(double dx, double dy, double dz) => TransformBy(new Translation(dx, dy, dz));
 		public void Translate(Vector3D v) => TransformBy(new Translation(v));
 		public void Scale(double s) => TransformBy(new Scaling(s));
-		public void Scale(double sx, double sy, double sz) => TransformBy(new Scaling(sx, sy, sz));
-		public void Rotate(double angle, Vector3D axis) => TransformBy(new Rotation(angle, axis));
-		public void Rotate(double angle, Vector3D axis, Point3D center) => TransformBy(new Rotation(angle, axis, center));
 
 		/// <summary>Selects or deselects the entity (as reached through the given block references).</summary>
 		public void SetSelection(bool value, Stack<BlockReference> parents) => Selected = value;
@@ -98,8 +95,6 @@ namespace devDept.Eyeshot.Entities
 
 	public interface ICurve
 	{
-		Point3D StartPoint { get; }
-		Point3D EndPoint { get; }
 		Interval Domain { get; }
 		Point3D PointAt(double t);
 		double Length();
@@ -109,7 +104,6 @@ namespace devDept.Eyeshot.Entities
 	public class Line : Entity, ICurve
 	{
 		public Line(Point3D start, Point3D end) { Vertices = new[] { start, end }; UpdateBoundingBox(); }
-		public Line(double x1, double y1, double z1, double x2, double y2, double z2) : this(new Point3D(x1, y1, z1), new Point3D(x2, y2, z2)) { }
 		public Point3D StartPoint { get => Vertices[0]; set => Vertices[0] = value; }
 		public Point3D EndPoint { get => Vertices[1]; set => Vertices[1] = value; }
 		public Interval Domain => new Interval(0, Length());
@@ -122,13 +116,10 @@ namespace devDept.Eyeshot.Entities
 	/// <summary>A polyline through its vertices, parametrised by arc length.</summary>
 	public class LinearPath : Entity, ICurve
 	{
-		public LinearPath() { }
 		public LinearPath(IList<Point3D> points) { Vertices = points.ToArray(); UpdateBoundingBox(); }
 		public LinearPath(params Point3D[] points) : this((IList<Point3D>)points) { }
-		public Point3D StartPoint => Vertices[0];
 		public Point3D EndPoint => Vertices[Vertices.Length - 1];
 		public void Reverse() { var v = Vertices.ToArray(); Array.Reverse(v); Vertices = v; }
-		public bool IsClosed => Vertices.Length > 2 && Vertices[0].DistanceTo(EndPoint) < 1e-9;
 		public Interval Domain => new Interval(0, Length());
 		public double Length() { double l = 0; for (int i = 1; i < Vertices.Length; i++) l += Vertices[i - 1].DistanceTo(Vertices[i]); return l; }
 		public Point3D PointAt(double t)
@@ -183,8 +174,6 @@ namespace devDept.Eyeshot.Entities
 			UpdateBoundingBox();
 		}
 		public CompositeCurve(params ICurve[] curves) : this((IEnumerable<ICurve>)curves) { }
-		public Point3D StartPoint => CurveList[0].StartPoint;
-		public Point3D EndPoint => CurveList[CurveList.Count - 1].EndPoint;
 		public Interval Domain => new Interval(0, Length());
 		public double Length() => CurveList.Sum(c => c.Length());
 		public Point3D PointAt(double t)
@@ -220,8 +209,6 @@ namespace devDept.Eyeshot.Entities
 		public Curve(int degree, IList<Point3D> controlPoints) : this(degree, NurbsBase.UniformKnotVector(degree, controlPoints.Count), controlPoints.ToArray()) { }
 
 		public Interval Domain => new Interval(KnotVector[Degree], KnotVector[KnotVector.Length - Degree - 1]);
-		public Point3D StartPoint => PointAt(Domain.t0);
-		public Point3D EndPoint => PointAt(Domain.t1);
 
 		/// <summary>Point at parameter t (de Boor on the homogeneous control points).</summary>
 		public Point3D PointAt(double t)
@@ -515,7 +502,6 @@ namespace devDept.Eyeshot.Entities
 		public bool Billboard { get; set; }
 		public Text(double x, double y, double z, string text, double height) : this(new Plane(new Point3D(x, y, z), Vector3D.AxisZ), text, height) { }
 		public Text(Plane plane, string text, double height) { Plane = plane; TextString = text; Height = height; Vertices = new[] { (Point3D)plane.Origin.Clone() }; UpdateBoundingBox(); }
-		public Point3D InsertionPoint => Plane.Origin;
 		public override void TransformBy(Transformation t) { base.TransformBy(t); var p = (Plane)Plane.Clone(); p.TransformBy(t); Plane = p; }
 		/// <summary>Size of the text's box in its plane (average glyph about 0.6 of the height wide).</summary>
 		protected void PrepareText(string text, RegenParams data, ref double widthFactor, out double width, out double height, out Point3D min, out Point3D max)
@@ -602,20 +588,14 @@ namespace devDept.Eyeshot
 		public string Name { get; internal set; }
 		public EntityList Entities { get; } = new EntityList();
 		public Block() { }
-		public Block(string name) { Name = name; }
 	}
 
 	public class BlockKeyedCollection : IEnumerable<Block>
 	{
 		readonly Dictionary<string, Block> blocks = new Dictionary<string, Block>();
-		public void Add(Block b) => Add(b.Name, b);
 		public void Add(string name, Block b) { b.Name = name; blocks[name] = b; Block.Register(name, b); }
 		public bool Remove(string name) { Block.Register(name, null); return blocks.Remove(name); }
 		public void Clear() { foreach (var n in blocks.Keys) Block.Register(n, null); blocks.Clear(); }
-		public bool Contains(string name) => blocks.ContainsKey(name);
-		public bool TryGetValue(string name, out Block b) => blocks.TryGetValue(name, out b);
-		public Block this[string name] => blocks[name];
-		public int Count => blocks.Count;
 		public IEnumerator<Block> GetEnumerator() => blocks.Values.GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 	}
@@ -626,7 +606,6 @@ namespace devDept.Eyeshot
 		public Color Color { get; set; } = Color.Black;
 		public bool Visible { get; set; } = true;
 		public bool Exportable { get; set; } = true;
-		public float LineWeight { get; set; } = 1;
 		public Layer(string name) { Name = name; }
 		public Layer(string name, Color color) : this(name) { Color = color; }
 	}
@@ -668,7 +647,6 @@ namespace devDept.Eyeshot
 	public class MaterialKeyedCollection : Dictionary<string, Material>
 	{
 		public MaterialKeyedCollection() : base(StringComparer.OrdinalIgnoreCase) { }
-		public void Add(Material m) => this[m.Name] = m;
 		public new void Add(string name, Material m) { m.Name = name; this[name] = m; }
 		/// <summary>Puts <paramref name="m"/> under <paramref name="name"/> and returns the material it replaced (or null).</summary>
 		public Material Replace(string name, Material m) { TryGetValue(name, out var old); Add(name, m); return old; }
@@ -719,7 +697,6 @@ namespace devDept.Eyeshot
 		public void Add(Entity e, string layerName) { e.LayerName = layerName; Items.Add(e); }
 		public void Add(Entity e, int layerIndex) => Add(e, Owner != null && layerIndex >= 0 && layerIndex < Owner.Layers.Count ? Owner.Layers[layerIndex].Name : e.LayerName);
 		public void Add(Entity e, int layerIndex, Color color) { e.Color = color; e.ColorMethod = colorMethodType.byEntity; Add(e, layerIndex); }
-		public void Add(Entity e, string layerName, Color color) { e.Color = color; e.ColorMethod = colorMethodType.byEntity; Add(e, layerName); }
 		public void AddRange(IEnumerable<Entity> es) { foreach (var e in es) Add(e); }
 		public void AddRange(IEnumerable<Entity> es, string layerName) { foreach (var e in es) Add(e, layerName); }
 		public void AddRange(IEnumerable<Entity> es, int layerIndex) { foreach (var e in es) Add(e, layerIndex); }
@@ -773,6 +750,5 @@ namespace devDept.Eyeshot
 	{
 		public Viewport Viewport { get; }
 		public RenderContextBase RenderContext { get; }
-		public DrawParams(Viewport viewport, RenderContextBase rc) { Viewport = viewport; RenderContext = rc; }
 	}
 }

@@ -15,18 +15,12 @@ namespace devDept.Geometry
 		public double Y { get; set; }
 		public Point2D() { }
 		public Point2D(double x, double y) { X = x; Y = y; }
-		public static Point2D Origin => new Point2D();
 		public void Deconstruct(out double x, out double y) { x = X; y = Y; }
 		public double DistanceTo(Point2D p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
 		public virtual object Clone() => new Point2D(X, Y);
 		public Point2D ToPoint2D() => new Point2D(X, Y);
 		public virtual double[] ToArray() => new[] { X, Y };
 		public Point3D ToPoint3D() => new Point3D(X, Y, 0);
-		public static Point2D operator +(Point2D a, Point2D b) => new Point2D(a.X + b.X, a.Y + b.Y);
-		public static Point2D operator -(Point2D a, Point2D b) => new Point2D(a.X - b.X, a.Y - b.Y);
-		public static Point2D operator *(Point2D a, double s) => new Point2D(a.X * s, a.Y * s);
-		public static Point2D operator *(double s, Point2D a) => new Point2D(a.X * s, a.Y * s);
-		public static Point2D operator /(Point2D a, double s) => new Point2D(a.X / s, a.Y / s);
 		public override string ToString() => X + ", " + Y;
 	}
 
@@ -62,7 +56,6 @@ namespace devDept.Geometry
 		public static Point3D operator +(Point3D a, Vector3D b) => new Point3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 		public static Vector3D operator -(Point3D a, Point3D b) => new Vector3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
 		public static Point3D operator -(Point3D a, Vector3D b) => new Point3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-		public static Point3D operator -(Point3D a) => new Point3D(-a.X, -a.Y, -a.Z);
 		public static Point3D operator *(Point3D a, double s) => new Point3D(a.X * s, a.Y * s, a.Z * s);
 		public static Point3D operator *(double s, Point3D a) => new Point3D(a.X * s, a.Y * s, a.Z * s);
 		public static Point3D operator /(Point3D a, double s) => new Point3D(a.X / s, a.Y / s, a.Z / s);
@@ -82,7 +75,6 @@ namespace devDept.Geometry
 		public static Vector3D AxisZ => new Vector3D(0, 0, 1);
 		public static Vector3D AxisMinusX => new Vector3D(-1, 0, 0);
 		public static Vector3D AxisMinusY => new Vector3D(0, -1, 0);
-		public static Vector3D AxisMinusZ => new Vector3D(0, 0, -1);
 		/// <summary>Sets all components to zero.</summary>
 		public void Zero() { X = Y = Z = 0; }
 		/// <summary>The vector's length; setting it rescales the vector along its direction.</summary>
@@ -128,7 +120,6 @@ namespace devDept.Geometry
 	public class Point4D : Point3D
 	{
 		public double W { get; set; } = 1;
-		public Point4D() { }
 		public Point4D(double x, double y, double z, double w) : base(x, y, z) { W = w; }
 		public Point4D(double x, double y, double z) : base(x, y, z) { }
 		public Point4D(Point3D p, double w) : base(p.X, p.Y, p.Z) { W = w; }
@@ -141,8 +132,6 @@ namespace devDept.Geometry
 	public class PointRGB : Point3D
 	{
 		public Color Color { get; set; }
-		public PointRGB() { }
-		public PointRGB(double x, double y, double z) : base(x, y, z) { }
 		public PointRGB(double x, double y, double z, Color c) : base(x, y, z) { Color = c; }
 		public PointRGB(Point3D p, Color c) : base(p.X, p.Y, p.Z) { Color = c; }
 		public override object Clone() => new PointRGB(X, Y, Z, Color);
@@ -296,8 +285,6 @@ namespace devDept.Geometry
 	{
 		public Scaling(double s) : this(s, s, s) { }
 		public Scaling(double sx, double sy, double sz) { Matrix[0, 0] = sx; Matrix[1, 1] = sy; Matrix[2, 2] = sz; }
-		/// <summary>Scaling about <paramref name="center"/>.</summary>
-		public Scaling(Point3D center, double s) : this(center, s, s, s) { }
 		public Scaling(Point3D center, double sx, double sy, double sz) : this(sx, sy, sz)
 		{
 			Matrix[0, 3] = center.X * (1 - sx); Matrix[1, 3] = center.Y * (1 - sy); Matrix[2, 3] = center.Z * (1 - sz);
@@ -379,7 +366,6 @@ namespace devDept.Geometry
 				AxisX = Vector3D.Cross(AxisY, axisZ); AxisX.Normalize();
 			}
 		}
-		public Vector3D Normal => AxisZ;
 
 		public Plane(Vector3D normal) : this(new Point3D(), normal) { }
 		public Plane(Point3D origin, Vector3D normal)
@@ -406,7 +392,6 @@ namespace devDept.Geometry
 		Plane(Point3D o, Vector3D x, Vector3D y, Vector3D z) { Origin = o; AxisX = x; AxisY = y; axisZ = z; }
 
 		public static Plane XY => new Plane(new Point3D(), Vector3D.AxisX, Vector3D.AxisY, Vector3D.AxisZ);
-		public static Plane YX => new Plane(new Point3D(), Vector3D.AxisY, Vector3D.AxisX, Vector3D.AxisMinusZ);
 		public static Plane XZ => new Plane(new Point3D(), Vector3D.AxisX, Vector3D.AxisZ, Vector3D.AxisMinusY);
 		public static Plane ZX => new Plane(new Point3D(), Vector3D.AxisZ, Vector3D.AxisX, Vector3D.AxisY);
 		public static Plane YZ => new Plane(new Point3D(), Vector3D.AxisY, Vector3D.AxisZ, Vector3D.AxisX);
@@ -422,7 +407,6 @@ namespace devDept.Geometry
 		public Point3D PointAt(double u, double v) => Origin + AxisX * u + AxisY * v;
 		public void Translate(Vector3D v) => Origin = Origin + v;
 		public void Translate(double dx, double dy, double dz) => Origin = new Point3D(Origin.X + dx, Origin.Y + dy, Origin.Z + dz);
-		public void Flip() { axisZ = -axisZ; AxisY = -AxisY; }
 		/// <summary>Signed angle (radians, counterclockwise about the normal) from a to b as seen from the origin; false when either is at the origin.</summary>
 		public bool GetAngleBetween(Point3D a, Point3D b, ref double angle)
 		{
@@ -468,7 +452,6 @@ namespace devDept.Geometry
 		public Point2D P0, P1;
 		public Segment2D(Point2D p0, Point2D p1) { P0 = p0; P1 = p1; }
 		public Segment2D(double x0, double y0, double x1, double y1) : this(new Point2D(x0, y0), new Point2D(x1, y1)) { }
-		public double Length => P0.DistanceTo(P1);
 		/// <summary>Intersection point of two segments (ends included); null and false when they don't meet.</summary>
 		public static bool Intersection(Segment2D a, Segment2D b, out Point2D p)
 		{
@@ -488,8 +471,6 @@ namespace devDept.Geometry
 	{
 		public Point3D P0, P1;
 		public Segment3D(Point3D p0, Point3D p1) { P0 = p0; P1 = p1; }
-		public double Length => P0.DistanceTo(P1);
-		public Vector3D Direction { get { var d = P1 - P0; d.Normalize(); return d; } }
 		/// <summary>Parameter (0 at P0, 1 at P1) of the orthogonal projection of <paramref name="p"/> on the line.</summary>
 		public bool Project(Point3D p, out double t)
 		{
@@ -536,7 +517,6 @@ namespace devDept.Geometry
 		public int V1 { get; set; }
 		public int V2 { get; set; }
 		public int V3 { get; set; }
-		public IndexTriangle() { }
 		public IndexTriangle(int v1, int v2, int v3) { V1 = v1; V2 = v2; V3 = v3; }
 		public virtual void Flip() { var t = V2; V2 = V3; V3 = t; }
 		public virtual object Clone() => new IndexTriangle(V1, V2, V3);
@@ -548,7 +528,6 @@ namespace devDept.Geometry
 		public int N1 { get; set; }
 		public int N2 { get; set; }
 		public int N3 { get; set; }
-		public SmoothTriangle() { }
 		/// <summary>A triangle whose normal indices are its vertex indices.</summary>
 		public SmoothTriangle(int v1, int v2, int v3) : this(v1, v2, v3, v1, v2, v3) { }
 		public SmoothTriangle(int v1, int v2, int v3, int n1, int n2, int n3) : base(v1, v2, v3) { N1 = n1; N2 = n2; N3 = n3; }
@@ -561,7 +540,6 @@ namespace devDept.Geometry
 		public int T1 { get; set; }
 		public int T2 { get; set; }
 		public int T3 { get; set; }
-		public RichTriangle() { }
 		public RichTriangle(int v1, int v2, int v3, int t1, int t2, int t3) : base(v1, v2, v3) { T1 = t1; T2 = t2; T3 = t3; }
 		public override void Flip() { base.Flip(); var t = T2; T2 = T3; T3 = t; }
 		public override object Clone() => new RichTriangle(V1, V2, V3, T1, T2, T3);
@@ -572,7 +550,6 @@ namespace devDept.Geometry
 		public int T1 { get; set; }
 		public int T2 { get; set; }
 		public int T3 { get; set; }
-		public RichSmoothTriangle() { }
 		public RichSmoothTriangle(int v1, int v2, int v3, int n1, int n2, int n3, int t1, int t2, int t3) : base(v1, v2, v3, n1, n2, n3) { T1 = t1; T2 = t2; T3 = t3; }
 		public override void Flip() { base.Flip(); var t = T2; T2 = T3; T3 = t; }
 		public override object Clone() => new RichSmoothTriangle(V1, V2, V3, N1, N2, N3, T1, T2, T3);

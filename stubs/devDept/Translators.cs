@@ -33,7 +33,6 @@ namespace devDept.Eyeshot.Translators
 	public class ReadSTL : ReadFileAsync
 	{
 		public ReadSTL(string fileName) : base(fileName) { }
-		public ReadSTL(Stream stream) : base(stream) { }
 
 		protected override void Read()
 		{

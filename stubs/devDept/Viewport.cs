@@ -156,12 +156,6 @@ namespace devDept.Eyeshot
 			var i = System.Threading.Interlocked.Increment(ref progress);
 			UpdateProgress(i, count, text, worker);
 		}
-		protected bool Cancelled_(BackgroundWorker worker, DoWorkEventArgs e)
-		{
-			if (!worker.CancellationPending) return false;
-			e.Cancel = true;
-			return true;
-		}
 	}
 
 	public class WorkCompletedEventArgs : EventArgs
@@ -274,13 +268,10 @@ namespace devDept.Eyeshot
 		public styleType Style { get; set; }
 		public bool Enabled { get; set; } = true;
 		public bool Visible { get; set; } = true;
-		public bool Pushed { get; set; }
 		public Image Image { get; set; }
-		public event EventHandler Click;
 		public ToolBarButton(Image image, string toolTip, string name, styleType style, bool enabled, bool visible, Image hover, Image pressed)
 		{ Image = image; ToolTipText = toolTip; Name = name; Style = style; Enabled = enabled; Visible = visible; }
 		public ToolBarButton(string toolTip, styleType style, bool enabled, bool visible) { ToolTipText = toolTip; Style = style; Enabled = enabled; Visible = visible; }
-		public void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
 	}
 	public class CancelToolBarButton : ToolBarButton { public CancelToolBarButton(string t, styleType s, bool e, bool v) : base(t, s, e, v) { } }
 	public class HomeToolBarButton : ToolBarButton { public HomeToolBarButton(string t, styleType s, bool e, bool v) : base(t, s, e, v) { } }

@@ -54,7 +54,6 @@ namespace devDept.Eyeshot
 		public Grid[] Grids { get => ActiveViewport.Grids; set => ActiveViewport.Grids = value; }
 		public ZoomSettings Zoom => ActiveViewport.Zoom;
 		public RotateSettings Rotate => ActiveViewport.Rotate;
-		public PanSettings Pan => ActiveViewport.Pan;
 		public CoordinateSystemIcon CoordinateSystemIcon => ActiveViewport.CoordinateSystemIcon;
 		public OriginSymbol OriginSymbol => ActiveViewport.OriginSymbol;
 		public displayType DisplayMode { get => ActiveViewport.DisplayMode; set => ActiveViewport.DisplayMode = value; }
@@ -89,7 +88,6 @@ namespace devDept.Eyeshot
 		public bool WriteDepthForTransparents { get; set; }
 		public waitCursorType WaitCursorMode { get; set; }
 		public viewportLayoutType LayoutMode { get; set; }
-		public bool IsBusy => worker != null;
 
 		public void BeginInit() { }
 		public void EndInit() { }
@@ -404,9 +402,7 @@ namespace devDept.Eyeshot
 			if (!e.Cancel) unit.RunWorkCompleted(this);
 			WorkCompleted?.Invoke(this, new WorkCompletedEventArgs(unit));
 		}
-		public void CancelWork() => worker?.CancelAsync();
 
-		protected virtual void OnSelectionChanged(SelectionChangedEventArgs e) => SelectionChanged?.Invoke(this, e);
 
 		// ---- drawing ----
 
