@@ -492,7 +492,7 @@ namespace devDept.Eyeshot.Entities
 
 	public class Text : Entity
 	{
-		public enum alignmentType { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight, BaselineLeft }
+		public enum alignmentType { TopLeft, TopRight, MiddleLeft, MiddleCenter, BottomLeft, BaselineLeft }
 		string text;
 		public virtual string TextString { get => text; set => text = value; }
 		public double Height { get; set; }

@@ -7,7 +7,7 @@ using System.Drawing;
 
 namespace devDept.Geometry
 {
-	public enum linearUnitsType { Millimeters, Centimeters, Meters, Inches, Feet }
+	public enum linearUnitsType { Millimeters }
 
 	public class Point2D : ICloneable
 	{

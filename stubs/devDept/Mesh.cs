@@ -21,7 +21,7 @@ namespace devDept.Eyeshot.Entities
 
 	public partial class Mesh : Entity
 	{
-		public enum natureType { Plain, Smooth, RichPlain, RichSmooth, MulticolorPlain, MulticolorSmooth }
+		public enum natureType { Plain, Smooth, RichPlain, RichSmooth, MulticolorSmooth }
 		public enum edgeStyleType { None, Free, Sharp, Boundary }
 
 		public natureType MeshNature { get; set; } = natureType.Plain;

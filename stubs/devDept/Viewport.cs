@@ -262,7 +262,7 @@ namespace devDept.Eyeshot
 
 	public class ToolBarButton
 	{
-		public enum styleType { PushButton, ToggleButton, Separator }
+		public enum styleType { PushButton, ToggleButton }
 		public string ToolTipText { get; set; }
 		public string Name { get; set; }
 		public styleType Style { get; set; }
@@ -284,7 +284,7 @@ namespace devDept.Eyeshot
 
 	public class ToolBar
 	{
-		public enum positionType { HorizontalTopCenter, HorizontalTopLeft, HorizontalTopRight, VerticalTopLeft, VerticalTopRight }
+		public enum positionType { HorizontalTopCenter }
 		public positionType Position { get; set; }
 		public bool Visible { get; set; }
 		public List<ToolBarButton> Buttons { get; }
@@ -324,8 +324,8 @@ namespace devDept.Eyeshot
 	/// </summary>
 	public class Camera : ICloneable
 	{
-		public enum perspectiveFitType { Accurate, Quick, Spherical }
-		public enum navigationType { Examine, Walk, Fly }
+		public enum perspectiveFitType { Accurate }
+		public enum navigationType { Examine }
 		public Point3D Target { get; set; }
 		public double Distance { get; set; }
 		public Quaternion Rotation { get; set; }

@@ -18,7 +18,7 @@ namespace devDept.Eyeshot
 {
 	public class ViewportLayout : UserControl, ISupportInitialize
 	{
-		public enum assemblySelectionType { Leaf, Branch, Root }
+		public enum assemblySelectionType { Leaf }
 		public class SelectionChangedEventArgs : EventArgs { }
 		public class CameraMoveEventArgs : EventArgs
 		{
