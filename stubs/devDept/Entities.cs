@@ -656,7 +656,7 @@ namespace devDept.Eyeshot
 	/// The scene's entities. While a block reference is current (SetCurrent), the list's operations act on the
 	/// entities of that reference's block, as in the original control.
 	/// </summary>
-	public class EntityList : IList<Entity>
+	public class EntityList : IEnumerable<Entity>
 	{
 		readonly List<Entity> root = new List<Entity>();
 		readonly Stack<BlockReference> current = new Stack<BlockReference>();
@@ -691,7 +691,6 @@ namespace devDept.Eyeshot
 		public void CloseCurrentBlockReference() { if (current.Count > 0) current.Pop(); }
 
 		public int Count => Items.Count;
-		public bool IsReadOnly => false;
 		public Entity this[int i] { get => Items[i]; set => Items[i] = value; }
 		public void Add(Entity e) => Items.Add(e);
 		public void Add(Entity e, string layerName) { e.LayerName = layerName; Items.Add(e); }
@@ -703,11 +702,9 @@ namespace devDept.Eyeshot
 		public bool Remove(Entity e) => Items.Remove(e);
 		public void RemoveAt(int i) => Items.RemoveAt(i);
 		internal int RemoveAll(Predicate<Entity> p) => Items.RemoveAll(p);
-		public void Insert(int i, Entity e) => Items.Insert(i, e);
 		public bool Contains(Entity e) => Items.Contains(e);
 		public int IndexOf(Entity e) => Items.IndexOf(e);
 		public void Clear() => Items.Clear();
-		public void CopyTo(Entity[] a, int i) => Items.CopyTo(a, i);
 		public IEnumerator<Entity> GetEnumerator() => Items.ToList().GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
