@@ -24,17 +24,10 @@ namespace Duos
 
 namespace Couples
 {
-    /// <summary>A pair of values.</summary>
-    public class Couple<T1, T2>
+    /// <summary>A pair of values (a Duo under the name other files use).</summary>
+    public class Couple<T1, T2> : Duos.Duo<T1, T2>
     {
-        public readonly T1 First;
-        public readonly T2 Second;
-
-        public Couple(T1 first, T2 second)
-        {
-            First = first;
-            Second = second;
-        }
+        public Couple(T1 first, T2 second) : base(first, second) { }
     }
 }
 

@@ -82,20 +82,27 @@ namespace devDept.Eyeshot.Entities
 			if (Normals != null) foreach (var n in Normals) n?.Negate();
 		}
 
+		/// <summary>The triangles on each edge, keyed by its vertex indices in ascending order.</summary>
+		Dictionary<(int, int), List<int>> EdgeTriangles()
+		{
+			var res = new Dictionary<(int, int), List<int>>();
+			for (int i = 0; i < Triangles.Length; i++)
+				foreach (var (a, b) in TriEdges(Triangles[i]))
+				{
+					var k = a < b ? (a, b) : (b, a);
+					if (!res.TryGetValue(k, out var l)) res[k] = l = new List<int>();
+					l.Add(i);
+				}
+			return res;
+		}
+
 		/// <summary>
 		/// Makes the winding consistent across shared edges (each connected piece from its first triangle), then turns
 		/// closed pieces outward. Returns true when some triangle was flipped.
 		/// </summary>
 		public bool FixNormals()
 		{
-			var edgeTris = new Dictionary<(int, int), List<int>>();
-			for (int i = 0; i < Triangles.Length; i++)
-				foreach (var (a, b) in TriEdges(Triangles[i]))
-				{
-					var k = a < b ? (a, b) : (b, a);
-					if (!edgeTris.TryGetValue(k, out var l)) edgeTris[k] = l = new List<int>();
-					l.Add(i);
-				}
+			var edgeTris = EdgeTriangles();
 			var seen = new bool[Triangles.Length];
 			bool flipped = false;
 			for (int s = 0; s < Triangles.Length; s++)
@@ -170,14 +177,7 @@ namespace devDept.Eyeshot.Entities
 		/// </summary>
 		public void ComputeEdges()
 		{
-			var count = new Dictionary<(int, int), List<int>>();
-			for (int i = 0; i < Triangles.Length; i++)
-				foreach (var (a, b) in TriEdges(Triangles[i]))
-				{
-					var k = a < b ? (a, b) : (b, a);
-					if (!count.TryGetValue(k, out var l)) count[k] = l = new List<int>();
-					l.Add(i);
-				}
+			var count = EdgeTriangles();
 			var res = new List<IndexLine>();
 			foreach (var kv in count)
 			{
