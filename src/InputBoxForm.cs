@@ -11,7 +11,6 @@ namespace QuaviRio
     /// </summary>
     public class InputBoxForm : Form
     {
-        private System.ComponentModel.IContainer components = null;
         private Label messageLabel;
         private TextBox valueTextBox;
         private Button okButton;
@@ -77,15 +76,6 @@ namespace QuaviRio
         private void cancelButton_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.Cancel;
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -8,7 +8,6 @@ namespace QuaviRio.Forms
     /// </summary>
     public class ListPrompt : Form
     {
-        private System.ComponentModel.IContainer components = null;
         private Label messageLabel;
         private ListBox itemsListBox;
         private Button okButton;
@@ -36,15 +35,6 @@ namespace QuaviRio.Forms
         {
             if (itemsListBox.SelectedIndex >= 0)
                 DialogResult = DialogResult.OK;
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

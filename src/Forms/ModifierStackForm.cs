@@ -12,7 +12,6 @@ namespace QuaviRio.Forms
     /// </summary>
     public class ModifierStackForm : Form
     {
-        private System.ComponentModel.IContainer components = null;
         public Panel MainPanel;
         private CheckedListBox modifiersList;
         private FlowLayoutPanel buttonPanel;
@@ -130,15 +129,6 @@ namespace QuaviRio.Forms
                 Hide();
             }
             base.OnFormClosing(e);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

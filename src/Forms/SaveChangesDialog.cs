@@ -7,7 +7,6 @@ namespace QuaviRio.Forms
     /// </summary>
     public class SaveChangesDialog : Form
     {
-        private System.ComponentModel.IContainer components = null;
         private Label messageLabel;
         private Button yesButton;
         private Button noButton;
@@ -18,15 +17,6 @@ namespace QuaviRio.Forms
         public SaveChangesDialog()
         {
             InitializeComponent();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -9,7 +9,6 @@ namespace QuaviRio.Forms
     /// </summary>
     public class SettingsForm : Form
     {
-        private System.ComponentModel.IContainer components = null;
         private SettingsTab settingsTab;
         private Panel buttonPanel;
         private Button closeButton;
@@ -17,15 +16,6 @@ namespace QuaviRio.Forms
         public SettingsForm()
         {
             InitializeComponent();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code
