@@ -20,10 +20,8 @@ namespace QuaviRio.Utility
         /// <summary>Unit vector along v; throws for a zero vector.</summary>
         public static Vector3D NormalizedOrThrow(this Point3D v)
         {
-            var n = new Vector3D(v.X, v.Y, v.Z);
-            if (n.Length == 0) throw new ArgumentException("Cannot normalize a zero vector");
-            n.Normalize();
-            return n;
+            if (v.Length() == 0) throw new ArgumentException("Cannot normalize a zero vector");
+            return v.NormalizedOrZero();
         }
 
         /// <summary>Unit vector along v; a zero vector stays zero.</summary>
@@ -51,12 +49,7 @@ namespace QuaviRio.Utility
         public static double Module(this Vector3D v) => v.Length;
 
         /// <summary>Unit copy of v (v itself is left as it is).</summary>
-        public static Vector3D Normalized(this Vector3D v)
-        {
-            var n = new Vector3D(v.X, v.Y, v.Z);
-            n.Normalize();
-            return n;
-        }
+        public static Vector3D Normalized(this Vector3D v) => v.NormalizedOrZero();
 
         public static int[] ToArray(this IndexTriangle t) => new[] { t.V1, t.V2, t.V3 };
 
@@ -75,7 +68,6 @@ namespace QuaviRio.Utility
             else if (t.V2 == oldIndex) t.V2 = newIndex;
             else if (t.V1 == oldIndex) t.V1 = newIndex;
         }
-
 
         /// <summary>The inverse of t (t itself is left as it is).</summary>
         public static Transformation Inverted(this Transformation t)
