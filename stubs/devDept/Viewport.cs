@@ -156,12 +156,6 @@ namespace devDept.Eyeshot
 			var i = System.Threading.Interlocked.Increment(ref progress);
 			UpdateProgress(i, count, text, worker);
 		}
-		protected bool Cancelled_(BackgroundWorker worker, DoWorkEventArgs e)
-		{
-			if (!worker.CancellationPending) return false;
-			e.Cancel = true;
-			return true;
-		}
 	}
 
 	public class WorkCompletedEventArgs : EventArgs
@@ -268,19 +262,16 @@ namespace devDept.Eyeshot
 
 	public class ToolBarButton
 	{
-		public enum styleType { PushButton, ToggleButton, Separator }
+		public enum styleType { PushButton, ToggleButton }
 		public string ToolTipText { get; set; }
 		public string Name { get; set; }
 		public styleType Style { get; set; }
 		public bool Enabled { get; set; } = true;
 		public bool Visible { get; set; } = true;
-		public bool Pushed { get; set; }
 		public Image Image { get; set; }
-		public event EventHandler Click;
 		public ToolBarButton(Image image, string toolTip, string name, styleType style, bool enabled, bool visible, Image hover, Image pressed)
 		{ Image = image; ToolTipText = toolTip; Name = name; Style = style; Enabled = enabled; Visible = visible; }
 		public ToolBarButton(string toolTip, styleType style, bool enabled, bool visible) { ToolTipText = toolTip; Style = style; Enabled = enabled; Visible = visible; }
-		public void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
 	}
 	public class CancelToolBarButton : ToolBarButton { public CancelToolBarButton(string t, styleType s, bool e, bool v) : base(t, s, e, v) { } }
 	public class HomeToolBarButton : ToolBarButton { public HomeToolBarButton(string t, styleType s, bool e, bool v) : base(t, s, e, v) { } }
@@ -293,7 +284,7 @@ namespace devDept.Eyeshot
 
 	public class ToolBar
 	{
-		public enum positionType { HorizontalTopCenter, HorizontalTopLeft, HorizontalTopRight, VerticalTopLeft, VerticalTopRight }
+		public enum positionType { HorizontalTopCenter }
 		public positionType Position { get; set; }
 		public bool Visible { get; set; }
 		public List<ToolBarButton> Buttons { get; }
@@ -333,8 +324,8 @@ namespace devDept.Eyeshot
 	/// </summary>
 	public class Camera : ICloneable
 	{
-		public enum perspectiveFitType { Accurate, Quick, Spherical }
-		public enum navigationType { Examine, Walk, Fly }
+		public enum perspectiveFitType { Accurate }
+		public enum navigationType { Examine }
 		public Point3D Target { get; set; }
 		public double Distance { get; set; }
 		public Quaternion Rotation { get; set; }
