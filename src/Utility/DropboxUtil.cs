@@ -139,7 +139,7 @@ namespace QuaviRio.Utility
                     string folder = System.IO.Path.Combine(path, (UploadFileName));
                     // UploadName must contain '_'; otherwise Substring gets -1 and throws before
                     // the try block.
-                    string dir = System.IO.Path.Combine(folder, UploadName.Substring(0, UploadName.LastIndexOf("_")) + "/");
+                    string dir = System.IO.Path.Combine(folder, UploadName.Substring(0, UploadName.LastIndexOf("_")) + CmaosParameters.Filename);
 
                     // Removes any leftover folder with the same name from an earlier run before
                     // exporting.

@@ -96,10 +96,10 @@ namespace QuaviRio.Tests
 		public void Export_menu_stops_at_the_refused_licence_check()
 		{
 			var mf = Form();
-			mf.licForm.CreateLicense();
 			var timer = new System.Windows.Forms.Timer { Interval = 200 };
 			bool shown = false;
-			timer.Tick += (s, e) => { if (mf.licForm.Visible) { shown = true; mf.licForm.DialogResult = DialogResult.Cancel; } };
+			// The licence dialog (and any message after it) is cancelled as a user would.
+			timer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) { shown |= f == mf.licForm; f.DialogResult = DialogResult.Cancel; } };
 			timer.Start();
 			var written = Directory.Exists(Dir) ? Directory.GetFiles(Dir, "*", SearchOption.AllDirectories).Length : 0;
 			typeof(MainForm).GetMethod("ExportFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mf, new object[] { false });
@@ -148,9 +148,14 @@ namespace QuaviRio.Tests
 			// What UploadInsole runs after the licence check.
 			mf.m_DropboxUtil = new DropboxUtil(mf);
 			mf.m_DropboxUtil.InitQuaviRioDropBox(name + "_42_" + CmaosParameters.Filename);
-			mf.Viewport.DoWork(mf.m_DropboxUtil);
-			for (int i = 0; i < 100 && !(Directory.Exists(target) && Directory.GetFiles(target, "*.stl", SearchOption.AllDirectories).Any()); i++)
-				Thread.Sleep(100);
+			mf.Viewport.StartWork(mf.m_DropboxUtil);
+			// The work clears its local export folder when the upload has finished.
+			var local = Path.Combine(Path.GetTempPath(), "muhe_tmp", "export", Path.GetFileName(target));
+			for (int i = 0; i < 200 && !(Directory.Exists(target) && !Directory.Exists(local)); i++)
+			{
+				Application.DoEvents();
+				Thread.Sleep(50);
+			}
 			Assert.Equal("", mf.m_DropboxUtil.ErrorString);
 			using (var vp = new MyViewportLayout())
 				Assert.Equal(Expected, Triangles(MainForm.LoadMeshFile(Directory.GetFiles(target, "*.stl", SearchOption.AllDirectories).Single(), FileTypes.STL, vp, out _, out _)));
