@@ -16,8 +16,9 @@ using Xunit;
 
 namespace QuaviRio.Tests
 {
-	public class OpenExportTests
+	public class OpenExportTests : IDisposable
 	{
+		readonly Func<JsonSerializerSettings> savedJsonSettings = JsonConvert.DefaultSettings;
 		static readonly string Dir = Path.Combine(Path.GetTempPath(), "QuaviRio-OpenExport-" + Guid.NewGuid().ToString("N"));
 
 		/// <summary>A 4 x 4 grid, curved, at X &lt; 0 (LoadMeshFile mirrors meshes with a positive X; ExportFiles takes the insole from 11 vertices on).</summary>
@@ -33,6 +34,8 @@ namespace QuaviRio.Tests
 				Converters = { new IVertexConverter(), new TextureMappingDataCreationConverter(), new ImagePngStringConverter() }
 			};
 		}
+
+		public void Dispose() => JsonConvert.DefaultSettings = savedJsonSettings;
 
 		static string F(double d) => d.ToString(CultureInfo.InvariantCulture);
 
