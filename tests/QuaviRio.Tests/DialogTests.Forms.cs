@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -8,6 +9,7 @@ using devDept.Geometry;
 using QuaviRio.Forms;
 using QuaviRio.Modification;
 using QuaviRio.Special;
+using QuaviRio.UserControls;
 using Xunit;
 
 namespace QuaviRio.Tests
@@ -67,6 +69,92 @@ namespace QuaviRio.Tests
 			finally
 			{
 				SynchronizationContext.SetSynchronizationContext(context);
+			}
+		}
+
+		/// <summary>Every shown control has a size and lies inside its parent, unless the parent scrolls.</summary>
+		static void AssertLaidOut(Control c)
+		{
+			foreach (Control k in c.Controls)
+			{
+				if (!k.Visible)
+					continue;
+				Assert.True(k.Width > 0 && k.Height > 0, k.Name);
+				if (!(c is ScrollableControl sc && sc.AutoScroll) && k.Dock == DockStyle.None)
+					Assert.True(k.Left >= 0 && k.Top >= 0 && k.Right <= c.ClientSize.Width + 2 && k.Bottom <= c.ClientSize.Height + 2, c.Name + "/" + k.Name + " " + k.Bounds);
+				AssertLaidOut(k);
+			}
+		}
+
+		[Fact]
+		public void DialogsOpenWithTheirControlsLaidOut()
+		{
+			var mf = new MainForm();
+			var forms = new Func<Form>[] {
+				() => new FileOpenForm { Owner = mf }, () => new SettingsForm(), () => new RTFLoaderForm(),
+				() => new CreateInsolePreset(), () => new ProgressBarForm(), () => new ModifierStackForm(mf),
+			};
+			foreach (var create in forms)
+				using (var form = create())
+				{
+					form.Show();
+					Application.DoEvents();
+					Assert.True(form.Controls.Count > 0);
+					AssertLaidOut(form);
+				}
+		}
+
+		[Fact]
+		public void ModifierPickerListsItsCategoryPresetsAndKeepsTheOnesAdded()
+		{
+			string before = ModifierPicker.AppDataSubDir;
+			ModifierPicker.AppDataSubDir = Path.Combine(Path.GetTempPath(), "picker-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				Directory.CreateDirectory(Path.Combine(ModifierPicker.AppDataSubDir, "02_body"));
+				File.WriteAllText(Path.Combine(ModifierPicker.AppDataSubDir, "02_body", "soft.txt"), "{}");
+				using (var form = new Form())
+				{
+					var picker = new ModifierPicker();
+					form.Controls.Add(picker);
+					form.Show();
+					Application.DoEvents();
+					var available = Field<TreeView>(picker, "availableTree");
+					Assert.Equal(new[] { "01_cad", "02_body", "03_make", "04_mod" }, available.Nodes.Cast<TreeNode>().Select(n => n.Text));
+					available.SelectedNode = available.Nodes[1].Nodes[0];
+					Field<Button>(picker, "addButton").PerformClick();
+					string saved = picker.Serialize();
+					Assert.Equal(Path.Combine("02_body", "soft.txt"), saved);
+					picker.Deserialize(saved);
+					Assert.Single(Field<TreeView>(picker, "selectedTree").Nodes);
+				}
+			}
+			finally
+			{
+				Directory.Delete(ModifierPicker.AppDataSubDir, true);
+				ModifierPicker.AppDataSubDir = before;
+			}
+		}
+
+		[Fact]
+		public void SettingsFormWritesTheSettingsItsPageShows()
+		{
+			string before = QuaviRio.Properties.Settings.Default.ClinicID;
+			try
+			{
+				using (var form = new SettingsForm())
+				{
+					form.Show();
+					var page = Field<SettingsTab>(form, "settingsTab");
+					Field<TextBox>(page, "textBox_ClinicID").Text = "CL42";
+					Assert.Equal("CL42", QuaviRio.Properties.Settings.Default.ClinicID);
+					Field<Button>(form, "closeButton").PerformClick();
+					Assert.Equal(DialogResult.OK, form.DialogResult);
+				}
+			}
+			finally
+			{
+				QuaviRio.Properties.Settings.Default.ClinicID = before;
 			}
 		}
 	}
