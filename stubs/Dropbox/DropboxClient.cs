@@ -67,7 +67,7 @@ namespace Dropbox.Api.Files
 				target = $"{stem} ({n}){ext}";
 			}
 			using (var file = new FileStream(target, FileMode.CreateNew))
-				await body.CopyToAsync(file);
+				await body.CopyToAsync(file).ConfigureAwait(false);
 			return new FileMetadata(Path.GetFileName(target), (ulong)new FileInfo(target).Length);
 		}
 	}
