@@ -173,7 +173,7 @@ namespace QuaviRio
                     // any failure.
                     subFile = subFile_; // copied to output parameter when there are no exceptions.
                     var objFile = Path.GetExtension(subFile_).ToLower();
-                    string objFilePath = Path.Combine(tempDir, Path.GetFileName(subFile_));
+                    string objFilePath = Path.Combine(tempDir, subFile_);
                     // The extension was lowercased above, so these comparisons assume lowercase
                     // constants.
                     if (objFile == QuaviRio.Utility.SharedResources.GPS_FileExtension )
