@@ -216,7 +216,7 @@ namespace QuaviRio
         {
             var ext = Path.GetExtension(fileName).ToLower();
             var type = FileTypes.ByExtension.TryGetValue(ext, out var types) ? types.First()
-                : ext == ".obj" ? FileTypes.OBJ : ext == ".dat" ? FileTypes.VorumDAT : FileTypes.STL;
+                : throw new InvalidOperationException(SharedResources.Message_UnsupportedFileExtension);
             var mesh = await Task.Run(() => MainForm.LoadMeshFile(fileName, type, vp, out _, out _));
             if (weld)
                 mesh.Weld();

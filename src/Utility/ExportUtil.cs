@@ -22,20 +22,21 @@ namespace QuaviRio.Utility
 	{
 		/// <summary>
 		/// Writes the meshes of the viewport (only the selected ones when selectedOnly) to path.
-		/// The format follows the extension: .obj is OBJ, .png/.jpg/.bmp the viewport's image, any
-		/// other STL (binary, or text when ascii). Returns "" or the error.
+		/// The format is the file type of the extension (FileTypes.ByExtension): OBJ, the
+		/// viewport's image (PNG) for an image type, any other STL (binary, or text when ascii).
+		/// Returns "" or the error.
 		/// </summary>
 		public static string WriteMeshFile(ViewportLayout vp, string path, bool selectedOnly, bool ascii)
 		{
 			try
 			{
-				var ext = Path.GetExtension(path).ToLower();
-				if (ext == ".png" || ext == ".jpg" || ext == ".jpeg" || ext == ".bmp")
+				var type = FileTypes.ByExtension.TryGetValue(Path.GetExtension(path).ToLower(), out var types) ? types.First() : FileTypes.STL;
+				if (type == FileTypes.ImageFile)
 				{
 					using (var bmp = new Bitmap(Math.Max(1, vp.Width), Math.Max(1, vp.Height)))
 					{
 						vp.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
-						bmp.Save(path, ext == ".png" ? ImageFormat.Png : ext == ".bmp" ? ImageFormat.Bmp : ImageFormat.Jpeg);
+						bmp.Save(path, ImageFormat.Png);
 					}
 					return "";
 				}
@@ -57,7 +58,7 @@ namespace QuaviRio.Utility
 					}).ToArray();
 					mesh = new Mesh(vertices, triangles);
 				}
-				if (ext == ".obj")
+				if (type == FileTypes.OBJ)
 					WriteObj(mesh, path, null);
 				else
 					WriteMesh(mesh, path, ascii);
