@@ -127,8 +127,9 @@ namespace QuaviRio
 	    protected override void OnFormClosing(FormClosingEventArgs e)
         {
             // A user close only hides the form, so the instance and its inputs live on for the
-            // next open. Other close reasons proceed normally.
-            if (e.CloseReason == CloseReason.UserClosing)
+            // next open. Other close reasons proceed normally. A modal dialog is only hidden by
+            // its close anyway (Mono reports ending it by DialogResult as a user close).
+            if (e.CloseReason == CloseReason.UserClosing && !Modal)
             {
                 e.Cancel = true;
                 Hide();

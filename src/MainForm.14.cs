@@ -192,7 +192,7 @@ namespace QuaviRio
                     }
                     else {
                         // Material name unknown – try every candidate until one exists
-                        if (textureContext.TryFindTextureFile(out var imagePath)) {
+                        if (textureContext.TryFindTextureFile(out var imagePath) && IsSupportedImageFile(imagePath)) {
                             textureContext.LoadTextureFromFile(imagePath);
                         }
                     }
