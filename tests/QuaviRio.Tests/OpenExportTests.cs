@@ -106,6 +106,10 @@ namespace QuaviRio.Tests
 			timer.Start();
 			var written = Directory.Exists(Dir) ? Directory.GetFiles(Dir, "*", SearchOption.AllDirectories).Length : 0;
 			typeof(MainForm).GetMethod("ExportFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mf, new object[] { false });
+			// The refused check ends with Application.Exit, whose quit message would end the next
+			// test's dialog at once: a throwaway dialog takes it (or the timer closes it).
+			using (var f = new Form())
+				f.ShowDialog();
 			timer.Dispose();
 			Assert.True(shown);
 			Assert.Equal(written, Directory.Exists(Dir) ? Directory.GetFiles(Dir, "*", SearchOption.AllDirectories).Length : 0);
@@ -144,25 +148,34 @@ namespace QuaviRio.Tests
 		public void Dropbox_upload_of_an_exported_insole_lands_in_the_stand_ins_folder()
 		{
 			var mf = Form();
-			Properties.Settings.Default.ClinicID = "42";
-			Properties.Settings.Default.lastUsedDropBoxToken = "token";
-			var name = "upload" + Guid.NewGuid().ToString("N").Substring(0, 8);
-			var target = Path.Combine(Path.GetTempPath(), "QuaviRio-Dropbox", name + "_DrNo42_1");
-			// What UploadInsole runs after the licence check.
-			mf.m_DropboxUtil = new DropboxUtil(mf);
-			mf.m_DropboxUtil.InitQuaviRioDropBox(name + "_42_" + CmaosParameters.Filename);
-			mf.Viewport.StartWork(mf.m_DropboxUtil);
-			// The work clears its local export folder when the upload has finished.
-			var local = Path.Combine(Path.GetTempPath(), "muhe_tmp", "export", Path.GetFileName(target));
-			for (int i = 0; i < 200 && !(Directory.Exists(target) && !Directory.Exists(local)); i++)
+			var settings = Properties.Settings.Default;
+			var (clinic, token) = (settings.ClinicID, settings.lastUsedDropBoxToken);
+			settings.ClinicID = "42";
+			settings.lastUsedDropBoxToken = "token";
+			try
 			{
-				Application.DoEvents();
-				Thread.Sleep(50);
+				var name = "upload" + Guid.NewGuid().ToString("N").Substring(0, 8);
+				var target = Path.Combine(Path.GetTempPath(), "QuaviRio-Dropbox", name + "_DrNo42_1");
+				// What UploadInsole runs after the licence check.
+				mf.m_DropboxUtil = new DropboxUtil(mf);
+				mf.m_DropboxUtil.InitQuaviRioDropBox(name + "_42_" + CmaosParameters.Filename);
+				mf.Viewport.StartWork(mf.m_DropboxUtil);
+				// The work clears its local export folder when the upload has finished.
+				var local = Path.Combine(Path.GetTempPath(), "muhe_tmp", "export", Path.GetFileName(target));
+				for (int i = 0; i < 200 && !(Directory.Exists(target) && !Directory.Exists(local)); i++)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				Assert.Equal("", mf.m_DropboxUtil.ErrorString);
+				using (var vp = new MyViewportLayout())
+					Assert.Equal(Expected, Triangles(MainForm.LoadMeshFile(Directory.GetFiles(target, "*.stl", SearchOption.AllDirectories).Single(), FileTypes.STL, vp, out _, out _)));
+				Directory.Delete(target, true);
 			}
-			Assert.Equal("", mf.m_DropboxUtil.ErrorString);
-			using (var vp = new MyViewportLayout())
-				Assert.Equal(Expected, Triangles(MainForm.LoadMeshFile(Directory.GetFiles(target, "*.stl", SearchOption.AllDirectories).Single(), FileTypes.STL, vp, out _, out _)));
-			Directory.Delete(target, true);
+			finally
+			{
+				(settings.ClinicID, settings.lastUsedDropBoxToken) = (clinic, token);
+			}
 		}
 	}
 }
