@@ -1,8 +1,12 @@
 using System.Drawing;
+using System.IO;
+using System.Text.RegularExpressions;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Eyeshot;
 using Newtonsoft.Json;
+using QuaviRio.Modification;
+using QuaviRio.Data;
 using QuaviRio.Utility.Data;
 using Xunit;
 
@@ -71,6 +75,39 @@ namespace QuaviRio.Tests
 			Assert.Equal((0, 2, 3), (seam.V1, seam.V2, seam.V3));
 			Assert.Equal((LUnit.M, true, 3.0), (m.LengthUnit, m.IsRight, m.Mtp1.Z));
 			Assert.Null(m.Arch);
+		}
+
+		[Fact]
+		public void AuxDataWrittenByTheExportReadsBack()
+		{
+			var mesh = new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(1, 0, 0), new Point3D(0, 2, 0) }, new[] { new IndexTriangle(0, 1, 2) });
+			var unmodified = new CompressedMesh(mesh, false, false);
+			var aux = new InsoleAuxData
+			{
+				FileKind = FileKind.InsoleV1,
+				LicenseID = "42",
+				Metrics = new AuxMetrics { LengthUnit = LUnit.Meter, IsRight = true, Mtp1 = new Point3D(1, 2, 3) },
+				TextureInfo = new TextureInfo { ImageFile = "temp.jpg", Image = new Bitmap(2, 2), TextureTransformation = new Translation(1, 2, 3) },
+				UnmodifiedInsole = unmodified,
+				// As PopulateAuxData stores the perfect-fit reference: only vertices, sharing the triangles.
+				BasicInsole = new CompressedMesh { Vertices = unmodified.Vertices, VertexIndices = unmodified.VertexIndices },
+				Modifiers = new[] { new ModifierInfo { AgentSerializedName = "Smooth", SerializedParams = "{\"Steps\":3}", Description = "smooth", Enabled = true } },
+				InsolePresetOptions = new InsolePreset.InsolePresetOptions { HasShoeSize = true, ShoeSize = 42 },
+			};
+			string path = Path.GetTempFileName();
+			aux.WriteToJsonFile(path);
+			string json = File.ReadAllText(path);
+			var back = InsoleAuxData.FromJsonFile(path);
+			File.Delete(path);
+
+			Assert.Single(Regex.Matches(json, "VertexIndices"));
+			Assert.Same(back.UnmodifiedInsole.VertexIndices, back.BasicInsole.VertexIndices);
+			Assert.Equal(mesh.Vertices, back.BasicInsole.GetVertices());
+			Assert.Equal((FileKind.Insole, "42", LUnit.M, 3.0), (back.FileKind, back.LicenseID, back.Metrics.LengthUnit, back.Metrics.Mtp1.Z));
+			Assert.Equal(("temp.jpg", 2, 3.0), (back.TextureInfo.ImageFile, back.TextureInfo.Image.Width, back.TextureInfo.TextureTransformation[2, 3]));
+			var mod = Assert.Single(back.Modifiers);
+			Assert.Equal(("Smooth", "{\"Steps\":3}", "smooth", true), (mod.AgentSerializedName, mod.SerializedParams, mod.Description, mod.Enabled));
+			Assert.Equal((true, 42.0), (back.InsolePresetOptions.HasShoeSize, back.InsolePresetOptions.ShoeSize));
 		}
 	}
 }
