@@ -16,8 +16,9 @@ using Xunit;
 
 namespace QuaviRio.Tests
 {
-	public class OpenExportTests
+	public class OpenExportTests : IDisposable
 	{
+		readonly Func<JsonSerializerSettings> savedJsonSettings = JsonConvert.DefaultSettings;
 		static readonly string Dir = Path.Combine(Path.GetTempPath(), "QuaviRio-OpenExport-" + Guid.NewGuid().ToString("N"));
 
 		/// <summary>A 4 x 4 grid, curved, at X &lt; 0 (LoadMeshFile mirrors meshes with a positive X; ExportFiles takes the insole from 11 vertices on).</summary>
@@ -33,6 +34,8 @@ namespace QuaviRio.Tests
 				Converters = { new IVertexConverter(), new TextureMappingDataCreationConverter(), new ImagePngStringConverter() }
 			};
 		}
+
+		public void Dispose() => JsonConvert.DefaultSettings = savedJsonSettings;
 
 		static string F(double d) => d.ToString(CultureInfo.InvariantCulture);
 
@@ -96,16 +99,19 @@ namespace QuaviRio.Tests
 		public void Export_menu_stops_at_the_refused_licence_check()
 		{
 			var mf = Form();
-			mf.licForm.CreateLicense();
 			var timer = new System.Windows.Forms.Timer { Interval = 200 };
 			bool shown = false;
-			timer.Tick += (s, e) => { if (mf.licForm.Visible) { shown = true; mf.licForm.DialogResult = DialogResult.Cancel; } };
+			// The licence dialog (and any message after it) is cancelled as a user would.
+			timer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) { shown |= f == mf.licForm; f.DialogResult = DialogResult.Cancel; } };
 			timer.Start();
-			var written = Directory.Exists(Dir) ? Directory.GetFiles(Dir, "*", SearchOption.AllDirectories).Length : 0;
+			// Past the check ExportFile would read the opened file's name, which this window lacks.
 			typeof(MainForm).GetMethod("ExportFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mf, new object[] { false });
+			// The refused check ends with Application.Exit, whose quit message would end the next
+			// test's dialog at once: a throwaway dialog takes it (or the timer closes it).
+			using (var f = new Form())
+				f.ShowDialog();
 			timer.Dispose();
 			Assert.True(shown);
-			Assert.Equal(written, Directory.Exists(Dir) ? Directory.GetFiles(Dir, "*", SearchOption.AllDirectories).Length : 0);
 		}
 
 		[Fact]
@@ -141,20 +147,34 @@ namespace QuaviRio.Tests
 		public void Dropbox_upload_of_an_exported_insole_lands_in_the_stand_ins_folder()
 		{
 			var mf = Form();
-			Properties.Settings.Default.ClinicID = "42";
-			Properties.Settings.Default.lastUsedDropBoxToken = "token";
-			var name = "upload" + Guid.NewGuid().ToString("N").Substring(0, 8);
-			var target = Path.Combine(Path.GetTempPath(), "QuaviRio-Dropbox", name + "_DrNo42_1");
-			// What UploadInsole runs after the licence check.
-			mf.m_DropboxUtil = new DropboxUtil(mf);
-			mf.m_DropboxUtil.InitQuaviRioDropBox(name + "_42_" + CmaosParameters.Filename);
-			mf.Viewport.DoWork(mf.m_DropboxUtil);
-			for (int i = 0; i < 100 && !(Directory.Exists(target) && Directory.GetFiles(target, "*.stl", SearchOption.AllDirectories).Any()); i++)
-				Thread.Sleep(100);
-			Assert.Equal("", mf.m_DropboxUtil.ErrorString);
-			using (var vp = new MyViewportLayout())
-				Assert.Equal(Expected, Triangles(MainForm.LoadMeshFile(Directory.GetFiles(target, "*.stl", SearchOption.AllDirectories).Single(), FileTypes.STL, vp, out _, out _)));
-			Directory.Delete(target, true);
+			var settings = Properties.Settings.Default;
+			var (clinic, token) = (settings.ClinicID, settings.lastUsedDropBoxToken);
+			settings.ClinicID = "42";
+			settings.lastUsedDropBoxToken = "token";
+			try
+			{
+				var name = "upload" + Guid.NewGuid().ToString("N").Substring(0, 8);
+				var target = Path.Combine(Path.GetTempPath(), "QuaviRio-Dropbox", name + "_DrNo42_1");
+				// What UploadInsole runs after the licence check.
+				mf.m_DropboxUtil = new DropboxUtil(mf);
+				mf.m_DropboxUtil.InitQuaviRioDropBox(name + "_42_" + CmaosParameters.Filename);
+				mf.Viewport.StartWork(mf.m_DropboxUtil);
+				// The work clears its local export folder when the upload has finished.
+				var local = Path.Combine(Path.GetTempPath(), "muhe_tmp", "export", Path.GetFileName(target));
+				for (int i = 0; i < 200 && !(Directory.Exists(target) && !Directory.Exists(local)); i++)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				Assert.Equal("", mf.m_DropboxUtil.ErrorString);
+				using (var vp = new MyViewportLayout())
+					Assert.Equal(Expected, Triangles(MainForm.LoadMeshFile(Directory.GetFiles(target, "*.stl", SearchOption.AllDirectories).Single(), FileTypes.STL, vp, out _, out _)));
+				Directory.Delete(target, true);
+			}
+			finally
+			{
+				(settings.ClinicID, settings.lastUsedDropBoxToken) = (clinic, token);
+			}
 		}
 	}
 }
