@@ -121,25 +121,34 @@ namespace QuaviRio.Tests
 		public void MouseDownOnTheWindowOpensTheFileOpenDialog()
 		{
 			var seen = new List<string>();
-			var timer = new Timer { Interval = 300 };
-			timer.Tick += (s, e) =>
+			bool noScene = false;
+			// A thread of its own: a quit that another test left posted on a shared thread would
+			// end the modal loop at once.
+			var thread = new System.Threading.Thread(() =>
 			{
-				foreach (var form in Application.OpenForms.OfType<FileOpenForm>().Where(f => f.Visible && f.Modal).ToArray())
+				using (var timer = new Timer { Interval = 300 })
+				using (var mainForm = new MainForm())
 				{
-					seen.Add("FileOpenForm");
-					form.DialogResult = DialogResult.Cancel;
+					timer.Tick += (s, e) =>
+					{
+						foreach (var form in Application.OpenForms.OfType<FileOpenForm>().Where(f => f.Visible && f.Modal).ToArray())
+						{
+							seen.Add("FileOpenForm");
+							form.DialogResult = DialogResult.Cancel;
+						}
+					};
+					timer.Start();
+					typeof(Control).GetMethod("OnMouseDown", AnyMember).Invoke(mainForm,
+						new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 700, 0) });
+					// Cancelled: the window keeps its empty scene.
+					noScene = mainForm.workset == null;
 				}
-			};
-			using (var mainForm = new MainForm())
-			using (timer)
-			{
-				timer.Start();
-				typeof(Control).GetMethod("OnMouseDown", AnyMember).Invoke(mainForm,
-					new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 700, 0) });
-				Assert.Equal(new[] { "FileOpenForm" }, seen);
-				// Cancelled: the window keeps its empty scene.
-				Assert.Null(mainForm.workset);
-			}
+			});
+			thread.SetApartmentState(System.Threading.ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the dialog was not answered");
+			Assert.Equal(new[] { "FileOpenForm" }, seen);
+			Assert.True(noScene);
 		}
 	}
 }
