@@ -25,9 +25,18 @@ namespace QuaviRio.Tests
 		static readonly Point3D[] P = Enumerable.Range(0, 16).Select(k => new Point3D(-1 - 10 * (k % 4), 10 * (k / 4), (k % 4) * (k / 4))).ToArray();
 		static readonly int[][] T = Enumerable.Range(0, 9).SelectMany(c => new[] { c / 3 * 4 + c % 3 }.SelectMany(a => new[] { new[] { a, a + 1, a + 4 }, new[] { a + 1, a + 5, a + 4 } })).ToArray();
 
+		/// <summary>Cancels any dialog a failing job shows, as a user would, so that no test blocks.</summary>
+		readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
+
 		/// <summary>The JSON settings Startup.Program sets before anything is written (shared static state).</summary>
 		public OpenExportTests()
 		{
+			closer.Tick += (s, e) =>
+			{
+				foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+					f.DialogResult = DialogResult.Cancel;
+			};
+			closer.Start();
 			JsonConvert.DefaultSettings = () => new JsonSerializerSettings
 			{
 				Formatting = Formatting.Indented,
@@ -35,7 +44,12 @@ namespace QuaviRio.Tests
 			};
 		}
 
-		public void Dispose() => JsonConvert.DefaultSettings = savedJsonSettings;
+		public void Dispose()
+		{
+			closer.Stop();
+			closer.Dispose();
+			JsonConvert.DefaultSettings = savedJsonSettings;
+		}
 
 		static string F(double d) => d.ToString(CultureInfo.InvariantCulture);
 
@@ -95,23 +109,45 @@ namespace QuaviRio.Tests
 			}
 		}
 
+		/// <summary>
+		/// Runs on a thread of its own: the refused check ends with Application.Exit, which must not
+		/// end the message loops of the other tests.
+		/// </summary>
 		[Fact]
 		public void Export_menu_stops_at_the_refused_licence_check()
 		{
-			var mf = Form();
-			var timer = new System.Windows.Forms.Timer { Interval = 200 };
-			bool shown = false;
-			// The licence dialog (and any message after it) is cancelled as a user would.
-			timer.Tick += (s, e) => { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) { shown |= f == mf.licForm; f.DialogResult = DialogResult.Cancel; } };
-			timer.Start();
-			// Past the check ExportFile would read the opened file's name, which this window lacks.
-			typeof(MainForm).GetMethod("ExportFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mf, new object[] { false });
-			// The refused check ends with Application.Exit, whose quit message would end the next
-			// test's dialog at once: a throwaway dialog takes it (or the timer closes it).
-			using (var f = new Form())
-				f.ShowDialog();
-			timer.Dispose();
-			Assert.True(shown);
+			bool asked = false;
+			Exception failure = null;
+			var thread = new Thread(() =>
+			{
+				try
+				{
+					var mf = Form();
+					using (var closer = new System.Windows.Forms.Timer { Interval = 200 })
+					{
+						closer.Tick += (s, e) =>
+						{
+							foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+							{
+								asked |= f == mf.licForm;
+								f.DialogResult = DialogResult.Cancel;
+							}
+						};
+						closer.Start();
+						// Past the check ExportFile would read the opened file's name, which this window lacks.
+						typeof(MainForm).GetMethod("ExportFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mf, new object[] { false });
+					}
+				}
+				catch (Exception e)
+				{
+					failure = e;
+				}
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(TimeSpan.FromMinutes(1)), "the licence check did not end");
+			Assert.Null(failure);
+			Assert.True(asked);
 		}
 
 		[Fact]
