@@ -625,6 +625,7 @@ namespace QuaviRio
             catch (Exception e)
             {
                 DeleteDir(tempDir);
+                error = e.Message;
                 MessageBox.Show("При сохранении произошла ошибка" + e);
             }
             finally
