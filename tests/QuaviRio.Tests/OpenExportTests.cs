@@ -146,6 +146,10 @@ namespace QuaviRio.Tests
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
 			Assert.True(thread.Join(TimeSpan.FromMinutes(1)), "the licence check did not end");
+			// Mono posts the quit message of that Application.Exit to this thread: a throwaway
+			// dialog takes it (or the closer ends it), so the next test's dialog stays open.
+			using (var f = new Form())
+				f.ShowDialog();
 			Assert.Null(failure);
 			Assert.True(asked);
 		}
