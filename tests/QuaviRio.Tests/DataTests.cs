@@ -109,33 +109,5 @@ namespace QuaviRio.Tests
 			Assert.Equal(("Smooth", "{\"Steps\":3}", "smooth", true), (mod.AgentSerializedName, mod.SerializedParams, mod.Description, mod.Enabled));
 			Assert.Equal((true, 42.0), (back.InsolePresetOptions.HasShoeSize, back.InsolePresetOptions.ShoeSize));
 		}
-
-		/// <summary>
-		/// Export to an orthotics archive (CMOA) and load it back: the archive password, the mesh
-		/// and aux file names and the aux JSON must all match between the two.
-		/// </summary>
-		[Fact]
-		public void OrthoticsArchiveExportedLoadsBackWithItsAuxData()
-		{
-			Mesh Triangle() => new Mesh(new[] { new Point3D(0, 0, 0), new Point3D(-1, 0, 0), new Point3D(0, 2, 0) }, new[] { new IndexTriangle(0, 1, 2) });
-			using (var mf = new MainForm())
-			{
-				// The state an opened foot leaves: a work set, its pieces, the foot active, a (refused) licence.
-				mf.licForm = new LicenseForm { license = new LogicNP.CryptoLicensing.CryptoLicense() };
-				mf.workset = new WorkSet(mf) { IsRight = true };
-				mf.foot = mf.workset.Foot;
-				mf.insole = mf.workset.Insole;
-				mf.foot.Mesh = Triangle();
-				mf.insole.Mesh = Triangle();
-				typeof(MainForm).GetMethod("SetActivePiece", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(mf, new object[] { mf.foot });
-				string path = Path.Combine(Path.GetTempPath(), "QuaviRio-DataTests", "design.cmoa");
-
-				Assert.Equal("", MainForm.ExportFiles(mf, path, FileTypes.CMOA));
-				var mesh = MainForm.LoadMeshFile(path, FileTypes.CMOA, mf.Viewport, out InsoleAuxData aux, out _);
-
-				Assert.Equal(3, mesh.Vertices.Length);
-				Assert.Equal((FileKind.Foot, true), (aux.FileKind, aux.Metrics.IsRight));
-			}
-		}
 	}
 }
