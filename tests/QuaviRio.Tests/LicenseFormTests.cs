@@ -69,6 +69,13 @@ namespace QuaviRio.Tests
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
 			Assert.True(thread.Join(TimeSpan.FromMinutes(1)), "the licence check did not end");
+			using (var drain = new Form())
+			using (var t = new System.Windows.Forms.Timer { Interval = 300 })
+			{
+				t.Tick += (s, e) => drain.Close();
+				t.Start();
+				drain.ShowDialog();
+			}
 			Assert.Null(failure);
 			Assert.Equal("ABCD-EFGH-1234", protoText);
 			Assert.False(activatedSaved);
