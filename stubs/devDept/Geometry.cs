@@ -540,6 +540,8 @@ namespace devDept.Geometry
 		public int T1 { get; set; }
 		public int T2 { get; set; }
 		public int T3 { get; set; }
+		/// <summary>A triangle whose texture-coordinate indices are its vertex indices.</summary>
+		public RichTriangle(int v1, int v2, int v3) : this(v1, v2, v3, v1, v2, v3) { }
 		public RichTriangle(int v1, int v2, int v3, int t1, int t2, int t3) : base(v1, v2, v3) { T1 = t1; T2 = t2; T3 = t3; }
 		public override void Flip() { base.Flip(); var t = T2; T2 = T3; T3 = t; }
 		public override object Clone() => new RichTriangle(V1, V2, V3, T1, T2, T3);
@@ -550,6 +552,8 @@ namespace devDept.Geometry
 		public int T1 { get; set; }
 		public int T2 { get; set; }
 		public int T3 { get; set; }
+		/// <summary>A triangle whose normal and texture-coordinate indices are its vertex indices.</summary>
+		public RichSmoothTriangle(int v1, int v2, int v3) : this(v1, v2, v3, v1, v2, v3, v1, v2, v3) { }
 		public RichSmoothTriangle(int v1, int v2, int v3, int n1, int n2, int n3, int t1, int t2, int t3) : base(v1, v2, v3, n1, n2, n3) { T1 = t1; T2 = t2; T3 = t3; }
 		public override void Flip() { base.Flip(); var t = T2; T2 = T3; T3 = t; }
 		public override object Clone() => new RichSmoothTriangle(V1, V2, V3, N1, N2, N3, T1, T2, T3);
