@@ -1,6 +1,7 @@
 // Stand-in for the solid boolean operations of the devDept Eyeshot CAD control (Solid.Difference, Solid.Intersection;
 // not served by any registry): constructive solid geometry on the triangles with BSP trees (the csg.js method),
-// limited to the triangles near the other solid's bounding box.
+// limited to the triangles near the other solid's bounding box; the intersection splits each triangle by the planes of
+// the other's nearby triangles and keeps the pieces inside the other.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,8 +53,10 @@ namespace devDept.Eyeshot.Entities
 					if (ti != 1) bv.Add(vi);
 					if ((ti | tj) == 3)
 					{
-						var t = (s.W - Vector3D.Dot(s.N, vi)) / Vector3D.Dot(s.N, vj - vi);
-						var c = vi + (vj - vi) * t;
+						// Computed from the edge's lesser end, so both triangles of an edge get the same point.
+						var (u, w) = Less(vi, vj) ? (vi, vj) : (vj, vi);
+						var t = (s.W - Vector3D.Dot(s.N, u)) / Vector3D.Dot(s.N, w - u);
+						var c = u + (w - u) * t;
 						fv.Add(c); bv.Add(c);
 					}
 				}
@@ -61,6 +64,8 @@ namespace devDept.Eyeshot.Entities
 				if (bv.Count >= 3) b.Add(new Poly(bv, p.N, p.W));
 			}
 		}
+
+		static bool Less(Point3D a, Point3D b) => a.X != b.X ? a.X < b.X : a.Y != b.Y ? a.Y < b.Y : a.Z < b.Z;
 
 		sealed class Node
 		{
@@ -154,15 +159,137 @@ namespace devDept.Eyeshot.Entities
 			return new[] { FromPolys(far.Concat(A.All())) };
 		});
 
+		(Point3D min, Point3D max)[] Boxes() => Triangles.Select(t =>
+		{
+			Point3D a = Vertices[t.V1], b = Vertices[t.V2], c = Vertices[t.V3];
+			return (new Point3D(Math.Min(a.X, Math.Min(b.X, c.X)), Math.Min(a.Y, Math.Min(b.Y, c.Y)), Math.Min(a.Z, Math.Min(b.Z, c.Z))),
+				new Point3D(Math.Max(a.X, Math.Max(b.X, c.X)), Math.Max(a.Y, Math.Max(b.Y, c.Y)), Math.Max(a.Z, Math.Max(b.Z, c.Z))));
+		}).ToArray();
+
+		static bool Overlap((Point3D min, Point3D max) a, (Point3D min, Point3D max) b, double m) =>
+			a.max.X >= b.min.X - m && a.min.X <= b.max.X + m && a.max.Y >= b.min.Y - m && a.min.Y <= b.max.Y + m && a.max.Z >= b.min.Z - m && a.min.Z <= b.max.Z + m;
+
+		/// <summary>Whether <paramref name="p"/> lies inside this closed solid: the parity of a ray's crossings with its triangles.</summary>
+		bool Contains(Point3D p)
+		{
+			const double dx = 0.3107, dy = 0.8571, dz = 0.4109;
+			int n = 0;
+			foreach (var t in Triangles)
+			{
+				Point3D a = Vertices[t.V1], b = Vertices[t.V2], c = Vertices[t.V3];
+				double e1x = b.X - a.X, e1y = b.Y - a.Y, e1z = b.Z - a.Z, e2x = c.X - a.X, e2y = c.Y - a.Y, e2z = c.Z - a.Z;
+				double px = dy * e2z - dz * e2y, py = dz * e2x - dx * e2z, pz = dx * e2y - dy * e2x;
+				double det = e1x * px + e1y * py + e1z * pz;
+				if (Math.Abs(det) < 1e-15) continue;
+				double sx = p.X - a.X, sy = p.Y - a.Y, sz = p.Z - a.Z;
+				double u = (sx * px + sy * py + sz * pz) / det;
+				if (u < 0 || u > 1) continue;
+				double qx = sy * e1z - sz * e1y, qy = sz * e1x - sx * e1z, qz = sx * e1y - sy * e1x;
+				double v = (dx * qx + dy * qy + dz * qz) / det;
+				if (v < 0 || u + v > 1) continue;
+				if ((e2x * qx + e2y * qy + e2z * qz) / det > 0) n++;
+			}
+			return (n & 1) == 1;
+		}
+
+		/// <summary>
+		/// The pieces of this solid's surface inside <paramref name="other"/>: each triangle is split only by the planes of the
+		/// other's triangles whose boxes meet its own, and each piece kept by whether its centre lies inside the other.
+		/// </summary>
+		List<Poly> PartsInside(Solid other)
+		{
+			var boxes = Boxes(); var oBoxes = other.Boxes();
+			var oPolys = other.Triangles.Select(t => Poly.From(new List<Point3D> { other.Vertices[t.V1], other.Vertices[t.V2], other.Vertices[t.V3] })).ToArray();
+			double m = 1e-6 * Math.Max(1, other.BoxMin.DistanceTo(other.BoxMax));
+			var res = new List<Poly>();
+			for (int i = 0; i < Triangles.Length; i++)
+			{
+				var t = Triangles[i];
+				var p = Poly.From(new List<Point3D> { Vertices[t.V1], Vertices[t.V2], Vertices[t.V3] });
+				if (p == null) continue;
+				var parts = new List<Poly> { p };
+				if (Overlap(boxes[i], (other.BoxMin, other.BoxMax), m))
+					for (int j = 0; j < oPolys.Length; j++)
+						if (oPolys[j] != null && Overlap(boxes[i], oBoxes[j], m))
+						{
+							var next = new List<Poly>();
+							foreach (var q in parts) Split(oPolys[j], q, next, next, next, next);
+							parts = next;
+						}
+				foreach (var q in parts)
+					if (other.Contains(new Point3D(q.V.Average(v => v.X), q.V.Average(v => v.Y), q.V.Average(v => v.Z)))) res.Add(q);
+			}
+			return res;
+		}
+
+		/// <summary>Splits triangles that have another vertex on an unshared edge (the T-junctions that splitting leaves).</summary>
+		static IndexTriangle[] MendJunctions(Point3D[] v, IndexTriangle[] tris)
+		{
+			for (int pass = 0; pass < 4; pass++)
+			{
+				var edges = new HashSet<(int, int)>();
+				foreach (var t in tris) { edges.Add((t.V1, t.V2)); edges.Add((t.V2, t.V3)); edges.Add((t.V3, t.V1)); }
+				var ends = edges.Where(e => !edges.Contains((e.Item2, e.Item1))).SelectMany(e => new[] { e.Item1, e.Item2 }).Distinct().ToArray();
+				var res = new List<IndexTriangle>();
+				bool changed = false;
+				foreach (var t in tris)
+				{
+					var vs = new[] { t.V1, t.V2, t.V3 };
+					bool split = false;
+					for (int k = 0; k < 3 && !split; k++)
+					{
+						int a = vs[k], b = vs[(k + 1) % 3], c = vs[(k + 2) % 3];
+						if (edges.Contains((b, a))) continue;
+						var ab = v[b] - v[a];
+						var l2 = Vector3D.Dot(ab, ab);
+						var on = ends.Where(e => e != a && e != b).Select(e => (e, s: Vector3D.Dot(v[e] - v[a], ab) / l2))
+							.Where(x => x.s > 1e-9 && x.s < 1 - 1e-9 && v[x.e].DistanceTo(v[a] + ab * x.s) < 1e-7).OrderBy(x => x.s).Select(x => x.e).ToList();
+						if (on.Count == 0) continue;
+						on.Insert(0, a); on.Add(b);
+						for (int q = 0; q + 1 < on.Count; q++) res.Add(new IndexTriangle(on[q], on[q + 1], c));
+						split = changed = true;
+					}
+					if (!split) res.Add(t);
+				}
+				tris = res.ToArray();
+				if (!changed) break;
+			}
+			return tris;
+		}
+
+		/// <summary>The polygon without the vertices that lie on the line through their neighbours (they would give flat triangles).</summary>
+		static List<Point3D> Corners(List<Point3D> v)
+		{
+			for (int i = 0; v.Count >= 3 && i < v.Count;)
+			{
+				Point3D a = v[(i + v.Count - 1) % v.Count], b = v[(i + 1) % v.Count];
+				var ab = b - a;
+				if (ab.Length < 1e-9 || Vector3D.Cross(v[i] - a, ab).Length / ab.Length < 1e-7) { v.RemoveAt(i); i = Math.Max(0, i - 1); }
+				else i++;
+			}
+			return v;
+		}
+
 		/// <summary>The common part of <paramref name="a"/> and <paramref name="b"/>.</summary>
-		public static Solid[] Intersection(Solid a, Solid b, bool keepOpen) => Deep(() =>
+		public static Solid[] Intersection(Solid a, Solid b, bool keepOpen)
 		{
 			a.UpdateBoundingBox(); b.UpdateBoundingBox();
-			var A = new Node(a.Polys(t => a.Near(t, b.BoxMin, b.BoxMax)));
-			var B = new Node(b.Polys(t => b.Near(t, a.BoxMin, a.BoxMax)));
-			A.Invert(); B.ClipTo(A); B.Invert(); A.ClipTo(B); B.ClipTo(A); A.Build(B.All()); A.Invert();
-			var res = A.All();
-			return res.Count == 0 ? new Solid[0] : new[] { FromPolys(res) };
-		});
+			// Points within 1e-9 of each other become one, so the pieces' copies of a cut point (computed along different parts of an edge) weld.
+			var cells = new Dictionary<(long, long, long), Point3D>();
+			Point3D snap(Point3D p)
+			{
+				long x = (long)Math.Floor(p.X * 1e9), y = (long)Math.Floor(p.Y * 1e9), z = (long)Math.Floor(p.Z * 1e9);
+				for (long i = x - 1; i <= x + 1; i++)
+					for (long j = y - 1; j <= y + 1; j++)
+						for (long k = z - 1; k <= z + 1; k++)
+							if (cells.TryGetValue((i, j, k), out var q) && q.DistanceTo(p) <= 1e-9) return q;
+				return cells[(x, y, z)] = p;
+			}
+			var res = a.PartsInside(b).Concat(b.PartsInside(a)).Select(p => new Poly(Corners(p.V.Select(snap).ToList()), p.N, p.W)).Where(p => p.V.Count >= 3).ToList();
+			if (res.Count == 0) return new Solid[0];
+			var s = FromPolys(res);
+			s.Triangles = MendJunctions(s.Vertices, s.Triangles);
+			return new[] { s };
+		}
 	}
 }
