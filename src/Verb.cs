@@ -24,11 +24,9 @@ public enum Verb
 	PerfectPostingAssistant,
 	Deform,
 	AFODeform,
-	Move,
 	Smooth,
 	Freeform,
 	Confirm_Cancel,
-	EditModifier,
 	TrimOrthosis,
 	LatticeTYPE
 }

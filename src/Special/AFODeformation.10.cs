@@ -257,7 +257,7 @@ namespace QuaviRio.Special
 		Plane trackingPlane;
 		Point3D trackedPoint;
 
-		enum InteractionState { None, Editing }
+		enum InteractionState { }
 
 		#endregion
 

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Linq;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using QuaviRio.Utility;
@@ -34,26 +33,6 @@ namespace QuaviRio.NewLattice
         public Lattice Lattice;
         public Joint Ball;
         public double BrushSize;
-
-        public LatticeRegion2(Mesh canvas, Mesh intersectedFrustum, double cellSize, double brushSize)
-        {
-            Canvas = canvas;
-            IntersectedFrustum = intersectedFrustum;
-            BrushSize = brushSize;
-            var v = canvas.Vertices;
-            double minX = v.Min(p => p.X), maxX = v.Max(p => p.X), minZ = v.Min(p => p.Z), maxZ = v.Max(p => p.Z);
-            int cx = (int)Math.Ceiling((maxX - minX) / cellSize), cy = (int)Math.Ceiling((maxZ - minZ) / cellSize);
-            Lattice = new Lattice
-            {
-                CellCounts = new Vec3I { X = cx + 1, Y = cy + 1, Z = 2 },
-                Origin = new Point3D(minX, v.Max(p => p.Y), minZ),
-                CellSize = cellSize,
-                Density = new double[cx, cy],
-            };
-            for (int x = 0; x < cx; x++)
-                for (int y = 0; y < cy; y++)
-                    Lattice.Density[x, y] = 0.5;
-        }
 
         public void SetBallRadius(double radius)
         {

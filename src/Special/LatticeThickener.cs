@@ -11,11 +11,6 @@ namespace QuaviRio.Special
     public class OctFiller
     {
         public Mesh LatticeMesh;
-
-        public OctFiller(Mesh latticeMesh)
-        {
-            LatticeMesh = latticeMesh;
-        }
     }
 
     /// <summary>
