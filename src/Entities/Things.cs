@@ -250,7 +250,7 @@ namespace QuaviRio.Entities
 		public readonly List<CurveThing> Things = new List<CurveThing>();
 		public readonly ThingEntities Entities;
 		public CurveThing ActiveThing { get; private set; }
-		public ColorSet Colors = new ColorSet { Neutral = Color.Black, Hot = Color.SteelBlue, Active = Color.DeepSkyBlue, Selected = Color.Yellow };
+		public ColorSet Colors = new ColorSet { Neutral = Color.Black, Active = Color.DeepSkyBlue };
 
 		public event EventHandler<ThingEventArgs> ThingChanged;
 		public event EventHandler<ThingEventArgs> ActiveThingChanged;
