@@ -361,7 +361,7 @@ namespace QuaviRio
 
 		private sealed partial class MouseDragHandler
 		{
-			public MainForm Owner2 { get => Owner; set => Owner = value; }
+			public MainForm Owner2 { set => Owner = value; }
 		}
 
 		public partial class VpLayer
@@ -375,7 +375,7 @@ namespace QuaviRio
 				Name = name;
 			}
 
-			public bool Visible { get => isVisible; set => isVisible = value; }
+			public bool Visible { set => isVisible = value; }
 
 			public int Index => GetIndex();
 
@@ -391,9 +391,9 @@ namespace QuaviRio
 		{
 			public string BasePath;
 
-			public string MaterialName { get => OriginalMaterialName; set => OriginalMaterialName = value; }
+			public string MaterialName { set => OriginalMaterialName = value; }
 
-			public string[] CandidateFiles { get => TextureFileCandidates; set => TextureFileCandidates = value; }
+			public string[] CandidateFiles { set => TextureFileCandidates = value; }
 
 			internal void ApplyTextureInfo(TextureInfo textureInfo)
 			{

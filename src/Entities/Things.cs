@@ -228,7 +228,6 @@ namespace QuaviRio.Entities
 
 			public Mesh GhostMesh
 			{
-				get => ghost;
 				set
 				{
 					if (ghost != null)

@@ -141,19 +141,19 @@ namespace QuaviRio.Special
 
 		#region State under the names of the other parts
 
-		Type type { get => modifierType; set => modifierType = value; }
+		Type type { set => modifierType = value; }
 		Variants variant { get => currentVariant; set => currentVariant = value; }
 		Variants XQZdPUndRH => currentVariant;
 		IModifierCallback modifier { get => callback; set => callback = value; }
 		IModifierCallback QBwZJ08ejQ => callback;
-		Stack<bool> stateStack { get => silentStack; set => silentStack = value; }
+		Stack<bool> stateStack { set => silentStack = value; }
 		Stack<bool> SilentBackup => silentStack;
 		bool Silenced { get => suppressEvents; set => suppressEvents = value; }
-		List<Node> NormalNodes { get => allNodes; set => allNodes = value; }
-		Dictionary<PointNode, Point3D> replNodes { get => nodeStartPositions; set => nodeStartPositions = value; }
+		List<Node> NormalNodes { set => allNodes = value; }
+		Dictionary<PointNode, Point3D> replNodes { set => nodeStartPositions = value; }
 		Dictionary<PointNode, Point3D> QXndNeYBsi => nodeStartPositions;
 		Dictionary<PointNode, Point3D> ReferencePositions => nodeStartPositions;
-		Dictionary<ProfileNode, double> BandArcHeightMap { get => profileStartValues; set => profileStartValues = value; }
+		Dictionary<ProfileNode, double> BandArcHeightMap { set => profileStartValues = value; }
 		Dictionary<ProfileNode, double> BQYdbYTtaM => profileStartValues;
 		Dictionary<ProfileNode, double> ReferenceU => profileStartValues;
 		Dictionary<Keys, Action> C0DZer8adT { get => keyDictionary; set => keyDictionary = value; }
@@ -162,7 +162,7 @@ namespace QuaviRio.Special
 		TubeWrapping shadowWrap { get => tubeWrapping; set => tubeWrapping = value; }
 		TubeWrapping Xrod5wNver => tubeWrapping;
 		TubeWrapping TubeWrapping => tubeWrapping;
-		Shrinkwrapper unwrappedCage { get => shrinkwrapper; set => shrinkwrapper = value; }
+		Shrinkwrapper unwrappedCage { set => shrinkwrapper = value; }
 		Shrinkwrapper OAqdlfIfYh { get => shrinkwrapper; set => shrinkwrapper = value; }
 		Shrinkwrapper Shrinkwrap => shrinkwrapper;
 		Shrinkwrapper cage { get => secondaryShrinkwrapper; set => secondaryShrinkwrapper = value; }
@@ -180,7 +180,7 @@ namespace QuaviRio.Special
 		TopologyData W96dVq9Tno { get => topology; set => topology = value; }
 		/// <summary> Smoothed vertices, kept until the cage or the smoothing passes change. </summary>
 		Point3D[] IuHdnkUWTg;
-		Point3D[] AngleCache { get => IuHdnkUWTg; set => IuHdnkUWTg = value; }
+		Point3D[] AngleCache { set => IuHdnkUWTg = value; }
 		/// <summary> Set while the deformation must not run. </summary>
 		bool kMLdqCgD7A;
 		/// <summary> Set while the piece shows a deformation. </summary>
@@ -207,7 +207,7 @@ namespace QuaviRio.Special
 		// Displacement of the apex (the preset's DefPlane vector) and the drag that sets it.
 		Vector3D DisplacementVector { get => defPlaneNormal; set => defPlaneNormal = value; }
 		Vector3D ORLdBqh9QM => DisplacementVector;
-		Vector3D mainDirection { get => DisplacementVector; set => DisplacementVector = value; }
+		Vector3D mainDirection { set => DisplacementVector = value; }
 		Vector3D fgRd6PX3I4 = new Vector3D(0, 0, 0);
 		Vector3D DisplacementStart => fgRd6PX3I4;
 		Point3D fRqZrgNAlD;
@@ -247,9 +247,9 @@ namespace QuaviRio.Special
 		Curve aBLZcnJcXn => BoundZ0;
 		Curve JycZDOprfP => BoundZ1;
 		Entity[] boundsTable => new Entity[] { boundX0, boundX1, boundZ0, boundZ1 }.Where(c => c != null).ToArray();
-		Curve[] AL4dLLU0Na { get => BoundingCurves; set => BoundingCurves = value; }
-		Curve[] VQ3dIfROcQ { get => edgeCurves; set => UpdateEntities(ref edgeCurves, value, 1, false); }
-		Curve[] mi7dSTKk72 { get => profileCurves; set => UpdateEntities(ref profileCurves, value, 1, false); }
+		Curve[] AL4dLLU0Na { set => BoundingCurves = value; }
+		Curve[] VQ3dIfROcQ { set => UpdateEntities(ref edgeCurves, value, 1, false); }
+		Curve[] mi7dSTKk72 { set => UpdateEntities(ref profileCurves, value, 1, false); }
 
 		// Point capture of the apex (TrackingPointSL).
 		enum State { None, CapturingPoint }

@@ -80,7 +80,6 @@ namespace QuaviRio.Special
         /// <summary> Shows or hides the joints of this edge node and its profile children. </summary>
         public bool EntitiesAreVisible
         {
-            get => Joint == null || Joint.Visible;
             set
             {
                 if (Joint != null) Joint.Visible = value;
