@@ -45,7 +45,6 @@ namespace QuaviRio
 			// A second pick of the same triangle takes it out of the selection again.
 			if (!SelectedTriangles.Remove(index))
 				SelectedTriangles.Add(index);
-			isSelectionByBox = false;
 			CompileSelected(viewport.renderContext);
 			viewport.Invalidate();
 		}
