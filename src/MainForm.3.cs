@@ -572,7 +572,7 @@ namespace QuaviRio
 
             double getDotP(Point3D p, Vector3D v)
             {
-                return getDot((Vector3D) p, v);
+                return getDot(new Vector3D(p.X, p.Y, p.Z), v);
             }
 
             var disLength = displacement.Length;
