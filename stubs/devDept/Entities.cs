@@ -269,9 +269,20 @@ namespace devDept.Eyeshot.Entities
 				UpdateBoundingBox();
 				return;
 			}
-			var n = Math.Max(8, Math.Min(2000, (int)(ControlPoints.Length * 8 / Math.Max(Math.Sqrt(Math.Max(chordalErr, 1e-6)), 0.05))));
-			Samples(out var p, n);
-			Vertices = p;
+			// Each knot span is halved (at least once) until the curve's midpoint lies within the chordal error of the chord.
+			var d = Domain;
+			var ks = KnotVector.Where(k => k >= d.t0 && k <= d.t1).Distinct().ToArray();
+			var pts = new List<Point3D> { PointAt(ks[0]) };
+			void Split(double a, double b, Point3D pa, Point3D pb, int depth)
+			{
+				double m = (a + b) / 2;
+				var pm = PointAt(m);
+				var s = new Segment3D(pa, pb);
+				if (depth < 1 || depth < 12 && pm.DistanceTo(pa + (pb - pa) * s.ClosestPointTo(pm)) > chordalErr) { Split(a, m, pa, pm, depth + 1); Split(m, b, pm, pb, depth + 1); }
+				else pts.Add(pb);
+			}
+			for (int i = 1; i < ks.Length; i++) Split(ks[i - 1], ks[i], pts[pts.Count - 1], PointAt(ks[i]), 0);
+			Vertices = pts.ToArray();
 			UpdateBoundingBox();
 		}
 		public override void TransformBy(Transformation t)

@@ -26,15 +26,14 @@ namespace QuaviRio.Tests
 		/// <summary>
 		/// An insole-like surface: an oval 80 wide (X) and 250 long (Z), its sides curving up.
 		/// </summary>
-		static Mesh Insole()
+		static Mesh Insole(int nx = 9, int nz = 26)
 		{
 			var v = new List<Point3D>();
 			var t = new List<IndexTriangle>();
-			const int nx = 9, nz = 26;
 			for (int k = 0; k < nz; k++)
 				for (int i = 0; i < nx; i++)
 				{
-					double z = 10 * k, w = 40 * Math.Sqrt(1 - Math.Pow((z - 125) / 125.5, 2));
+					double z = 250.0 / (nz - 1) * k, w = 40 * Math.Sqrt(1 - Math.Pow((z - 125) / 125.5, 2));
 					double x = w * (2.0 * i / (nx - 1) - 1);
 					v.Add(new Point3D(x, 0.002 * x * x, z));
 				}
@@ -52,12 +51,12 @@ namespace QuaviRio.Tests
 		/// A fresh insole on a right foot: heel at the back, the metatarsal heads 150 to 160 further
 		/// on, the reference points on both pieces.
 		/// </summary>
-		static WorkPiece NewInsole()
+		static WorkPiece NewInsole(int nx = 9, int nz = 26)
 		{
 			mf = mf ?? new MainForm();
 			mf.workset = mf.workset ?? new WorkSet(mf) { IsRight = true };
 			mf.foot = new WorkPiece(mf);
-			var piece = mf.insole = new WorkPiece(mf) { Mesh = Insole() };
+			var piece = mf.insole = new WorkPiece(mf) { Mesh = Insole(nx, nz) };
 			foreach (var w in new[] { mf.foot, piece })
 			{
 				w[RefPoint.Heel] = new Point3D(0, 0, 20);
@@ -71,9 +70,9 @@ namespace QuaviRio.Tests
 		/// Applies the agent through a stack on a fresh insole, checks the result, then removes it
 		/// again and checks that the insole is back as it was.
 		/// </summary>
-		static async Task ApplyAndRemove(Type agent, string parameters, Action<Point3D[], Point3D[]> check)
+		static async Task ApplyAndRemove(Type agent, string parameters, Action<Point3D[], Point3D[]> check, int nx = 9, int nz = 26)
 		{
-			var piece = NewInsole();
+			var piece = NewInsole(nx, nz);
 			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
 			var stack = new ModifierStack(mf, piece, "");
 			await stack.AddModifier(agent, parameters, false);
@@ -219,6 +218,23 @@ namespace QuaviRio.Tests
 				Assert.Equal(b[heel].Y + 10, a[heel].Y, 1);
 				Assert.All(Enumerable.Range(0, b.Length).Where(i => b[i].Z >= 200), i => Assert.Equal(b[i].Y, a[i].Y, 6));
 			});
+
+		[Fact]
+		public Task TrimLineTool_cuts_the_insole_along_its_line()
+		{
+			// A loop from 30 behind to 200 along the insole, on its surface (the finer insole: the tool's
+			// edge extrapolation smooths per vertex, which folds the coarse one's heel inward).
+			var points = new[] { (0.0, 30.0), (25, 40), (30, 110), (25, 190), (0, 200), (-25, 190), (-30, 110), (-25, 40) }
+				.Select(q => new Point3D(q.Item1, 0.002 * q.Item1 * q.Item1, q.Item2)).ToArray();
+			var parameters = Json(new TrimLineTool.TrimLineToolParams { ControlPoints = points, ControlPointNormals = points.Select(p => new Vector3D(0, 1, 0)).ToArray() });
+			return ApplyAndRemove(typeof(TrimLineTool), parameters, (b, a) =>
+			{
+				Assert.True(a.Length < b.Length);
+				Assert.Equal(30, a.Min(p => p.Z), 0);
+				Assert.Equal(200, a.Max(p => p.Z), 0);
+				Assert.True(Extent(a, p => p.X) < Extent(b, p => p.X));
+			}, 21, 126);
+		}
 
 		[Fact]
 		public async Task A_saved_stack_replays_from_the_insoles_aux_data()
