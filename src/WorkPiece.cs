@@ -323,7 +323,6 @@ namespace QuaviRio
             public Point3D Mtp1 { get => piece[RefPoint.Mtp1]; set => piece[RefPoint.Mtp1] = value; }
             public Point3D Mtp5 { get => piece[RefPoint.Mtp5]; set => piece[RefPoint.Mtp5] = value; }
             public Point3D Heel { get => piece[RefPoint.Heel]; set => piece[RefPoint.Heel] = value; }
-            public Point3D Arch { get => piece[RefPoint.Arch]; set => piece[RefPoint.Arch] = value; }
             public Point3D Calf { get => piece[RefPoint.Calf]; set => piece[RefPoint.Calf] = value; }
             public Point3D BackAnkle { get => piece[RefPoint.BackAnkle]; set => piece[RefPoint.BackAnkle] = value; }
             public Point3D FrontAnkle { get => piece[RefPoint.FrontAnkle]; set => piece[RefPoint.FrontAnkle] = value; }
