@@ -22,7 +22,6 @@ namespace QuaviRio
         private IEnumerable<char> invalidChars = new char[0];
         public IEnumerable<char> InvalidChars
         {
-            get => invalidChars;
             set { invalidChars = value ?? new char[0]; UpdateOkButton(); }
         }
 

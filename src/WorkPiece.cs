@@ -319,15 +319,15 @@ namespace QuaviRio
 
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
-            public Point3D[] Items { get => piece.RefPoints; set => piece.RefPoints = value; }
-            public Point3D Mtp1 { get => piece[RefPoint.Mtp1]; set => piece[RefPoint.Mtp1] = value; }
-            public Point3D Mtp5 { get => piece[RefPoint.Mtp5]; set => piece[RefPoint.Mtp5] = value; }
-            public Point3D Heel { get => piece[RefPoint.Heel]; set => piece[RefPoint.Heel] = value; }
-            public Point3D Calf { get => piece[RefPoint.Calf]; set => piece[RefPoint.Calf] = value; }
-            public Point3D BackAnkle { get => piece[RefPoint.BackAnkle]; set => piece[RefPoint.BackAnkle] = value; }
-            public Point3D FrontAnkle { get => piece[RefPoint.FrontAnkle]; set => piece[RefPoint.FrontAnkle] = value; }
-            public Point3D LatMalleolus { get => piece[RefPoint.LatMalleolus]; set => piece[RefPoint.LatMalleolus] = value; }
-            public Point3D MedMalleolus { get => piece[RefPoint.MedMalleolus]; set => piece[RefPoint.MedMalleolus] = value; }
+            public Point3D[] Items { set => piece.RefPoints = value; }
+            public Point3D Mtp1 => piece[RefPoint.Mtp1];
+            public Point3D Mtp5 => piece[RefPoint.Mtp5];
+            public Point3D Heel => piece[RefPoint.Heel];
+            public Point3D Calf => piece[RefPoint.Calf];
+            public Point3D BackAnkle => piece[RefPoint.BackAnkle];
+            public Point3D FrontAnkle => piece[RefPoint.FrontAnkle];
+            public Point3D LatMalleolus => piece[RefPoint.LatMalleolus];
+            public Point3D MedMalleolus => piece[RefPoint.MedMalleolus];
         }
 
 

@@ -15,7 +15,7 @@ namespace QuaviRio.Utility
 
 		public static ResourceManager ResourceManager => resourceMan ??= new ResourceManager("QuaviRio.Utility.SharedResources", typeof(SharedResources).Assembly);
 
-		public static CultureInfo Culture { get; set; }
+		public static CultureInfo Culture { get; }
 
 		public static string BaseSettingsForm_BaseFcSettings_Yes => ResourceManager.GetString(nameof(BaseSettingsForm_BaseFcSettings_Yes), Culture);
 		public static string Global_No => ResourceManager.GetString(nameof(Global_No), Culture);
