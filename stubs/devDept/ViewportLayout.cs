@@ -132,6 +132,7 @@ namespace devDept.Eyeshot
 			Camera.Target = c;
 			var half = Camera.AngleOfView * Math.PI / 360;
 			Camera.Distance = Camera.ProjectionMode == projectionType.Perspective ? r / Math.Sin(half) : 2.2 * r;
+			Camera.ZoomFactor = 1;
 			OnCameraMoved();
 		}
 		/// <summary>The stand-in draws without a depth buffer, so there are no near and far planes to move; it redraws.</summary>
@@ -203,8 +204,9 @@ namespace devDept.Eyeshot
 			var cam = Camera;
 			var h = Math.Max(size.Height, 1);
 			var zoom = cam.ZoomFactor <= 0 ? 1 : cam.ZoomFactor;
+			// The zoom factor scales the parallel projection only; the perspective one follows the distance.
 			if (cam.ProjectionMode == projectionType.Perspective)
-				return h / (2 * Math.Tan(cam.AngleOfView * Math.PI / 360) * Math.Max(depth, 1e-6)) * zoom;
+				return h / (2 * Math.Tan(cam.AngleOfView * Math.PI / 360) * Math.Max(depth, 1e-6));
 			return h / Math.Max(cam.Distance, 1e-6) * zoom;
 		}
 		/// <summary>The eye ray through a pixel: its start and unit direction.</summary>
