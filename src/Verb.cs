@@ -14,7 +14,7 @@ public enum Verb
 	Text,
 	AddAnchorPoint,
 	WorkOperations,
-	Rotate_Mirror,
+	Rotate_Mirror = WorkOperations,	// the Points button pushes one name, the viewport's mouse down reads the other
 	Scale,
 	MoldEdit,
 	Addon1,
