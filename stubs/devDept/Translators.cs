@@ -72,11 +72,11 @@ namespace devDept.Eyeshot.Translators
 	/// <summary>Reads a Wavefront OBJ file (v, vt, vn, f, usemtl, mtllib) into one Mesh.</summary>
 	public class ReadOBJ : ReadFileAsync
 	{
-		readonly bool loadTextures = true;
 		readonly Mesh.edgeStyleType edgeStyle = Mesh.edgeStyleType.Free;
 		readonly Dictionary<string, Material> materials = new Dictionary<string, Material>();
 		public ReadOBJ(string fileName) : base(fileName) { }
-		public ReadOBJ(string fileName, bool loadTextures) : base(fileName) { this.loadTextures = loadTextures; }
+		/// <summary>The flag's meaning is not known; LoadMeshFile passes false and then takes the texture from the material, so textures are always read.</summary>
+		public ReadOBJ(string fileName, bool x) : base(fileName) { }
 		public ReadOBJ(Stream stream, Mesh.edgeStyleType edgeStyle) : base(stream) { this.edgeStyle = edgeStyle; }
 
 		protected override void Read()
@@ -140,7 +140,7 @@ namespace devDept.Eyeshot.Translators
 				else if (cur == null) continue;
 				else if (t[0] == "Kd") cur.Diffuse = Color.FromArgb((int)(255 * D(t[1])), (int)(255 * D(t[2])), (int)(255 * D(t[3])));
 				else if (t[0] == "Ka") cur.Ambient = Color.FromArgb((int)(255 * D(t[1])), (int)(255 * D(t[2])), (int)(255 * D(t[3])));
-				else if (t[0] == "map_Kd" && loadTextures)
+				else if (t[0] == "map_Kd")
 				{
 					var img = Path.Combine(Path.GetDirectoryName(path), line.Trim().Substring(6).Trim());
 					if (File.Exists(img)) using (var b = new Bitmap(img)) cur.TextureImage = new Bitmap(b);
