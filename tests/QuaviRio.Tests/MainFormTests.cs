@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using devDept.Eyeshot;
+using devDept.Geometry;
 using LogicNP.CryptoLicensing;
 using Xunit;
 using QuaviRio.Utility;
+using QuaviRio.Utility.Data;
 
 namespace QuaviRio.Tests
 {
@@ -117,38 +122,180 @@ namespace QuaviRio.Tests
 			}
 		}
 
+		/// <summary>
+		/// Runs the job on a thread of its own (a quit that another test left posted on a shared thread
+		/// would end a modal loop at once), where a timer answers the file-open dialog as
+		/// <paramref name="answer"/> does and cancels every other dialog, as a user would.
+		/// </summary>
+		static void OnOwnThread(Action<FileOpenForm> answer, Action job)
+		{
+			Exception failure = null;
+			var thread = new System.Threading.Thread(() =>
+			{
+				using (var timer = new Timer { Interval = 300 })
+				{
+					timer.Tick += (s, e) =>
+					{
+						foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToArray())
+							if (form is FileOpenForm open)
+								answer(open);
+							else
+								form.DialogResult = DialogResult.Cancel;
+					};
+					timer.Start();
+					failure = Record.Exception(job);
+				}
+			});
+			thread.SetApartmentState(System.Threading.ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the dialogs were not answered");
+			Assert.Null(failure);
+		}
+
+		static void MouseDown(Control control, int x, int y) =>
+			typeof(Control).GetMethod("OnMouseDown", AnyMember).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+
+		/// <summary>
+		/// What a user does in the file-open dialog: picks the file (what Browse does once its file
+		/// dialog has answered; that dialog stops at the hidden filter), the unit mm, the foot tab and
+		/// the right side, fills in the rest, then OK.
+		/// </summary>
+		static Action<FileOpenForm> Pick(string file, FileType type, Action<FileOpenForm> fill = null) => form =>
+		{
+			typeof(FileOpenForm).GetField("m_file_ext", AnyMember).SetValue(form, Path.GetExtension(file));
+			typeof(FileOpenForm).GetField("cadFileType", AnyMember).SetValue(form, type);
+			var mesh = MainForm.LoadMeshFile(file, type, DialogTests.Field<ViewportLayout>(form, "viewportLayout1"), out var aux, out _);
+			typeof(FileOpenForm).GetMethod("AddMeshToViewportLayout", AnyMember).Invoke(form, new object[] { mesh });
+			DialogTests.Field<TextBox>(form, "textBox_Filename").Text = file;
+			typeof(FileOpenForm).GetMethod("LoadAuxData", AnyMember).Invoke(form, new object[] { aux });
+			typeof(FileOpenForm).GetMethod("UpdateInsolePresets", AnyMember).Invoke(form, new object[] { true });
+			DialogTests.Field<RadioButton>(form, "radioButton_MM").Checked = true;
+			DialogTests.Field<TabControl>(form, "tabControl_mainTabSelect").SelectedTab = DialogTests.Field<TabPage>(form, "tabPage2");
+			DialogTests.Field<RadioButton>(form, "radioButton_Right").Checked = true;
+			fill?.Invoke(form);
+			DialogTests.Field<Button>(form, "SuccButton").PerformClick();
+		};
+
+		/// <summary>
+		/// A mouse down on a licensed window (as OpenExportTests.Form builds it, with the layer its
+		/// OnLoad makes for the picked points), with a file at the insole archive's (hidden) path so
+		/// that the dialog lists the built-in presets.
+		/// </summary>
+		static MainForm Open()
+		{
+			var mf = OpenExportTests.Form();
+			mf.DotsLayer = new MainForm.VpLayer(mf, "Dots", true, false, Color.Black);
+			var archive = Path.Combine(Utils.AppData, StringTables.StringLookup.FWl1mr5TH8(4646));
+			bool made = !File.Exists(archive);
+			if (made)
+				File.WriteAllText(archive, "");
+			try
+			{
+				MouseDown(mf, 10, 700);
+			}
+			finally
+			{
+				if (made)
+					File.Delete(archive);
+			}
+			return mf;
+		}
+
+		static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), "QuaviRio-open-" + Guid.NewGuid().ToString("N") + extension);
+
 		[Fact]
 		public void MouseDownOnTheWindowOpensTheFileOpenDialog()
 		{
 			var seen = new List<string>();
 			bool noScene = false;
-			// A thread of its own: a quit that another test left posted on a shared thread would
-			// end the modal loop at once.
-			var thread = new System.Threading.Thread(() =>
+			OnOwnThread(form => { seen.Add("FileOpenForm"); form.DialogResult = DialogResult.Cancel; }, () =>
 			{
-				using (var timer = new Timer { Interval = 300 })
 				using (var mainForm = new MainForm())
 				{
-					timer.Tick += (s, e) =>
-					{
-						foreach (var form in Application.OpenForms.OfType<FileOpenForm>().Where(f => f.Visible && f.Modal).ToArray())
-						{
-							seen.Add("FileOpenForm");
-							form.DialogResult = DialogResult.Cancel;
-						}
-					};
-					timer.Start();
-					typeof(Control).GetMethod("OnMouseDown", AnyMember).Invoke(mainForm,
-						new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 700, 0) });
+					MouseDown(mainForm, 10, 700);
 					// Cancelled: the window keeps its empty scene.
 					noScene = mainForm.workset == null;
 				}
 			});
-			thread.SetApartmentState(System.Threading.ApartmentState.STA);
-			thread.Start();
-			Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the dialog was not answered");
 			Assert.Equal(new[] { "FileOpenForm" }, seen);
 			Assert.True(noScene);
+		}
+
+		/// <summary>
+		/// A foot-like scan (an ellipsoid 90 wide, 70 high, 250 long, its sole toward -Y) opens into the
+		/// view that the open picks (the sole, toes up, the medial side right). Points, then four left
+		/// clicks where the foot is drawn (first and fifth metatarsal heads, heel, arch) set its
+		/// landmarks; then the foot is aligned (heel at the origin, sole on Y = 0) and trimmed at the
+		/// arch height.
+		/// </summary>
+		[Fact]
+		public void PointsThenFourClicksOnTheOpenedFootSetItsLandmarksAndAlignAndTrimIt()
+		{
+			var stl = TempFile(".stl");
+			Point3D P(int i, int j) => new Point3D(-45 + 45 * Math.Sin(Math.PI * i / 24) * Math.Cos(Math.PI * j / 8),
+				35 + 35 * Math.Sin(Math.PI * i / 24) * Math.Sin(Math.PI * j / 8), 125 - 125 * Math.Cos(Math.PI * i / 24));
+			var facets = from i in Enumerable.Range(0, 24) from j in Enumerable.Range(0, 16)
+						 from t in new[] { new[] { P(i, j), P(i + 1, j), P(i + 1, j + 1) }, new[] { P(i, j), P(i + 1, j + 1), P(i, j + 1) } }
+						 select "facet normal 0 0 0\nouter loop\n" + string.Concat(t.Select(p => FormattableString.Invariant($"vertex {p.X} {p.Y} {p.Z}\n"))) + "endloop\nendfacet\n";
+			File.WriteAllText(stl, "solid foot\n" + string.Concat(facets) + "endsolid foot\n");
+			OnOwnThread(Pick(stl, FileTypes.STL), () =>
+			{
+				var mf = Open();
+				var vp = mf.Viewport;
+				var drawn = new List<System.Drawing.Point>();
+				using (var bmp = vp.RenderToBitmap(vp.ClientRectangle, vp.ClientSize, true, false))
+					for (int y = 0; y < bmp.Height; y++)
+						for (int x = 0; x < bmp.Width; x++)
+							if (bmp.GetPixel(x, y).A > 0)
+								drawn.Add(new System.Drawing.Point(x, y));
+				Assert.NotEmpty(drawn);
+				int x0 = drawn.Min(p => p.X), x1 = drawn.Max(p => p.X), y0 = drawn.Min(p => p.Y), y1 = drawn.Max(p => p.Y);
+
+				typeof(CheckBox).GetMethod("OnClick", AnyMember).Invoke(DialogTests.Field<CheckBox>(mf, "mirrorCheckBox2"), new object[] { EventArgs.Empty });
+				foreach (var (fx, fy) in new[] { (0.75, 0.3), (0.25, 0.33), (0.5, 0.85), (0.95, 0.55) })
+					MouseDown(vp, (int)(x0 + fx * (x1 - x0)), (int)(y0 + fy * (y1 - y0)));
+
+				Assert.NotNull(mf.foot[RefPoint.Arch]);
+				Assert.Equal(0, mf.foot[RefPoint.Heel].DistanceTo(Point3D.Origin), 6);
+				Assert.True(mf.foot[RefPoint.Mtp1].Z > 100 && Math.Abs(mf.foot[RefPoint.Mtp1].Y) < 1e-6 && Math.Abs(mf.foot[RefPoint.Mtp5].Y) < 1e-6);
+				Assert.Equal(mf.workset.TrimmingDistance, mf.foot.Mesh.Vertices.Max(p => p.Y), 6);
+			});
+		}
+
+		/// <summary>
+		/// An image with a shoe size opens as a photo design: the picture, on a plane, is the foot.
+		/// (The open then stops at the preset step: see README, hidden strings.)
+		/// </summary>
+		[Fact]
+		public void AnImageWithAShoeSizeOpensAsAPhotoDesign()
+		{
+			var png = TempFile(".png");
+			using (var image = new Bitmap(100, 250))
+				image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+			OnOwnThread(Pick(png, FileTypes.ImageFile, form =>
+			{
+				DialogTests.Field<RadioButton>(form, "radioButton_ShoeSize").Checked = true;
+				DialogTests.Field<NumericUpDown>(form, "numericUpDown_ShoeSize").Value = 42;
+			}), () =>
+			{
+				var mf = Open();
+				Assert.True(mf.workset.IsDesignFromPhoto);
+				Assert.Equal(LUnit.Photo, mf.workset.InputUnit);
+				Assert.Equal(42, mf.workset.ShoeSize);
+				Assert.Equal(new Size(100, 250), mf.foot.TextureImage.Size);
+			});
+		}
+
+		/// <summary>An OBJ scan whose .mtl names a texture image opens with that image on the foot.</summary>
+		[Fact]
+		public void ATexturedObjScanGivesTheFootItsTexture()
+		{
+			var obj = TempFile(".obj");
+			using (var image = new Bitmap(64, 32))
+				image.Save(Path.ChangeExtension(obj, ".png"), System.Drawing.Imaging.ImageFormat.Png);
+			File.WriteAllText(Path.ChangeExtension(obj, ".mtl"), "newmtl skin\nKd 1 1 1\nmap_Kd " + Path.GetFileName(Path.ChangeExtension(obj, ".png")) + "\n");
+			File.WriteAllText(obj, "mtllib " + Path.GetFileName(Path.ChangeExtension(obj, ".mtl")) + "\nv -10 0 0\nv -10 0 100\nv -50 0 0\nvt 0 0\nvt 0 1\nvt 1 0\nusemtl skin\nf 1/1 2/2 3/3\n");
+			OnOwnThread(Pick(obj, FileTypes.OBJ), () => Assert.Equal(new Size(64, 32), Open().foot.TextureImage?.Size));
 		}
 	}
 }

@@ -59,7 +59,7 @@ namespace QuaviRio.Tests
 		static string[] Expected => new Mesh(P, T.Select(t => new IndexTriangle(t[0], t[1], t[2])).ToArray()) is var m ? Triangles(m) : null;
 
 		/// <summary>A main window as after start-up: its licence (refused, as the stand-in does) and a workset with an insole.</summary>
-		static MainForm Form()
+		internal static MainForm Form()
 		{
 			var mf = new MainForm();
 			mf.licForm = new LicenseForm { license = new CryptoLicense { LicenseCode = "entered-key" } };
