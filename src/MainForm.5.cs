@@ -940,7 +940,7 @@ namespace QuaviRio
                     // This isn't a file that INITIALLY has an RTF.
                     //
                     // make a rtf appear as close as possible to this file (name and path).
-                    int lastSlashIdx = filePath.LastIndexOf('\\');
+                    int lastSlashIdx = filePath.LastIndexOfAny(new[] { '\\', '/' });
                     int startFileNameIdx = lastSlashIdx + 1;
 
                     string filesFolderPath = filePath.Substring(0, lastSlashIdx);

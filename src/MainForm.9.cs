@@ -185,7 +185,7 @@ namespace QuaviRio
             zoomInButton.Name = "button_openfile";
             hintToolTip.SetToolTip(zoomInButton, resources.GetString("button_openfile.ToolTip"));
             zoomInButton.UseVisualStyleBackColor = true;
-            zoomInButton.MouseDown += new System.Windows.Forms.MouseEventHandler(openFileButton_Click);
+            zoomInButton.MouseDown += new System.Windows.Forms.MouseEventHandler(MainForm_MouseDown);
             // 
             // zoomOutButton
             // 
@@ -818,7 +818,6 @@ namespace QuaviRio
             Name = "Form1";
             WindowState = System.Windows.Forms.FormWindowState.Maximized;
             KeyDown += new System.Windows.Forms.KeyEventHandler(MainForm_KeyDown);
-            MouseDown += new System.Windows.Forms.MouseEventHandler(MainForm_MouseDown);
             leftPanel.ResumeLayout(false);
             buttonPanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(logoPictureBox)).EndInit();

@@ -70,19 +70,22 @@ namespace QuaviRio.Utility
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    /// <summary>A value with its display name, for list and combo boxes (DisplayMember/ValueMember name the members).</summary>
+    /// <summary>
+    /// A value with its display name, for list and combo boxes (DisplayMember/ValueMember name the members).
+    /// A combo bound with ValueMember Value gives the value's text (settings store it so); code reads
+    /// the typed value through the field NamedValue&lt;T&gt;.Value, which binding does not see.
+    /// </summary>
     public abstract class NamedValue
     {
         public string Name { get; protected set; }
         public abstract string ValueToString { get; }
-        public object Value => BoxedValue;
-        protected abstract object BoxedValue { get; }
+        public string Value => ValueToString;
         public override string ToString() => Name;
     }
 
     public class NamedValue<T> : NamedValue
     {
-        public new T Value { get; }
+        public new readonly T Value;
 
         public NamedValue(T value, string name)
         {
@@ -91,7 +94,6 @@ namespace QuaviRio.Utility
         }
 
         public override string ValueToString => Value.ToString();
-        protected override object BoxedValue => Value;
     }
 
     public static class EnumLocalizer

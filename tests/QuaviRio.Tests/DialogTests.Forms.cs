@@ -157,5 +157,29 @@ namespace QuaviRio.Tests
 				QuaviRio.Properties.Settings.Default.ClinicID = before;
 			}
 		}
+
+		[Fact]
+		public void SettingsPageSavesTheImageForwardChosenAndShowsItAgain()
+		{
+			string before = QuaviRio.Properties.Settings.Default.ImageSettings_ImageForward;
+			try
+			{
+				using (var form = new SettingsForm())
+				{
+					form.Show();
+					Field<ComboBox>(Field<SettingsTab>(form, "settingsTab"), "combobox_ImageForward").SelectedIndex = (int)Directions.Fwd;
+				}
+				Assert.Equal(nameof(Directions.Fwd), QuaviRio.Properties.Settings.Default.ImageSettings_ImageForward);
+				using (var form = new SettingsForm())
+				{
+					form.Show();
+					Assert.Equal(nameof(Directions.Fwd), Field<ComboBox>(Field<SettingsTab>(form, "settingsTab"), "combobox_ImageForward").SelectedValue);
+				}
+			}
+			finally
+			{
+				QuaviRio.Properties.Settings.Default.ImageSettings_ImageForward = before;
+			}
+		}
 	}
 }

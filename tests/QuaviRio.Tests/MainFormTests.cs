@@ -177,13 +177,14 @@ namespace QuaviRio.Tests
 		};
 
 		/// <summary>
-		/// A mouse down on a licensed window (as OpenExportTests.Form builds it, with the layer its
-		/// OnLoad makes for the picked points), with a file at the insole archive's (hidden) path so
-		/// that the dialog lists the built-in presets.
+		/// A mouse down on the Open button of a licensed window (as OpenExportTests.Form builds it, with
+		/// the modifier window and the layer for the picked points that its OnLoad makes), with a file at
+		/// the insole archive's (hidden) path so that the dialog lists the built-in presets.
 		/// </summary>
 		static MainForm Open()
 		{
 			var mf = OpenExportTests.Form();
+			mf.ModifiersWin = new Forms.ModifierStackForm(mf);
 			mf.DotsLayer = new MainForm.VpLayer(mf, "Dots", true, false, Color.Black);
 			var archive = Path.Combine(Utils.AppData, StringTables.StringLookup.FWl1mr5TH8(4646));
 			bool made = !File.Exists(archive);
@@ -191,7 +192,7 @@ namespace QuaviRio.Tests
 				File.WriteAllText(archive, "");
 			try
 			{
-				MouseDown(mf, 10, 700);
+				MouseDown(DialogTests.Field<Button>(mf, "zoomInButton"), 10, 10);
 			}
 			finally
 			{
@@ -204,7 +205,7 @@ namespace QuaviRio.Tests
 		static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), "QuaviRio-open-" + Guid.NewGuid().ToString("N") + extension);
 
 		[Fact]
-		public void MouseDownOnTheWindowOpensTheFileOpenDialog()
+		public void MouseDownOnTheOpenButtonOpensTheFileOpenDialog()
 		{
 			var seen = new List<string>();
 			bool noScene = false;
@@ -212,7 +213,7 @@ namespace QuaviRio.Tests
 			{
 				using (var mainForm = new MainForm())
 				{
-					MouseDown(mainForm, 10, 700);
+					MouseDown(DialogTests.Field<Button>(mainForm, "zoomInButton"), 10, 10);
 					// Cancelled: the window keeps its empty scene.
 					noScene = mainForm.workset == null;
 				}
@@ -296,6 +297,18 @@ namespace QuaviRio.Tests
 			File.WriteAllText(Path.ChangeExtension(obj, ".mtl"), "newmtl skin\nKd 1 1 1\nmap_Kd " + Path.GetFileName(Path.ChangeExtension(obj, ".png")) + "\n");
 			File.WriteAllText(obj, "mtllib " + Path.GetFileName(Path.ChangeExtension(obj, ".mtl")) + "\nv -10 0 0\nv -10 0 100\nv -50 0 0\nvt 0 0\nvt 0 1\nvt 1 0\nusemtl skin\nf 1/1 2/2 3/3\n");
 			OnOwnThread(Pick(obj, FileTypes.OBJ), () => Assert.Equal(new Size(64, 32), Open().foot.TextureImage?.Size));
+		}
+
+		/// <summary>A scan with an .rtf note in its folder opens with that note in the note window.</summary>
+		[Fact]
+		public void AScanWithANoteBesideItOpensWithTheNote()
+		{
+			var dir = TempFile("");
+			var obj = Path.Combine(dir, "foot12.obj");
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "note.rtf"), @"{\rtf1\ansi Left heel pain}");
+			File.WriteAllText(obj, "v -10 0 0\nv -10 0 100\nv -50 0 0\nf 1 2 3\n");
+			OnOwnThread(Pick(obj, FileTypes.OBJ), () => Assert.Contains("Left heel pain", Open().rtfLoader.richTextBox_RTFLoader.Text));
 		}
 	}
 }
