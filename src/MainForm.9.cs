@@ -395,7 +395,7 @@ namespace QuaviRio
             cutButton.Name = "button_thicken";
             hintToolTip.SetToolTip(cutButton, resources.GetString("button_thicken.ToolTip"));
             cutButton.UseVisualStyleBackColor = true;
-            cutButton.Click += new System.EventHandler(OnShownEvent);
+            cutButton.Click += new System.EventHandler(menuItem28_Click);
             // 
             // mirrorCheckBox
             // 
@@ -415,7 +415,7 @@ namespace QuaviRio
             helpButton.Name = "button_deform";
             hintToolTip.SetToolTip(helpButton, resources.GetString("button_deform.ToolTip"));
             helpButton.UseVisualStyleBackColor = true;
-            helpButton.Click += new System.EventHandler(OnLoadEvent);
+            helpButton.Click += new System.EventHandler(menuItem22_Click);
             // 
             // checkBox_ShowRtf
             // 
@@ -435,7 +435,7 @@ namespace QuaviRio
             backButton.Name = "button_skiving";
             hintToolTip.SetToolTip(backButton, resources.GetString("button_skiving.ToolTip"));
             backButton.UseVisualStyleBackColor = true;
-            backButton.Click += new System.EventHandler(OnCheckChangedEvent);
+            backButton.Click += new System.EventHandler(menuItem11_Click);
             // 
             // nextButton
             // 
@@ -454,7 +454,7 @@ namespace QuaviRio
             closeButton.Name = "button_twist3";
             hintToolTip.SetToolTip(closeButton, resources.GetString("button_twist3.ToolTip"));
             closeButton.UseVisualStyleBackColor = true;
-            closeButton.Click += new System.EventHandler(OnKeyDownEvent);
+            closeButton.Click += new System.EventHandler(menuItem18_Click);
             // 
             // ImageSettingsButton
             // 

@@ -29,10 +29,16 @@ namespace QuaviRio.Forms
             set
             {
                 if (modifierStack != null)
+                {
                     modifierStack.ModifiersChanged -= ModifierStack_ModifiersChanged;
+                    modifierStack.Modifiers.ListChanged -= Modifiers_ListChanged;
+                }
                 modifierStack = value;
                 if (modifierStack != null)
+                {
                     modifierStack.ModifiersChanged += ModifierStack_ModifiersChanged;
+                    modifierStack.Modifiers.ListChanged += Modifiers_ListChanged;
+                }
                 UpdateModifiersView();
             }
         }
@@ -81,6 +87,13 @@ namespace QuaviRio.Forms
         private void ModifierStack_ModifiersChanged(object sender, EventArgs e)
         {
             UpdateModifiersView();
+        }
+
+        /// <summary>The stack adds and removes modifiers without reporting ModifiersChanged; the list itself does.</summary>
+        private void Modifiers_ListChanged(object sender, System.ComponentModel.ListChangedEventArgs e)
+        {
+            if (e.ListChangedType == System.ComponentModel.ListChangedType.ItemAdded || e.ListChangedType == System.ComponentModel.ListChangedType.ItemDeleted)
+                UpdateModifiersView();
         }
 
         private async void removeButton_Click(object sender, EventArgs e)

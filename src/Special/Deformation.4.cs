@@ -253,7 +253,7 @@ namespace QuaviRio.Special {
                 // original ones.
                 var subjectVertices = variant == Variants.Shrinkwrap ? fitted : originalVertices;
                 var negCoord = Surf.Vertices
-                    .Select(v => v + DZ)
+                    .Select(v => v - DZ)
                     .ToArray();
                 Shrinkwrapper shrinkwrapper =
                     new Shrinkwrapper(Viewport, Surf.Triangles, negCoord, subjectVertices, 2d);
@@ -304,9 +304,10 @@ namespace QuaviRio.Special {
                         break;
                     case Variants.Shrinkwrap:
                         Assert(!InvokeRequired);
-                        Viewport.InvokeAsRequired(() => {
-                            mesh.Vertices = newVertices;
-                        });
+                        // The region's weight is its height under the board, a tenth per mm as above.
+                        var context = new DeformContext { Owner = this, Vertices = newVertices, OriginalVertices = originalVertices, TargetVertices = fitted, TargetMesh = mesh,
+                            MetaWeights2 = heightMap.Select(o => (o ?? 0) / 10).ToArray() };
+                        Viewport.InvokeAsRequired(context.ApplyDeformation);
                         break;
                 }
                 // Normals are only rebuilt when the mesh has none.

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using QuaviRio.Modification;
@@ -88,6 +90,20 @@ namespace QuaviRio.Tests
 		static string Json(object parameters) => Newtonsoft.Json.JsonConvert.SerializeObject(parameters);
 
 		static double Extent(Point3D[] v, Func<Point3D, double> c) => v.Max(c) - v.Min(c);
+
+		const BindingFlags AnyMember = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+		static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, AnyMember).GetValue(o);
+
+		/// <summary>Clicks a control of the main window, the insole being the active piece.</summary>
+		static void Click(object form, string control)
+		{
+			typeof(MainForm).GetMethod("SetActivePiece", AnyMember).Invoke(mf, new object[] { mf.insole });
+			// A dialog that a wrongly wired control opens is cancelled, so that the test fails instead of waiting.
+			using var closer = new Timer { Interval = 200, Enabled = true };
+			closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Cancel);
+			typeof(Control).GetMethod("OnClick", AnyMember).Invoke(Field<Control>(form, control), new object[] { EventArgs.Empty });
+		}
 
 		[Fact]
 		public void Registry_maps_serialized_and_alternative_names()
@@ -255,6 +271,57 @@ namespace QuaviRio.Tests
 			var after = piece.Mesh.Vertices;
 			Assert.Equal(Extent(before, p => p.Z) + 10, Extent(after, p => p.Z), 6);
 			Assert.Equal(-before.Max(p => p.X), after.Min(p => p.X), 6);
+		}
+
+		[Fact]
+		public void Twist_Skive_Deform_and_Thicken_buttons_change_the_insole_through_their_tool()
+		{
+			// Twist and Deform open with nothing to do; the user sets an angle or a lift (5).
+			foreach (var (button, agent, value) in new[] { ("closeButton", typeof(Twist), "fieldAngle"), ("backButton", typeof(Skive), null),
+				("helpButton", typeof(Deformation), "stiffnessUpDown"), ("cutButton", typeof(Solidify), null) })
+			{
+				var piece = NewInsole();
+				var before = piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)).ToArray();
+				var stack = piece.ModifierStack = new ModifierStack(mf, piece, "");
+				Click(mf, button);
+				if (value != null)
+					Field<NumericUpDown>(ModifierAgents.GetAgent(agent), value).Value = 5;
+				Assert.Equal(agent, stack.Modifiers.Single().AgentType);
+				Assert.NotEqual(before, piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)));
+				stack.EditingModifier?.CancelEdit();
+			}
+		}
+
+		[Fact]
+		public void The_modifier_window_lists_what_a_button_adds()
+		{
+			var piece = NewInsole();
+			// As the program sets it up once the insole has its stack.
+			mf.ModifiersWin = new QuaviRio.Forms.ModifierStackForm(mf) { ModifierStack = piece.ModifierStack = new ModifierStack(mf, piece, "") };
+			Click(mf, "cutButton");
+			Assert.Equal(1, mf.ModifiersWin.RowCount);
+		}
+
+		[Fact]
+		public void The_tweak_windows_new_region_is_shrinkwrapped()
+		{
+			// As after a perfect fit: the fitted insole lies 10 above the reference one.
+			var piece = NewInsole();
+			piece.ModifierStack = new ModifierStack(mf, piece, "");
+			Point3D[] Up(double d) => piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y + d, p.Z)).ToArray();
+			mf.Pfd = new QuaviRio.Data.PerfectFitData { Reference_Basic = Up(0), Reference_ContourFitted = Up(0), Shrinkwrapped = Up(10), Shrinkwrapped_BasicEdge = Up(10), Shrinkwrapped_ContourFittedEdge = Up(10) };
+			mf.InsoleTopology = new QuaviRio.Topology.TopologyData(piece.Mesh, mf.Viewport, false);
+			mf.InsoleTopology.CompileVertexNormals();
+			// The new region's cage lies around the middle of the metatarsal heads (X = 0, Z = 155).
+			int at = Array.FindIndex(piece.Mesh.Vertices, p => p.X == 0 && p.Z == 150);
+			Click(mf, "clearButton");
+			var tweak = Application.OpenForms.OfType<TweakFitForm>().Single();
+			double faded = piece.Mesh.Vertices[at].Y;
+			Click(tweak, "editRegionButton");
+			Assert.InRange(piece.Mesh.Vertices[at].Y - faded, 1, 10);
+			((IModifierAgent)ModifierAgents.GetAgent(typeof(RegionShrinkwrap))).ConfirmEdit();
+			Assert.True(tweak.Enabled);
+			mf.StopSpecial();
 		}
 
 		[Fact]
