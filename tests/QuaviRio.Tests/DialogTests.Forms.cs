@@ -17,7 +17,7 @@ namespace QuaviRio.Tests
 	public partial class DialogTests
 	{
 		/// <summary>Pumps the message loop until the stack's async work has left the condition true.</summary>
-		static void WaitFor(Func<bool> condition)
+		internal static void WaitFor(Func<bool> condition)
 		{
 			var until = DateTime.Now.AddSeconds(20);
 			while (!condition() && DateTime.Now < until)

@@ -125,9 +125,10 @@ namespace QuaviRio.Tests
 		/// <summary>
 		/// Runs the job on a thread of its own (a quit that another test left posted on a shared thread
 		/// would end a modal loop at once), where a timer answers the file-open dialog as
-		/// <paramref name="answer"/> does and cancels every other dialog, as a user would.
+		/// <paramref name="answer"/> does, Mono's file dialogs with <paramref name="pick"/> when given,
+		/// and cancels every other dialog, as a user would.
 		/// </summary>
-		static void OnOwnThread(Action<FileOpenForm> answer, Action job)
+		internal static void OnOwnThread(Action<FileOpenForm> answer, Action job, string pick = null)
 		{
 			Exception failure = null;
 			var thread = new System.Threading.Thread(() =>
@@ -139,6 +140,11 @@ namespace QuaviRio.Tests
 						foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToArray())
 							if (form is FileOpenForm open)
 								answer(open);
+							else if (pick != null && form.GetType().GetField("owner", AnyMember)?.GetValue(form) is FileDialog dialog)
+							{
+								((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", AnyMember).GetValue(dialog)).Text = pick;
+								((Button)typeof(FileDialog).GetField("openSaveButton", AnyMember).GetValue(dialog)).PerformClick();
+							}
 							else
 								form.DialogResult = DialogResult.Cancel;
 					};
@@ -160,7 +166,7 @@ namespace QuaviRio.Tests
 		/// dialog has answered; that dialog stops at the hidden filter), the unit mm, the foot tab and
 		/// the right side, fills in the rest, then OK.
 		/// </summary>
-		static Action<FileOpenForm> Pick(string file, FileType type, Action<FileOpenForm> fill = null) => form =>
+		internal static Action<FileOpenForm> Pick(string file, FileType type, Action<FileOpenForm> fill = null) => form =>
 		{
 			typeof(FileOpenForm).GetField("m_file_ext", AnyMember).SetValue(form, Path.GetExtension(file));
 			typeof(FileOpenForm).GetField("cadFileType", AnyMember).SetValue(form, type);
@@ -181,7 +187,7 @@ namespace QuaviRio.Tests
 		/// OnLoad makes for the picked points), with a file at the insole archive's (hidden) path so
 		/// that the dialog lists the built-in presets.
 		/// </summary>
-		static MainForm Open()
+		internal static MainForm Open()
 		{
 			var mf = OpenExportTests.Form();
 			mf.DotsLayer = new MainForm.VpLayer(mf, "Dots", true, false, Color.Black);
@@ -241,6 +247,9 @@ namespace QuaviRio.Tests
 			OnOwnThread(Pick(stl, FileTypes.STL), () =>
 			{
 				var mf = Open();
+				// The open has enabled Points (in the window as OnLoad leaves it, enabled).
+				mf.Enabled = true;
+				Assert.True(DialogTests.Field<CheckBox>(mf, "mirrorCheckBox2").Enabled);
 				var vp = mf.Viewport;
 				var drawn = new List<System.Drawing.Point>();
 				using (var bmp = vp.RenderToBitmap(vp.ClientRectangle, vp.ClientSize, true, false))

@@ -26,7 +26,7 @@ namespace QuaviRio.Tests
 		/// <summary>
 		/// An insole-like surface: an oval 80 wide (X) and 250 long (Z), its sides curving up.
 		/// </summary>
-		static Mesh Insole(int nx = 9, int nz = 26)
+		internal static Mesh Insole(int nx = 9, int nz = 26)
 		{
 			var v = new List<Point3D>();
 			var t = new List<IndexTriangle>();
