@@ -50,7 +50,6 @@ namespace QuaviRio.Utility.HalfEdgeMeshes
 
         public void SetPoint(int i, Point3D p) => points[i] = p;
 
-
         bool TryAddTriangle(int a, int b, int c)
         {
             if (a == b || b == c || c == a || edges.ContainsKey((a, b)) || edges.ContainsKey((b, c)) || edges.ContainsKey((c, a)))

@@ -289,6 +289,5 @@ namespace QuaviRio.Utility
     public struct Vec3I
     {
         public int X, Y, Z;
-
     }
 }

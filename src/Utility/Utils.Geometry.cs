@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using devDept.Graphics;
-using System.Drawing;
 
 namespace QuaviRio.Utility
 {
@@ -118,7 +116,6 @@ namespace QuaviRio.Utility
         /// so no file is recognised and the result is null (the caller then reports unsupported content); the
         /// caller reaches this only behind the ImportVorumDAT licence feature.</summary>
         public static Mesh LoadMeshFromVorumDatFile(string path) => null;
-
 
         /// <summary>Factor that turns a length in unit from into one in unit to (for example INCH to mm is 25.4).</summary>
         public static double GetUnitScaleFactor(Enum from, Enum to) => MillimetresPer(from) / MillimetresPer(to);

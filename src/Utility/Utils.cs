@@ -224,7 +224,6 @@ namespace QuaviRio.Utility
             return Color.FromArgb(c(a), c(r), c(g), c(b));
         }
 
-
         static IEnumerable<FieldInfo> CleanupFields(object o)
             => o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .Where(f => f.IsDefined(typeof(CleanupAttribute), true));

@@ -3,7 +3,6 @@ using System.Reflection;
 using devDept.Eyeshot.Entities;
 using System.Windows.Forms;
 using devDept.Geometry;
-using QuaviRio.Entities;
 using QuaviRio.Utility.HalfEdgeMeshes;
 
 namespace QuaviRio.Utility

@@ -76,7 +76,7 @@ namespace devDept.Eyeshot.Translators
 		readonly Dictionary<string, Material> materials = new Dictionary<string, Material>();
 		public ReadOBJ(string fileName) : base(fileName) { }
 		/// <summary>The flag's meaning is not known; LoadMeshFile passes false and then takes the texture from the material, so textures are always read.</summary>
-		public ReadOBJ(string fileName, bool x) : base(fileName) { }
+		public ReadOBJ(string fileName, bool flag) : base(fileName) { }
 		public ReadOBJ(Stream stream, Mesh.edgeStyleType edgeStyle) : base(stream) { this.edgeStyle = edgeStyle; }
 
 		protected override void Read()
