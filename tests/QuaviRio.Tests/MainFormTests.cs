@@ -142,6 +142,9 @@ namespace QuaviRio.Tests
 								answer(open);
 							else if (pick != null && form.GetType().GetField("owner", AnyMember)?.GetValue(form) is FileDialog dialog)
 							{
+								// Into the file's folder first: Mono's dialog refuses a path typed in the virtual folder (Desktop://) it may have saved as its last one.
+								var view = typeof(FileDialog).GetField("mwfFileView", AnyMember).GetValue(dialog);
+								view.GetType().GetMethod("ChangeDirectory", new[] { typeof(object), typeof(string) }).Invoke(view, new object[] { null, Path.GetDirectoryName(pick) });
 								((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", AnyMember).GetValue(dialog)).Text = pick;
 								((Button)typeof(FileDialog).GetField("openSaveButton", AnyMember).GetValue(dialog)).PerformClick();
 							}
@@ -241,10 +244,9 @@ namespace QuaviRio.Tests
 			var stl = TempFile(".stl");
 			Point3D P(int i, int j) => new Point3D(-45 + 45 * Math.Sin(Math.PI * i / 24) * Math.Cos(Math.PI * j / 8),
 				35 + 35 * Math.Sin(Math.PI * i / 24) * Math.Sin(Math.PI * j / 8), 125 - 125 * Math.Cos(Math.PI * i / 24));
-			var facets = from i in Enumerable.Range(0, 24) from j in Enumerable.Range(0, 16)
-						 from t in new[] { new[] { P(i, j), P(i + 1, j), P(i + 1, j + 1) }, new[] { P(i, j), P(i + 1, j + 1), P(i, j + 1) } }
-						 select "facet normal 0 0 0\nouter loop\n" + string.Concat(t.Select(p => FormattableString.Invariant($"vertex {p.X} {p.Y} {p.Z}\n"))) + "endloop\nendfacet\n";
-			File.WriteAllText(stl, "solid foot\n" + string.Concat(facets) + "endsolid foot\n");
+			OpenExportTests.WriteStl(stl, from i in Enumerable.Range(0, 24) from j in Enumerable.Range(0, 16)
+										  from t in new[] { new[] { P(i, j), P(i + 1, j), P(i + 1, j + 1) }, new[] { P(i, j), P(i + 1, j + 1), P(i, j + 1) } }
+										  select t);
 			OnOwnThread(Pick(stl, FileTypes.STL), () =>
 			{
 				var mf = Open();

@@ -27,8 +27,7 @@ namespace QuaviRio.Tests
 		static void Click(object control) => control.GetType().GetMethod("OnClick", AnyMember).Invoke(control, new object[] { EventArgs.Empty });
 
 		/// <summary>The mesh as an ASCII STL file.</summary>
-		static void WriteStl(Mesh m, string path) => File.WriteAllText(path, "solid s\n" + string.Concat(m.Triangles.Select(t => "facet normal 0 0 0\nouter loop\n"
-			+ string.Concat(new[] { t.V1, t.V2, t.V3 }.Select(i => FormattableString.Invariant($"vertex {m.Vertices[i].X} {m.Vertices[i].Y} {m.Vertices[i].Z}\n"))) + "endloop\nendfacet\n")) + "endsolid s\n");
+		static void WriteStl(Mesh m, string path) => OpenExportTests.WriteStl(path, m.Triangles.Select(t => new[] { m.Vertices[t.V1], m.Vertices[t.V2], m.Vertices[t.V3] }));
 
 		static (double, double, double)[] Vertices(WorkPiece piece) => piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)).ToArray();
 

@@ -9,6 +9,7 @@ using devDept.Geometry;
 using QuaviRio.Modification;
 using QuaviRio.Special;
 using Xunit;
+using static QuaviRio.Tests.DialogTests;
 
 namespace QuaviRio.Tests
 {
@@ -92,8 +93,6 @@ namespace QuaviRio.Tests
 		static double Extent(Point3D[] v, Func<Point3D, double> c) => v.Max(c) - v.Min(c);
 
 		const BindingFlags AnyMember = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
-		static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, AnyMember).GetValue(o);
 
 		/// <summary>Clicks a control of the main window, the insole being the active piece.</summary>
 		static void Click(object form, string control)

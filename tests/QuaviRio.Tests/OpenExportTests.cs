@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -53,6 +54,10 @@ namespace QuaviRio.Tests
 
 		static string F(double d) => d.ToString(CultureInfo.InvariantCulture);
 
+		/// <summary>The triangles (three points each) as an ASCII STL file.</summary>
+		internal static void WriteStl(string path, IEnumerable<Point3D[]> triangles) => File.WriteAllText(path, "solid t\n" + string.Concat(triangles.Select(t => "facet normal 0 0 0\nouter loop\n"
+			+ string.Concat(t.Select(p => $"vertex {F(p.X)} {F(p.Y)} {F(p.Z)}\n")) + "endloop\nendfacet\n")) + "endsolid t\n");
+
 		static string[] Triangles(Mesh m) => m.Triangles.Select(t => string.Join(";", new[] { t.V1, t.V2, t.V3 }
 			.Select(i => m.Vertices[i]).Select(p => $"{F(Math.Round(p.X, 3))},{F(Math.Round(p.Y, 3))},{F(Math.Round(p.Z, 3))}"))).OrderBy(s => s).ToArray();
 
@@ -76,8 +81,7 @@ namespace QuaviRio.Tests
 		{
 			Directory.CreateDirectory(Dir);
 			string stl = Path.Combine(Dir, "scan.stl"), obj = Path.Combine(Dir, "scan2.obj");
-			File.WriteAllText(stl, "solid t\n" + string.Concat(T.Select(t => "facet normal 0 0 0\nouter loop\n"
-				+ string.Concat(t.Select(i => $"vertex {F(P[i].X)} {F(P[i].Y)} {F(P[i].Z)}\n")) + "endloop\nendfacet\n")) + "endsolid t\n");
+			WriteStl(stl, T.Select(t => t.Select(i => P[i]).ToArray()));
 			File.WriteAllText(obj, string.Concat(P.Select(p => $"v {F(p.X)} {F(p.Y)} {F(p.Z)}\n")) + string.Concat(T.Select(t => $"f {t[0] + 1} {t[1] + 1} {t[2] + 1}\n")));
 			new InsoleAuxData { FileKind = FileKind.Insole }.WriteToJsonFile(Path.ChangeExtension(obj, ".aux"));
 			using (var vp = new MyViewportLayout())
