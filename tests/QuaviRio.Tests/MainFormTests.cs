@@ -198,7 +198,10 @@ namespace QuaviRio.Tests
 			var archive = Path.Combine(Utils.AppData, StringTables.StringLookup.FWl1mr5TH8(4646));
 			bool made = !File.Exists(archive);
 			if (made)
+			{
+				Directory.CreateDirectory(Utils.AppData);
 				File.WriteAllText(archive, "");
+			}
 			try
 			{
 				MouseDown(DialogTests.Field<Button>(mf, "zoomInButton"), 10, 10);
