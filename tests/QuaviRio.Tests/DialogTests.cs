@@ -10,9 +10,10 @@ namespace QuaviRio.Tests
 	{
 		static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true)[0];
 
+		internal const BindingFlags AnyMember = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
 		/// <summary>A designer field of a form, by its variable name.</summary>
-		internal static T Field<T>(object form, string name) =>
-			(T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
+		internal static T Field<T>(object form, string name) => (T)form.GetType().GetField(name, AnyMember).GetValue(form);
 
 		/// <summary>Shows the box as GetClinicID does, types the text and presses OK, then Cancel if OK did not close it.</summary>
 		static (DialogResult result, bool okEnabled, string value) TypeIntoClinicIdBox(string typed)

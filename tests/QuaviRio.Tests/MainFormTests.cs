@@ -11,13 +11,12 @@ using LogicNP.CryptoLicensing;
 using Xunit;
 using QuaviRio.Utility;
 using QuaviRio.Utility.Data;
+using static QuaviRio.Tests.DialogTests;
 
 namespace QuaviRio.Tests
 {
 	public class MainFormTests
 	{
-		const BindingFlags AnyMember = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
 		/// <summary>
 		/// Answers the modal dialogs that start-up opens, as a user would: a key typed into the
 		/// licence dialog and OK, then OK on every message box; each dialog is recorded.
@@ -266,7 +265,7 @@ namespace QuaviRio.Tests
 				Assert.NotEmpty(drawn);
 				int x0 = drawn.Min(p => p.X), x1 = drawn.Max(p => p.X), y0 = drawn.Min(p => p.Y), y1 = drawn.Max(p => p.Y);
 
-				typeof(CheckBox).GetMethod("OnClick", AnyMember).Invoke(DialogTests.Field<CheckBox>(mf, "mirrorCheckBox2"), new object[] { EventArgs.Empty });
+				MainWindowJobTests.Click(DialogTests.Field<CheckBox>(mf, "mirrorCheckBox2"));
 				foreach (var (fx, fy) in new[] { (0.75, 0.3), (0.25, 0.33), (0.5, 0.85), (0.95, 0.55) })
 					MouseDown(vp, (int)(x0 + fx * (x1 - x0)), (int)(y0 + fy * (y1 - y0)));
 

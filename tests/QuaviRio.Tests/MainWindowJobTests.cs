@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
@@ -21,10 +20,8 @@ namespace QuaviRio.Tests
 	/// <summary>The jobs of the main window's controls, each through the handler its control runs.</summary>
 	public class MainWindowJobTests
 	{
-		const BindingFlags AnyMember = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
 		/// <summary>What a click on the control runs (the window is not shown, so PerformClick would not).</summary>
-		static void Click(object control) => control.GetType().GetMethod("OnClick", AnyMember).Invoke(control, new object[] { EventArgs.Empty });
+		internal static void Click(object control) => control.GetType().GetMethod("OnClick", AnyMember).Invoke(control, new object[] { EventArgs.Empty });
 
 		/// <summary>The mesh as an ASCII STL file.</summary>
 		static void WriteStl(Mesh m, string path) => OpenExportTests.WriteStl(path, m.Triangles.Select(t => new[] { m.Vertices[t.V1], m.Vertices[t.V2], m.Vertices[t.V3] }));

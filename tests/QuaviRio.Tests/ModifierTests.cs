@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using devDept.Eyeshot.Entities;
@@ -92,8 +91,6 @@ namespace QuaviRio.Tests
 
 		static double Extent(Point3D[] v, Func<Point3D, double> c) => v.Max(c) - v.Min(c);
 
-		const BindingFlags AnyMember = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
 		/// <summary>Clicks a control of the main window, the insole being the active piece.</summary>
 		static void Click(object form, string control)
 		{
@@ -101,7 +98,7 @@ namespace QuaviRio.Tests
 			// A dialog that a wrongly wired control opens is cancelled, so that the test fails instead of waiting.
 			using var closer = new Timer { Interval = 200, Enabled = true };
 			closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Cancel);
-			typeof(Control).GetMethod("OnClick", AnyMember).Invoke(Field<Control>(form, control), new object[] { EventArgs.Empty });
+			MainWindowJobTests.Click(Field<Control>(form, control));
 		}
 
 		[Fact]
