@@ -649,7 +649,7 @@ namespace QuaviRio
                             "\t\t" : "" : Environment.NewLine));
 
                         if (Int32.TryParse(item.ComponentType.DesiredCharacterSpan, out result))
-                            strText = String.Format("{0,-" + result + "}", "");
+                            strText = String.Format("{0," + (-result) + "}", "");
                         else
                             strText = "";
 
@@ -660,6 +660,8 @@ namespace QuaviRio
                         // The picture is redrawn at the size of its PictureBox, so the summary
                         // shows it at the on-screen size. Pixels with alpha 10 or less are
                         // flattened to white.
+                        if (pictureBoxes[pic].Image != null)
+                        {
                         var bmp = new Bitmap(pictureBoxes[pic].Image, pictureBoxes[pic].Size);
                         int Threshold = 10;
 
@@ -676,6 +678,7 @@ namespace QuaviRio
                         // after the text just appended.
                         Clipboard.SetImage(bmp);
                         rtfMessage.Paste();
+                        }
 
                         pic++;
                         break;
