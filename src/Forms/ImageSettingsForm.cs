@@ -307,8 +307,9 @@ namespace QuaviRio.Forms
                 openFileDialog.Reset();
 
                 // This runs even when the dialog was cancelled, re-applying whatever image is
-                // currently selected.
-                ApplyImageFileWrapper();
+                // currently selected, if there is one.
+                if (Image != null)
+                    ApplyImageFileWrapper();
             }
         }
 

@@ -225,8 +225,13 @@ namespace QuaviRio.Tests
 			{
 				var mf = MainFormTests.Open();
 				Click(Field<CheckBox>(mf, "ImageSettingsButton"));
-				var files = Field<TreeView>(Application.OpenForms.OfType<ImageSettingsForm>().Single(), "tvFiles");
+				var settings = Application.OpenForms.OfType<ImageSettingsForm>().Single();
+				var files = Field<TreeView>(settings, "tvFiles");
 				Assert.Equal(new[] { "photo.png" }, files.Nodes[2].Nodes.Cast<FileNode>().Select(n => n.DisplayName));
+				// No image chosen yet, and the file dialog cancelled: the insole keeps having none.
+				mf.InsoleTextureCheckBox.Checked = true;
+				Click(Field<Button>(settings, "pb_set_image_file"));
+				Assert.Null(mf.insole.Mesh.MaterialName);
 			});
 		}
 	}
