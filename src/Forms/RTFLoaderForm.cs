@@ -93,11 +93,11 @@ namespace QuaviRio.Forms
 
         public void LoadImageFiles()
         {
-            // Replace changes every ".rtf" in the path, not just the extension. For example,
+            // Only the extension is replaced, whatever its case. For example,
             // "C:\jobs\A12.rtf" gives "C:\jobs\A12_MILLING.jpg" and "C:\jobs\A12_FULL.jpg". The
             // pictures are looked up next to the document with these fixed suffixes.
-            var Ruta_Milling = this.rtfFilePath.Replace(".rtf", "_MILLING.jpg");
-            var Ruta_Full = this.rtfFilePath.Replace(".rtf", "_FULL.jpg");
+            var Ruta_Milling = Path.ChangeExtension(this.rtfFilePath, null) + "_MILLING.jpg";
+            var Ruta_Full = Path.ChangeExtension(this.rtfFilePath, null) + "_FULL.jpg";
 
             // A picture whose file is missing gets null, so a picture from an earlier document
             // does not stay on screen.
@@ -201,7 +201,7 @@ namespace QuaviRio.Forms
                     // The chosen file becomes the target for later Save and Upload, which is why
                     // those buttons are enabled here.
                     this.rtfFilePath = openFileDialog.FileName;
-                    this.richTextBox_RTFLoader.LoadFile(openFileDialog.FileName);
+                    this.LoadRtfFile();
                     this.button_Save.Enabled = true;
                     this.button_Upload.Enabled = true;
                 }
@@ -410,7 +410,7 @@ namespace QuaviRio.Forms
             {
                 var mainForm = MainForm.Instance;
                 if (!mainForm.GetDropBoxToken(out string dropBox_Token))
-                    return "";
+                    return SharedResources.Message_UploadWasCanceled;
 
                 // A missing clinic ID is reported as a canceled upload.
                 if (!mainForm.GetClinicID(out string clinicID))

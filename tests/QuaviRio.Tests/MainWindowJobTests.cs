@@ -192,6 +192,8 @@ namespace QuaviRio.Tests
 		{
 			var rtf = Path.Combine(Path.GetTempPath(), "QuaviRio-note-" + Guid.NewGuid().ToString("N") + ".rtf");
 			File.WriteAllText(rtf, @"{\rtf1\ansi Heel cup 2 mm\par}");
+			using (var picture = new Bitmap(8, 8))
+				picture.Save(Path.ChangeExtension(rtf, null) + "_FULL.jpg", System.Drawing.Imaging.ImageFormat.Jpeg);
 			MainFormTests.OnOwnThread(_ => { }, () =>
 			{
 				var mf = OpenExportTests.Form();
@@ -204,9 +206,17 @@ namespace QuaviRio.Tests
 				var note = mf.rtfLoader;
 				Click(Field<Button>(note, "button_Load"));
 				Assert.Equal("Heel cup 2 mm", note.richTextBox_RTFLoader.Text.Trim());
+				Assert.NotNull(Field<PictureBox>(note, "FullPictureBox").Image);
 				note.richTextBox_RTFLoader.Text = "Heel cup 3 mm";
 				Click(Field<Button>(note, "button_Save"));
 				Assert.Contains("Heel cup 3 mm", File.ReadAllText(rtf));
+				// The pictures are found beside a note whose extension is in capitals too.
+				var capitals = Path.ChangeExtension(rtf, ".RTF");
+				File.Copy(rtf, capitals);
+				note.rtfFilePath = capitals;
+				Field<PictureBox>(note, "FullPictureBox").Image = null;
+				note.LoadRtfFile();
+				Assert.NotNull(Field<PictureBox>(note, "FullPictureBox").Image);
 			}, rtf);
 		}
 
