@@ -48,8 +48,8 @@ namespace InsoleData
                             // Re-armed so that the loop over the freshly read file below treats
                             // its first element as the header again.
                             isHeader = true;
-                            // This is a parsed copy of the size array, so the edits made in the
-                            // loop below go into the copy and not into root.
+                            // This is a parsed copy of the size array; after the loop below the
+                            // edited copy is put back on this entry in root.
                             JArray types = JArray.Parse(sizes.ToString());
                             foreach (JObject typeEntry in types.Children<JObject>())
                             {
@@ -64,6 +64,7 @@ namespace InsoleData
                                     ReplaceInsoleType(typeEntry, false);
                                 }
                             }
+                            entry[_option.InsoleSize] = types;
                             // The file is read again from disk, so this branch writes the disk
                             // content with the edits applied, not root.
                             dynamic data = JsonConvert.DeserializeObject(File.ReadAllText(filePath));
@@ -78,7 +79,7 @@ namespace InsoleData
                                     item["MetatarsalHeadPoint"] = _option.InsoleMetatarsalLocation;
                                     isHeader = false;
                                 }
-                                else { item[_option.InsoleSize] = types; }
+                                else if (((JArray)data).IndexOf(item) == root.IndexOf(entry)) { item[_option.InsoleSize] = types; }
                             }
                             string json = JsonConvert.SerializeObject(data, Formatting.Indented);
                             File.WriteAllText(filePath, json);
