@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -98,8 +99,8 @@ internal class EmbeddedAssemblyResolver
 								string tempDirectory = Path.Combine(Path.GetTempPath(), resourceName);
 								string tempFile = Path.Combine(tempDirectory, baseName + qcC1JTe9lc(49632));
 								// The file is rewritten when it is missing or not yet extracted in
-								// this process; a failed write is ignored and LoadFile then uses
-								// whatever file exists.
+								// this process; after a failed write the file is loaded only when it
+								// holds these same bytes, else the name is left unresolved.
 								if (!File.Exists(tempFile) || !s_extractedFiles.ContainsKey(tempFile))
 								{
 									try
@@ -115,6 +116,11 @@ internal class EmbeddedAssemblyResolver
 									}
 									catch
 									{
+										if (!File.ReadAllBytes(tempFile).SequenceEqual(rawAssembly))
+										{
+											s_extractedFiles.Remove(tempFile);
+											return null;
+										}
 									}
 								}
 								result = Assembly.LoadFile(tempFile);
