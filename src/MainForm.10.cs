@@ -63,10 +63,10 @@ namespace QuaviRio
 			var haveRpHeel = p?[RefPoint.Heel] != null;
 
 			var isFromPhoto = workset.IsDesignFromPhoto;
-			// p is dereferenced here without a null check, unlike the lines above, so a null
-			// ActivePiece throws at this point.
-			var byFormBuilder = p.Mesh.MaterialName == StringTables.StringLookup.FWl1mr5TH8(2628);
-			var isStockImage = p.ImageFileName == StringTables.StringLookup.FWl1mr5TH8(9064);
+			// p is checked for null here like in the lines above, so a null ActivePiece or mesh
+			// leaves both flags false.
+			var byFormBuilder = p?.Mesh?.MaterialName == StringTables.StringLookup.FWl1mr5TH8(2628);
+			var isStockImage = p?.ImageFileName == StringTables.StringLookup.FWl1mr5TH8(9064);
 
 			// A drag starts only when none is in progress, the piece has a heel reference point,
 			// texture coordinates and mapping data, and the mouse position projects onto the
