@@ -200,9 +200,8 @@ namespace QuaviRio
             private Interval GetSliceInterval(int a, out Point3D[] b)
             {
                 double num = this.startOffset + (double)a * this.stepSize;
-                // The interval starts at [0, 0], so it only widens past X = 0. A contour lying
-                // wholly on one side of X = 0 keeps 0 as one of its ends.
-                Interval result = new Interval(0.0, 0.0);
+                // The interval starts empty, so the first crossing sets both of its ends.
+                Interval result = new Interval(double.MaxValue, double.MinValue);
                 b = new Point3D[2];
                 Point3D[] vertices = this.TargetMesh.Vertices;
                 foreach (IndexLine edge in this.TargetMesh.Edges)
@@ -222,7 +221,7 @@ namespace QuaviRio
                             result.t0 = ((Point2D)crossing).X;
                             b[0] = crossing;
                         }
-                        else if (((Point2D)crossing).X > result.t1)
+                        if (((Point2D)crossing).X > result.t1)
                         {
                             result.t1 = ((Point2D)crossing).X;
                             b[1] = crossing;
