@@ -74,7 +74,7 @@ namespace QuaviRio
             var dpiSetting = QuaviRio.Properties.Settings.Default.ImageSettings_DPI;
             var dpi = (double) dpiSetting;
 
-            var mm_per_px = 24.5 / dpi;
+            var mm_per_px = 25.4 / dpi;
 
             // scale bounding box of image depending on dpi
             var q_max = new Point3D(image.Width, image.Height, 0) * mm_per_px / 2;
