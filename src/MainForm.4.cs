@@ -414,7 +414,7 @@ namespace QuaviRio
 			// is removed from the viewport. With apply true, the edited mesh stays and the hidden
 			// copy is not removed here.
 			var piece = specialForm.Piece;
-			if (!apply && piece.Visible)
+			if (!apply && piece != null && piece.Visible)
 			{
 				RevertToOriginalMesh();
 				Viewport.Entities.Remove(specialForm.OriginalMesh);
