@@ -63,14 +63,15 @@ namespace QuaviRio
 
             // HttpWebResponse.GetResponse throws WebException on network errors and non-success
             // HTTP status. Callers rely on catching that.
-            var resp = (HttpWebResponse)req.GetResponse();
-            var reader = XmlReader.Create(resp.GetResponseStream());
-
-            // The service wraps its result in a single <string> element. Only the first such
-            // element is read; anything after it is ignored.
-            reader.ReadToFollowing("string");
-            var xmlEncoded = reader.ReadElementContentAsString();
-            reader.Dispose();
+            string xmlEncoded;
+            using (var resp = (HttpWebResponse)req.GetResponse())
+            using (var reader = XmlReader.Create(resp.GetResponseStream()))
+            {
+                // The service wraps its result in a single <string> element. Only the first such
+                // element is read; anything after it is ignored.
+                reader.ReadToFollowing("string");
+                xmlEncoded = reader.ReadElementContentAsString();
+            }
 
             var returns = xmlEncoded.WithUnicodeEscapesFromNonAscii();
 
@@ -200,13 +201,13 @@ namespace QuaviRio
         {
             try
             {
-                foot = new WorkPiece(Viewport);
                 using (rfDialog rf = new rfDialog(rfDialog.fileType.FOOT_3D))
                 {
                     rf.formSetupForOpen("DAT");
                     DialogResult result = rf.ShowDialog();
                     if (result == DialogResult.OK)
                     {
+                        foot = new WorkPiece(Viewport);
                         // On warnings, Retry reloads the same file and runs all view updates
                         // again. Cancel keeps what was loaded and leaves the loop.
                         for (;;)
@@ -247,7 +248,7 @@ namespace QuaviRio
         {
             try
             {
-                insole = new WorkPiece();
+                insole = insole ?? new WorkPiece();
                 using (rfDialog rf = new rfDialog(rfDialog.fileType.INSOLE_3D))
                 {
                     rf.formSetupForOpen("DAT");
@@ -907,10 +908,7 @@ namespace QuaviRio
                 DialogResult result = rf.ShowDialog();
                 if (result == DialogResult.OK)
                 {
-                    await Task.Run
-                    (
-                        () => InitRtfLoader(rf.FileName, true)
-                    );
+                    InitRtfLoader(rf.FileName, true);
 
                     checkBox_ShowRtf.Enabled = true;
                 }
@@ -975,15 +973,15 @@ namespace QuaviRio
 
                                 if (idx != -1)
                                 {
-                                    // A number is parsed only when no '.' follows the digits.
-                                    // Every other candidate scores 0.
+                                    // The digits up to the next '.', or to the end, are parsed.
+                                    // A candidate without a readable number scores 0.
                                     int stop = file.IndexOf('.', idx);
                                     if (stop == -1)
                                     {
                                         stop = file.Count();
-
-                                        return int.Parse(file.Substring(idx, stop - idx));
                                     }
+
+                                    return int.TryParse(file.Substring(idx, stop - idx), out int number) ? number : 0;
                                 }
                                 return 0;
                             }
