@@ -118,7 +118,7 @@ namespace QuaviRio
 					workset.MetatarsalLocation = foot [RefPoint.Mtp1].Z;
 
 				double lengthScale;
-				if ( lengthMode == InsolePreset.LengthScalingMode.ShoeSize )
+				if ( lengthMode == InsolePreset.LengthScalingMode.ShoeSize && options != null )
 					{
 					if ( !workset.ShoeSize.HasValue )
 						throw new InvalidOperationException ();
@@ -254,6 +254,7 @@ namespace QuaviRio
 						}
 
 					entry.Extract ( stream );
+					stream.Position = 0;
 					}
 
 				ReadOBJ reader = new ReadOBJ ( stream, Mesh.edgeStyleType.Free );
