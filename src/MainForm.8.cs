@@ -218,8 +218,8 @@ namespace QuaviRio
             endPt = new Point3D(boxMax.X, yExtent, boxMax.Z);
             AddDimensionPair(startPt, endPt, Vector3D.AxisX, Vector3D.AxisZ, 2 * size, null, null, ref context);
 
-            MeasureCrossSections(foot[RefPoint.Heel], out var arches, ref context);
-            MeasureCrossSections(foot[RefPoint.Arch], out var bases, ref context);
+            MeasureCrossSections(foot[RefPoint.Heel], out var bases, ref context);
+            MeasureCrossSections(foot[RefPoint.Arch], out var arches, ref context);
 
             var mtPs = new[] { foot[RefPoint.Mtp1], foot[RefPoint.Mtp5] };
 
