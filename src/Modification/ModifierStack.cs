@@ -389,6 +389,8 @@ namespace QuaviRio.Modification {
 			}
 			else {
 				await ApplyModifier(pos);
+				for (int i = pos + 1; i < Modifiers.Count; ++i)
+					await ApplyModifier(i);
 				HostForm.UpdateViewport();
 			}
 		}

@@ -270,6 +270,19 @@ namespace QuaviRio.Tests
 		}
 
 		[Fact]
+		public async Task A_modifier_added_before_a_terminating_one_leaves_that_one_applied()
+		{
+			var piece = NewInsole();
+			var before = piece.Mesh.Vertices.Select(p => new Point3D(p.X, p.Y, p.Z)).ToArray();
+			var stack = new ModifierStack(mf, piece, "");
+			await stack.AddModifier(typeof(MirrorModifier), "", false);
+			await stack.AddModifier(typeof(Lengthen), Json(new { Value = 10 }), false);
+			Assert.Equal(new[] { typeof(Lengthen), typeof(MirrorModifier) }, stack.Modifiers.Select(m => m.AgentType));
+			Assert.Equal(Extent(before, p => p.Z) + 10, Extent(piece.Mesh.Vertices, p => p.Z), 6);
+			Assert.All(before.Zip(piece.Mesh.Vertices, (p, q) => p.X + q.X), s => Assert.Equal(0, s, 6));
+		}
+
+		[Fact]
 		public void Twist_Skive_Deform_and_Thicken_buttons_change_the_insole_through_their_tool()
 		{
 			// Twist and Deform open with nothing to do; the user sets an angle or a lift (5).
