@@ -287,7 +287,8 @@ namespace QuaviRio.Special
             else if ( ModificationMode == ModificationModes.UpdateDisplacementVector )
             {
                 Point3D point;
-                vp.ScreenToPlane( p, this.ApexPlane, out point );
+                if ( vp.ScreenToPlane( p, this.ApexPlane, out point ) == false )
+                    return;
 
                 // The vector is the start value plus the drag from DisplacementOrigin. Axes whose
                 // checkbox is off are forced to zero.
