@@ -140,7 +140,7 @@ namespace QuaviRio.Special
                 // Invariant culture makes numbers parse the same way on any machine locale, with
                 // "." as the decimal mark.
                 ci = CultureInfo.InvariantCulture;
-                spacer = @"[\\\-:;\/\s]";
+                spacer = @"[\\:;\/\s]";
                 EdgeNodes = new List<EdgeNode>();
                 EdgePoints = new List<Point3D>();
                 this.owner = owner;
@@ -321,7 +321,13 @@ namespace QuaviRio.Special
 
                                                 break;
                                             }
-                                            else WrongData();
+                                            else
+                                            {
+                                                WrongData();
+                                                while (word < words.Length - 1 && !(words[word] == "Abscissae" && words[word + 1] == "Ordinates"))
+                                                    word++;
+                                                word = Math.Min(word + 2, words.Length);
+                                            }
                                             break;
                                         }
                                     default: WrongLine(); break;
