@@ -491,13 +491,15 @@ namespace QuaviRio.Special
                 else
                 {
                     // With no successful cut the refined and output meshes are the same object and
-                    // no index mapping is set.
+                    // the index mapping is cleared.
                     Results.HMeshRefined = Results.HMeshOut = hmOut;
+                    Results.IndexMapping = null;
                 }
             }
             else
             {
                 Results.HMeshRefined = Results.HMeshOut = Results.HMeshIn.DeepCopy();
+                Results.IndexMapping = null;
             }
             // Perform may run on a debouncer thread, while the result is shown in the viewport, so
             // it is moved to the UI thread.
