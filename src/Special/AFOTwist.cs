@@ -1034,7 +1034,7 @@ namespace QuaviRio.Special
 				// Only the local copy of p is raised; Point3D is a class in Eyeshot, so the raise
 				// reaches the caller's point object.
 				p.Y += num;
-				Point3D p2 = mf.foot.Points.BackAnkle;
+				Point3D p2 = mf.foot.Points.BackAnkle.cc();
 				// Box centre is halfway from the heel to the back ankle projected onto the heel's
 				// Z; its radius is the full heel-to-that-point distance.
 				p2.Z = mf.foot.Points.Heel.Z;
