@@ -188,8 +188,8 @@ namespace QuaviRio.Special
             var ankelCalfHeight = ((Point2D)insole.Points.Calf).Y;
             var ankelCalfDelta = ankelCalfHeight - ankelHeight;
 
-            var (ankelMin, ankelMax) = GetMinMax(insole.Mesh, ankelHeight);
-            var (ankelCalfMin, ankelCalfMax) = GetMinMax(insole.Mesh, ankelCalfHeight);
+            var (ankelMin, ankelMax) = GetMinMax(OriginalMesh, ankelHeight);
+            var (ankelCalfMin, ankelCalfMax) = GetMinMax(OriginalMesh, ankelCalfHeight);
 
             UpdateVariables uv = new UpdateVariables();
 
@@ -217,7 +217,7 @@ namespace QuaviRio.Special
             uv.curve = new Curve(3, x, y, true);
 
             // The vertices are copied so that OriginalMesh stays unscaled for later previews.
-            var vertices = OriginalMesh.Vertices.ccArray();
+            var vertices = OriginalMesh.Vertices.ccItems();
             foreach (var vertex in vertices)
             {
                 vertex.X *= Clamp(vertex.Y, ref uv);
