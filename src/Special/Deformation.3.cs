@@ -217,13 +217,13 @@ namespace QuaviRio.Special
             var format =
                 @"_DisplacementLine -_Pause _Line 
 0,0,0
-{0:N2},{1:N2},{2:N2}
-_DisplacementLine{3:N2},-{1:N2},{5:N2}
-{3:N2},{4:N2},{5:N2}
-_DisplacementLine-{0:N2},-{1:N2},{2:N2}
--{0:N2},-{4:N2},{2:N2}
-_DisplacementLine{3:N2},{1:N2},{5:N2}
-{3:N2},{4:N2},{5:N2}
+{0:F2},{1:F2},{2:F2}
+_DisplacementLine{3:F2},-{1:F2},{5:F2}
+{3:F2},{4:F2},{5:F2}
+_DisplacementLine-{0:F2},-{1:F2},{2:F2}
+-{0:F2},-{4:F2},{2:F2}
+_DisplacementLine{3:F2},{1:F2},{5:F2}
+{3:F2},{4:F2},{5:F2}
 ";
             return string.Format(CultureInfo.InvariantCulture, format,
                 amountUpDown.Value, stiffnessUpDown.Value, iterationsUpDown.Value, displacement.X, displacement.Y, displacement.Z);
@@ -301,7 +301,7 @@ _DisplacementLine{3:N2},{1:N2},{5:N2}
             // is committed; a second click is needed to confirm or cancel.
             if (this.FocusIsTextInput())
             {
-                loadButton.Focus();
+                resetButton.Focus();
                 return;
             }
             GetAgent().ConfirmEdit();
@@ -312,7 +312,7 @@ _DisplacementLine{3:N2},{1:N2},{5:N2}
         {
             if (this.FocusIsTextInput())
             {
-                resetButton.Focus();
+                loadButton.Focus();
                 return;
             }
             GetAgent().CancelEdit();
