@@ -283,6 +283,9 @@ namespace QuaviRio.Special
 							else
 							{
 								parser.ReportContext();
+								while (parser.Position < parser.Tokens.Length - 1 && !(parser.Tokens[parser.Position] == StringLookup.Get(13048) && parser.Tokens[parser.Position + 1] == StringLookup.Get(4698)))
+									parser.Position++;
+								parser.Position = Math.Min(parser.Position + 2, parser.Tokens.Length);
 							}
 						}
 						else
