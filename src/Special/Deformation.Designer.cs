@@ -361,10 +361,10 @@ namespace QuaviRio.Special
             // 
             // Deformation
             // 
-            this.AcceptButton = this.loadButton;
+            this.AcceptButton = this.resetButton;
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.resetButton;
+            this.CancelButton = this.loadButton;
             this.Controls.Add(this.variantPanel);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.MaximizeBox = false;

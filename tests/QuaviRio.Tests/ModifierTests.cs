@@ -302,6 +302,15 @@ namespace QuaviRio.Tests
 		}
 
 		[Fact]
+		public void Deformations_Enter_key_confirms_and_Escape_cancels()
+		{
+			mf = mf ?? new MainForm();
+			var deform = (Form)ModifierAgents.GetAgent(typeof(Deformation));
+			Assert.Equal("okButton", ((Control)deform.AcceptButton).Name);
+			Assert.Equal("cancButton", ((Control)deform.CancelButton).Name);
+		}
+
+		[Fact]
 		public void The_modifier_window_lists_what_a_button_adds()
 		{
 			var piece = NewInsole();
