@@ -190,11 +190,7 @@ namespace QuaviRio.Special
             Viewport.Entities.Add(Dot, layerName);
             Viewport.Entities.Add(Sphere, layerName);
 
-            upDownAmt.Value = (decimal)max_distance;
-            cbLimitD.Checked = false;
-            upDownSzHoriz.Value = (decimal)radius * 2;
-            position = null;
-            displacement = null;
+            UpdateControls();
 
             Viewport.MouseDown += vp_MouseDown;
             Viewport.MouseMove += vp_MouseMove;
