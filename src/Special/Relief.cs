@@ -238,6 +238,7 @@ namespace QuaviRio.Special
             Viewport.Paint -= OnViewportPaint;
 			HostForm.NoVerb();
 
+            Viewport.Entities.Remove(OriginalMesh);
             Viewport.Layers.Remove(layerName);
         }
 
