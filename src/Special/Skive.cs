@@ -386,6 +386,14 @@ namespace QuaviRio.Special
                 if (HostForm.PointOnEntity(OriginalMesh, e.Location, out P, out N))
                 {
                     draggedLabel.AnchorPoint = P;
+                    if (cfg.IsMedial)
+                    {
+                        MedialPivot = P;
+                    }
+                    else
+                    {
+                        LateralPivot = P;
+                    }
                     Viewport.Labels.Regen();
                     UpdateLabels();
                     UpdateMesh();
