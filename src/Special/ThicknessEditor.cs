@@ -211,12 +211,13 @@ namespace QuaviRio.Special
             double strength = Effect;
             double size = Ball.Radius;
             Point3D[] inversedVertices = InversedCanvas.Vertices;
+            Point3D[] canvasVertices = Canvas.Vertices;
             for (int i = 0; i < inversedVertices.Length; i++)
             {
                 ref Point3D currentPoint = ref inversedVertices[i];
-                // Distance is measured from the already offset preview vertices, not from Canvas,
-                // so the brush area follows the underside.
-                if (Point3D.Distance(currentPoint, point) < size)
+                // Distance is measured from the Canvas vertices the brush hits, while the offset
+                // preview vertices are the ones moved.
+                if (Point3D.Distance(canvasVertices[i], point) < size)
                 {
                     ThicknessFactor[i] += strength;
                     // The preview vertex moves by the same amount just added to ThicknessFactor,
