@@ -300,8 +300,8 @@ namespace QuaviRio.Special
             var mtp5Z = footPiece[RefPoint.Mtp5].Z;
             var dz = mtp5Z - heelZ;
 
-            var (minX1, maxX1) = GetSectionExtent(solePiece.Mesh, heelZ);
-            var (minX2, maxX2) = GetSectionExtent(solePiece.Mesh, mtp5Z);
+            var (minX1, maxX1) = GetSectionExtent(OriginalMesh, heelZ);
+            var (minX2, maxX2) = GetSectionExtent(OriginalMesh, mtp5Z);
 
             var oldWidth1 = (maxX1 - minX1);
             var oldWidth2 = (maxX2 - minX2);
