@@ -180,7 +180,7 @@ namespace QuaviRio.Topology
                     RemoveNode(next);
                     RemoveNode(prev);
                 }
-                else if (R1Triangles[next.VertexId].Contains(prev.VertexId))
+                else if (R1Vertices[next.VertexId].Contains(prev.VertexId))
                 {
                     throw new InvalidOperationException();
                 }
@@ -424,7 +424,7 @@ namespace QuaviRio.Topology
             {
                 RemoveNode(node);
 
-                next.PrevId = prev.PrevId;
+                Link(Prev(prev), next);
                 RemoveNode(prev);
 
                 return;
@@ -493,7 +493,19 @@ namespace QuaviRio.Topology
             while (v_addQ.Any())
             {
                 var slot_rem = v_addQ.Dequeue();
+                if (slot_rem >= Vertices.Count)
+                    continue;
                 var slot_last = Vertices.Count - 1;
+
+                // freed slots at the tail are dropped rather than moved into live slots
+                while (slot_last > slot_rem && v_addQ.Contains(slot_last))
+                {
+                    Vertices.RemoveAt(slot_last);
+                    R1Vertices.RemoveAt(slot_last);
+                    R1Triangles.RemoveAt(slot_last);
+                    VCount--;
+                    slot_last--;
+                }
 
                 Vertices[slot_rem] = Vertices[slot_last];
                 R1Vertices[slot_rem] = R1Vertices[slot_last];
