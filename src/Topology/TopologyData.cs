@@ -245,13 +245,13 @@ namespace QuaviRio.Topology
                         foreach (int neighbor in topology.R1Vertices[vertex])
                         {
                             // Boundary vertices are neighbours of the group with zero budget that
-                            // were never processed.
-                            if (states[neighbor] == VertexState.Unvisited && nextVLevel[neighbor] == 0)
+                            // were reached but never expanded.
+                            if (states[neighbor] == VertexState.Visited && nextVLevel[neighbor] == 0)
                             {
                                 boundary.Add(neighbor);
                                 // Marking the vertex prevents it from being listed twice within
                                 // the same group.
-                                states[neighbor] = VertexState.Visited;
+                                states[neighbor] = VertexState.Queued;
                             }
                         }
                     }
@@ -259,7 +259,7 @@ namespace QuaviRio.Topology
                     // boundary lists.
                     foreach (int v in boundary)
                     {
-                        states[v] = VertexState.Unvisited;
+                        states[v] = VertexState.Visited;
                     }
                     boundaries.Add(boundary);
                 }
@@ -537,11 +537,6 @@ namespace QuaviRio.Topology
                             temp[i] = result[i];
                     }
 
-                    Utils.Swap(ref result, ref temp);
-                }
-
-                if (times % 2 == 1)
-                {
                     Utils.Swap(ref result, ref temp);
                 }
             }
@@ -1247,7 +1242,7 @@ namespace QuaviRio.Topology
                                 Vector3D x1 = currp - normal * (normal * currp);
                                 x1.Normalize();
                                 Vector3D y1 = Vector3D.Cross(normal, x1);
-                                Align3D ali = new Align3D(new devDept.Geometry.Plane((Point3D)x1, y1), devDept.Geometry.Plane.XY);
+                                Align3D ali = new Align3D(new devDept.Geometry.Plane(Point3D.Origin, x1, y1), devDept.Geometry.Plane.XY);
 
 
                                 double best_angle = 2 * Math.PI;
@@ -1257,7 +1252,7 @@ namespace QuaviRio.Topology
                                     var canD = Vertices[cand] - curr_v;
                                     var trnCandD = ali * canD;
                                     trnCandD.Z = 0;
-                                    double angle = Math.Atan2(trnCandD.Y, trnCandD.Z);
+                                    double angle = Math.Atan2(trnCandD.Y, trnCandD.X);
                                     // Angles are shifted into [0, 2π), so the smallest value is
                                     // the first candidate met when turning from the incoming
                                     // direction.
@@ -1388,7 +1383,17 @@ namespace QuaviRio.Topology
                 // Interior vertices (boundary order 0) of the group are the unknowns. Its boundary
                 // vertices and everything outside act as fixed values. The first pass fills the
                 // region with a uniform membrane before normals are derived from it.
-                Vertices = SolvePoissonUniform(Vertices.ToArray(), zeroOrder).ToList();
+                var uniform = SolvePoissonUniform(Vertices.ToArray(), zeroOrder);
+                if (uniform == null)
+                {
+                    Console.WriteLine("Inconsistent uniform solve for verts. Vigns abort.");
+                    foreach (int vig in zeroOrder)
+                    {
+                        vertexColors[vig] = originalBoundaryTrimmed;
+                    }
+                    continue;
+                }
+                Vertices = uniform.ToList();
 
                 CompileTriangleNormals();
                 CompileVertexNormals(); // Including those from clamped vertices in the normal recompilation is probably unnecessary - only one triangle would be affected
