@@ -84,11 +84,14 @@ namespace QuaviRio.Topology
                 if (Math.Abs(SIGN1 + SIGN2 + SIGN3) == 3) continue;
 
                 // Picks the pair of vertices whose signs match and passes the odd one out as the
-                // third vertex. A vertex lying exactly on the plane has sign 0 and may pair with
-                // neither of the others.
+                // third vertex. When all three signs differ, the vertex lying exactly on the plane
+                // (sign 0) is paired with the vertex above it.
                 if (SIGN1 == SIGN2) { ProcessIntersection(tri.V1, tri.V2, tri.V3, Math.Abs(dist_V1), Math.Abs(dist_V2), Math.Abs(dist_V3), ref builder); }
                 else if (SIGN2 == SIGN3)  { ProcessIntersection(tri.V2, tri.V3, tri.V1, Math.Abs(dist_V2), Math.Abs(dist_V3), Math.Abs(dist_V1), ref builder); }
                 else if (SIGN1 == SIGN3) { ProcessIntersection(tri.V1, tri.V3, tri.V2, Math.Abs(dist_V1), Math.Abs(dist_V3), Math.Abs(dist_V2), ref builder); }
+                else if (SIGN1 + SIGN2 == 1) { ProcessIntersection(tri.V1, tri.V2, tri.V3, Math.Abs(dist_V1), Math.Abs(dist_V2), Math.Abs(dist_V3), ref builder); }
+                else if (SIGN2 + SIGN3 == 1) { ProcessIntersection(tri.V2, tri.V3, tri.V1, Math.Abs(dist_V2), Math.Abs(dist_V3), Math.Abs(dist_V1), ref builder); }
+                else if (SIGN1 + SIGN3 == 1) { ProcessIntersection(tri.V1, tri.V3, tri.V2, Math.Abs(dist_V1), Math.Abs(dist_V3), Math.Abs(dist_V2), ref builder); }
 
             }
             
@@ -462,6 +465,8 @@ namespace QuaviRio.Topology
 
         [MethodImpl (MethodImplOptions.NoInlining)]
         static void AddFirst (int point, ref SectionBuilder builder) {
+            // Reaching the other end of the loop means the section is closed.
+            if (point == builder.Loop.Last.Value) { return; }
             var adj = builder.Adjacency[point];
             // The current head is read before the new point is prepended, so that the walk does
             // not go back the way it came.
@@ -481,6 +486,8 @@ namespace QuaviRio.Topology
 
         [MethodImpl (MethodImplOptions.NoInlining)]
         static void AddLast (int point, ref SectionBuilder builder) {
+            // Reaching the head of the loop closes the path.
+            if (point == builder.Loop.First.Value) { builder.Loop.AddLast(point); return; }
             var adj = builder.Adjacency[point];
             var prev = builder.Loop.Last.Value;
 
