@@ -24,7 +24,7 @@ namespace QuaviRio.UserControls
     public DividerHLine()
     {
       InitializeComponent();
-      line.Visible = false;
+      line.Visible = true;
     }
 
     protected override void Dispose(bool disposing)
