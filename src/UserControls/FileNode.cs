@@ -20,8 +20,8 @@ namespace QuaviRio.UserControls
                 ? Path.GetFileName(path)
                 : $"{string.Format(DirFormat, DisplayName)}{path.Substring(path.IndexOf(Path.DirectorySeparatorChar))}";
             // Without showExtension the text is cut at the last dot, so "a\b.txt" becomes "a\b";
-            // with no dot, LastIndexOf returns -1 and Substring throws.
-            text = showExtension ? text : text.Substring(0, text.LastIndexOf('.'));
+            // with no dot, the text is kept whole.
+            text = showExtension || text.LastIndexOf('.') < 0 ? text : text.Substring(0, text.LastIndexOf('.'));
             base.Text = text;
         }
 
