@@ -49,7 +49,11 @@ namespace QuaviRio
             try
             {
                 var task = client.PostAsync(address, content);
-                return task.Result.Content.ReadAsStringAsync().Result;
+                return task.GetAwaiter().GetResult().Content.ReadAsStringAsync().GetAwaiter().GetResult();
+            }
+            catch (TaskCanceledException Ex)
+            {
+                throw new HttpRequestException(Ex.Message, Ex);
             }
             catch (Exception Ex)
             {
@@ -78,8 +82,15 @@ namespace QuaviRio
                     logCust.userid = root.user.userid;
                     var json = CreateAndSendRequest(null, logCust, RestServer_getCustomer);
                     var cst = JsonConvert.DeserializeObject<Root2>(json);
-                    cust = PopulateOrder(cst, cust);
-                    success = true;
+                    if (cst == null || cst.customer == null)
+                    {
+                        MessageBox.Show(cst?.message ?? json, "Error", MessageBoxButtons.OK);
+                    }
+                    else
+                    {
+                        cust = PopulateOrder(cst, cust);
+                        success = true;
+                    }
                 }
                 else
                 {
@@ -134,6 +145,7 @@ namespace QuaviRio
         public async Task<bool> UpdateOrderID(int customerID, int scanner, int newOrderID, SettingsAWS.DBSetup CustDB)
         {
             SettingsAWS.Customer cust = GetCustomer(false);
+            if (cust == null) { return false; }
             Properties.Settings.Default.OrderID = newOrderID.ToString(); ;
             cust.CurrentOrderNumber[scanner] = newOrderID;
             var s = DatabaseAWS.CurrentOrderNumberToAttributeValueUpdate(cust.CurrentOrderNumber);
