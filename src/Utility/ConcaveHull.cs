@@ -153,8 +153,8 @@ namespace QuaviRio.Utility
         }
 
         /// <summary>
-        /// Orders points by clockwise turn from the direction back to previous, largest (smallest
-        /// turn) first; angles are shifted into (-2π, 0].
+        /// Orders points by clockwise turn from the direction back to previous, largest turn
+        /// first; angles are shifted into (-2π, 0].
         /// </summary>
         private static List<Point3D> SortByAngle(List<Point3D> points, Point3D origin, Point3D previous)
         {
@@ -172,7 +172,7 @@ namespace QuaviRio.Utility
             }
 
             return (from b in dictionary
-                    orderby b.Value descending
+                    orderby b.Value
                     select b.Key).ToList();
         }
 

@@ -26,6 +26,7 @@ namespace QuaviRio.Tests
             Assert.True(ConcaveHull.TryComputeHull(Square(), out var hull, out var remaining));
             Assert.Equal(new Point3D(1, 1, 0), hull[0]);
             Assert.Equal(new Point3D(-1, 1, 0), hull[1]);
+            Assert.Equal(new Point3D(-1, -1, 0), hull[2]);
             Assert.Equal(4, hull.Distinct().Count());
             Assert.Empty(remaining);
         }
@@ -33,8 +34,8 @@ namespace QuaviRio.Tests
         [Fact]
         public void OutlineFailsWhenItCannotCloseWithoutCrossingItself()
         {
-            // The walk takes the smallest clockwise turn, so it enters the inner point, and the
-            // closing edge from the last corner would cross that detour.
+            // The walk goes round the corners, but its closing edge touches the first edge, so it
+            // turns into the inner point and cannot close from there.
             var pts = Square();
             pts.Add(new Point3D(0.2, 0.1, 0));
             pts.Add(new Point3D(0.3, -1, 0));
