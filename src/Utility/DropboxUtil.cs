@@ -127,7 +127,7 @@ namespace QuaviRio.Utility
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected override async void DoWork(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs doWorkEventArgs)
+        protected override void DoWork(System.ComponentModel.BackgroundWorker worker, System.ComponentModel.DoWorkEventArgs doWorkEventArgs)
         {
             ErrorString = "";
             if (InternetAvailable)
@@ -152,7 +152,16 @@ namespace QuaviRio.Utility
                         DateTime CreationTime = System.IO.Directory.GetCreationTimeUtc(fl);
                         DateTime Now = DateTime.UtcNow;
                         if (Now - CreationTime > TimeSpan.FromHours(12))//folders older than 12 hours
-                            System.IO.Directory.Delete(fl, true);
+                        {
+                            try
+                            {
+                                System.IO.Directory.Delete(fl, true);
+                            }
+                            catch (Exception ex)
+                            {
+                                global::ErrorLogger.WriteError(ex.Message);
+                            }
+                        }
                     }
                     
                     try
@@ -174,7 +183,7 @@ namespace QuaviRio.Utility
                             return;
                         }
                         // Uploads the named folder, passing the temp export root as the base path.
-                        var uploadError = await ExportUtil.UploadFolderToDropbox(tottoToken,folder, path) ?? "";
+                        var uploadError = ExportUtil.UploadFolderToDropbox(tottoToken,folder, path).GetAwaiter().GetResult() ?? "";
                         if (uploadError != "") {
                             HandleCleanUp();
                             ErrorString = uploadError;
