@@ -192,6 +192,8 @@ namespace QuaviRio.Tests
 		{
 			var rtf = Path.Combine(Path.GetTempPath(), "QuaviRio-note-" + Guid.NewGuid().ToString("N") + ".rtf");
 			File.WriteAllText(rtf, @"{\rtf1\ansi Heel cup 2 mm\par}");
+			using (var picture = new Bitmap(8, 8))
+				picture.Save(Path.ChangeExtension(rtf, null) + "_FULL.jpg", System.Drawing.Imaging.ImageFormat.Jpeg);
 			MainFormTests.OnOwnThread(_ => { }, () =>
 			{
 				var mf = OpenExportTests.Form();
@@ -204,9 +206,17 @@ namespace QuaviRio.Tests
 				var note = mf.rtfLoader;
 				Click(Field<Button>(note, "button_Load"));
 				Assert.Equal("Heel cup 2 mm", note.richTextBox_RTFLoader.Text.Trim());
+				Assert.NotNull(Field<PictureBox>(note, "FullPictureBox").Image);
 				note.richTextBox_RTFLoader.Text = "Heel cup 3 mm";
 				Click(Field<Button>(note, "button_Save"));
 				Assert.Contains("Heel cup 3 mm", File.ReadAllText(rtf));
+				// The pictures are found beside a note whose extension is in capitals too.
+				var capitals = Path.ChangeExtension(rtf, ".RTF");
+				File.Copy(rtf, capitals);
+				note.rtfFilePath = capitals;
+				Field<PictureBox>(note, "FullPictureBox").Image = null;
+				note.LoadRtfFile();
+				Assert.NotNull(Field<PictureBox>(note, "FullPictureBox").Image);
 			}, rtf);
 		}
 
@@ -225,8 +235,13 @@ namespace QuaviRio.Tests
 			{
 				var mf = MainFormTests.Open();
 				Click(Field<CheckBox>(mf, "ImageSettingsButton"));
-				var files = Field<TreeView>(Application.OpenForms.OfType<ImageSettingsForm>().Single(), "tvFiles");
+				var settings = Application.OpenForms.OfType<ImageSettingsForm>().Single();
+				var files = Field<TreeView>(settings, "tvFiles");
 				Assert.Equal(new[] { "photo.png" }, files.Nodes[2].Nodes.Cast<FileNode>().Select(n => n.DisplayName));
+				// No image chosen yet, and the file dialog cancelled: the insole keeps having none.
+				mf.InsoleTextureCheckBox.Checked = true;
+				Click(Field<Button>(settings, "pb_set_image_file"));
+				Assert.Null(mf.insole.Mesh.MaterialName);
 			});
 		}
 	}
