@@ -73,12 +73,12 @@ namespace QuaviRio
 			// mapping plane.
 			if (DragTextureMode == DragTextureModes.None && haveRpHeel && haveTextureCoords && exists)
 				if (isFromPhoto || !byFormBuilder && !isStockImage)
-					if (Viewport.ScreenToPlane(e.MPXr1CIOJI.Location, textureMappingPlane, out var wp))
+					if (Viewport.ScreenToPlane(e.MouseArgs.Location, textureMappingPlane, out var wp))
 					{
 						DragTextureMode = mode;
 						cuttingPlane = textureMappingPlane;
 						dragWorldPoint = wp;
-						dragStartPoint = e.MPXr1CIOJI.Location;
+						dragStartPoint = e.MouseArgs.Location;
 					}
 		}
 
@@ -127,7 +127,7 @@ namespace QuaviRio
 			// The picked indices refer to faces from before the cleanup and are cleared with it.
 			pickedFaceIndices.Clear();
 
-			IhanIZr8NI = false;
+			footTrianglePickMode = false;
 		}
 
 		private static void OrientNormal(int idx, int oppositeIdx, ref DirectionArrayHolder directions, ref NormalResult normals, ref DirectionHolder reference)
@@ -430,6 +430,7 @@ namespace QuaviRio
 			private bool applyFootAdjust;
 			private double archOffset;
 			private E_PerfectFitVersion fitVersion;
+			// The foot slices, one per step from the start to the end offset.
 			private Mesh[] resultMeshes;
 			private bool isFootProcessed;
 			private bool buildColoredMesh;

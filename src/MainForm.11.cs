@@ -24,7 +24,7 @@ namespace QuaviRio
             {
                 TargetMesh.ComputeEdges();
                 fitPoints = TargetMesh.Vertices.ccItems();
-                C8GkVOFR1y = SliceMeshByZ(SourceMesh, startOffset, endOffset, sliceCount);
+                resultMeshes = SliceMeshByZ(SourceMesh, startOffset, endOffset, sliceCount);
                 // This is the index of the slice nearest below the Mtp height, capped at the last
                 // slice. For example, with startOffset 0, stepSize 5 and mtpHeight 23, floor(4.6)
                 // gives slice 4.
@@ -251,7 +251,7 @@ namespace QuaviRio
                         num3 = Math.Max(((Point2D)b[1]).Y + 5.0, 10.0);
                         break;
                 }
-                Mesh mesh = C8GkVOFR1y[a];
+                Mesh mesh = resultMeshes[a];
                 double num4 = double.MaxValue;
                 if (num4 > 0.0)
                 {

@@ -56,9 +56,8 @@ namespace QuaviRio
 		private WorkPiece activePiece;
 		// One degree in radians: the tilt step of the tilt buttons (set in the constructor).
 		private double deltaAnglePhi;
-		private double LlenoK3VO2 => deltaAnglePhi;
 		// Set while the foot mesh is in triangle-pick mode; the Delete key deletes only then.
-		private bool IhanIZr8NI;
+		private bool footTrianglePickMode;
 		private PatchStatus _patchStatus;
 
 		private const string AS_IMAGE_MATERIAL_NAME = "image";
@@ -203,7 +202,7 @@ namespace QuaviRio
 
 		private void BeginTextureDrag(DragTextureModes mode, MouseEventArgs e)
 		{
-			var context = new DragContext { MPXr1CIOJI = e };
+			var context = new DragContext { MouseArgs = e };
 			BeginTextureDrag(mode, ref context);
 		}
 
@@ -225,7 +224,7 @@ namespace QuaviRio
 
 		private struct DragContext
 		{
-			public MouseEventArgs MPXr1CIOJI;
+			public MouseEventArgs MouseArgs;
 		}
 
 		private struct CameraState
@@ -422,11 +421,6 @@ namespace QuaviRio
 			}
 		}
 
-		private partial class ContourFitWork
-		{
-			// The foot slices, one per step from the start to the end offset.
-			private Mesh[] C8GkVOFR1y { get => resultMeshes; set => resultMeshes = value; }
-		}
 		#endregion
 	}
 }

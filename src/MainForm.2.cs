@@ -81,7 +81,7 @@ namespace QuaviRio {
 		public void DeleteSelectedTriangles() {
 			// This flag gates deletion and is cleared after one successful delete, so each delete
 			// needs it set again.
-			if (!IhanIZr8NI) return;
+			if (!footTrianglePickMode) return;
 			if (foot.Mesh is MyMesh foottarget && foottarget.SelectedTriangles.Count > 0) {
 				Viewport.ActionMode = devDept.Eyeshot.actionType.None;
 				var newfootmesh = Topology.Utility.DeleteTriangles(foot.Mesh, foottarget.SelectedTriangles);
@@ -89,7 +89,7 @@ namespace QuaviRio {
 				footMeshCheckBox.Checked = false;
 				NoVerb();
 				UpdateViewport();
-				IhanIZr8NI = false;
+				footTrianglePickMode = false;
 			}
 		}
 		[KeyBind(Keys.M)]

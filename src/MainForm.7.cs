@@ -235,7 +235,7 @@ namespace QuaviRio
                 NoVerb();
             }
             UpdateViewport();
-            IhanIZr8NI = false;
+            footTrianglePickMode = false;
         }
 
         #region Scale
@@ -253,7 +253,7 @@ namespace QuaviRio
             Viewport.Entities.Regen();
             InitVerb(Verb.Scale, RemoveUnusedTriangles);
             Viewport.ActionMode = actionType.SelectVisibleByPick;
-            IhanIZr8NI = true;
+            footTrianglePickMode = true;
         }
         #endregion
 
@@ -446,12 +446,12 @@ namespace QuaviRio
         #region Nudge arch/tilt height
         void NudgeInsoleNegative(object _, EventArgs __)
         {
-            NudgeInsoleTilt(-LlenoK3VO2);
+            NudgeInsoleTilt(-deltaAnglePhi);
         }
 
         void NudgeInsolePositive(object _, EventArgs __)
         {
-            NudgeInsoleTilt(LlenoK3VO2);
+            NudgeInsoleTilt(deltaAnglePhi);
         }
         #endregion
         #endregion
