@@ -192,10 +192,10 @@ namespace PolygonPartitioning
                 var key = PolygonPartitioner.GetAngle(currentPoint, p3D);
                 // Angle relative to the previous edge, shifted into (-2π, 0], so ascending order
                 // puts the sharpest turn first.
-                var newValue = (key - num) % 6.283185307179586;
+                var newValue = (key - num) % (2 * Math.PI);
                 if (newValue > 0.0)
                 {
-                    newValue -= 6.283185307179586;
+                    newValue -= 2 * Math.PI;
                 }
 
                 dictOfAngle.Add(p3D, newValue);

@@ -277,12 +277,12 @@ namespace QuaviRio.Special
 			get
 			{
 				// Spin box holds degrees; the property is in radians: 90° gives π/2.
-				return (double)this.nudSideAngle.Value * 3.141592653589793 / 180.0;
+				return (double)this.nudSideAngle.Value * Math.PI / 180.0;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.nudSideAngle.Value = (decimal)(value / 3.141592653589793 * 180.0);
+				this.nudSideAngle.Value = (decimal)(value / Math.PI * 180.0);
 			}
 		}
 
@@ -292,12 +292,12 @@ namespace QuaviRio.Special
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return (double)this.nudMidfootEverterInverter.Value * 3.141592653589793 / 180.0;
+				return (double)this.nudMidfootEverterInverter.Value * Math.PI / 180.0;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.nudMidfootEverterInverter.Value = (decimal)(value / 3.141592653589793 * 180.0);
+				this.nudMidfootEverterInverter.Value = (decimal)(value / Math.PI * 180.0);
 			}
 		}
 
@@ -381,12 +381,12 @@ namespace QuaviRio.Special
 			{
 				// Divides by 360, so a spin box value of 10 gives 10·π/360 ≈ 0.087 rad; the setter
 				// uses the inverse.
-				return (double)this.nudTransversalAngle.Value * 3.141592653589793 / 360.0;
+				return (double)this.nudTransversalAngle.Value * Math.PI / 360.0;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				this.nudTransversalAngle.Value = (decimal)(value / 3.141592653589793 * 360.0);
+				this.nudTransversalAngle.Value = (decimal)(value / Math.PI * 360.0);
 			}
 		}
 
@@ -538,8 +538,8 @@ namespace QuaviRio.Special
 		{
 			// Side is named only when the angle is at least 0.01 rad.
 			string arg = ((Math.Abs(Angle) < 0.01) ? "" : (IsLateral ? "Supination" : "Pronation"));
-			double num = Math.Abs(Angle) * 180.0 / 3.141592653589793;
-			double num2 = Math.Abs(FWDAngle) * 180.0 / 3.141592653589793;
+			double num = Math.Abs(Angle) * 180.0 / Math.PI;
+			double num2 = Math.Abs(FWDAngle) * 180.0 / Math.PI;
 			string text = $"{GetVariantDescription()} {num:0.#}° {num2:0.#}° {arg}";
 			_modifier.Description = text;
 		}
