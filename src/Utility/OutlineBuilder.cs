@@ -10,10 +10,9 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using devDept.Graphics;
 
-using QuaviRio;
 using System.Runtime.CompilerServices;
 
-namespace L3Ua73sH5KtUU7YUtO {
+namespace QuaviRio.Utility {
     /// <summary>
     /// Builds a closed outline from the edge list of a mesh and adds a small offset tip at its
     /// first point.
