@@ -93,8 +93,8 @@ namespace QuaviRio
                     // X is mapped linearly from the insole interval onto the scan interval. For
                     // example, insole [-40, 40] and scan [-45, 35] give a scale of 1, and x 0
                     // becomes (0 + 40) * 1 - 45 = -5.
-                    double x = ((Point2D)point3D).X;
-                    ((Point2D)point3D).X = (x - num8) * num10 + num6;
+                    double x = point3D.X;
+                    point3D.X = (x - num8) * num10 + num6;
                 }
                 if (applyFootAdjust)
                 {
@@ -216,14 +216,14 @@ namespace QuaviRio
                         Point3D crossing = point3D + (point3D2 - point3D) * num2;
                         // b keeps the crossing points that set the outermost X on each side. Their
                         // Y values bound the section search that follows.
-                        if (((Point2D)crossing).X < result.t0)
+                        if (crossing.X < result.t0)
                         {
-                            result.t0 = ((Point2D)crossing).X;
+                            result.t0 = crossing.X;
                             b[0] = crossing;
                         }
-                        if (((Point2D)crossing).X > result.t1)
+                        if (crossing.X > result.t1)
                         {
-                            result.t1 = ((Point2D)crossing).X;
+                            result.t1 = crossing.X;
                             b[1] = crossing;
                         }
                     }
@@ -243,12 +243,12 @@ namespace QuaviRio
                 switch (fitVersion)
                 {
                     case QuaviRio.Utility.Data.E_PerfectFitVersion.New_GP:
-                        num2 = ((Point2D)b[0]).Y + 5.0;
-                        num3 = ((Point2D)b[1]).Y + 5.0;
+                        num2 = b[0].Y + 5.0;
+                        num3 = b[1].Y + 5.0;
                         break;
                     default:
-                        num2 = Math.Max(((Point2D)b[0]).Y + 5.0, 10.0);
-                        num3 = Math.Max(((Point2D)b[1]).Y + 5.0, 10.0);
+                        num2 = Math.Max(b[0].Y + 5.0, 10.0);
+                        num3 = Math.Max(b[1].Y + 5.0, 10.0);
                         break;
                 }
                 Mesh mesh = resultMeshes[a];
@@ -266,9 +266,9 @@ namespace QuaviRio
                             // Only section points no higher in Y than the limit count, so the scan
                             // is measured near the insole's height on each side. With no such
                             // point, the interval stays at MaxValue and MinValue.
-                            if (((Point2D)vertex).Y <= num2 && ((Point2D)vertex).X < num4)
+                            if (vertex.Y <= num2 && vertex.X < num4)
                             {
-                                num4 = ((Point2D)vertex).X;
+                                num4 = vertex.X;
                             }
                         }
                     }
@@ -284,9 +284,9 @@ namespace QuaviRio
                         Point3D[] vertices2 = ((LinearPath)iCurve2).Vertices;
                         foreach (Point3D vertex2 in vertices2)
                         {
-                            if (((Point2D)vertex2).Y <= num3 && ((Point2D)vertex2).X > num5)
+                            if (vertex2.Y <= num3 && vertex2.X > num5)
                             {
-                                num5 = ((Point2D)vertex2).X;
+                                num5 = vertex2.X;
                             }
                         }
                     }
@@ -316,10 +316,10 @@ namespace QuaviRio
                 Segment3D segment3D = new Segment3D(point3D4 - vector3D4, point3D4 + vector3D4);
                 Segment3D segment3D2 = new Segment3D(point3D5 - vector3D4, point3D5 + vector3D4);
                 var (y, y2, y3, y4) = (SourceMesh.FindClosestTriangle(value, segment3D)[0].IntersectionPoint, TargetMesh.FindClosestTriangle(value, segment3D)[0].IntersectionPoint, SourceMesh.FindClosestTriangle(value, segment3D2)[0].IntersectionPoint, TargetMesh.FindClosestTriangle(value, segment3D2)[0].IntersectionPoint);
-                double num = ((Point2D)y).Y;
-                double num2 = ((Point2D)y3).Y;
-                double y5 = ((Point2D)y2).Y;
-                double y6 = ((Point2D)y4).Y;
+                double num = y.Y;
+                double num2 = y3.Y;
+                double y5 = y2.Y;
+                double y6 = y4.Y;
                 double num3 = num;
                 // The target height at the midpoint is the scan height, but at least half the
                 // insole's height there.
@@ -382,7 +382,7 @@ namespace QuaviRio
                 for (int i = 0; i < linearPath.Vertices.Length; i++)
                 {
                     double num7 = (linearPath.Vertices[i].Z - point2d.Z) / (point2d2.Z - point2d.Z);
-                    double num8 = ((Point2D)point2d).Y + num7 * (((Point2D)point2d2).Y - ((Point2D)point2d).Y);
+                    double num8 = point2d.Y + num7 * (point2d2.Y - point2d.Y);
                     linearPath.Vertices[i].Y -= num8;
                 }
                 Point3D point2d3 = IntersectAtZ(linearPath3, point3D3.Z);
@@ -390,7 +390,7 @@ namespace QuaviRio
                 for (int j = 0; j < linearPath3.Vertices.Length; j++)
                 {
                     double num9 = (linearPath3.Vertices[j].Z - point2d3.Z) / (point2d4.Z - point2d3.Z);
-                    double num10 = ((Point2D)point2d3).Y + num9 * (((Point2D)point2d4).Y - ((Point2D)point2d3).Y);
+                    double num10 = point2d3.Y + num9 * (point2d4.Y - point2d3.Y);
                     linearPath3.Vertices[j].Y -= num10;
                 }
                 Point3D[] array2 = this.fitPoints;
@@ -408,8 +408,8 @@ namespace QuaviRio
                         array5[item] = new IndexTriangle(indexTriangle.V1, indexTriangle.V2, indexTriangle.V3);
                     }
                 }
-                double num11 = ((Point2D)IntersectAtZ(linearPath, point3D4.Z)).Y;
-                double num12 = ((Point2D)IntersectAtZ(linearPath3, point3D5.Z)).Y;
+                double num11 = IntersectAtZ(linearPath, point3D4.Z).Y;
+                double num12 = IntersectAtZ(linearPath3, point3D5.Z).Y;
                 // These ratios turn a baseline-relative section height into a lift at the probe.
                 // num15 and num16 are the relative rise needed at each probe.
                 double num13 = y5 / num11;
@@ -417,8 +417,8 @@ namespace QuaviRio
                 double num15 = num13 * ((num3 + this.archOffset) / y5 - 1.0);
                 double num16 = num14 * (val / y6 - 1.0);
                 // The blend is centred midway between Arch X and the Heel-Mtp5 midpoint X.
-                double num17 = (((Point2D)point3D4).X + ((Point2D)point3D5).X) / 2.0;
-                double num18 = ((Point2D)point3D4).X - ((Point2D)point3D5).X;
+                double num17 = (point3D4.X + point3D5.X) / 2.0;
+                double num18 = point3D4.X - point3D5.X;
                 int[] array6 = array3.Indices();
                 foreach (int num19 in array6)
                 {
@@ -434,19 +434,19 @@ namespace QuaviRio
                         {
                             // The argument is 1 / 1.33 at Arch X and 0.5 / 1.33 at the midpoint X.
                             // Dividing by QWF(1 / 1.33) makes the weight 1 exactly at the Arch X.
-                            double num21 = Maths.QWF(((((Point2D)point3D8).X - num17) / num18 + 0.5) / 1.33) / Maths.QWF(0.7518796992481203);
-                            double num22 = Math.Max(((Point2D)point3D9).Y, 0.0) * num15;
+                            double num21 = Maths.QWF(((point3D8.X - num17) / num18 + 0.5) / 1.33) / Maths.QWF(0.7518796992481203);
+                            double num22 = Math.Max(point3D9.Y, 0.0) * num15;
                             // The lift blends the midpoint-section lift and the arch-section lift
                             // by num21. Negative section heights add nothing.
-                            num20 = Math.Max(((Point2D)point3D10).Y, 0.0) * num16 * (1.0 - num21) + num21 * num22;
+                            num20 = Math.Max(point3D10.Y, 0.0) * num16 * (1.0 - num21) + num21 * num22;
                         }
                     }
-                    ((Point2D)array3[num19]).Y += num20;
+                    array3[num19].Y += num20;
                     if (this.buildColoredMesh)
                     {
                         // The hue moves 60 degrees per unit of lift from the dark red base.
                         colorX.H += num20 / 1.0 * 60.0;
-                        array4[num19] = new PointRGB(((Point2D)point3D8).X, ((Point2D)point3D8).Y, point3D8.Z, colorX.Color);
+                        array4[num19] = new PointRGB(point3D8.X, point3D8.Y, point3D8.Z, colorX.Color);
                     }
                 }
                 if (this.buildColoredMesh)

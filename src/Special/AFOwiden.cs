@@ -184,8 +184,8 @@ namespace QuaviRio.Special
             WorkPiece insole = mf.insole;
             WorkPiece foot = mf.foot;
 
-            var ankelHeight = ((Point2D)(foot.Points.MedMalleolus + (foot.Points.LatMalleolus - foot.Points.MedMalleolus) * 0.5)).Y;
-            var ankelCalfHeight = ((Point2D)insole.Points.Calf).Y;
+            var ankelHeight = (foot.Points.MedMalleolus + (foot.Points.LatMalleolus - foot.Points.MedMalleolus) * 0.5).Y;
+            var ankelCalfHeight = insole.Points.Calf.Y;
             var ankelCalfDelta = ankelCalfHeight - ankelHeight;
 
             var (ankelMin, ankelMax) = GetMinMax(OriginalMesh, ankelHeight);
