@@ -277,7 +277,7 @@ namespace QuaviRio
             undoButton.Name = "button_zoomfit";
             hintToolTip.SetToolTip(undoButton, resources.GetString("button_zoomfit.ToolTip"));
             undoButton.UseVisualStyleBackColor = true;
-            undoButton.Click += new System.EventHandler(OnMouseUpEvent);
+            undoButton.Click += new System.EventHandler(OnShowInsoleClick);
             // 
             // redoButton
             // 
@@ -386,7 +386,7 @@ namespace QuaviRio
             markButton.Name = "button_archheight";
             hintToolTip.SetToolTip(markButton, resources.GetString("button_archheight.ToolTip"));
             markButton.UseVisualStyleBackColor = true;
-            markButton.Click += new System.EventHandler(OnResizeEvent);
+            markButton.Click += new System.EventHandler(OnImport3DClick);
             // 
             // cutButton
             // 
@@ -684,14 +684,14 @@ namespace QuaviRio
             resources.ApplyResources(GridYCheckBox, StringTables.StringLookup.FWl1mr5TH8(8620));
             GridYCheckBox.Name = StringTables.StringLookup.FWl1mr5TH8(8620);
             GridYCheckBox.UseVisualStyleBackColor = true;
-            GridYCheckBox.CheckedChanged += new System.EventHandler(OnGridRefreshEvent);
+            GridYCheckBox.CheckedChanged += new System.EventHandler(OnGridCheckedChanged);
             // 
             // GridZCheckBox
             // 
             resources.ApplyResources(GridZCheckBox, StringTables.StringLookup.FWl1mr5TH8(8644));
             GridZCheckBox.Name = StringTables.StringLookup.FWl1mr5TH8(8644);
             GridZCheckBox.UseVisualStyleBackColor = true;
-            GridZCheckBox.CheckedChanged += new System.EventHandler(OnGridRefreshEvent);
+            GridZCheckBox.CheckedChanged += new System.EventHandler(OnGridCheckedChanged);
             // 
             // label_coordinatesXYZ
             // 
@@ -780,19 +780,19 @@ namespace QuaviRio
             // 
             viewMenuItem.Name = "tsmiRendered";
             resources.ApplyResources(viewMenuItem, "tsmiRendered");
-            viewMenuItem.Click += new System.EventHandler(OnToggleEvent);
+            viewMenuItem.Click += new System.EventHandler(OnOpenRtfClick);
             // 
             // presetMenuItem
             // 
             presetMenuItem.Name = "xYToolStripMenuItem";
             resources.ApplyResources(presetMenuItem, "xYToolStripMenuItem");
-            presetMenuItem.Click += new System.EventHandler(OnTimerTickEvent);
+            presetMenuItem.Click += new System.EventHandler(OnOpenRtfAndShowClick);
             // 
             // scanMenuItem
             // 
             scanMenuItem.Name = "zXToolStripMenuItem";
             resources.ApplyResources(scanMenuItem, "zXToolStripMenuItem");
-            scanMenuItem.Click += new System.EventHandler(OnPaintEvent);
+            scanMenuItem.Click += new System.EventHandler(OnSaveChangesClick);
             // 
             // canvasPanel
             // 

@@ -244,7 +244,7 @@ namespace QuaviRio
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        async void OnShownEvent(object a, System.EventArgs b)
+        async void OnOpenInsoleClick(object a, System.EventArgs b)
         {
             try
             {
@@ -310,7 +310,7 @@ namespace QuaviRio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        async void OnResizeEvent(object a, System.EventArgs b)
+        async void OnImport3DClick(object a, System.EventArgs b)
         {
             try
             {
@@ -486,13 +486,13 @@ namespace QuaviRio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        async void OnLoadEvent(object a, System.EventArgs b)
+        async void OnSaveInsoleClick(object a, System.EventArgs b)
         {
             insole.SaveToFile();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        async void OnToggleEvent(object a, System.EventArgs b)
+        async void OnOpenRtfClick(object a, System.EventArgs b)
         {
             try
             {
@@ -506,7 +506,7 @@ namespace QuaviRio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        async void OnTimerTickEvent(object a, System.EventArgs b)
+        async void OnOpenRtfAndShowClick(object a, System.EventArgs b)
         {
             try
             {
@@ -520,7 +520,7 @@ namespace QuaviRio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        async void OnPaintEvent(object a, System.EventArgs b)
+        async void OnSaveChangesClick(object a, System.EventArgs b)
         {
             try
             {
@@ -617,7 +617,7 @@ namespace QuaviRio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void OnGridRefreshEvent(object a, System.EventArgs b)
+        void OnGridCheckedChanged(object a, System.EventArgs b)
         {
             updateGrid();
         }
@@ -728,7 +728,7 @@ namespace QuaviRio
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        async void OnKeyDownEvent(object a, System.EventArgs b)
+        async void OnShowFootClick(object a, System.EventArgs b)
         {
             foot.ShowInEyeshotAuto(InsoleTextureCheckBox.Checked, FootTextureCheckBox.Checked);
             Common.CalculateBoundingBoxCube(Viewport);
@@ -737,7 +737,7 @@ namespace QuaviRio
             UpdateWorkPiece();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        async void OnMouseUpEvent(object a, System.EventArgs b)
+        async void OnShowInsoleClick(object a, System.EventArgs b)
         {
             insole.ShowInEyeshotAuto(InsoleTextureCheckBox.Checked, FootTextureCheckBox.Checked);
             Common.CalculateBoundingBoxCube(Viewport);
