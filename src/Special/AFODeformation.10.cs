@@ -84,9 +84,6 @@ namespace QuaviRio.Special
 		CheckBox ChkX => constraintCheckBox1;
 		CheckBox ChkY => constraintCheckBox2;
 		CheckBox ChkZ => constraintCheckBox3;
-		CheckBox dcUZ9h1Kn5 => constraintCheckBox1;
-		CheckBox rDhZIUY911 => constraintCheckBox2;
-		CheckBox x1kZLS6OV3 => constraintCheckBox3;
 		CheckBox x_deformations => constraintCheckBox1;
 		CheckBox y_deformations => constraintCheckBox2;
 		CheckBox z_deformations => constraintCheckBox3;
@@ -96,26 +93,19 @@ namespace QuaviRio.Special
 		BetterNumericUpDown numSpl => offsetUpDown1;
 		BetterNumericUpDown numSpm => offsetUpDown2;
 		BetterNumericUpDown numSpt => offsetUpDown3;
-		RadioButton iPOO8doNUY => modeRadioButton1;
-		CheckBox h41O2NZeNh => smoothingCheckBox;
 		CheckBox solutionModeDisplacement => smoothingCheckBox;
-		BetterNumericUpDown xoAOMfqSvD => breakDistanceUpDown;
 		BetterNumericUpDown solutionSteps => breakDistanceUpDown;
-		BetterNumericUpDown D3JOxOnUnj => percentUpDown;
 		BetterNumericUpDown epsilonInput => percentUpDown;
 		CheckBox wrappedDeformation => optionCheckBox1;
 		CheckBox solutionModeCaching => optionCheckBox2;
 		CheckBox chkShowCage => optionCheckBox2;
 		CascadingFilePicker presetSelector => presetFilePicker;
-		CascadingFilePicker lg6O0PRlY9 => presetFilePicker;
 		Control groupBoxRestoreRegion => offsetGroupBox;
 		Control pnlRevert => smoothingPanel;
 		Control groupShrinkwrap => percentPanel;
 		Control txtVarOffset => cancelButton;
 		Control TrimBox => okButton;
-		System.Windows.Forms.Timer h0KZt4yEkH => TimerDefault;
 		System.Windows.Forms.Timer timerSliderChanged;
-		IContainer Nd6ZGdOo0Z => components;
 
 		private void OkButton_Click(object sender, EventArgs e) => BtnConfirm_Click(sender, e);
 		private void CancelButton_Click(object sender, EventArgs e) => BtnCancel_Click(sender, e);

@@ -36,10 +36,10 @@ namespace QuaviRio.Special
 			ResetBounds();
 			ORLdBqh9QM.Zero();
 
-			h41O2NZeNh.Checked = false;
-			dcUZ9h1Kn5.Checked = true;
-			rDhZIUY911.Checked = true;
-			x1kZLS6OV3.Checked = true;
+			smoothingCheckBox.Checked = false;
+			ChkX.Checked = true;
+			ChkY.Checked = true;
+			ChkZ.Checked = true;
 
 			Point3D apexPosition;
 			if (mf.foot?.Points.Mtp1 != null)
@@ -53,7 +53,7 @@ namespace QuaviRio.Special
 			apexPosition.Z -= 20;
 			ApexNode.Position = apexPosition;
 
-			iPOO8doNUY.Checked = true;
+			translateRadio.Checked = true;
 
 			WrappedMode = false;
 		}
@@ -128,7 +128,7 @@ namespace QuaviRio.Special
 
 		private void tmFlash_Tick(object sender, EventArgs e)
 		{
-			h0KZt4yEkH.Stop();
+			TimerDefault.Stop();
 			WG0ZF20FiD = false;
 		}
 

@@ -184,7 +184,7 @@ namespace QuaviRio.Special
             // This touches controls and the viewport, so it must run on the UI thread.
             Utils.Assert(!InvokeRequired);
 			var mesh = Piece.Mesh;
-            var smoothPower = h41O2NZeNh.Checked ? (int)xoAOMfqSvD.Value : 0;
+            var smoothPower = smoothingCheckBox.Checked ? (int)solutionSteps.Value : 0;
             if (smoothPower < 0)
                 smoothPower = 0;
             var fd = ORLdBqh9QM.cc();
@@ -261,7 +261,7 @@ namespace QuaviRio.Special
                 {
                     Utils.Assert(!InvokeRequired);
                     // The control value is a percentage, so 50 becomes 0.5.
-                    var target = (double) D3JOxOnUnj.Value / 100;
+                    var target = (double) percentUpDown.Value / 100;
                     if (QBwZJ08ejQ.Owner != null && 
                         QBwZJ08ejQ.Owner == Piece.ModifierStack)
                     {
@@ -590,7 +590,7 @@ namespace QuaviRio.Special
 			    // On failure the selected preset file is left unchanged.
 			    return; 
 			}
-            lg6O0PRlY9.SelectedFile = fileName;
+            presetSelector.SelectedFile = fileName;
         }
 
         /// Checks presets file extension then parses this preset
@@ -617,9 +617,9 @@ namespace QuaviRio.Special
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (Nd6ZGdOo0Z != null))
+            if (disposing && (components != null))
             {
-                Nd6ZGdOo0Z.Dispose();
+                components.Dispose();
             }
             base.Dispose(disposing);
         }
