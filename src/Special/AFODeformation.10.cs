@@ -133,20 +133,15 @@ namespace QuaviRio.Special
 
 		Type type { set => modifierType = value; }
 		Variants variant { get => currentVariant; set => currentVariant = value; }
-		Variants XQZdPUndRH => currentVariant;
 		IModifierCallback modifier { get => callback; set => callback = value; }
-		IModifierCallback QBwZJ08ejQ => callback;
 		Stack<bool> stateStack { set => silentStack = value; }
 		Stack<bool> SilentBackup => silentStack;
 		bool Silenced { get => suppressEvents; set => suppressEvents = value; }
 		List<Node> NormalNodes { set => allNodes = value; }
 		Dictionary<PointNode, Point3D> replNodes { set => nodeStartPositions = value; }
-		Dictionary<PointNode, Point3D> QXndNeYBsi => nodeStartPositions;
 		Dictionary<PointNode, Point3D> ReferencePositions => nodeStartPositions;
 		Dictionary<ProfileNode, double> BandArcHeightMap { set => profileStartValues = value; }
-		Dictionary<ProfileNode, double> BQYdbYTtaM => profileStartValues;
 		Dictionary<ProfileNode, double> ReferenceU => profileStartValues;
-		Dictionary<Keys, Action> C0DZer8adT { get => keyDictionary; set => keyDictionary = value; }
 
 		// The tube the AFO is unwrapped around, and the cage in both spaces.
 		TubeWrapping shadowWrap { get => tubeWrapping; set => tubeWrapping = value; }

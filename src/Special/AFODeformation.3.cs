@@ -73,23 +73,23 @@ namespace QuaviRio.Special
 
 		void BuildBackupData()
 		{
-			QXndNeYBsi.Clear();
-			BQYdbYTtaM.Clear();
+			ReferencePositions.Clear();
+			ReferenceU.Clear();
 
 			foreach (var node in ntWdhfaKFB)
 				if (node is PointNode pn)
-					QXndNeYBsi[pn] = pn.Position.cc();
+					ReferencePositions[pn] = pn.Position.cc();
 				else if (node is ProfileNode pfn)
-					BQYdbYTtaM[pfn] = pfn.U;
+					ReferenceU[pfn] = pfn.U;
 		}
 
 		void BuildAddBackupData()
 		{
-			QXndNeYBsi.Clear();
-			BQYdbYTtaM.Clear();
+			ReferencePositions.Clear();
+			ReferenceU.Clear();
 
 			foreach (var pn in CageBorder())
-				QXndNeYBsi[pn] = pn.Position.cc();
+				ReferencePositions[pn] = pn.Position.cc();
 		}
 
 		public void DeselectBounds()
@@ -361,7 +361,7 @@ namespace QuaviRio.Special
 
 			// The shortcut table is built on first use and cached. Keys are matched against the
 			// full KeyData, so extra modifiers make a lookup miss.
-			var dict = C0DZer8adT ?? (C0DZer8adT = new Dictionary<Keys, Action>
+			var dict = keyDictionary ?? (keyDictionary = new Dictionary<Keys, Action>
 			{
 				[Keys.Escape] = throngWithMercy,
 				[Keys.Delete] = removeSelectedFromCage,

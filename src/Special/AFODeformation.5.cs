@@ -193,7 +193,7 @@ namespace QuaviRio.Special
                 return;
             // When there is nothing to apply, the mesh is reset to the original once. The flag
             // records whether a deformation is currently shown, so repeated calls do nothing.
-            if (aDodExEnr6 == null || (XQZdPUndRH == Variants.Displacement && fd.IsZero && smoothPower == 0))
+            if (aDodExEnr6 == null || (variant == Variants.Displacement && fd.IsZero && smoothPower == 0))
             {
                 if (wC2dGKiSPS)
                 {
@@ -209,7 +209,7 @@ namespace QuaviRio.Special
                 #region Calculations
                 var verticesExt = OriginalMesh.Vertices;
                 var distances = Allscalars(verticesExt);
-                if (XQZdPUndRH == Variants.Displacement)
+                if (variant == Variants.Displacement)
                 {
                     Point3D[] verticesSmooth;
                     if (smoothPower != 0)
@@ -257,13 +257,13 @@ namespace QuaviRio.Special
                     }
                     mesh.Vertices = newVertices;
                 }
-                else if (XQZdPUndRH == Variants.Shrinkwrap)
+                else if (variant == Variants.Shrinkwrap)
                 {
                     Utils.Assert(!InvokeRequired);
                     // The control value is a percentage, so 50 becomes 0.5.
                     var target = (double) percentUpDown.Value / 100;
-                    if (QBwZJ08ejQ.Owner != null && 
-                        QBwZJ08ejQ.Owner == Piece.ModifierStack)
+                    if (modifier.Owner != null && 
+                        modifier.Owner == Piece.ModifierStack)
                     {
                         var fixVerts = mf.GetFittedVertices(null);
                         var newVertices = new Point3D[verticesExt.Length];
