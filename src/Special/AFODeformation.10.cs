@@ -145,16 +145,13 @@ namespace QuaviRio.Special
 
 		// The tube the AFO is unwrapped around, and the cage in both spaces.
 		TubeWrapping shadowWrap { get => tubeWrapping; set => tubeWrapping = value; }
-		TubeWrapping Xrod5wNver => tubeWrapping;
 		TubeWrapping TubeWrapping => tubeWrapping;
 		Shrinkwrapper unwrappedCage { set => shrinkwrapper = value; }
-		Shrinkwrapper OAqdlfIfYh { get => shrinkwrapper; set => shrinkwrapper = value; }
 		Shrinkwrapper Shrinkwrap => shrinkwrapper;
 		Shrinkwrapper cage { get => secondaryShrinkwrapper; set => secondaryShrinkwrapper = value; }
-		Shrinkwrapper gW3ZMtg2Ub => secondaryShrinkwrapper;
 		Mesh cageMesh;
 		/// <summary> The mesh a wrapped-mode pick lands on. </summary>
-		Mesh u8SdphlGje { get => cageMesh; set { if (value == null) EraseEntity(cageMesh); cageMesh = value; } }
+		Mesh PickMesh { get => cageMesh; set { if (value == null) EraseEntity(cageMesh); cageMesh = value; } }
 		Mesh WrappedEntity => cageMesh;
 
 		// The weight mesh built from the cage surface, its shrinkwrapper and the weight per vertex.
@@ -290,9 +287,9 @@ namespace QuaviRio.Special
 			if (WrappedMode)
 			{
 				point = null;
-				if (!mf.PointOnEntity(u8SdphlGje, p, out var position, out Vector3D normal))
+				if (!mf.PointOnEntity(PickMesh, p, out var position, out Vector3D normal))
 					return false;
-				point = Xrod5wNver.UnwrapVertex(position);
+				point = tubeWrapping.UnwrapVertex(position);
 				return true;
 			}
 			return vp.ScreenToPlane(p, Fa3dUjZAT8, out point);
@@ -610,7 +607,7 @@ namespace QuaviRio.Special
 		void AdjustingHead()
 		{
 			if (WorkflowState == State.CapturingPoint && trackedPoint != null)
-				MoveApex(WrappedMode ? Xrod5wNver.UnwrapVertex(trackedPoint) : trackedPoint);
+				MoveApex(WrappedMode ? tubeWrapping.UnwrapVertex(trackedPoint) : trackedPoint);
 			StopWorkflow();
 		}
 

@@ -25,9 +25,9 @@ namespace QuaviRio.Special
 			VQ3dIfROcQ = null;
 			mi7dSTKk72 = null;
 			AL4dLLU0Na = null;
-			OAqdlfIfYh = null;
+			shrinkwrapper = null;
 			IuHdnkUWTg = null;
-			u8SdphlGje = null;
+			PickMesh = null;
 		}
 
 		void initLocalData() // this is called just before the modifier opens
@@ -167,9 +167,9 @@ namespace QuaviRio.Special
 				InitializeControlPoints();
 				if (WrappedMode)
 				{
-					if (!mf.PointOnEntity(u8SdphlGje, e.Location, out Point3D position, out Vector3D normal))
+					if (!mf.PointOnEntity(PickMesh, e.Location, out Point3D position, out Vector3D normal))
 						return;
-					MoveApex(Xrod5wNver.UnwrapVertex(position));
+					MoveApex(tubeWrapping.UnwrapVertex(position));
 				}
 				else
 				{
@@ -199,7 +199,7 @@ namespace QuaviRio.Special
 					Point3D point;
 					if (WrappedMode)
 					{
-						if (!mf.PointOnEntity(u8SdphlGje, e.Location, out point, out Vector3D normal))
+						if (!mf.PointOnEntity(PickMesh, e.Location, out point, out Vector3D normal))
 							return;
 					}
 					else
@@ -241,7 +241,7 @@ namespace QuaviRio.Special
 						Vector3D normal;
 						if (WrappedMode)
 						{
-							if (!mf.PointOnEntity(u8SdphlGje, e.Location, out position, out normal))
+							if (!mf.PointOnEntity(PickMesh, e.Location, out position, out normal))
 								return;
 						}
 						else
@@ -392,13 +392,13 @@ namespace QuaviRio.Special
 			{
 				var pn      = pts[i];
 				var coord   = coords[i];
-				var slidCoord = gW3ZMtg2Ub.Project3D(coord, direction, ref index, ref hitPoint, ref inside, ref locus);
+				var slidCoord = cage.Project3D(coord, direction, ref index, ref hitPoint, ref inside, ref locus);
 				if (slidCoord != null)
-					pn.Position = Xrod5wNver.UnwrapVertex(slidCoord);
+					pn.Position = tubeWrapping.UnwrapVertex(slidCoord);
 				else
 				{  // if the resulting slided coordinate is null (editing outside the range of the textured surf), then just move in the local tangent plane
 					var proj    = plane.PointAt(plane.Project(coord));
-					var mapped  = Xrod5wNver.UnwrapVertex(proj);
+					var mapped  = tubeWrapping.UnwrapVertex(proj);
 					pn.Position = mapped;
 				}
 			}

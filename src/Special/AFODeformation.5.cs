@@ -82,9 +82,9 @@ namespace QuaviRio.Special
 			{
                 foreach (var n in AllPointNodes())
                 {
-                    var p = OAqdlfIfYh.ShrinkwrapInY(n.Position)
+                    var p = shrinkwrapper.ShrinkwrapInY(n.Position)
                         ?? n.Position.With(y: 30);
-                    n.Joint.Position = Xrod5wNver.WrapVertex(p);
+                    n.Joint.Position = tubeWrapping.WrapVertex(p);
                 }
                 foreach (var en in EdgeNodes)
                 {
@@ -340,14 +340,14 @@ namespace QuaviRio.Special
                 var apexJoint = ApexNode.Joint.Position;
                 var edgeJoint = node.Parent.Joint.Position;
                 var onLine = edgeJoint + u * (apexJoint - edgeJoint);
-                var unwrapped = Xrod5wNver.UnwrapVertex(onLine);
+                var unwrapped = tubeWrapping.UnwrapVertex(onLine);
                 // If the projection misses, the unprojected point is used.
-                var projected = OAqdlfIfYh.ShrinkwrapInY(unwrapped) ?? unwrapped;
+                var projected = shrinkwrapper.ShrinkwrapInY(unwrapped) ?? unwrapped;
                 // Control points alternately sit 0.5 below or above the projected surface in Y,
                 // even index down and odd index up. Joint positions stay on the surface.
                 if (!forJoint)
                     projected.Y += 0.5 * (index % 2 == 0 ? -1 : 1);
-                return Xrod5wNver.WrapVertex(projected);
+                return tubeWrapping.WrapVertex(projected);
             }
             var apex = ApexNode.Position;
             var edge = node.Parent.Position;
@@ -483,7 +483,7 @@ namespace QuaviRio.Special
             int index;
             if (WrappedMode) 
             {
-                var unwrapped = Xrod5wNver.UnwrapVertex(n);
+                var unwrapped = tubeWrapping.UnwrapVertex(n);
                 FQQd1yhPBt.ShrinkwrapInY(unwrapped, out index, out p);
             }
             else
@@ -543,7 +543,7 @@ namespace QuaviRio.Special
                 else 
                 {
                     (verticesDef, newIndices, entrances) = 
-                        Xrod5wNver.UnwrapMesh(surf.Vertices, surf.Triangles, acwa);
+                        tubeWrapping.UnwrapMesh(surf.Vertices, surf.Triangles, acwa);
                 }
                 aDodExEnr6 = new Mesh(verticesDef, newIndices);
                 JdLdg9QdCr = entrances;

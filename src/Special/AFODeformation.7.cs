@@ -106,10 +106,10 @@ namespace QuaviRio.Special
         /// Falls back to the unchanged point when the shrinkwrap returns null.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        Point3D Orientate(Point3D a) => OAqdlfIfYh.ShrinkwrapInY(a) ?? a;
+        Point3D Orientate(Point3D a) => shrinkwrapper.ShrinkwrapInY(a) ?? a;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        Point3D Wrap(Point3D a) => Xrod5wNver.WrapVertex(a);
+        Point3D Wrap(Point3D a) => tubeWrapping.WrapVertex(a);
 
         public partial class PresetParser
         {
