@@ -155,31 +155,27 @@ namespace QuaviRio.Special
 		Mesh WrappedEntity => cageMesh;
 
 		// The weight mesh built from the cage surface, its shrinkwrapper and the weight per vertex.
-		Mesh aDodExEnr6 { get => previewMesh; set => previewMesh = value; }
-		Shrinkwrapper FQQd1yhPBt { get => previewShrinkwrapper; set => previewShrinkwrapper = value; }
-		double[] JdLdg9QdCr { get => vertexWeights; set => vertexWeights = value; }
-		Vector3D[] UrQd9ayY1a => vertexNormals;
-		TopologyData W96dVq9Tno { get => topology; set => topology = value; }
+		Mesh WeightMesh { get => previewMesh; set => previewMesh = value; }
+		Shrinkwrapper WeightShrinkwrapper { get => previewShrinkwrapper; set => previewShrinkwrapper = value; }
 		/// <summary> Smoothed vertices, kept until the cage or the smoothing passes change. </summary>
-		Point3D[] IuHdnkUWTg;
-		Point3D[] AngleCache { set => IuHdnkUWTg = value; }
+		Point3D[] smoothedVertices;
+		Point3D[] AngleCache { set => smoothedVertices = value; }
 		/// <summary> Set while the deformation must not run. </summary>
-		bool kMLdqCgD7A;
+		bool deformSuspended;
 		/// <summary> Set while the piece shows a deformation. </summary>
-		bool wC2dGKiSPS;
+		bool deformationShown;
 		bool dQAZuRnETa;
 		bool WG0ZF20FiD;
 
 		/// <summary> Height above the piece at which the cage is drawn. </summary>
 		Vector3D S_HullAxisTangent;
-		Vector3D aSRdW0hZLG => S_HullAxisTangent;
 		Vector3D spos, tans;
 		Plane stablePlane;
 		Plane Fa3dUjZAT8 => stablePlane;
 		Plane DragPlane => stablePlane;
 		Curve startingFootCurve;
 		/// <summary> The falloff from the edge (V = 0) to the apex (V = 1). </summary>
-		Curve TgndKP2V2p => startingFootCurve;
+		Curve FalloffCurve => startingFootCurve;
 		double scaleFactor;
 		string loadedPresetData;
 		RswModifierData inputDataBeforeEdit;
@@ -418,9 +414,9 @@ namespace QuaviRio.Special
 			EnsureLayer();
 			defPlaneNormal = new Vector3D(0, 0, 0);
 			snapMesh = OriginalMesh;
-			wC2dGKiSPS = false;
-			IuHdnkUWTg = null;
-			W96dVq9Tno = null;
+			deformationShown = false;
+			smoothedVertices = null;
+			topology = null;
 		}
 
 		/// <summary> The piece is an AFO worked around its tube (wrapped mode). </summary>
@@ -447,7 +443,7 @@ namespace QuaviRio.Special
 		Curve CreateBoundLine(Point3D from, Point3D to) => makeLine(from, to);
 
 		/// <summary> Where a node's line is drawn: unwrapped in wrapped mode (makeLine wraps it), else at cage height. </summary>
-		Point3D LinePoint(PointNode node) => WrappedMode ? node.Position : node.Position + aSRdW0hZLG;
+		Point3D LinePoint(PointNode node) => WrappedMode ? node.Position : node.Position + S_HullAxisTangent;
 
 		/// <summary> The closed ring through the edge nodes. </summary>
 		Curve[] TopCurves()
@@ -470,7 +466,7 @@ namespace QuaviRio.Special
 		}
 
 		/// <summary> A deformation is due while one is shown or the displacement is not zero. </summary>
-		bool NeedsDeformation() => wC2dGKiSPS || !DisplacementVector.IsZero;
+		bool NeedsDeformation() => deformationShown || !DisplacementVector.IsZero;
 
 		RswModifierData GetCallback() => shrinkwrapInputData;
 

@@ -26,7 +26,7 @@ namespace QuaviRio.Special
 			mi7dSTKk72 = null;
 			AL4dLLU0Na = null;
 			shrinkwrapper = null;
-			IuHdnkUWTg = null;
+			smoothedVertices = null;
 			PickMesh = null;
 		}
 

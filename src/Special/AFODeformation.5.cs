@@ -54,7 +54,7 @@ namespace QuaviRio.Special
             var dOffset = new Vector3D(1, 0, 2); //just extra space around cage
 			var (minX, minY, minZ) = BB1 - dOffset;
 			var (maxX, _  , maxZ) = BB2 + dOffset;
-			var y = aSRdW0hZLG.Y;             //at height of the cage
+			var y = S_HullAxisTangent.Y;             //at height of the cage
             var p0 = new Point3D(minX, y, minZ);
             var p1 = new Point3D(minX, y, maxZ);
             var p2 = new Point3D(maxX, y, minZ);
@@ -99,7 +99,7 @@ namespace QuaviRio.Special
 				var apex = ApexNode.Position;
                 foreach (var n in AllPointNodes())
                 {
-                    n.Joint.Position = n.Position + aSRdW0hZLG;
+                    n.Joint.Position = n.Position + S_HullAxisTangent;
                 }
 				foreach (var edge in EdgeNodes)
                 {
@@ -110,12 +110,12 @@ namespace QuaviRio.Special
                         // the apex. Its own Y replaces the interpolated height.
                         var v = p + pro.U * (apex - p);
                         v.Y = pro.Y;
-                        pro.Joint.Position = v + aSRdW0hZLG;
+                        pro.Joint.Position = v + S_HullAxisTangent;
                     }
                 }
             }
             // Invalidates the cached smoothed vertices that Deform reuses.
-            IuHdnkUWTg = null;
+            smoothedVertices = null;
             var nodes = CollectNodes();  //node sequence for bezier
             // This runs before the node-count check, so the bounds rectangle is updated even when
             // no surface can be built.
@@ -137,9 +137,9 @@ namespace QuaviRio.Special
                 ShowCurves(empty);
                 ShowTransitionCurves(empty);
                 Surf = null;
-                aDodExEnr6 = null;
-                FQQd1yhPBt = null;
-                JdLdg9QdCr = null;
+                WeightMesh = null;
+                WeightShrinkwrapper = null;
+                vertexWeights = null;
                 VQ3dIfROcQ = null;
                 mi7dSTKk72 = null;
                 return;
@@ -189,22 +189,22 @@ namespace QuaviRio.Special
                 smoothPower = 0;
             var fd = ORLdBqh9QM.cc();
             // Without an original mesh there is nothing to deform from.
-            if (kMLdqCgD7A || OriginalMesh == null)
+            if (deformSuspended || OriginalMesh == null)
                 return;
             // When there is nothing to apply, the mesh is reset to the original once. The flag
             // records whether a deformation is currently shown, so repeated calls do nothing.
-            if (aDodExEnr6 == null || (variant == Variants.Displacement && fd.IsZero && smoothPower == 0))
+            if (WeightMesh == null || (variant == Variants.Displacement && fd.IsZero && smoothPower == 0))
             {
-                if (wC2dGKiSPS)
+                if (deformationShown)
                 {
-                    wC2dGKiSPS = false;
+                    deformationShown = false;
                     mesh.Vertices = OriginalMesh.Vertices.ccArray();
                 }
                 else return;
             }
             else
             {
-                wC2dGKiSPS = true;
+                deformationShown = true;
 
                 #region Calculations
                 var verticesExt = OriginalMesh.Vertices;
@@ -216,12 +216,12 @@ namespace QuaviRio.Special
                     {
                         // Smoothed vertices are cached. UpdateCage nulls the cache, so it is
                         // rebuilt after every cage change.
-                        if (IuHdnkUWTg == null)
+                        if (smoothedVertices == null)
                         {
-                            W96dVq9Tno = W96dVq9Tno ?? new TopologyData(OriginalMesh, vp, false);
-                            IuHdnkUWTg = W96dVq9Tno.SmoothSpecificVerticesWeighted(verticesExt, smoothPower, distances, SmoothingVariant.Vertex);
+                            topology = topology ?? new TopologyData(OriginalMesh, vp, false);
+                            smoothedVertices = topology.SmoothSpecificVerticesWeighted(verticesExt, smoothPower, distances, SmoothingVariant.Vertex);
                         }
-                        verticesSmooth = IuHdnkUWTg;
+                        verticesSmooth = smoothedVertices;
                         // Weights are recomputed at the smoothed positions so that the offset
                         // follows the smoothed shape.
                         distances = Allscalars(verticesSmooth);
@@ -245,7 +245,7 @@ namespace QuaviRio.Special
                         {
                             Vector3D offset;
                             if (WrappedMode)
-                                offset = fd.Y*UrQd9ayY1a[i];
+                                offset = fd.Y*vertexNormals[i];
                             else
                                 offset = fd;
                             newVertex = verticesSmooth[i] + (wy * offset);
@@ -353,7 +353,7 @@ namespace QuaviRio.Special
             var edge = node.Parent.Position;
             var v = edge + u * (apex - edge);
             v.Y = node.Y;
-            return v + aSRdW0hZLG;
+            return v + S_HullAxisTangent;
         }
 
         private void RetainSelectedNodes<T>() where T : Node
@@ -477,17 +477,17 @@ namespace QuaviRio.Special
 
         private double CalcScalar(Point3D n)
         {
-            if (aDodExEnr6 == null)
+            if (WeightMesh == null)
                 throw new InvalidOperationException();
             Point3D p;
             int index;
             if (WrappedMode) 
             {
                 var unwrapped = tubeWrapping.UnwrapVertex(n);
-                FQQd1yhPBt.ShrinkwrapInY(unwrapped, out index, out p);
+                WeightShrinkwrapper.ShrinkwrapInY(unwrapped, out index, out p);
             }
             else
-                FQQd1yhPBt.ShrinkwrapInY(n, out index, out p);
+                WeightShrinkwrapper.ShrinkwrapInY(n, out index, out p);
             // Points that project onto no triangle of the weight mesh get weight 0 and stay in
             // place.
             if (index == -1)
@@ -495,7 +495,7 @@ namespace QuaviRio.Special
             // The weight is the dot product of the triangle's per-vertex entrance values with p,
             // which acts as blend coefficients.
             var r = (
-                new Point3D(aDodExEnr6.Triangles[index].ToArray().Select(VertexEntrance).ToArray()))
+                new Point3D(WeightMesh.Triangles[index].ToArray().Select(VertexEntrance).ToArray()))
                 .Dot(p);
             if (!WrappedMode)
             {
@@ -545,11 +545,11 @@ namespace QuaviRio.Special
                     (verticesDef, newIndices, entrances) = 
                         tubeWrapping.UnwrapMesh(surf.Vertices, surf.Triangles, acwa);
                 }
-                aDodExEnr6 = new Mesh(verticesDef, newIndices);
-                JdLdg9QdCr = entrances;
+                WeightMesh = new Mesh(verticesDef, newIndices);
+                vertexWeights = entrances;
                 // The weight mesh and its shrinkwrapper are replaced together. CalcScalar relies
                 // on both matching.
-                FQQd1yhPBt = new Shrinkwrapper(aDodExEnr6, 2);
+                WeightShrinkwrapper = new Shrinkwrapper(WeightMesh, 2);
             }
         }
 

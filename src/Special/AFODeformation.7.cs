@@ -67,13 +67,13 @@ namespace QuaviRio.Special
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        double cachedLength(int index) => JdLdg9QdCr[index];
+        double cachedLength(int index) => vertexWeights[index];
 
         /// <summary>
         /// Returns the Y of the 2D curve evaluated at the point's V parameter; U is ignored.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        double getCollapse(PointUv uvPoint) => ((Point2D)TgndKP2V2p.PointAt(uvPoint.V)).Y;
+        double getCollapse(PointUv uvPoint) => ((Point2D)FalloffCurve.PointAt(uvPoint.V)).Y;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         Curve makeLine(Point3D from, Point3D to)
