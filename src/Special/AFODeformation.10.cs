@@ -164,8 +164,8 @@ namespace QuaviRio.Special
 		bool deformSuspended;
 		/// <summary> Set while the piece shows a deformation. </summary>
 		bool deformationShown;
-		bool dQAZuRnETa;
-		bool WG0ZF20FiD;
+		bool pieceWasSelectable;
+		bool isFlashing;
 
 		/// <summary> Height above the piece at which the cage is drawn. </summary>
 		Vector3D S_HullAxisTangent;

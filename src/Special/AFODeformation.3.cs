@@ -129,7 +129,7 @@ namespace QuaviRio.Special
 		private void tmFlash_Tick(object sender, EventArgs e)
 		{
 			TimerDefault.Stop();
-			WG0ZF20FiD = false;
+			isFlashing = false;
 		}
 
 		public void SetPieceSelectable( bool selectable)
@@ -137,13 +137,13 @@ namespace QuaviRio.Special
 			// The previous selectable flag is stored so ResetPieceSelectable can restore it.
 			// Calling this twice without a reset overwrites the stored value with the one set
 			// first.
-			dQAZuRnETa = Piece.Bref.Selectable;
+			pieceWasSelectable = Piece.Bref.Selectable;
 			Piece.Bref.Selectable = selectable;
 		}
 
 		public void ResetPieceSelectable()
 		{
-			Piece.Bref.Selectable = dQAZuRnETa;
+			Piece.Bref.Selectable = pieceWasSelectable;
 		}
 
 		public void vp_MouseDown(object sender, MouseEventArgs e)
