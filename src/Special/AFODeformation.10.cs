@@ -184,31 +184,30 @@ namespace QuaviRio.Special
 
 		// Displacement of the apex (the preset's DefPlane vector) and the drag that sets it.
 		Vector3D DisplacementVector { get => defPlaneNormal; set => defPlaneNormal = value; }
-		Vector3D ORLdBqh9QM => DisplacementVector;
 		Vector3D mainDirection { set => DisplacementVector = value; }
-		Vector3D fgRd6PX3I4 = new Vector3D(0, 0, 0);
-		Vector3D DisplacementStart => fgRd6PX3I4;
-		Point3D fRqZrgNAlD;
-		Point3D DisplacementOrigin => fRqZrgNAlD;
-		Plane o7tZsKDpat;
-		Plane ApexPlane => o7tZsKDpat;
+		Vector3D displacementStart = new Vector3D(0, 0, 0);
+		Vector3D DisplacementStart => displacementStart;
+		Point3D displacementOrigin;
+		Point3D DisplacementOrigin => displacementOrigin;
+		Plane apexPlane;
+		Plane ApexPlane => apexPlane;
 		Plane PerpendicularPlane;
-		Point3D cnyZ4fS3gu;
-		Point3D MouseDownPoint => cnyZ4fS3gu;
-		Vector3D I45Zx29Q2K;
+		Point3D mouseDownPoint;
+		Point3D MouseDownPoint => mouseDownPoint;
+		Vector3D mouseDownNormal;
 		/// <summary> Mean apex-to-edge distance when a profile slide starts. </summary>
-		double TYTZ3T6vap;
-		double RadiusZ => TYTZ3T6vap;
-		bool WoWZ029TXS;
-		bool IsMovingNodes { get => WoWZ029TXS; set => WoWZ029TXS = value; }
-		bool s7AZim8dWV;
-		bool PressedMouseL => s7AZim8dWV;
-		Node K9mZO9c0Et;
-		Node ActiveNode { get => K9mZO9c0Et; set => K9mZO9c0Et = value; }
-		List<Node> ntWdhfaKFB = new List<Node>();
-		List<Node> SelectedNodes => ntWdhfaKFB;
+		double meanEdgeDistance;
+		double RadiusZ => meanEdgeDistance;
+		bool isMovingNodes;
+		bool IsMovingNodes { get => isMovingNodes; set => isMovingNodes = value; }
+		bool leftMousePressed;
+		bool PressedMouseL => leftMousePressed;
+		Node activeNode;
+		Node ActiveNode { get => activeNode; set => activeNode = value; }
+		List<Node> selectedNodes = new List<Node>();
+		List<Node> SelectedNodes => selectedNodes;
 		/// <summary> Step of the arrow-key nudges of the cage, in mm. </summary>
-		double fe0Z7R8Vqk = 1;
+		double nudgeStep = 1;
 
 		// Bounds rectangle: its corners and lines, and the corners when a scale drag starts.
 		Curve boundX0, boundX1, boundZ0, boundZ1;
@@ -255,7 +254,6 @@ namespace QuaviRio.Special
 		}
 
 		ModificationModes ModificationMode;
-		ModificationModes wwWZjlG8Gm { get => ModificationMode; set => ModificationMode = value; }
 
 		void UpdateDrag(Point p) => OnMouseMove(p);
 
@@ -327,7 +325,7 @@ namespace QuaviRio.Special
 			PerpendicularPlane = new Plane(ApexJoint.Position, Vector3D.AxisY);
 			if (!vp.ScreenToPlane(mouse, PerpendicularPlane, out var p))
 				return;
-			cnyZ4fS3gu = p;
+			mouseDownPoint = p;
 			nodeStartPositions.Clear();
 			foreach (var n in AllPointNodes())
 				nodeStartPositions[n] = n.Position.cc();
@@ -461,7 +459,7 @@ namespace QuaviRio.Special
 
 		void DeleteFromNodeList(Node node)
 		{
-			ntWdhfaKFB.Remove(node);
+			selectedNodes.Remove(node);
 			ClearEntityData(node);
 		}
 

@@ -34,7 +34,7 @@ namespace QuaviRio.Special
 		{
 			ResetControlVectors();
 			ResetBounds();
-			ORLdBqh9QM.Zero();
+			DisplacementVector.Zero();
 
 			smoothingCheckBox.Checked = false;
 			ChkX.Checked = true;
@@ -76,7 +76,7 @@ namespace QuaviRio.Special
 			ReferencePositions.Clear();
 			ReferenceU.Clear();
 
-			foreach (var node in ntWdhfaKFB)
+			foreach (var node in selectedNodes)
 				if (node is PointNode pn)
 					ReferencePositions[pn] = pn.Position.cc();
 				else if (node is ProfileNode pfn)
@@ -148,11 +148,11 @@ namespace QuaviRio.Special
 
 		public void vp_MouseDown(object sender, MouseEventArgs e)
 		{
-			s7AZim8dWV = false;
+			leftMousePressed = false;
 			if (mf.TopVerb != Verb.AFODeform)
 				return;
 
-			if (e.Button == MouseButtons.Left && wwWZjlG8Gm == EditMode.Pick)
+			if (e.Button == MouseButtons.Left && ModificationMode == EditMode.Pick)
 			{
 				// While picking, any left click ends the displacing loop, and no cage or bound
 				// handling runs.
@@ -190,7 +190,7 @@ namespace QuaviRio.Special
 				if (CheckBoundsHandlingFirst(e.Location, out Node node))
 				{
 					bool toAdd = Control.ModifierKeys == Keys.Shift;
-					K9mZO9c0Et = node;
+					activeNode = node;
 					SelectInsertCtrlNode(node, toAdd, false);
 				}
 
@@ -208,8 +208,8 @@ namespace QuaviRio.Special
 							return;
 					}
 
-					cnyZ4fS3gu = point;
-					wwWZjlG8Gm = EditMode.MoveBound;
+					mouseDownPoint = point;
+					ModificationMode = EditMode.MoveBound;
 					foreach (var entity in entities)
 						entity.Selected = true;
 
@@ -230,11 +230,11 @@ namespace QuaviRio.Special
 
 				if (entities == null)
 				{
-					WoWZ029TXS = false;
+					isMovingNodes = false;
 					// The backup has to be taken before the first node's type is checked; point
 					// nodes keep positions and profile nodes keep their U parameter.
 					BuildBackupData();
-					var node0 = ntWdhfaKFB.FirstOrDefault();
+					var node0 = selectedNodes.FirstOrDefault();
 					if (node0 is PointNode)
 					{
 						Point3D position;
@@ -251,9 +251,9 @@ namespace QuaviRio.Special
 								return;
 						}
 
-						cnyZ4fS3gu = position;
-						I45Zx29Q2K = normal;
-						wwWZjlG8Gm = EditMode.MovePoint;
+						mouseDownPoint = position;
+						mouseDownNormal = normal;
+						ModificationMode = EditMode.MovePoint;
 					}
 					else if (node0 is ProfileNode)
 					{
@@ -261,29 +261,29 @@ namespace QuaviRio.Special
 
 						// The mean apex-to-edge distance is captured once at the start of the
 						// slide, before any node moves.
-						TYTZ3T6vap = EdgeNodes.Average(edge => (apex - edge.position).Module());
+						meanEdgeDistance = EdgeNodes.Average(edge => (apex - edge.position).Module());
 
 						if (WrappedMode)
-							o7tZsKDpat = FindMeanPlaneFromPoint(apex);
+							apexPlane = FindMeanPlaneFromPoint(apex);
 						else
 						{
 							// In flat mode the slide plane passes through the apex at the nodes'
 							// average Y and faces the camera.
-							double height = ntWdhfaKFB.Average(n => n.Z);
-							o7tZsKDpat = new Plane(apex.With(null, height, null), vp.Camera.ViewNormal);
+							double height = selectedNodes.Average(n => n.Z);
+							apexPlane = new Plane(apex.With(null, height, null), vp.Camera.ViewNormal);
 						}
 
-						if (mf.vp.ScreenToPlane(e.Location, o7tZsKDpat, out Point3D location))
+						if (mf.vp.ScreenToPlane(e.Location, apexPlane, out Point3D location))
 						{
-							cnyZ4fS3gu = location;
-							wwWZjlG8Gm = EditMode.Slide;
+							mouseDownPoint = location;
+							ModificationMode = EditMode.Slide;
 						}
 					}
 
 					mf.UpdateViewport(null, false, null);
 				}
 			}
-			else if (e.Button == MouseButtons.Right && wwWZjlG8Gm != EditMode.None)
+			else if (e.Button == MouseButtons.Right && ModificationMode != EditMode.None)
 			{
 				AbortEdit();
 				return;
@@ -291,23 +291,23 @@ namespace QuaviRio.Special
 
 			// This is not an else branch: after a right click aborts an edit, the mode is None, so
 			// this block only runs when the press started with no active edit.
-			if (e.Button == MouseButtons.Right && wwWZjlG8Gm == EditMode.None)
+			if (e.Button == MouseButtons.Right && ModificationMode == EditMode.None)
 			{
-				wwWZjlG8Gm = EditMode.DisplaceApex;
-				o7tZsKDpat = new Plane(ApexJoint.Position, vp.Camera.ViewNormal);
-				vp.ScreenToPlane(e.Location, o7tZsKDpat, out fRqZrgNAlD);
+				ModificationMode = EditMode.DisplaceApex;
+				apexPlane = new Plane(ApexJoint.Position, vp.Camera.ViewNormal);
+				vp.ScreenToPlane(e.Location, apexPlane, out displacementOrigin);
 
 
 				// With Ctrl held the existing displacement is kept as the base for this drag;
 				// otherwise it is zeroed and the model is redeformed right away.
 				if(Control.ModifierKeys.Has(Keys.Control))
 				{
-					fgRd6PX3I4 = ORLdBqh9QM.cc();
+					displacementStart = DisplacementVector.cc();
 				}
 				else
 				{
-					ORLdBqh9QM.Zero();
-					fgRd6PX3I4.Zero();
+					DisplacementVector.Zero();
+					displacementStart.Zero();
 
 					UpdateDisplacementControls();
 
@@ -321,11 +321,11 @@ namespace QuaviRio.Special
 			if (mf.TopVerb != Verb.AFODeform)
 				return;
 
-			if (e.Button == MouseButtons.Left && wwWZjlG8Gm.IsElementOf(EditMode.MovePoint, EditMode.Slide, EditMode.MoveBound))
+			if (e.Button == MouseButtons.Left && ModificationMode.IsElementOf(EditMode.MovePoint, EditMode.Slide, EditMode.MoveBound))
 			{
 				EndDisplacingLoop(e.Location);
 			}
-			else if (e.Button == MouseButtons.Right && wwWZjlG8Gm == EditMode.DisplaceApex)
+			else if (e.Button == MouseButtons.Right && ModificationMode == EditMode.DisplaceApex)
 			{
 				EndDisplacingLoop(e.Location);
 			}
@@ -344,7 +344,7 @@ namespace QuaviRio.Special
 				vp.Focus();
 			}
 
-			if (wwWZjlG8Gm != EditMode.None)
+			if (ModificationMode != EditMode.None)
 				UpdateDrag(e.Location);
 		}
 

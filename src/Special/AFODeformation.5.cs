@@ -187,7 +187,7 @@ namespace QuaviRio.Special
             var smoothPower = smoothingCheckBox.Checked ? (int)solutionSteps.Value : 0;
             if (smoothPower < 0)
                 smoothPower = 0;
-            var fd = ORLdBqh9QM.cc();
+            var fd = DisplacementVector.cc();
             // Without an original mesh there is nothing to deform from.
             if (deformSuspended || OriginalMesh == null)
                 return;
@@ -359,23 +359,23 @@ namespace QuaviRio.Special
         private void RetainSelectedNodes<T>() where T : Node
         {
             var list = new List<Node>();
-            foreach (var node in ntWdhfaKFB)
+            foreach (var node in selectedNodes)
             {
                 if (node is T)
                     list.Add(node);
                 else node.Joint.Selected = false;
             }
-            ntWdhfaKFB.Clear();
-            ntWdhfaKFB = list;
+            selectedNodes.Clear();
+            selectedNodes = list;
         }
 
         private void ClearSelection()
         {
-            foreach (var node in ntWdhfaKFB)
+            foreach (var node in selectedNodes)
             {
                 node.Joint.Selected = false;
             }
-            ntWdhfaKFB.Clear();
+            selectedNodes.Clear();
         }
 
         /// <summary>
@@ -384,17 +384,17 @@ namespace QuaviRio.Special
         /// </summary>
         private void AddSelectedNode(Node n, bool multiselect, bool enforceSelect = false)
         {
-            if (ntWdhfaKFB.Contains(n))
+            if (selectedNodes.Contains(n))
             {
                 if (multiselect)
                 {
                     n.Joint.Selected = false;
-                    ntWdhfaKFB.Remove(n);
+                    selectedNodes.Remove(n);
                 }
                 else if (!multiselect && enforceSelect)
                 {
                     ClearSelection();
-                    ntWdhfaKFB.Add(n);
+                    selectedNodes.Add(n);
                     n.Joint.Selected = true;
                 }
                 return;
@@ -414,7 +414,7 @@ namespace QuaviRio.Special
                     RetainSelectedNodes<ProfileNode>();
                 }
             }
-            ntWdhfaKFB.Add(n);
+            selectedNodes.Add(n);
             n.Joint.Selected = true;
         }
 
@@ -423,7 +423,7 @@ namespace QuaviRio.Special
             ClearSelection();
             foreach (var node in AllPointNodes())
             {
-                ntWdhfaKFB.Add(node);
+                selectedNodes.Add(node);
                 node.Joint.Selected = true;
             }
         }
@@ -433,7 +433,7 @@ namespace QuaviRio.Special
             ClearSelection();
             foreach (var node in EdgeNodes)
             {
-                ntWdhfaKFB.Add(node);
+                selectedNodes.Add(node);
                 node.Joint.Selected = true;
             }
         }
@@ -441,8 +441,8 @@ namespace QuaviRio.Special
         /// Removes selected EdgeNodes together with their children
         private void RemoveSelectedNodes()
         {
-            var selPoints = ntWdhfaKFB.OfType<PointNode>().ToArray();
-            var selProfiles = ntWdhfaKFB.OfType<ProfileNode>().ToArray();
+            var selPoints = selectedNodes.OfType<PointNode>().ToArray();
+            var selProfiles = selectedNodes.OfType<ProfileNode>().ToArray();
             // Removal needs selected point nodes. A selection that mixes in profile nodes is
             // rejected with an exception.
             if (selPoints.Length == 0)
@@ -466,12 +466,12 @@ namespace QuaviRio.Special
                     DeleteFromNodeList(en);
                 }
             }
-            ntWdhfaKFB.Clear();
+            selectedNodes.Clear();
             // Only the non-edge point nodes stay selected, because the edge nodes no longer exist.
             foreach (var node in selPoints)
             {
                 if (!(node is EdgeNode))
-                    ntWdhfaKFB.Add(node);
+                    selectedNodes.Add(node);
             }
         }
 

@@ -36,26 +36,26 @@ namespace QuaviRio.Special
         {
             // Up and Down share one step size with opposite signs, so an Up followed by a Down
             // returns the cage to where it started.
-            _MoveCage(0, fe0Z7R8Vqk);
+            _MoveCage(0, nudgeStep);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void Down()
         {
-            _MoveCage(0, -fe0Z7R8Vqk);
+            _MoveCage(0, -nudgeStep);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void Right()
         {
             // Right and Left use the same step size as Up and Down, along X instead of Z.
-            _MoveCage(fe0Z7R8Vqk, 0);
+            _MoveCage(nudgeStep, 0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         void Left()
         {
-            _MoveCage(-fe0Z7R8Vqk, 0);
+            _MoveCage(-nudgeStep, 0);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
