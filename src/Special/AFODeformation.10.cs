@@ -213,20 +213,15 @@ namespace QuaviRio.Special
 		Curve boundX0, boundX1, boundZ0, boundZ1;
 		Curve[] boundingCurves, renderedFoot, renderedHull;
 		Mesh surf;
-		Point3D Gv7ZApQ4sa, crSZCqnpiG, WeDZmeRonF, UXBZyGjOa1;
-		Point3D T7HZRTVymu, dPgZv0kBGp, bXIZaSbZQ4, z84Zkqveba;
-		Point3D CornerX0Z0 => T7HZRTVymu;
-		Point3D CornerX0Z1 => dPgZv0kBGp;
-		Point3D CornerX1Z0 => bXIZaSbZQ4;
-		Point3D CornerX1Z1 => z84Zkqveba;
-		Curve FymZY42Msr => BoundX0;
-		Curve plSZTsZ6fG => BoundX1;
-		Curve aBLZcnJcXn => BoundZ0;
-		Curve JycZDOprfP => BoundZ1;
+		Point3D boundCornerX0Z0, boundCornerX0Z1, boundCornerX1Z0, boundCornerX1Z1;
+		Point3D startCornerX0Z0, startCornerX0Z1, startCornerX1Z0, startCornerX1Z1;
+		Point3D CornerX0Z0 => startCornerX0Z0;
+		Point3D CornerX0Z1 => startCornerX0Z1;
+		Point3D CornerX1Z0 => startCornerX1Z0;
+		Point3D CornerX1Z1 => startCornerX1Z1;
 		Entity[] boundsTable => new Entity[] { boundX0, boundX1, boundZ0, boundZ1 }.Where(c => c != null).ToArray();
-		Curve[] AL4dLLU0Na { set => BoundingCurves = value; }
-		Curve[] VQ3dIfROcQ { set => UpdateEntities(ref edgeCurves, value, 1, false); }
-		Curve[] mi7dSTKk72 { set => UpdateEntities(ref profileCurves, value, 1, false); }
+		Curve[] EdgeCurves { set => UpdateEntities(ref edgeCurves, value, 1, false); }
+		Curve[] ProfileCurves { set => UpdateEntities(ref profileCurves, value, 1, false); }
 
 		// Point capture of the apex (TrackingPointSL).
 		enum State { None, CapturingPoint }
@@ -453,9 +448,9 @@ namespace QuaviRio.Special
 		/// <summary> A line from every edge node to the apex. </summary>
 		Curve[] TransitionCurves() => CollectNodes().Select(e => makeLine(LinePoint(e), LinePoint(ApexNode))).ToArray();
 
-		void ShowCurves(Curve[] curves) => VQ3dIfROcQ = curves;
+		void ShowCurves(Curve[] curves) => EdgeCurves = curves;
 
-		void ShowTransitionCurves(Curve[] curves) => mi7dSTKk72 = curves;
+		void ShowTransitionCurves(Curve[] curves) => ProfileCurves = curves;
 
 		void DeleteFromNodeList(Node node)
 		{

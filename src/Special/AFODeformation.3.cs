@@ -22,9 +22,9 @@ namespace QuaviRio.Special
 		{
 			vp.Layers.Remove(layer);   // remove our special layer
 			Surf = null;
-			VQ3dIfROcQ = null;
-			mi7dSTKk72 = null;
-			AL4dLLU0Na = null;
+			EdgeCurves = null;
+			ProfileCurves = null;
+			BoundingCurves = null;
 			shrinkwrapper = null;
 			smoothedVertices = null;
 			PickMesh = null;
@@ -95,10 +95,10 @@ namespace QuaviRio.Special
 		public void DeselectBounds()
 		{
 			// boundary decoration 
-			FymZY42Msr.Selected = false;
-			plSZTsZ6fG.Selected = false;
-			aBLZcnJcXn.Selected = false;
-			JycZDOprfP.Selected = false;
+			BoundX0.Selected = false;
+			BoundX1.Selected = false;
+			BoundZ0.Selected = false;
+			BoundZ1.Selected = false;
 		}
 
 		bool HitTest(Mesh mesh, Point3D screenPoint, Vector3D rayDirection, out Point3D position, out Vector3D normal)
@@ -216,10 +216,10 @@ namespace QuaviRio.Special
 					// The cage border positions and the four bound values are snapshotted before
 					// the drag, presumably so AbortEdit can restore them.
 					BuildAddBackupData();
-					T7HZRTVymu = Gv7ZApQ4sa.cc();
-					dPgZv0kBGp = crSZCqnpiG.cc();
-					bXIZaSbZQ4 = WeDZmeRonF.cc();
-					z84Zkqveba = UXBZyGjOa1.cc();
+					startCornerX0Z0 = boundCornerX0Z0.cc();
+					startCornerX0Z1 = boundCornerX0Z1.cc();
+					startCornerX1Z0 = boundCornerX1Z0.cc();
+					startCornerX1Z1 = boundCornerX1Z1.cc();
 					vp.Entities.Regen();
 					vp.Refresh();
 				}

@@ -63,10 +63,10 @@ namespace QuaviRio.Special
             (BoundX1 = CreateBoundLine(p2, p3)).SetColor(Color.Blue);
             (BoundZ0 = CreateBoundLine(p0, p2)).SetColor(Color.Blue);
             (BoundZ1 = CreateBoundLine(p1, p3)).SetColor(Color.Blue);
-            Gv7ZApQ4sa = p0;
-            crSZCqnpiG = p1;
-            WeDZmeRonF = p2;
-            UXBZyGjOa1 = p3;
+            boundCornerX0Z0 = p0;
+            boundCornerX0Z1 = p1;
+            boundCornerX1Z0 = p2;
+            boundCornerX1Z1 = p3;
             foreach (var c in new[]{ BoundX0, BoundX1, BoundZ0, BoundZ1 })
             {
                 c.LineWeightMethod = colorMethodType.byLayer;
@@ -140,8 +140,8 @@ namespace QuaviRio.Special
                 WeightMesh = null;
                 WeightShrinkwrapper = null;
                 vertexWeights = null;
-                VQ3dIfROcQ = null;
-                mi7dSTKk72 = null;
+                EdgeCurves = null;
+                ProfileCurves = null;
                 return;
             }
 
