@@ -645,12 +645,7 @@ namespace QuaviRio.Special
 
 		public partial class PresetParser
 		{
-			System.Globalization.CultureInfo EDyST2qTUh => ci;
-			int SNhSp6aeBr { get => word; set => word = value; }
-			string[] nAdSGmMukB => words;
-			int qqgSq1bbRX => line_;
 
-			T[] oRdStIaWd0<T>(Func<string, T> convert, int count) => Collection(convert, count);
 
 			bool ToBool(string s) => ParseBool(s);
 			int ToInt(string s) => ParseInt(s);

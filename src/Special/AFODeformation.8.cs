@@ -30,11 +30,11 @@ namespace QuaviRio.Special
                 {
                     // Only FormatException is turned into a preset error; an out-of-range value or
                     // a null string leaves as the framework's own exception.
-                    return decimal.Parse(a, EDyST2qTUh);
+                    return decimal.Parse(a, ci);
                 }
                 catch (FormatException)
                 {
-                    throw ExpectedException(SNhSp6aeBr, "valid number");
+                    throw ExpectedException(word, "valid number");
                 }
             }
 
@@ -42,11 +42,11 @@ namespace QuaviRio.Special
             {
                 try
                 {
-                    return int.Parse(a, EDyST2qTUh);
+                    return int.Parse(a, ci);
                 }
                 catch (FormatException)
                 {
-                    throw ExpectedException(SNhSp6aeBr, "valid integer");
+                    throw ExpectedException(word, "valid integer");
                 }
             }
 
@@ -60,19 +60,19 @@ namespace QuaviRio.Special
                 }
                 catch (FormatException)
                 {
-                    throw ExpectedException(SNhSp6aeBr, "valid boolean value (true|false)");
+                    throw ExpectedException(word, "valid boolean value (true|false)");
                 }
             }
 
             private Point3D ParsePoint3D()
             {
                 // Reads three doubles as x, y, z.
-                return new Point3D(oRdStIaWd0<double>(D, 3));
+                return new Point3D(Collection<double>(D, 3));
             }
 
             private Vector3D ParseVector3D()
             {
-                return new Vector3D(oRdStIaWd0<double>(D, 3));
+                return new Vector3D(Collection<double>(D, 3));
             }
 
             private void ParseLine(string expectedName)
@@ -81,7 +81,7 @@ namespace QuaviRio.Special
 
                 // Advances past tokens up to and including the first empty one, which ends the
                 // line.
-                while (nAdSGmMukB[SNhSp6aeBr++] != "")
+                while (words[word++] != "")
                 {
 
                 }
@@ -96,7 +96,7 @@ namespace QuaviRio.Special
                 int spacecounter = -1;
                 while (spacecounter != 0)
                 {
-                    string i = nAdSGmMukB[SNhSp6aeBr++];
+                    string i = words[word++];
                     if (i == "(")
                     {
                         if (spacecounter == -1)
@@ -119,15 +119,15 @@ namespace QuaviRio.Special
                 }
                 // Empty tokens after the closing ")" are consumed so the index is left on the next
                 // non-empty token.
-                while (nAdSGmMukB[SNhSp6aeBr] == "")
+                while (words[word] == "")
                 {
-                    SNhSp6aeBr++;
+                    word++;
                 }
             }
 
             private string Location()
             {
-                return string.Format("At line {0}, token {1}: ", qqgSq1bbRX, SNhSp6aeBr);
+                return string.Format("At line {0}, token {1}: ", line_, word);
             }
 
             private AFODeformation.ParsePresetException ExpectedException(int a, params string[] expected)
@@ -145,11 +145,11 @@ namespace QuaviRio.Special
                 // The message is built in one pass: location prefix, the rejected token, the
                 // accepted alternatives, then a window of tokens around it with a caret line
                 // underneath.
-                int count = nAdSGmMukB.Length;
+                int count = words.Length;
                 int e4 = 5;
                 var it = new StringBuilder(512);
                 it.Append(Location());
-                it.AppendFormat("The value '{0}' is not recognized. Possible values are: ", nAdSGmMukB[a]);
+                it.AppendFormat("The value '{0}' is not recognized. Possible values are: ", words[a]);
                 for (int i = 0; i < expected.Length; ++i)
                 {
                     // A separator is written before every alternative, including the first, and "
@@ -179,7 +179,7 @@ namespace QuaviRio.Special
                 }
                 for (var i = x; i <= y; ++i)
                 {
-                    it.Append(nAdSGmMukB[i]);
+                    it.Append(words[i]);
                     if (i == a)
                     {
                         // l points at the last character of the offending token, so the caret sits
