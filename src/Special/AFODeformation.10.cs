@@ -171,7 +171,6 @@ namespace QuaviRio.Special
 		Vector3D S_HullAxisTangent;
 		Vector3D spos, tans;
 		Plane stablePlane;
-		Plane Fa3dUjZAT8 => stablePlane;
 		Plane DragPlane => stablePlane;
 		Curve startingFootCurve;
 		/// <summary> The falloff from the edge (V = 0) to the apex (V = 1). </summary>
@@ -281,7 +280,7 @@ namespace QuaviRio.Special
 				point = tubeWrapping.UnwrapVertex(position);
 				return true;
 			}
-			return vp.ScreenToPlane(p, Fa3dUjZAT8, out point);
+			return vp.ScreenToPlane(p, DragPlane, out point);
 		}
 
 		/// <summary> Nodes win over the bound lines: true with the node whose joint is under the cursor. </summary>

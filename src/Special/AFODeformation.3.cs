@@ -173,7 +173,7 @@ namespace QuaviRio.Special
 				}
 				else
 				{
-					if (!vp.ScreenToPlane(e.Location, Fa3dUjZAT8, out Point3D location))
+					if (!vp.ScreenToPlane(e.Location, DragPlane, out Point3D location))
 						return;
 					MoveApex(location);
 				}
@@ -204,7 +204,7 @@ namespace QuaviRio.Special
 					}
 					else
 					{
-						if (!vp.ScreenToPlane(e.Location, Fa3dUjZAT8, out point))
+						if (!vp.ScreenToPlane(e.Location, DragPlane, out point))
 							return;
 					}
 
@@ -247,7 +247,7 @@ namespace QuaviRio.Special
 						else
 						{
 							normal = Vector3D.AxisY;
-							if (!vp.ScreenToPlane(e.Location, Fa3dUjZAT8, out position))
+							if (!vp.ScreenToPlane(e.Location, DragPlane, out position))
 								return;
 						}
 
