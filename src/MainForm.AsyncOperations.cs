@@ -32,7 +32,7 @@ public partial class MainForm : Form
     /// Photo-based designs skip fitting and only set up the insole for editing. All other designs
     /// run a full fit without awaiting the post steps here.
     /// </summary>
-    private async void Md_AR_innerShoeEdit_Click(object sender, EventArgs e)
+    private async void OnPerfectFitClick(object sender, EventArgs e)
     {
         if (workset != null && workset.IsDesignFromPhoto)
         {

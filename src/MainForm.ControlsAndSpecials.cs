@@ -85,7 +85,7 @@ namespace QuaviRio
 			DisableAll();
 			// Clear depends only on whether a basic reference exists, whatever the stage. The
 			// PerfectFit mixed branch may enable it again.
-			clearButton.Enabled = Pfd?.Reference_Basic != null;
+			button_tweakfit.Enabled = Pfd?.Reference_Basic != null;
 			switch (message)
 			{
 				#region OpenedFootOrInsole
@@ -98,13 +98,13 @@ namespace QuaviRio
 					FootTextureCheckBox.Checked = true;
 					exportMenuItem.Enabled = true;
 					uploadMenuItem.Enabled = true;
-					zoomInButton.Enabled = true;
+					button_openfile.Enabled = true;
 					mirrorCheckBox2.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
 					footMeshCheckBox.Enabled = true;
 					mirrorCheckBox.Enabled = true;
-					fitViewButton.Visible = true;
-					clearButton.Visible = false;
+					button_perfectfit.Visible = true;
+					button_tweakfit.Visible = false;
 					addPointButton.Enabled = false;
 					break;
 				case HideMsg.openedInsole:
@@ -113,11 +113,11 @@ namespace QuaviRio
 					ViewFitCheckBox.Enabled = false;
 					exportMenuItem.Enabled = true;
 					uploadMenuItem.Enabled = true;
-					zoomInButton.Enabled = true;
+					button_openfile.Enabled = true;
 					mirrorCheckBox2.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
-					fitViewButton.Visible = false;
-					clearButton.Visible = true;
+					button_perfectfit.Visible = false;
+					button_tweakfit.Visible = true;
 					addPointButton.Enabled = false;
 					break;
 
@@ -127,17 +127,17 @@ namespace QuaviRio
 
 				case HideMsg.TrimAlign:
 					ImageSettingsButton.Enabled = true;
-					zoomInButton.Enabled = true;
-					zoomOutButton.Enabled = true;
+					button_openfile.Enabled = true;
+					button_moldGeneration.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
 					footMeshCheckBox.Enabled = true;
 					mirrorCheckBox.Enabled = true;
-					closeButton.Enabled = true;
+					button_twist.Enabled = true;
 					break;
 				case HideMsg.OrientImage:
 					ImageSettingsButton.Enabled = true;
-					zoomInButton.Enabled = true;
-					zoomOutButton.Enabled = true;
+					button_openfile.Enabled = true;
+					button_moldGeneration.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
 					footMeshCheckBox.Enabled = true;
 					mirrorCheckBox.Enabled = true;
@@ -149,13 +149,13 @@ namespace QuaviRio
 
 				case HideMsg.OrientInsole:
 					ViewFitCheckBox.Enabled = true;
-					zoomInButton.Enabled = true;
+					button_openfile.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
-					undoButton.Enabled = true;
-					loadButton.Enabled = true;
-					deleteButton.Enabled = true;
-					redoButton.Enabled = true;
-					saveButton.Enabled = true;
+					button_zoomfit.Enabled = true;
+					button_widen.Enabled = true;
+					button_lengthen.Enabled = true;
+					button_tiltleft.Enabled = true;
+					button_tiltright.Enabled = true;
 					mirrorCheckBox.Enabled = true;
 					addPointButton.Enabled = true;
 					foreach (var ctrl in ToolControls())
@@ -167,12 +167,12 @@ namespace QuaviRio
 				#region WriterToInsole
 
 				case HideMsg.WriterLoadForm:
-					zoomOutButton.Enabled = true;
+					button_moldGeneration.Enabled = true;
 					mirrorCheckBox.Enabled = true;
 					break;
 				case HideMsg.WriterLoadInsole:
 					mirrorCheckBox2.Enabled = true;
-					zoomOutButton.Enabled = true;
+					button_moldGeneration.Enabled = true;
 					mirrorCheckBox.Enabled = true;
 					break;
 
@@ -181,14 +181,14 @@ namespace QuaviRio
 				#region ReaderFromInsole
 
 				case HideMsg.ReaderLoadInsole:
-					zoomInButton.Enabled = true;
-					fitViewButton.Enabled = true;
+					button_openfile.Enabled = true;
+					button_perfectfit.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
-					loadButton.Enabled = true;
-					deleteButton.Enabled = true;
-					frontViewButton.Enabled = true;
-					topViewButton.Enabled = true;
-					sideViewButton.Enabled = true;
+					button_widen.Enabled = true;
+					button_lengthen.Enabled = true;
+					button_moveforward.Enabled = true;
+					button_moveleft.Enabled = true;
+					button_moveright.Enabled = true;
 					backViewButton.Enabled = true;
 					rotateLeftButton.Enabled = true;
 					rotateRightButton.Enabled = true;
@@ -203,13 +203,13 @@ namespace QuaviRio
 					ViewFitCheckBox.Enabled = true;
 					FootTextureCheckBox.Checked = false;
 					InsoleTextureCheckBox.Checked = true;
-					zoomInButton.Enabled = true;
+					button_openfile.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
-					undoButton.Enabled = true;
-					loadButton.Enabled = true;
-					deleteButton.Enabled = true;
-					redoButton.Enabled = true;
-					saveButton.Enabled = true;
+					button_zoomfit.Enabled = true;
+					button_widen.Enabled = true;
+					button_lengthen.Enabled = true;
+					button_tiltleft.Enabled = true;
+					button_tiltright.Enabled = true;
 					mirrorCheckBox.Enabled = true;
 					addPointButton.Enabled = true;
 					foreach (var ctrl in ToolControls())
@@ -218,8 +218,8 @@ namespace QuaviRio
 					// the same spot.
 					if (workset.PerfectFitVersion == E_PerfectFitVersion.mixed)
 					{
-						fitViewButton.Visible = fitViewButton.Enabled = false;
-						clearButton.Visible = clearButton.Enabled = true;
+						button_perfectfit.Visible = button_perfectfit.Enabled = false;
+						button_tweakfit.Visible = button_tweakfit.Enabled = true;
 					}
 
 					break;
@@ -229,7 +229,7 @@ namespace QuaviRio
 				#region ExportMeasures
 
 				case HideMsg.MarkedInsolePoints:
-					zoomOutButton.Enabled = true;
+					button_moldGeneration.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
 					mirrorCheckBox.Enabled = true;
 					break;
@@ -239,7 +239,7 @@ namespace QuaviRio
 				#region ExportOthers
 
 				case HideMsg.ExportOthers:
-					zoomOutButton.Enabled = true;
+					button_moldGeneration.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
 					mirrorCheckBox.Enabled = true;
 					break;
@@ -249,7 +249,7 @@ namespace QuaviRio
 				#region Solidify
 
 				case HideMsg.Solidfy:
-					zoomInButton.Enabled = true;
+					button_openfile.Enabled = true;
 					newProjectToolStripMenu.Enabled = true;
 					mirrorCheckBox.Enabled = true;
 					break;
@@ -268,7 +268,7 @@ namespace QuaviRio
 				case HideMsg.Unlock:
 				default:
 					addPointButton.Enabled = false;
-					zoomInButton.Enabled = true;
+					button_openfile.Enabled = true;
 					break;
 			}
 
@@ -279,23 +279,23 @@ namespace QuaviRio
 				case HideMsg.ApplicationStart:
 				case HideMsg.openedFoot:
 				case HideMsg.openedInsole:
-					previewButton.Text = SharedResources.View_XPos;
-					resetButton.Text = SharedResources.View_XNeg;
-					smoothButton.Text = SharedResources.View_YPos;
-					scanButton.Text = SharedResources.View_YNeg;
-					applyButton.Text = SharedResources.View_ZPos;
-					cancelButton.Text = SharedResources.View_ZNeg;
+					button_bottomview.Text = SharedResources.View_XPos;
+					button_rearview.Text = SharedResources.View_XNeg;
+					button_leftview.Text = SharedResources.View_YPos;
+					button_rightview.Text = SharedResources.View_YNeg;
+					button_topview.Text = SharedResources.View_ZPos;
+					button_frontview.Text = SharedResources.View_ZNeg;
 					return;
 				case HideMsg.TrimAlign:
 				case HideMsg.OrientInsole:
 					// Medial and lateral swap with the foot side, so the same button always looks
 					// at the same anatomical side.
-					previewButton.Text = workset.IsRight ? SharedResources.ViewTechnical_Medial : SharedResources.ViewTechnical_Lateral;
-					resetButton.Text = workset.IsRight ? SharedResources.ViewTechnical_Lateral : SharedResources.ViewTechnical_Medial;
-					smoothButton.Text = SharedResources.ViewCommon_Top;
-					scanButton.Text = SharedResources.ViewCommon_Bottom;
-					applyButton.Text = SharedResources.ViewCommon_Front;
-					cancelButton.Text = SharedResources.ViewCommon_Back;
+					button_bottomview.Text = workset.IsRight ? SharedResources.ViewTechnical_Medial : SharedResources.ViewTechnical_Lateral;
+					button_rearview.Text = workset.IsRight ? SharedResources.ViewTechnical_Lateral : SharedResources.ViewTechnical_Medial;
+					button_leftview.Text = SharedResources.ViewCommon_Top;
+					button_rightview.Text = SharedResources.ViewCommon_Bottom;
+					button_topview.Text = SharedResources.ViewCommon_Front;
+					button_frontview.Text = SharedResources.ViewCommon_Back;
 					return;
 			}
 		}

@@ -84,47 +84,47 @@ namespace QuaviRio
             devDept.Eyeshot.OriginSymbol originSymbol1 = new devDept.Eyeshot.OriginSymbol(10, devDept.Eyeshot.originSymbolStyleType.Ball, System.Drawing.Color.Black, System.Drawing.Color.Red, System.Drawing.Color.Green, System.Drawing.Color.Blue, "", StringTables.StringLookup.FWl1mr5TH8(5218), StringTables.StringLookup.FWl1mr5TH8(5224), StringTables.StringLookup.FWl1mr5TH8(5230), false, null, true);
             devDept.Eyeshot.ViewCubeIcon viewCubeIcon1 = new devDept.Eyeshot.ViewCubeIcon(devDept.Eyeshot.coordinateSystemPositionType.BottomLeft, false, System.Drawing.Color.FromArgb(((int)(((byte)(138)))), ((int)(((byte)(43)))), ((int)(((byte)(226))))), true, StringTables.StringLookup.FWl1mr5TH8(5236), StringTables.StringLookup.FWl1mr5TH8(5242), StringTables.StringLookup.FWl1mr5TH8(5248), StringTables.StringLookup.FWl1mr5TH8(5254), StringTables.StringLookup.FWl1mr5TH8(5260), StringTables.StringLookup.FWl1mr5TH8(5266), System.Drawing.Color.FromArgb(((int)(((byte)(240)))), ((int)(((byte)(14)))), ((int)(((byte)(54)))), ((int)(((byte)(178))))), System.Drawing.Color.FromArgb(((int)(((byte)(240)))), ((int)(((byte)(14)))), ((int)(((byte)(54)))), ((int)(((byte)(178))))), System.Drawing.Color.FromArgb(((int)(((byte)(240)))), ((int)(((byte)(14)))), ((int)(((byte)(54)))), ((int)(((byte)(178))))), System.Drawing.Color.FromArgb(((int)(((byte)(240)))), ((int)(((byte)(14)))), ((int)(((byte)(54)))), ((int)(((byte)(178))))), System.Drawing.Color.FromArgb(((int)(((byte)(240)))), ((int)(((byte)(14)))), ((int)(((byte)(54)))), ((int)(((byte)(178))))), System.Drawing.Color.FromArgb(((int)(((byte)(240)))), ((int)(((byte)(14)))), ((int)(((byte)(54)))), ((int)(((byte)(178))))), 'S', 'N', 'W', 'E', false, System.Drawing.Color.Black, System.Drawing.Color.Black, 240, true, true, null, null, null, null, null, null, true);
             mirrorCheckBox2 = new System.Windows.Forms.CheckBox();
-            zoomInButton = new System.Windows.Forms.Button();
-            zoomOutButton = new System.Windows.Forms.Button();
+            button_openfile = new System.Windows.Forms.Button();
+            button_moldGeneration = new System.Windows.Forms.Button();
             button_save = new System.Windows.Forms.Button();
-            fitViewButton = new System.Windows.Forms.Button();
-            frontViewButton = new System.Windows.Forms.Button();
-            topViewButton = new System.Windows.Forms.Button();
-            sideViewButton = new System.Windows.Forms.Button();
+            button_perfectfit = new System.Windows.Forms.Button();
+            button_moveforward = new System.Windows.Forms.Button();
+            button_moveleft = new System.Windows.Forms.Button();
+            button_moveright = new System.Windows.Forms.Button();
             button_moveback = new System.Windows.Forms.Button();
             rotateLeftButton = new System.Windows.Forms.Button();
             rotateRightButton = new System.Windows.Forms.Button();
-            undoButton = new System.Windows.Forms.Button();
-            redoButton = new System.Windows.Forms.Button();
-            saveButton = new System.Windows.Forms.Button();
-            loadButton = new System.Windows.Forms.Button();
-            deleteButton = new System.Windows.Forms.Button();
+            button_zoomfit = new System.Windows.Forms.Button();
+            button_tiltleft = new System.Windows.Forms.Button();
+            button_tiltright = new System.Windows.Forms.Button();
+            button_widen = new System.Windows.Forms.Button();
+            button_lengthen = new System.Windows.Forms.Button();
             footMeshCheckBox = new System.Windows.Forms.CheckBox();
             leftPanel = new System.Windows.Forms.Panel();
             buttonPanel = new System.Windows.Forms.Panel();
-            clearButton = new System.Windows.Forms.Button();
+            button_tweakfit = new System.Windows.Forms.Button();
             infoLabel = new System.Windows.Forms.Label();
             hintToolTip = new System.Windows.Forms.ToolTip(this.components);
-            measureButton = new System.Windows.Forms.Button();
+            button_heeladjust = new System.Windows.Forms.Button();
             markButton = new System.Windows.Forms.Button();
-            cutButton = new System.Windows.Forms.Button();
+            button_thicken = new System.Windows.Forms.Button();
             mirrorCheckBox = new System.Windows.Forms.CheckBox();
-            helpButton = new System.Windows.Forms.Button();
+            button_deform = new System.Windows.Forms.Button();
             checkBox_ShowRtf = new System.Windows.Forms.CheckBox();
-            backButton = new System.Windows.Forms.Button();
-            nextButton = new System.Windows.Forms.Button();
-            closeButton = new System.Windows.Forms.Button();
+            button_skiving = new System.Windows.Forms.Button();
+            button_smooth = new System.Windows.Forms.Button();
+            button_twist = new System.Windows.Forms.Button();
             ImageSettingsButton = new System.Windows.Forms.CheckBox();
-            logoPictureBox = new System.Windows.Forms.PictureBox();
+            pictureBox_info = new System.Windows.Forms.PictureBox();
             addPointButton = new System.Windows.Forms.Button();
-            openButton = new System.Windows.Forms.Button();
+            button_setting = new System.Windows.Forms.Button();
             importButton = new System.Windows.Forms.Button();
-            smoothButton = new System.Windows.Forms.Button();
-            scanButton = new System.Windows.Forms.Button();
-            previewButton = new System.Windows.Forms.Button();
-            resetButton = new System.Windows.Forms.Button();
-            applyButton = new System.Windows.Forms.Button();
-            cancelButton = new System.Windows.Forms.Button();
+            button_leftview = new System.Windows.Forms.Button();
+            button_rightview = new System.Windows.Forms.Button();
+            button_bottomview = new System.Windows.Forms.Button();
+            button_rearview = new System.Windows.Forms.Button();
+            button_topview = new System.Windows.Forms.Button();
+            button_frontview = new System.Windows.Forms.Button();
             exportContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             exportMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             insolePresetMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -155,7 +155,7 @@ namespace QuaviRio
             canvasPanel = new System.Windows.Forms.Panel();
             leftPanel.SuspendLayout();
             buttonPanel.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(logoPictureBox)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(pictureBox_info)).BeginInit();
             exportContextMenu.SuspendLayout();
             bottomPanel.SuspendLayout();
             layoutTable.SuspendLayout();
@@ -178,23 +178,23 @@ namespace QuaviRio
             mirrorCheckBox2.UseVisualStyleBackColor = true;
             mirrorCheckBox2.Click += new System.EventHandler(OnPointSelectChanged);
             // 
-            // zoomInButton
+            // button_openfile
             // 
-            zoomInButton.Image = (System.Drawing.Image)QuaviRio.Utility.SharedResources.Open;
-            resources.ApplyResources(zoomInButton, "button_openfile");
-            zoomInButton.Name = "button_openfile";
-            hintToolTip.SetToolTip(zoomInButton, resources.GetString("button_openfile.ToolTip"));
-            zoomInButton.UseVisualStyleBackColor = true;
-            zoomInButton.MouseDown += new System.Windows.Forms.MouseEventHandler(MainForm_MouseDown);
+            button_openfile.Image = (System.Drawing.Image)QuaviRio.Utility.SharedResources.Open;
+            resources.ApplyResources(button_openfile, "button_openfile");
+            button_openfile.Name = "button_openfile";
+            hintToolTip.SetToolTip(button_openfile, resources.GetString("button_openfile.ToolTip"));
+            button_openfile.UseVisualStyleBackColor = true;
+            button_openfile.MouseDown += new System.Windows.Forms.MouseEventHandler(OnOpenFileMouseDown);
             // 
-            // zoomOutButton
+            // button_moldGeneration
             // 
-            resources.ApplyResources(zoomOutButton, "button_moldGeneration");
-            zoomOutButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Generate_Insole;
-            zoomOutButton.Name = "button_moldGeneration";
-            hintToolTip.SetToolTip(zoomOutButton, resources.GetString("button_moldGeneration.ToolTip"));
-            zoomOutButton.UseVisualStyleBackColor = true;
-            zoomOutButton.Click += new System.EventHandler(ImportInsole);
+            resources.ApplyResources(button_moldGeneration, "button_moldGeneration");
+            button_moldGeneration.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Generate_Insole;
+            button_moldGeneration.Name = "button_moldGeneration";
+            hintToolTip.SetToolTip(button_moldGeneration, resources.GetString("button_moldGeneration.ToolTip"));
+            button_moldGeneration.UseVisualStyleBackColor = true;
+            button_moldGeneration.Click += new System.EventHandler(ImportInsole);
             // 
             // button_save
             // 
@@ -203,43 +203,43 @@ namespace QuaviRio
             button_save.Name = "button_save";
             hintToolTip.SetToolTip(button_save, resources.GetString("button_save.ToolTip"));
             button_save.UseVisualStyleBackColor = true;
-            button_save.Click += new System.EventHandler(OnResetClicked);
+            button_save.Click += new System.EventHandler(OnShowExportMenuClick);
             // 
-            // fitViewButton
+            // button_perfectfit
             // 
-            resources.ApplyResources(fitViewButton, "button_perfectfit");
-            fitViewButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Perfect_Fit;
-            fitViewButton.Name = "button_perfectfit";
-            hintToolTip.SetToolTip(fitViewButton, resources.GetString("button_perfectfit.ToolTip"));
-            fitViewButton.UseVisualStyleBackColor = true;
-            fitViewButton.Click += new System.EventHandler(Md_AR_innerShoeEdit_Click);
+            resources.ApplyResources(button_perfectfit, "button_perfectfit");
+            button_perfectfit.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Perfect_Fit;
+            button_perfectfit.Name = "button_perfectfit";
+            hintToolTip.SetToolTip(button_perfectfit, resources.GetString("button_perfectfit.ToolTip"));
+            button_perfectfit.UseVisualStyleBackColor = true;
+            button_perfectfit.Click += new System.EventHandler(OnPerfectFitClick);
             // 
-            // frontViewButton
+            // button_moveforward
             // 
-            resources.ApplyResources(frontViewButton, "button_moveforward");
-            frontViewButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Up;
-            frontViewButton.Name = "button_moveforward";
-            hintToolTip.SetToolTip(frontViewButton, resources.GetString("button_moveforward.ToolTip"));
-            frontViewButton.UseVisualStyleBackColor = true;
-            frontViewButton.Click += new System.EventHandler(MoveFootUp);
+            resources.ApplyResources(button_moveforward, "button_moveforward");
+            button_moveforward.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Up;
+            button_moveforward.Name = "button_moveforward";
+            hintToolTip.SetToolTip(button_moveforward, resources.GetString("button_moveforward.ToolTip"));
+            button_moveforward.UseVisualStyleBackColor = true;
+            button_moveforward.Click += new System.EventHandler(MoveFootUp);
             // 
-            // topViewButton
+            // button_moveleft
             // 
-            resources.ApplyResources(topViewButton, "button_moveleft");
-            topViewButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Left;
-            topViewButton.Name = "button_moveleft";
-            hintToolTip.SetToolTip(topViewButton, resources.GetString("button_moveleft.ToolTip"));
-            topViewButton.UseVisualStyleBackColor = true;
-            topViewButton.Click += new System.EventHandler(MoveFootRight);
+            resources.ApplyResources(button_moveleft, "button_moveleft");
+            button_moveleft.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Left;
+            button_moveleft.Name = "button_moveleft";
+            hintToolTip.SetToolTip(button_moveleft, resources.GetString("button_moveleft.ToolTip"));
+            button_moveleft.UseVisualStyleBackColor = true;
+            button_moveleft.Click += new System.EventHandler(MoveFootRight);
             // 
-            // sideViewButton
+            // button_moveright
             // 
-            resources.ApplyResources(sideViewButton, "button_moveright");
-            sideViewButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Right;
-            sideViewButton.Name = "button_moveright";
-            hintToolTip.SetToolTip(sideViewButton, resources.GetString("button_moveright.ToolTip"));
-            sideViewButton.UseVisualStyleBackColor = true;
-            sideViewButton.Click += new System.EventHandler(MoveFootLeft);
+            resources.ApplyResources(button_moveright, "button_moveright");
+            button_moveright.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Right;
+            button_moveright.Name = "button_moveright";
+            hintToolTip.SetToolTip(button_moveright, resources.GetString("button_moveright.ToolTip"));
+            button_moveright.UseVisualStyleBackColor = true;
+            button_moveright.Click += new System.EventHandler(MoveFootLeft);
             // 
             // button_moveback
             // 
@@ -270,52 +270,52 @@ namespace QuaviRio
             rotateRightButton.UseVisualStyleBackColor = true;
             rotateRightButton.Click += new System.EventHandler(RotateFootNegative);
             // 
-            // undoButton
+            // button_zoomfit
             // 
-            resources.ApplyResources(undoButton, "button_zoomfit");
-            undoButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Expand;
-            undoButton.Name = "button_zoomfit";
-            hintToolTip.SetToolTip(undoButton, resources.GetString("button_zoomfit.ToolTip"));
-            undoButton.UseVisualStyleBackColor = true;
-            undoButton.Click += new System.EventHandler(OnShowInsoleClick);
+            resources.ApplyResources(button_zoomfit, "button_zoomfit");
+            button_zoomfit.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Expand;
+            button_zoomfit.Name = "button_zoomfit";
+            hintToolTip.SetToolTip(button_zoomfit, resources.GetString("button_zoomfit.ToolTip"));
+            button_zoomfit.UseVisualStyleBackColor = true;
+            button_zoomfit.Click += new System.EventHandler(OnShowInsoleClick);
             // 
-            // redoButton
+            // button_tiltleft
             // 
-            resources.ApplyResources(redoButton, "button_tiltleft");
-            redoButton.FlatAppearance.BorderSize = 2;
-            redoButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Tilt_Left;
-            redoButton.Name = "button_tiltleft";
-            hintToolTip.SetToolTip(redoButton, resources.GetString("button_tiltleft.ToolTip"));
-            redoButton.UseVisualStyleBackColor = true;
-            redoButton.Click += new System.EventHandler(NudgeInsoleNegative);
+            resources.ApplyResources(button_tiltleft, "button_tiltleft");
+            button_tiltleft.FlatAppearance.BorderSize = 2;
+            button_tiltleft.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Tilt_Left;
+            button_tiltleft.Name = "button_tiltleft";
+            hintToolTip.SetToolTip(button_tiltleft, resources.GetString("button_tiltleft.ToolTip"));
+            button_tiltleft.UseVisualStyleBackColor = true;
+            button_tiltleft.Click += new System.EventHandler(NudgeInsoleNegative);
             // 
-            // saveButton
+            // button_tiltright
             // 
-            resources.ApplyResources(saveButton, "button_tiltright");
-            saveButton.FlatAppearance.BorderSize = 2;
-            saveButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Tilt_Right;
-            saveButton.Name = "button_tiltright";
-            hintToolTip.SetToolTip(saveButton, resources.GetString("button_tiltright.ToolTip"));
-            saveButton.UseVisualStyleBackColor = true;
-            saveButton.Click += new System.EventHandler(NudgeInsolePositive);
+            resources.ApplyResources(button_tiltright, "button_tiltright");
+            button_tiltright.FlatAppearance.BorderSize = 2;
+            button_tiltright.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Tilt_Right;
+            button_tiltright.Name = "button_tiltright";
+            hintToolTip.SetToolTip(button_tiltright, resources.GetString("button_tiltright.ToolTip"));
+            button_tiltright.UseVisualStyleBackColor = true;
+            button_tiltright.Click += new System.EventHandler(NudgeInsolePositive);
             // 
-            // loadButton
+            // button_widen
             // 
-            resources.ApplyResources(loadButton, "button_widen");
-            loadButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Widthen;
-            loadButton.Name = "button_widen";
-            hintToolTip.SetToolTip(loadButton, resources.GetString("button_widen.ToolTip"));
-            loadButton.UseVisualStyleBackColor = true;
-            loadButton.Click += new System.EventHandler(menuItem23_Click);
+            resources.ApplyResources(button_widen, "button_widen");
+            button_widen.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Widthen;
+            button_widen.Name = "button_widen";
+            hintToolTip.SetToolTip(button_widen, resources.GetString("button_widen.ToolTip"));
+            button_widen.UseVisualStyleBackColor = true;
+            button_widen.Click += new System.EventHandler(OnWidenClick);
             // 
-            // deleteButton
+            // button_lengthen
             // 
-            resources.ApplyResources(deleteButton, "button_narrow");
-            deleteButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Lengthen;
-            deleteButton.Name = "button_narrow";
-            hintToolTip.SetToolTip(deleteButton, resources.GetString("button_narrow.ToolTip"));
-            deleteButton.UseVisualStyleBackColor = true;
-            deleteButton.Click += new System.EventHandler(menuItem25_Click);
+            resources.ApplyResources(button_lengthen, "button_narrow");
+            button_lengthen.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Lengthen;
+            button_lengthen.Name = "button_narrow";
+            hintToolTip.SetToolTip(button_lengthen, resources.GetString("button_narrow.ToolTip"));
+            button_lengthen.UseVisualStyleBackColor = true;
+            button_lengthen.Click += new System.EventHandler(OnLengthenClick);
             // 
             // footMeshCheckBox
             // 
@@ -342,26 +342,26 @@ namespace QuaviRio
             // buttonPanel
             // 
             buttonPanel.Controls.Add(rotateLeftButton);
-            buttonPanel.Controls.Add(clearButton);
-            buttonPanel.Controls.Add(fitViewButton);
-            buttonPanel.Controls.Add(frontViewButton);
-            buttonPanel.Controls.Add(saveButton);
-            buttonPanel.Controls.Add(topViewButton);
-            buttonPanel.Controls.Add(redoButton);
-            buttonPanel.Controls.Add(sideViewButton);
+            buttonPanel.Controls.Add(button_tweakfit);
+            buttonPanel.Controls.Add(button_perfectfit);
+            buttonPanel.Controls.Add(button_moveforward);
+            buttonPanel.Controls.Add(button_tiltright);
+            buttonPanel.Controls.Add(button_moveleft);
+            buttonPanel.Controls.Add(button_tiltleft);
+            buttonPanel.Controls.Add(button_moveright);
             buttonPanel.Controls.Add(rotateRightButton);
             buttonPanel.Controls.Add(button_moveback);
             resources.ApplyResources(buttonPanel, "panel_dropper");
             buttonPanel.Name = "panel_dropper";
             // 
-            // clearButton
+            // button_tweakfit
             // 
-            clearButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Perfect_Fit2;
-            resources.ApplyResources(clearButton, "button_whatsthis");
-            clearButton.Name = "button_whatsthis";
-            hintToolTip.SetToolTip(clearButton, resources.GetString("button_whatsthis.ToolTip"));
-            clearButton.UseVisualStyleBackColor = true;
-            clearButton.Click += new System.EventHandler(OnTweakFitToggle);
+            button_tweakfit.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Perfect_Fit2;
+            resources.ApplyResources(button_tweakfit, "button_whatsthis");
+            button_tweakfit.Name = "button_whatsthis";
+            hintToolTip.SetToolTip(button_tweakfit, resources.GetString("button_whatsthis.ToolTip"));
+            button_tweakfit.UseVisualStyleBackColor = true;
+            button_tweakfit.Click += new System.EventHandler(OnTweakFitToggle);
             // 
             // infoLabel
             // 
@@ -370,14 +370,14 @@ namespace QuaviRio
             infoLabel.Name = "label_displayangle";
             infoLabel.UseMnemonic = false;
             // 
-            // measureButton
+            // button_heeladjust
             // 
-            resources.ApplyResources(measureButton, "button_heeladjust");
-            measureButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.RaiseHeel;
-            measureButton.Name = "button_heeladjust";
-            hintToolTip.SetToolTip(measureButton, resources.GetString("button_heeladjust.ToolTip"));
-            measureButton.UseVisualStyleBackColor = true;
-            measureButton.Click += new System.EventHandler(macrotoolstrip_SelectedIndexChanged);
+            resources.ApplyResources(button_heeladjust, "button_heeladjust");
+            button_heeladjust.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.RaiseHeel;
+            button_heeladjust.Name = "button_heeladjust";
+            hintToolTip.SetToolTip(button_heeladjust, resources.GetString("button_heeladjust.ToolTip"));
+            button_heeladjust.UseVisualStyleBackColor = true;
+            button_heeladjust.Click += new System.EventHandler(OnHeelRaiseClick);
             // 
             // markButton
             // 
@@ -388,14 +388,14 @@ namespace QuaviRio
             markButton.UseVisualStyleBackColor = true;
             markButton.Click += new System.EventHandler(OnImport3DClick);
             // 
-            // cutButton
+            // button_thicken
             // 
-            resources.ApplyResources(cutButton, "button_thicken");
-            cutButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Solidify1;
-            cutButton.Name = "button_thicken";
-            hintToolTip.SetToolTip(cutButton, resources.GetString("button_thicken.ToolTip"));
-            cutButton.UseVisualStyleBackColor = true;
-            cutButton.Click += new System.EventHandler(menuItem28_Click);
+            resources.ApplyResources(button_thicken, "button_thicken");
+            button_thicken.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Solidify1;
+            button_thicken.Name = "button_thicken";
+            hintToolTip.SetToolTip(button_thicken, resources.GetString("button_thicken.ToolTip"));
+            button_thicken.UseVisualStyleBackColor = true;
+            button_thicken.Click += new System.EventHandler(OnThickenClick);
             // 
             // mirrorCheckBox
             // 
@@ -408,14 +408,14 @@ namespace QuaviRio
             mirrorCheckBox.UseVisualStyleBackColor = true;
             mirrorCheckBox.CheckedChanged += new System.EventHandler(MirrorCheckBox_CheckedChanged);
             // 
-            // helpButton
+            // button_deform
             // 
-            resources.ApplyResources(helpButton, "button_deform");
-            helpButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Deform;
-            helpButton.Name = "button_deform";
-            hintToolTip.SetToolTip(helpButton, resources.GetString("button_deform.ToolTip"));
-            helpButton.UseVisualStyleBackColor = true;
-            helpButton.Click += new System.EventHandler(menuItem22_Click);
+            resources.ApplyResources(button_deform, "button_deform");
+            button_deform.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Deform;
+            button_deform.Name = "button_deform";
+            hintToolTip.SetToolTip(button_deform, resources.GetString("button_deform.ToolTip"));
+            button_deform.UseVisualStyleBackColor = true;
+            button_deform.Click += new System.EventHandler(OnDeformClick);
             // 
             // checkBox_ShowRtf
             // 
@@ -428,33 +428,33 @@ namespace QuaviRio
             checkBox_ShowRtf.UseVisualStyleBackColor = true;
             checkBox_ShowRtf.CheckedChanged += new System.EventHandler(checkBox_ShowRtf_CheckedChanged);
             // 
-            // backButton
+            // button_skiving
             // 
-            resources.ApplyResources(backButton, "button_skiving");
-            backButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Skive;
-            backButton.Name = "button_skiving";
-            hintToolTip.SetToolTip(backButton, resources.GetString("button_skiving.ToolTip"));
-            backButton.UseVisualStyleBackColor = true;
-            backButton.Click += new System.EventHandler(menuItem11_Click);
+            resources.ApplyResources(button_skiving, "button_skiving");
+            button_skiving.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Skive;
+            button_skiving.Name = "button_skiving";
+            hintToolTip.SetToolTip(button_skiving, resources.GetString("button_skiving.ToolTip"));
+            button_skiving.UseVisualStyleBackColor = true;
+            button_skiving.Click += new System.EventHandler(OnSkiveClick);
             // 
-            // nextButton
+            // button_smooth
             // 
-            resources.ApplyResources(nextButton, "button_smooth");
-            nextButton.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(52)))), ((int)(((byte)(152)))), ((int)(((byte)(219)))));
-            nextButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Smooth;
-            nextButton.Name = "button_smooth";
-            hintToolTip.SetToolTip(nextButton, resources.GetString("button_smooth.ToolTip"));
-            nextButton.UseVisualStyleBackColor = true;
-            nextButton.Click += new System.EventHandler(menuItem13_Click);
+            resources.ApplyResources(button_smooth, "button_smooth");
+            button_smooth.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(52)))), ((int)(((byte)(152)))), ((int)(((byte)(219)))));
+            button_smooth.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Smooth;
+            button_smooth.Name = "button_smooth";
+            hintToolTip.SetToolTip(button_smooth, resources.GetString("button_smooth.ToolTip"));
+            button_smooth.UseVisualStyleBackColor = true;
+            button_smooth.Click += new System.EventHandler(OnSmoothClick);
             // 
-            // closeButton
+            // button_twist
             // 
-            resources.ApplyResources(closeButton, "button_twist3");
-            closeButton.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Twist3;
-            closeButton.Name = "button_twist3";
-            hintToolTip.SetToolTip(closeButton, resources.GetString("button_twist3.ToolTip"));
-            closeButton.UseVisualStyleBackColor = true;
-            closeButton.Click += new System.EventHandler(menuItem18_Click);
+            resources.ApplyResources(button_twist, "button_twist3");
+            button_twist.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Twist3;
+            button_twist.Name = "button_twist3";
+            hintToolTip.SetToolTip(button_twist, resources.GetString("button_twist3.ToolTip"));
+            button_twist.UseVisualStyleBackColor = true;
+            button_twist.Click += new System.EventHandler(OnTwistClick);
             // 
             // ImageSettingsButton
             // 
@@ -468,13 +468,13 @@ namespace QuaviRio
             ImageSettingsButton.UseVisualStyleBackColor = true;
             ImageSettingsButton.Click += new System.EventHandler(ToggleImageSettings);
             // 
-            // logoPictureBox
+            // pictureBox_info
             // 
-            logoPictureBox.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.info;
-            resources.ApplyResources(logoPictureBox, "pictureBox_info");
-            logoPictureBox.Name = "pictureBox_info";
-            logoPictureBox.TabStop = false;
-            hintToolTip.SetToolTip(logoPictureBox, resources.GetString("pictureBox_info.ToolTip"));
+            pictureBox_info.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.info;
+            resources.ApplyResources(pictureBox_info, "pictureBox_info");
+            pictureBox_info.Name = "pictureBox_info";
+            pictureBox_info.TabStop = false;
+            hintToolTip.SetToolTip(pictureBox_info, resources.GetString("pictureBox_info.ToolTip"));
             // 
             // addPointButton
             // 
@@ -485,14 +485,14 @@ namespace QuaviRio
             addPointButton.UseVisualStyleBackColor = true;
             addPointButton.Click += new System.EventHandler(OnModifiersToggle);
             // 
-            // openButton
+            // button_setting
             // 
-            resources.ApplyResources(openButton, "button_setting");
-            openButton.Image = (System.Drawing.Image)QuaviRio.Utility.SharedResources.GearSmall;
-            openButton.Name = "button_setting";
-            hintToolTip.SetToolTip(openButton, resources.GetString("button_setting.ToolTip"));
-            openButton.UseVisualStyleBackColor = true;
-            openButton.Click += new System.EventHandler(OpenSettings);
+            resources.ApplyResources(button_setting, "button_setting");
+            button_setting.Image = (System.Drawing.Image)QuaviRio.Utility.SharedResources.GearSmall;
+            button_setting.Name = "button_setting";
+            hintToolTip.SetToolTip(button_setting, resources.GetString("button_setting.ToolTip"));
+            button_setting.UseVisualStyleBackColor = true;
+            button_setting.Click += new System.EventHandler(OpenSettings);
             // 
             // importButton
             // 
@@ -502,47 +502,47 @@ namespace QuaviRio
             importButton.UseVisualStyleBackColor = true;
             importButton.Click += new System.EventHandler(ShowMenuAtButton);
             // 
-            // smoothButton
+            // button_leftview
             // 
-            resources.ApplyResources(smoothButton, StringTables.StringLookup.FWl1mr5TH8(7908));
-            smoothButton.Name = StringTables.StringLookup.FWl1mr5TH8(7908);
-            smoothButton.UseVisualStyleBackColor = true;
-            smoothButton.Click += new System.EventHandler(OnSetViewType4Clicked);
+            resources.ApplyResources(button_leftview, StringTables.StringLookup.FWl1mr5TH8(7908));
+            button_leftview.Name = StringTables.StringLookup.FWl1mr5TH8(7908);
+            button_leftview.UseVisualStyleBackColor = true;
+            button_leftview.Click += new System.EventHandler(OnLeftViewClick);
             // 
-            // scanButton
+            // button_rightview
             // 
-            resources.ApplyResources(scanButton, StringTables.StringLookup.FWl1mr5TH8(7938));
-            scanButton.Name = StringTables.StringLookup.FWl1mr5TH8(7938);
-            scanButton.UseVisualStyleBackColor = true;
-            scanButton.Click += new System.EventHandler(OnSetViewType5Clicked);
+            resources.ApplyResources(button_rightview, StringTables.StringLookup.FWl1mr5TH8(7938));
+            button_rightview.Name = StringTables.StringLookup.FWl1mr5TH8(7938);
+            button_rightview.UseVisualStyleBackColor = true;
+            button_rightview.Click += new System.EventHandler(OnRightViewClick);
             // 
-            // previewButton
+            // button_bottomview
             // 
-            resources.ApplyResources(previewButton, StringTables.StringLookup.FWl1mr5TH8(7974));
-            previewButton.Name = StringTables.StringLookup.FWl1mr5TH8(7974);
-            previewButton.UseVisualStyleBackColor = true;
-            previewButton.Click += new System.EventHandler(OnSetViewType1Clicked);
+            resources.ApplyResources(button_bottomview, StringTables.StringLookup.FWl1mr5TH8(7974));
+            button_bottomview.Name = StringTables.StringLookup.FWl1mr5TH8(7974);
+            button_bottomview.UseVisualStyleBackColor = true;
+            button_bottomview.Click += new System.EventHandler(OnBottomViewClick);
             // 
-            // resetButton
+            // button_rearview
             // 
-            resources.ApplyResources(resetButton, StringTables.StringLookup.FWl1mr5TH8(8006));
-            resetButton.Name = StringTables.StringLookup.FWl1mr5TH8(8006);
-            resetButton.UseVisualStyleBackColor = true;
-            resetButton.Click += new System.EventHandler(OnSetViewType3Clicked);
+            resources.ApplyResources(button_rearview, StringTables.StringLookup.FWl1mr5TH8(8006));
+            button_rearview.Name = StringTables.StringLookup.FWl1mr5TH8(8006);
+            button_rearview.UseVisualStyleBackColor = true;
+            button_rearview.Click += new System.EventHandler(OnRearViewClick);
             // 
-            // applyButton
+            // button_topview
             // 
-            resources.ApplyResources(applyButton, StringTables.StringLookup.FWl1mr5TH8(8040));
-            applyButton.Name = StringTables.StringLookup.FWl1mr5TH8(8040);
-            applyButton.UseVisualStyleBackColor = true;
-            applyButton.Click += new System.EventHandler(OnSetViewType0Clicked);
+            resources.ApplyResources(button_topview, StringTables.StringLookup.FWl1mr5TH8(8040));
+            button_topview.Name = StringTables.StringLookup.FWl1mr5TH8(8040);
+            button_topview.UseVisualStyleBackColor = true;
+            button_topview.Click += new System.EventHandler(OnTopViewClick);
             // 
-            // cancelButton
+            // button_frontview
             // 
-            resources.ApplyResources(cancelButton, StringTables.StringLookup.FWl1mr5TH8(8074));
-            cancelButton.Name = StringTables.StringLookup.FWl1mr5TH8(8074);
-            cancelButton.UseVisualStyleBackColor = true;
-            cancelButton.Click += new System.EventHandler(OnSetViewType2Clicked);
+            resources.ApplyResources(button_frontview, StringTables.StringLookup.FWl1mr5TH8(8074));
+            button_frontview.Name = StringTables.StringLookup.FWl1mr5TH8(8074);
+            button_frontview.UseVisualStyleBackColor = true;
+            button_frontview.Click += new System.EventHandler(OnFrontViewClick);
             // 
             // exportContextMenu
             // 
@@ -559,26 +559,26 @@ namespace QuaviRio
             exportMenuItem.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Save;
             exportMenuItem.Name = "saveToolStripMenuItem";
             resources.ApplyResources(exportMenuItem, "saveToolStripMenuItem");
-            exportMenuItem.Click += new System.EventHandler(OnMirrorOffClicked);
+            exportMenuItem.Click += new System.EventHandler(OnExportClick);
             // 
             // insolePresetMenuItem
             // 
             insolePresetMenuItem.Name = StringTables.StringLookup.FWl1mr5TH8(8198);
             resources.ApplyResources(insolePresetMenuItem, StringTables.StringLookup.FWl1mr5TH8(8198));
-            insolePresetMenuItem.Click += new System.EventHandler(OnMirrorOnClicked);
+            insolePresetMenuItem.Click += new System.EventHandler(OnExportPositiveClick);
             // 
             // uploadMenuItem
             // 
             uploadMenuItem.Image = (System.Drawing.Image)QuaviRio.Properties.Resources.Dropbox;
             uploadMenuItem.Name = "dropboxToolStripMenuItem";
             resources.ApplyResources(uploadMenuItem, "dropboxToolStripMenuItem");
-            uploadMenuItem.Click += new System.EventHandler(OnFirstActionClicked);
+            uploadMenuItem.Click += new System.EventHandler(OnUploadClick);
             // 
             // insoleExportMenuItem
             // 
             insoleExportMenuItem.Name = "dxfToolStripMenuItem";
             resources.ApplyResources(insoleExportMenuItem, "dxfToolStripMenuItem");
-            insoleExportMenuItem.Click += new System.EventHandler(OnSecondActionClicked);
+            insoleExportMenuItem.Click += new System.EventHandler(OnExportInsolePresetClick);
             // 
             // bottomPanel
             // 
@@ -599,14 +599,14 @@ namespace QuaviRio
             layoutTable.Controls.Add(animateCheckBox, 0, 5);
             layoutTable.Controls.Add(checkBoxAr_axis_z, 0, 8);
             layoutTable.Controls.Add(titleLabel, 0, 6);
-            layoutTable.Controls.Add(cancelButton, 1, 3);
+            layoutTable.Controls.Add(button_frontview, 1, 3);
             layoutTable.Controls.Add(perspectiveCheckBox, 0, 4);
             layoutTable.Controls.Add(statusLabel, 0, 0);
-            layoutTable.Controls.Add(applyButton, 0, 3);
-            layoutTable.Controls.Add(previewButton, 0, 1);
-            layoutTable.Controls.Add(scanButton, 1, 2);
-            layoutTable.Controls.Add(resetButton, 1, 1);
-            layoutTable.Controls.Add(smoothButton, 0, 2);
+            layoutTable.Controls.Add(button_topview, 0, 3);
+            layoutTable.Controls.Add(button_bottomview, 0, 1);
+            layoutTable.Controls.Add(button_rightview, 1, 2);
+            layoutTable.Controls.Add(button_rearview, 1, 1);
+            layoutTable.Controls.Add(button_leftview, 0, 2);
             layoutTable.Controls.Add(GridYCheckBox, 0, 10);
             layoutTable.Controls.Add(GridZCheckBox, 1, 10);
             layoutTable.Name = "tableLayoutPanel1";
@@ -616,7 +616,7 @@ namespace QuaviRio
             resources.ApplyResources(actionFlowPanel, "flowLayoutPanel4");
             layoutTable.SetColumnSpan(actionFlowPanel, 2);
             actionFlowPanel.Controls.Add(previewCheckBox);
-            actionFlowPanel.Controls.Add(logoPictureBox);
+            actionFlowPanel.Controls.Add(pictureBox_info);
             actionFlowPanel.Name = "flowLayoutPanel4";
             // 
             // previewCheckBox
@@ -706,13 +706,13 @@ namespace QuaviRio
             // bottomFlowPanel
             // 
             resources.ApplyResources(bottomFlowPanel, "flowLayoutPanel_ArMeshAlert");
-            bottomFlowPanel.Controls.Add(zoomInButton);
+            bottomFlowPanel.Controls.Add(button_openfile);
             bottomFlowPanel.Controls.Add(mirrorCheckBox2);
             bottomFlowPanel.Controls.Add(footMeshCheckBox);
-            bottomFlowPanel.Controls.Add(zoomOutButton);
-            bottomFlowPanel.Controls.Add(deleteButton);
-            bottomFlowPanel.Controls.Add(loadButton);
-            bottomFlowPanel.Controls.Add(undoButton);
+            bottomFlowPanel.Controls.Add(button_moldGeneration);
+            bottomFlowPanel.Controls.Add(button_lengthen);
+            bottomFlowPanel.Controls.Add(button_widen);
+            bottomFlowPanel.Controls.Add(button_zoomfit);
             bottomFlowPanel.Controls.Add(button_save);
             bottomFlowPanel.Name = "flowLayoutPanel_ArMeshAlert";
             // 
@@ -741,27 +741,27 @@ namespace QuaviRio
             Viewport.Viewports.Add(viewport1);
             Viewport.CameraMoveEnd += new devDept.Eyeshot.ViewportLayout.CameraMoveEventHandler(OnCameraMoved);
             Viewport.MouseDown += new System.Windows.Forms.MouseEventHandler(OnViewportMouseDown);
-            Viewport.MouseMove += new System.Windows.Forms.MouseEventHandler(ViewportMouseDown);
+            Viewport.MouseMove += new System.Windows.Forms.MouseEventHandler(ViewportMouseMove);
             Viewport.MouseUp += new System.Windows.Forms.MouseEventHandler(ViewportMouseUp);
             // 
             // middleFlowPanel
             // 
             resources.ApplyResources(middleFlowPanel, "flowLayoutPanel_RightButtons");
             middleFlowPanel.Controls.Add(mirrorCheckBox);
-            middleFlowPanel.Controls.Add(measureButton);
+            middleFlowPanel.Controls.Add(button_heeladjust);
             middleFlowPanel.Controls.Add(markButton);
-            middleFlowPanel.Controls.Add(cutButton);
-            middleFlowPanel.Controls.Add(helpButton);
-            middleFlowPanel.Controls.Add(closeButton);
-            middleFlowPanel.Controls.Add(backButton);
-            middleFlowPanel.Controls.Add(nextButton);
+            middleFlowPanel.Controls.Add(button_thicken);
+            middleFlowPanel.Controls.Add(button_deform);
+            middleFlowPanel.Controls.Add(button_twist);
+            middleFlowPanel.Controls.Add(button_skiving);
+            middleFlowPanel.Controls.Add(button_smooth);
             middleFlowPanel.Controls.Add(importButton);
             middleFlowPanel.Name = "flowLayoutPanel_RightButtons";
             // 
             // topFlowPanel
             // 
             resources.ApplyResources(topFlowPanel, "flowLayoutPanel_ShapeInfo");
-            topFlowPanel.Controls.Add(openButton);
+            topFlowPanel.Controls.Add(button_setting);
             topFlowPanel.Controls.Add(checkBox_ShowRtf);
             topFlowPanel.Controls.Add(ImageSettingsButton);
             topFlowPanel.Controls.Add(addPointButton);
@@ -820,7 +820,7 @@ namespace QuaviRio
             KeyDown += new System.Windows.Forms.KeyEventHandler(MainForm_KeyDown);
             leftPanel.ResumeLayout(false);
             buttonPanel.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(logoPictureBox)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(pictureBox_info)).EndInit();
             exportContextMenu.ResumeLayout(false);
             bottomPanel.ResumeLayout(false);
             bottomPanel.PerformLayout();

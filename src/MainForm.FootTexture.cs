@@ -23,41 +23,41 @@ namespace QuaviRio
 {
     public partial class MainForm : Form
     {
-        private async void menuItem9_Click(object sender, EventArgs e)
+        private async void OnReliefClick(object sender, EventArgs e)
         {
             await ActivePiece.ModifierStack.AddModifier(typeof(Relief));
         }
 
-        private async void menuItem11_Click(object sender, EventArgs e)
+        private async void OnSkiveClick(object sender, EventArgs e)
         {
             await ActivePiece.ModifierStack.AddModifier(typeof(Skive));
         }
 
-        private async void menuItem13_Click(object sender, EventArgs e)
+        private async void OnSmoothClick(object sender, EventArgs e)
         {
             await ActivePiece.ModifierStack.AddModifier(typeof(Smooth));
         }
-        private async void menuItem19_Click(object sender, EventArgs e)
+        private async void OnTrimLineClick(object sender, EventArgs e)
         {
             await ActivePiece.ModifierStack.AddModifier(typeof(TrimLineTool));
         }
 
-        private async void menuItem22_Click(object sender, EventArgs e)
+        private async void OnDeformClick(object sender, EventArgs e)
         {
             await ActivePiece.ModifierStack.AddModifier(typeof(Deformation));
         }
 
-        private async void menuItem26_Click(object sender, EventArgs e)
+        private async void OnShrinkwrapClick(object sender, EventArgs e)
         {
             await ActivePiece.ModifierStack.AddModifier(typeof(RegionShrinkwrap));
         }
 
-        private async void menuItem28_Click(object sender, EventArgs e)
+        private async void OnThickenClick(object sender, EventArgs e)
         {
             await ActivePiece.ModifierStack.AddModifier(typeof(Solidify), Language.Instance.GetResource(Language.ResourceString.SolidifyTool));
         }
 
-        private async void menuItem18_Click(object sender, EventArgs e)
+        private async void OnTwistClick(object sender, EventArgs e)
         {
             // An insole gets a real modifier; any other active piece only gets a placeholder, and
             // nothing happens when no piece is active.
@@ -68,7 +68,7 @@ namespace QuaviRio
                     new DummyModifier(this, typeof (Twist), ActivePiece, "");
         }
 
-        private async void menuItem24_Click(object sender, EventArgs e)
+        private async void OnExpandClick(object sender, EventArgs e)
         {
             if (ActivePieceIsInsole)
                 await ActivePiece.ModifierStack.AddModifier(typeof(Expand));
@@ -76,7 +76,7 @@ namespace QuaviRio
                 new DummyModifier(this, typeof(Expand), insole, "");
         }
 
-        private async void menuItem25_Click(object sender, EventArgs e)
+        private async void OnLengthenClick(object sender, EventArgs e)
         {
             if (ActivePieceIsInsole)
                 await ActivePiece.ModifierStack.AddModifier(typeof(Lengthen));
@@ -84,7 +84,7 @@ namespace QuaviRio
                 new DummyModifier(this, typeof(Lengthen), insole, "");
         }
 
-        private async void menuItem23_Click(object sender, EventArgs e)
+        private async void OnWidenClick(object sender, EventArgs e)
         {
             if (ActivePieceIsInsole)
                 await ActivePiece.ModifierStack.AddModifier(typeof(Widen));

@@ -99,8 +99,8 @@ namespace QuaviRio {
 		}
 		[KeyBind(Keys.S)]
 		public void Start_SmoothingTool() {
-			if (nextButton.Enabled)
-				nextButton.PerformClick();
+			if (button_smooth.Enabled)
+				button_smooth.PerformClick();
 		}
 		[KeyBind(Keys.P)]
 		public void Cycle_PerspectiveMode() {

@@ -406,10 +406,10 @@ namespace QuaviRio
         /// Each selection change appends a new HeelRaise modifier to the active piece, so repeated
         /// selections stack additional raises.
         /// </summary>
-        private async void macrotoolstrip_SelectedIndexChanged(object sender, EventArgs e) {
+        private async void OnHeelRaiseClick(object sender, EventArgs e) {
             await ActivePiece.ModifierStack.AddModifier(typeof(HeelRaise), "", true, "");
         }
-        private async void localToolstrip_Selected(object sender, EventArgs e) {
+        private async void OnFreeformClick(object sender, EventArgs e) {
             await ActivePiece.ModifierStack.AddModifier(typeof(Freeform), "", true, "");
         }
     }

@@ -664,25 +664,25 @@ namespace QuaviRio
         {
             return toolbarControls ??= new List<Control>
                 {
-                    zoomInButton,
+                    button_openfile,
                     mirrorCheckBox,
                     mirrorCheckBox2,
-                    zoomOutButton,
+                    button_moldGeneration,
                     panButton,
-                    undoButton,
-                    loadButton,
-                    deleteButton,
+                    button_zoomfit,
+                    button_widen,
+                    button_lengthen,
                     footMeshCheckBox,
-                    frontViewButton,
-                    topViewButton,
-                    sideViewButton,
+                    button_moveforward,
+                    button_moveleft,
+                    button_moveright,
                     isoViewButton,
                     rotateLeftButton,
                     rotateRightButton,
-                    redoButton,
-                    saveButton,
-                    fitViewButton,
-                    clearButton
+                    button_tiltleft,
+                    button_tiltright,
+                    button_perfectfit,
+                    button_tweakfit
                 }
                 .Concat(ToolControls())
                 .ToList();
@@ -694,13 +694,13 @@ namespace QuaviRio
         {
             return sideControls ??= new List<Control>
             {
-                measureButton,
-                cutButton,
+                button_heeladjust,
+                button_thicken,
                 markButton,
-                helpButton,
-                backButton,
-                nextButton,
-                closeButton,
+                button_deform,
+                button_skiving,
+                button_smooth,
+                button_twist,
                 importButton
             };
         }

@@ -22,7 +22,7 @@ namespace QuaviRio
     {
         #region Eyeshot Events to Help forward messages to Special Form
 
-        void ViewportMouseDown(object _, MouseEventArgs e)
+        void ViewportMouseMove(object _, MouseEventArgs e)
         {
             // Note: other controls over this control steal the focus of the app,
             // that's why we need to always steal it back.
@@ -277,62 +277,62 @@ namespace QuaviRio
             }
         }
 
-        void OnFirstActionClicked(object _, EventArgs __)
+        void OnUploadClick(object _, EventArgs __)
         {
             UploadInsole();
         }
 
-        void OnSecondActionClicked(object _, EventArgs __)
+        void OnExportInsolePresetClick(object _, EventArgs __)
         {
             ExportInsolePreset();
         }
 
-        void OnMirrorOffClicked(object _, EventArgs __)
+        void OnExportClick(object _, EventArgs __)
         {
             ExportFile(false);
         }
 
-        void OnMirrorOnClicked(object _, EventArgs __)
+        void OnExportPositiveClick(object _, EventArgs __)
         {
             ExportFile(true);
         }
 
-        void OnResetClicked(object _, EventArgs __)
+        void OnShowExportMenuClick(object _, EventArgs __)
         {
             ShowExportMenu();
         }
 
-        void OnSetViewType0Clicked(object _, EventArgs __)
+        void OnTopViewClick(object _, EventArgs __)
         {
             UpdateViewport(viewType.Top, true);
             Viewport.Focus();
         }
 
-        void OnSetViewType2Clicked(object _, EventArgs __)
+        void OnFrontViewClick(object _, EventArgs __)
         {
             UpdateViewport(viewType.Front, true);
             Viewport.Focus();
         }
 
-        void OnSetViewType4Clicked(object _, EventArgs __)
+        void OnLeftViewClick(object _, EventArgs __)
         {
             UpdateViewport(viewType.Left, true);
             Viewport.Focus();
         }
 
-        void OnSetViewType5Clicked(object _, EventArgs __)
+        void OnRightViewClick(object _, EventArgs __)
         {
             UpdateViewport(viewType.Right, true);
             Viewport.Focus();
         }
 
-        void OnSetViewType1Clicked(object _, EventArgs __)
+        void OnBottomViewClick(object _, EventArgs __)
         {
             UpdateViewport(viewType.Bottom, true);
             Viewport.Focus();
         }
 
-        void OnSetViewType3Clicked(object _, EventArgs __)
+        void OnRearViewClick(object _, EventArgs __)
         {
             UpdateViewport(viewType.Rear, true);
             Viewport.Focus();

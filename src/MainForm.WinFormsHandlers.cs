@@ -38,7 +38,7 @@ namespace QuaviRio
     #region WINFORMS_HANDLERS
 
       #region GBOX_S54_1
-        private async void MainForm_MouseDown(Object sender, MouseEventArgs e)
+        private async void OnOpenFileMouseDown(Object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left || e.Button == MouseButtons.Right) {
                 if (fileOpen == null) { 
@@ -200,7 +200,7 @@ namespace QuaviRio
                     // loaded, not whether a material was found.
                     footHasFootBackground = foot.TextureImage != null;
 
-                    logoPictureBox.Visible = footHasFootBackground;
+                    pictureBox_info.Visible = footHasFootBackground;
                     FootTextureCheckBox.Checked = textureContext.IsTextureApplied;
                     
                     foot.Mesh = old2;
@@ -264,7 +264,7 @@ namespace QuaviRio
                     ModifiersWin.Visible = false;
                 }
                 else if (isInsole) {
-                    logoPictureBox.Visible = false;
+                    pictureBox_info.Visible = false;
                     FootTextureCheckBox.Checked = false;
 
                     var metrics = auxData?.Metrics; // <- can be null
@@ -321,7 +321,7 @@ namespace QuaviRio
                         if (auxData.BasicInsole != null) {
                             Pfd = new PerfectFitData();
                             Pfd.Reference_Basic = auxData.BasicInsole.GetVertices();
-                            clearButton.Enabled = true;
+                            button_tweakfit.Enabled = true;
 
                             FullContactSettings = auxData.FullContactSettings;
                             workset.PerfectFitVersion = auxData.PerfectFitVersion;

@@ -203,7 +203,7 @@ namespace QuaviRio.Tests
 			}
 			try
 			{
-				MouseDown(DialogTests.Field<Button>(mf, "zoomInButton"), 10, 10);
+				MouseDown(DialogTests.Field<Button>(mf, "button_openfile"), 10, 10);
 			}
 			finally
 			{
@@ -224,7 +224,7 @@ namespace QuaviRio.Tests
 			{
 				using (var mainForm = new MainForm())
 				{
-					MouseDown(DialogTests.Field<Button>(mainForm, "zoomInButton"), 10, 10);
+					MouseDown(DialogTests.Field<Button>(mainForm, "button_openfile"), 10, 10);
 					// Cancelled: the window keeps its empty scene.
 					noScene = mainForm.workset == null;
 				}

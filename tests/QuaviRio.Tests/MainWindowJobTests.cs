@@ -57,8 +57,8 @@ namespace QuaviRio.Tests
 			var mf = Designed();
 			var insole = Vertices(mf.insole);
 			foreach (var (button, step) in new (string, Transformation)[] {
-				("frontViewButton", new Translation(0, 0, 0.5)), ("button_moveback", new Translation(0, 0, -0.5)),
-				("topViewButton", new Translation(0.5, 0, 0)), ("sideViewButton", new Translation(-0.5, 0, 0)),
+				("button_moveforward", new Translation(0, 0, 0.5)), ("button_moveback", new Translation(0, 0, -0.5)),
+				("button_moveleft", new Translation(0.5, 0, 0)), ("button_moveright", new Translation(-0.5, 0, 0)),
 				("rotateLeftButton", new Rotation(Math.PI / 720, Vector3D.AxisY)), ("rotateRightButton", new Rotation(-Math.PI / 720, Vector3D.AxisY)) })
 			{
 				var expected = mf.foot.Mesh.Vertices.Select(p => step * p).ToArray();
@@ -89,8 +89,8 @@ namespace QuaviRio.Tests
 					}
 
 				// The left view is the program's own (along +Y, as the rear one); the others are the named views.
-				foreach (var (button, toEye) in new[] { ("applyButton", Vector3D.AxisZ), ("smoothButton", Vector3D.AxisY), ("previewButton", -Vector3D.AxisZ),
-					("resetButton", Vector3D.AxisY), ("cancelButton", -Vector3D.AxisY), ("scanButton", Vector3D.AxisX) })
+				foreach (var (button, toEye) in new[] { ("button_topview", Vector3D.AxisZ), ("button_leftview", Vector3D.AxisY), ("button_bottomview", -Vector3D.AxisZ),
+					("button_rearview", Vector3D.AxisY), ("button_frontview", -Vector3D.AxisY), ("button_rightview", Vector3D.AxisX) })
 				{
 					Click(Field<Button>(mf, button));
 					Assert.True((mf.Viewport.Camera.ViewNormal - toEye).Length < 1e-9, button);
@@ -104,7 +104,7 @@ namespace QuaviRio.Tests
 			var mf = Designed();
 			int triangles = mf.foot.Mesh.Triangles.Length;
 			// The sole view, fitted: the foot lies under the middle of the viewport.
-			Click(Field<Button>(mf, "cancelButton"));
+			Click(Field<Button>(mf, "button_frontview"));
 			Click(Field<CheckBox>(mf, "footMeshCheckBox"));
 			var vp = mf.Viewport;
 			typeof(Control).GetMethod("OnMouseClick", AnyMember).Invoke(vp, new object[] { new MouseEventArgs(MouseButtons.Left, 1, vp.Width / 2 + 5, vp.Height / 2, 0) });
@@ -132,7 +132,7 @@ namespace QuaviRio.Tests
 				// No insole yet, as after the open.
 				(mf.insole.Mesh, mf.insole.RefPoints) = (null, new Point3D[WorkPiece.RefPointsLength]);
 				mf.workset.CustomInsoleFileName = stl;
-				Click(Field<Button>(mf, "zoomOutButton"));
+				Click(Field<Button>(mf, "button_moldGeneration"));
 				Assert.Equal((30.0, 0.0, 180.0), (mf.insole[RefPoint.Mtp1].X, mf.insole[RefPoint.Mtp1].Y, mf.insole[RefPoint.Mtp1].Z));
 				Assert.Equal((-30.0, 0.0, 168.0), (mf.insole[RefPoint.Mtp5].X, mf.insole[RefPoint.Mtp5].Y, mf.insole[RefPoint.Mtp5].Z));
 				Assert.Equal(1.2 * size.X, mf.insole.BoxSize.X, 3);
@@ -166,12 +166,12 @@ namespace QuaviRio.Tests
 				SynchronizationContext.SetSynchronizationContext(new ThisThreadContext());
 				double Gap() => mf.insole.Mesh.Vertices.Average(p => Math.Abs(p.Y - p.X * p.X / 60.5));
 				double gap = Gap();
-				Click(Field<Button>(mf, "fitViewButton"));
+				Click(Field<Button>(mf, "button_perfectfit"));
 				WaitFor(() => mf.insole.ModifierStack != null);
 				Assert.True(Gap() < gap / 3);
 				var fitted = Vertices(mf.insole);
 
-				Click(Field<Button>(mf, "clearButton"));
+				Click(Field<Button>(mf, "button_tweakfit"));
 				var tweak = Application.OpenForms.OfType<TweakFitForm>().Single();
 				var maxFit = Field<TrackBar>(tweak, "maxFitTrack");
 				maxFit.Value = 20;

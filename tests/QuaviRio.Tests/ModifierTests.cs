@@ -286,8 +286,8 @@ namespace QuaviRio.Tests
 		public void Twist_Skive_Deform_and_Thicken_buttons_change_the_insole_through_their_tool()
 		{
 			// Twist and Deform open with nothing to do; the user sets an angle or a lift (5).
-			foreach (var (button, agent, value) in new[] { ("closeButton", typeof(Twist), "fieldAngle"), ("backButton", typeof(Skive), null),
-				("helpButton", typeof(Deformation), "stiffnessUpDown"), ("cutButton", typeof(Solidify), null) })
+			foreach (var (button, agent, value) in new[] { ("button_twist", typeof(Twist), "fieldAngle"), ("button_skiving", typeof(Skive), null),
+				("button_deform", typeof(Deformation), "stiffnessUpDown"), ("button_thicken", typeof(Solidify), null) })
 			{
 				var piece = NewInsole();
 				var before = piece.Mesh.Vertices.Select(p => (p.X, p.Y, p.Z)).ToArray();
@@ -316,7 +316,7 @@ namespace QuaviRio.Tests
 			var piece = NewInsole();
 			// As the program sets it up once the insole has its stack.
 			mf.ModifiersWin = new QuaviRio.Forms.ModifierStackForm(mf) { ModifierStack = piece.ModifierStack = new ModifierStack(mf, piece, "") };
-			Click(mf, "cutButton");
+			Click(mf, "button_thicken");
 			Assert.Equal(1, mf.ModifiersWin.RowCount);
 		}
 
@@ -332,7 +332,7 @@ namespace QuaviRio.Tests
 			mf.InsoleTopology.CompileVertexNormals();
 			// The new region's cage lies around the middle of the metatarsal heads (X = 0, Z = 155).
 			int at = Array.FindIndex(piece.Mesh.Vertices, p => p.X == 0 && p.Z == 150);
-			Click(mf, "clearButton");
+			Click(mf, "button_tweakfit");
 			var tweak = Application.OpenForms.OfType<TweakFitForm>().Single();
 			double faded = piece.Mesh.Vertices[at].Y;
 			Click(tweak, "editRegionButton");
