@@ -308,13 +308,13 @@ namespace QuaviRio.Special
 			get
 			{
 				// Normalised slider position: 30 of 60 gives 0.5.
-				return (double)this.trChangeDirection.Value / (double)this.trChangeDirection.Maximum;
+				return (double)this.trChangeDirection.Value / this.trChangeDirection.Maximum;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				// Rounded to the nearest tick; values outside 0..1 go past the slider range.
-				this.trChangeDirection.Value = (int)Math.Round(value * (double)this.trChangeDirection.Maximum);
+				this.trChangeDirection.Value = (int)Math.Round(value * this.trChangeDirection.Maximum);
 			}
 		}
 
@@ -337,9 +337,8 @@ namespace QuaviRio.Special
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				WedgeType wedgeType = value;
 				// Types without a button fall back to Wedge.
-				this.wedgeTypeRadioButtons.GetValueOrDefault<WedgeType, RadioButton>(wedgeType, this.rbWedge).Checked = true;
+				this.wedgeTypeRadioButtons.GetValueOrDefault<WedgeType, RadioButton>(value, this.rbWedge).Checked = true;
 			}
 		}
 
@@ -537,11 +536,10 @@ namespace QuaviRio.Special
 		public void UpdateDescription()
 		{
 			// Side is named only when the angle is at least 0.01 rad.
-			string arg = ((Math.Abs(Angle) < 0.01) ? "" : (IsLateral ? "Supination" : "Pronation"));
-			double num = Math.Abs(Angle) * 180.0 / Math.PI;
-			double num2 = Math.Abs(FWDAngle) * 180.0 / Math.PI;
-			string text = $"{GetVariantDescription()} {num:0.#}° {num2:0.#}° {arg}";
-			_modifier.Description = text;
+			string side = ((Math.Abs(Angle) < 0.01) ? "" : (IsLateral ? "Supination" : "Pronation"));
+			double angleDegrees = Math.Abs(Angle) * 180.0 / Math.PI;
+			double fwdAngleDegrees = Math.Abs(FWDAngle) * 180.0 / Math.PI;
+			_modifier.Description = $"{GetVariantDescription()} {angleDegrees:0.#}° {fwdAngleDegrees:0.#}° {side}";
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -688,8 +686,8 @@ namespace QuaviRio.Special
 			}
 			// The MTP width uses only X: Mtp1 at X 40 and Mtp5 at X −40 at 5° give sin(5°)·80 ≈ 7
 			// mm.
-			double num = Math.Abs(Piece.Points.Mtp1.X - Piece.Points.Mtp5.X);
-			return Math.Sin(Angle) * num;
+			double mtpWidth = Math.Abs(Piece.Points.Mtp1.X - Piece.Points.Mtp5.X);
+			return Math.Sin(Angle) * mtpWidth;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -699,8 +697,8 @@ namespace QuaviRio.Special
 			{
 				return double.NaN;
 			}
-			double num = Math.Abs(Piece.Points.Mtp1.X - Piece.Points.Mtp5.X);
-			return Math.Sin(FWDAngle) * num;
+			double mtpWidth = Math.Abs(Piece.Points.Mtp1.X - Piece.Points.Mtp5.X);
+			return Math.Sin(FWDAngle) * mtpWidth;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -774,8 +772,7 @@ namespace QuaviRio.Special
 			{
 				if (saveFileDialog.ShowDialog() == DialogResult.OK)
 				{
-					string contents = SaveParams();
-					File.WriteAllText(saveFileDialog.FileName, contents);
+					File.WriteAllText(saveFileDialog.FileName, SaveParams());
 				}
 			}
 		}
