@@ -802,41 +802,41 @@ namespace QuaviRio.Special
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void TwistHeel()
 		{
-			double num = Elevation;
-			double num2 = Angle;
-			double num3 = FWDAngle;
+			double elevation = Elevation;
+			double angle = Angle;
+			double fwdAngle = FWDAngle;
 			double distalEndLaterality = DistalEndLaterality;
 			// Angles are negated for a left foot so that the same sign means the same clinical
 			// direction on either side.
-			num2 *= (mf.workset.IsRight ? 1 : (-1));
-			num3 *= (mf.workset.IsRight ? 1 : (-1));
-			Point3D point3D = mf.foot.Points.Heel.cc();
-			Point3D point3D2 = mf.foot.Points.Mtp5.cc();
-			Point3D point3D3 = mf.foot.Points.Mtp1.cc();
-			Point3D point3D4 = mf.foot.Points.MedMalleolus.cc();
-			Point3D point3D5 = mf.foot.Points.LatMalleolus.cc();
-			Point3D point3D6 = mf.foot.Points.FrontAnkle.cc();
-			Point3D point3D7 = mf.foot.Points.BackAnkle.cc();
+			angle *= (mf.workset.IsRight ? 1 : (-1));
+			fwdAngle *= (mf.workset.IsRight ? 1 : (-1));
+			Point3D heel = mf.foot.Points.Heel.cc();
+			Point3D mtp5 = mf.foot.Points.Mtp5.cc();
+			Point3D mtp1 = mf.foot.Points.Mtp1.cc();
+			Point3D medMalleolus = mf.foot.Points.MedMalleolus.cc();
+			Point3D latMalleolus = mf.foot.Points.LatMalleolus.cc();
+			Point3D frontAnkle = mf.foot.Points.FrontAnkle.cc();
+			Point3D backAnkle = mf.foot.Points.BackAnkle.cc();
 			// Distal axis end, extrapolated past Mtp1 and swung toward Mtp5 by
 			// DistalEndLaterality. With laterality 0 it is Mtp1 + 0.8·(Mtp1 − Mtp5); with the
 			// default 0.5 it is Mtp1 + 0.35·(Mtp5 − Mtp1); with 1 it is Mtp1 + 1.5·(Mtp5 − Mtp1).
-			Point3D point3D8 = 1.8 * point3D3 - 0.8 * point3D2 + 2.3 * distalEndLaterality * (point3D2 - point3D3);
-			Point3D point3D9 = point3D.cc();
+			Point3D distalEnd = 1.8 * mtp1 - 0.8 * mtp5 + 2.3 * distalEndLaterality * (mtp5 - mtp1);
+			Point3D raisedHeel = heel.cc();
 			// Every twist starts from the vertices of OriginalMesh, not from the current mesh, so
 			// repeated calls do not stack rotations.
-			Point3D[] array = OriginalMesh.Vertices.ccArray();
+			Point3D[] vertices = OriginalMesh.Vertices.ccArray();
 			// Reference points are copied from the piece, so the preview never changes
 			// Piece.Points; ConfirmEdit writes UpdatedRefPoints back.
-			Point3D[] array2 = Piece.Points.ccItems().ToArray();
+			Point3D[] refPoints = Piece.Points.ccItems().ToArray();
 			// Both axis ends are raised by the same Elevation, so the axis is shifted upward and
 			// keeps its direction.
-			point3D9.Y += num;
-			point3D8.Y += num;
-			Vector3D vector3D = new Vector3D(point3D9, point3D8);
-			vector3D.Normalize();
+			raisedHeel.Y += elevation;
+			distalEnd.Y += elevation;
+			Vector3D axis = new Vector3D(raisedHeel, distalEnd);
+			axis.Normalize();
 			// Screw about the heel-to-distal axis through the raised heel, with no translation
 			// along the axis.
-			DQuat quaternion = DQuat.Screw((Vec3)vector3D, (Vec3)point3D9, num2, 0.0);
+			DQuat twistRotation = DQuat.Screw((Vec3)axis, (Vec3)raisedHeel, angle, 0.0);
 			mf.vp.Layers.Empty(mf.DotsLayer.Index);
 			// Shift, tilt and the drawn axis apply only while the dialog is shown; Apply runs with
 			// the form hidden, so it skips them.
@@ -848,15 +848,15 @@ namespace QuaviRio.Special
 				case WedgeType.FullLegPosting:
 					if (Rotation == RotationType.FrontBack)
 					{
-						RenderAxle(point3D4, point3D5);
+						RenderAxle(medMalleolus, latMalleolus);
 					}
 					else
 					{
-						RenderAxle(point3D6, point3D7);
+						RenderAxle(frontAnkle, backAnkle);
 					}
 					break;
 				default:
-					RenderAxle(point3D9, point3D8);
+					RenderAxle(raisedHeel, distalEnd);
 					break;
 				}
 				// Shift moves every vertex along Y by the same amount; reference points are not
@@ -865,9 +865,9 @@ namespace QuaviRio.Special
 				if (shift != 0.0)
 				{
 					Vector3D delta = new Vector3D(0.0, shift, 0.0);
-					foreach (var (point3D10, num4) in array.WithIndex())
+					foreach (var (vertex, i) in vertices.WithIndex())
 					{
-						array[num4] = point3D10 + delta;
+						vertices[i] = vertex + delta;
 					}
 				}
 				double tilt = Tilt;
@@ -875,10 +875,10 @@ namespace QuaviRio.Special
 				{
 					// Tilt axis is perpendicular both to the heel-to-mid-MTP direction and to Y,
 					// and it passes through the origin.
-					DQuat quaternion2 = DQuat.Rotation(Vec3.Cross(new Vec3(point3D9, point3D3 + 0.5 * (point3D2 - point3D3)), new Vec3(0.0, 1.0, 0.0)).Normalize(), tilt);
-					foreach (var (point3D11, num5) in array.WithIndex())
+					DQuat tiltRotation = DQuat.Rotation(Vec3.Cross(new Vec3(raisedHeel, mtp1 + 0.5 * (mtp5 - mtp1)), new Vec3(0.0, 1.0, 0.0)).Normalize(), tilt);
+					foreach (var (vertex, i) in vertices.WithIndex())
 					{
-						array[num5] = quaternion2.ApplyTo(point3D11);
+						vertices[i] = tiltRotation.ApplyTo(vertex);
 					}
 				}
 			}
@@ -887,36 +887,35 @@ namespace QuaviRio.Special
 			switch (Variant)
 			{
 			case WedgeType.Wedge:
-				foreach (var (point3D12, num6) in array.WithIndex())
+				foreach (var (vertex, i) in vertices.WithIndex())
 				{
-					array[num6] = quaternion.ApplyTo(point3D12);
+					vertices[i] = twistRotation.ApplyTo(vertex);
 				}
-				foreach (int item in array2.Indices())
+				foreach (int index in refPoints.Indices())
 				{
-					Point3D point3D13 = array2[item];
-					if (!(point3D13 == null))
+					Point3D refPoint = refPoints[index];
+					if (!(refPoint == null))
 					{
-						point3D13 = quaternion.ApplyTo(point3D13);
-						Joint entity = new Joint(point3D13, 2.0, 1u);
-						vp.Entities.Add(entity, mf.DotsLayer.Index);
-						array2[item] = point3D13;
+						refPoint = twistRotation.ApplyTo(refPoint);
+						vp.Entities.Add(new Joint(refPoint, 2.0, 1u), mf.DotsLayer.Index);
+						refPoints[index] = refPoint;
 					}
 				}
 				break;
 			case WedgeType.FullfootPosting:
 			case WedgeType.FullLegPosting:
-				array = FootPostingVolume(array, num3, num2, ref array2);
+				vertices = FootPostingVolume(vertices, fwdAngle, angle, ref refPoints);
 				break;
 			case WedgeType.ForefootPosting:
-				array = FootPostingBlock(array, num2, point3D8, point3D9, quaternion, ref array2, Variant == WedgeType.ForefootPosting, showRefPoints: true);
+				vertices = FootPostingBlock(vertices, angle, distalEnd, raisedHeel, twistRotation, ref refPoints, Variant == WedgeType.ForefootPosting, showRefPoints: true);
 				break;
 			case WedgeType.RearfootPosting:
-				array = RearfootPostingBlock(array, num2, point3D8, point3D9, quaternion, ref array2);
+				vertices = RearfootPostingBlock(vertices, angle, distalEnd, raisedHeel, twistRotation, ref refPoints);
 				break;
 			}
 			// Copied again so later edits to the working array do not reach the stored points.
-			UpdatedRefPoints = array2.ccArray();
-			Piece.Mesh.Vertices = array;
+			UpdatedRefPoints = refPoints.ccArray();
+			Piece.Mesh.Vertices = vertices;
 			Piece.Mesh.UpdateNormals();
 			if (Visible)
 			{
