@@ -927,34 +927,33 @@ namespace QuaviRio.Special
 		private Point3D[] MoveVertexMovement(Point3D[] vertices, Vector3D axis, Point3D anchor, double distance, DQuat q, bool starAnterior)
 		{
 			int index = 0;
-			for (int num = vertices.Indices().Count(); index < num; index++)
+			for (int count = vertices.Indices().Count(); index < count; index++)
 			{
-				Point3D item = vertices[index];
-				if (!(item == null))
+				Point3D point = vertices[index];
+				if (!(point == null))
 				{
 					// Blend weight is the signed distance along the axis divided by distance, plus
 					// 0.5. A point at the anchor gets 0.5, and points more than half of distance
 					// before or after it clamp to 0 or 1.
-					double num2 = Vector3D.Dot(axis, item - anchor) / distance + 0.5;
-					num2 = Utils.Clamp(num2, 0.0, 1.0);
+					double weight = Vector3D.Dot(axis, point - anchor) / distance + 0.5;
+					weight = Utils.Clamp(weight, 0.0, 1.0);
 					if (starAnterior)
 					{
-						num2 = 1.0 - num2;
+						weight = 1.0 - weight;
 					}
 					// Weight 0 keeps the point and weight 1 applies the full rotation, so
 					// LinearBlend is called only for weights in between.
-					if (num2 == 0.0)
+					if (weight == 0.0)
 					{
-						vertices[index] = item.cc();
+						vertices[index] = point.cc();
 					}
-					else if (num2 == 1.0)
+					else if (weight == 1.0)
 					{
-						vertices[index] = q.ApplyTo(item);
+						vertices[index] = q.ApplyTo(point);
 					}
 					else
 					{
-						DQuat dQuat = DQuat.LinearBlend(num2, q);
-						vertices[index] = dQuat.ApplyTo(item);
+						vertices[index] = DQuat.LinearBlend(weight, q).ApplyTo(point);
 					}
 				}
 			}
@@ -966,48 +965,46 @@ namespace QuaviRio.Special
 		{
 			// Ankle centre is the midpoint of BackAnkle and FrontAnkle.
 			Point3D ankleCenter = mf.foot.Points.BackAnkle + (mf.foot.Points.FrontAnkle - mf.foot.Points.BackAnkle) * 0.5;
-			Vector3D vector3D = new Vector3D(mf.foot.Points.BackAnkle, mf.foot.Points.FrontAnkle);
-			vector3D.Normalize();
-			DQuat quaternion = DQuat.Screw((Vec3)vector3D, (Vec3)mf.foot.Points.BackAnkle, varAngle, 0.0);
-			Vector3D vector3D2 = new Vector3D(mf.foot.Points.MedMalleolus, mf.foot.Points.LatMalleolus);
-			vector3D2.Normalize();
-			DQuat quaternion2 = DQuat.Screw((Vec3)vector3D2, (Vec3)mf.foot.Points.MedMalleolus, invAngle, 0.0);
+			Vector3D ankleAxis = new Vector3D(mf.foot.Points.BackAnkle, mf.foot.Points.FrontAnkle);
+			ankleAxis.Normalize();
+			DQuat ankleRotation = DQuat.Screw((Vec3)ankleAxis, (Vec3)mf.foot.Points.BackAnkle, varAngle, 0.0);
+			Vector3D malleolarAxis = new Vector3D(mf.foot.Points.MedMalleolus, mf.foot.Points.LatMalleolus);
+			malleolarAxis.Normalize();
+			DQuat malleolarRotation = DQuat.Screw((Vec3)malleolarAxis, (Vec3)mf.foot.Points.MedMalleolus, invAngle, 0.0);
 			// Blend direction is normal to both ankle axes and is flipped to point up (positive
 			// Y), so the blend runs along the vertical.
-			Vector3D vector3D3 = Vector3D.Cross(vector3D2, vector3D).Normalized();
-			if (vector3D3.Y < 0.0)
+			Vector3D blendDirection = Vector3D.Cross(malleolarAxis, ankleAxis).Normalized();
+			if (blendDirection.Y < 0.0)
 			{
-				vector3D3.Negate();
+				blendDirection.Negate();
 			}
-			Point3D point3D = mf.foot.Points.MedMalleolus + 0.5 * (mf.foot.Points.LatMalleolus - mf.foot.Points.MedMalleolus);
+			Point3D malleolarMidpoint = mf.foot.Points.MedMalleolus + 0.5 * (mf.foot.Points.LatMalleolus - mf.foot.Points.MedMalleolus);
 			// Infinity is replaced in every branch that uses it; it is left unread when neither
 			// angle flag is set.
-			double num = double.PositiveInfinity;
+			double blendWidth = double.PositiveInfinity;
 			// The flags are set only by the two angle spin boxes and are never reset here, so once
 			// either angle has been edited, that rotation is applied on every later twist.
 			if (IsFwdAngleChanged)
 			{
-				num = point3D.DistanceTo(mf.foot.Points.MedMalleolus);
+				blendWidth = malleolarMidpoint.DistanceTo(mf.foot.Points.MedMalleolus);
 				// Full-foot posting reverses the weight so the lower part rotates; full-leg
 				// posting rotates the upper part.
-				vertices = MoveVertexMovement(vertices, vector3D3, point3D, num, quaternion2, Variant == WedgeType.FullfootPosting);
-				updatedRefPoints = MoveVertexMovement(updatedRefPoints, vector3D3, point3D, num, quaternion2, Variant == WedgeType.FullfootPosting);
+				vertices = MoveVertexMovement(vertices, blendDirection, malleolarMidpoint, blendWidth, malleolarRotation, Variant == WedgeType.FullfootPosting);
+				updatedRefPoints = MoveVertexMovement(updatedRefPoints, blendDirection, malleolarMidpoint, blendWidth, malleolarRotation, Variant == WedgeType.FullfootPosting);
 			}
 			if (IsSideAngleChanged)
 			{
-				num = ankleCenter.DistanceTo(mf.foot.Points.FrontAnkle);
+				blendWidth = ankleCenter.DistanceTo(mf.foot.Points.FrontAnkle);
 				// The side rotation reuses the malleolar midpoint and vertical direction, and only
 				// the blend width changes to half the front-to-back ankle span.
-				vertices = MoveVertexMovement(vertices, vector3D3, point3D, num, quaternion, Variant == WedgeType.FullfootPosting);
-				updatedRefPoints = MoveVertexMovement(updatedRefPoints, vector3D3, point3D, num, quaternion, Variant == WedgeType.FullfootPosting);
+				vertices = MoveVertexMovement(vertices, blendDirection, malleolarMidpoint, blendWidth, ankleRotation, Variant == WedgeType.FullfootPosting);
+				updatedRefPoints = MoveVertexMovement(updatedRefPoints, blendDirection, malleolarMidpoint, blendWidth, ankleRotation, Variant == WedgeType.FullfootPosting);
 			}
-			Point3D[] array = updatedRefPoints;
-			foreach (Point3D point3D2 in array)
+			foreach (Point3D refPoint in updatedRefPoints)
 			{
-				if (!(point3D2 == null))
+				if (!(refPoint == null))
 				{
-					Joint entity = new Joint(point3D2, 2.0, 1u);
-					vp.Entities.Add(entity, mf.DotsLayer.Index);
+					vp.Entities.Add(new Joint(refPoint, 2.0, 1u), mf.DotsLayer.Index);
 				}
 			}
 			return vertices;
@@ -1706,55 +1703,52 @@ namespace QuaviRio.Special
 		private (bool result, Point3D[] refPoints) ApplyBoxBlend(Point3D[] referencePoints, bool register, ref BlendConfig conf, ref BoxConfig box)
 		{
 			int index = 0;
-			for (int num = referencePoints.Indices().Count(); index < num; index++)
+			for (int count = referencePoints.Indices().Count(); index < count; index++)
 			{
-				Point3D item = referencePoints[index];
-				if (!(item == null))
+				Point3D point = referencePoints[index];
+				if (!(point == null))
 				{
 					// The box weight only selects the branch; each branch applies the same Z-based
 					// midfoot blend except the weight-0 case, which keeps the point.
-					double num2 = Vector3D.Dot(box.boxNormal, item - box.boxCenter) / box.boxRadius + 0.5;
-					num2 = Utils.Clamp(num2, 0.0, 1.0);
+					double boxWeight = Vector3D.Dot(box.boxNormal, point - box.boxCenter) / box.boxRadius + 0.5;
+					boxWeight = Utils.Clamp(boxWeight, 0.0, 1.0);
 					if (conf.starAnterior)
 					{
-						num2 = 1.0 - num2;
+						boxWeight = 1.0 - boxWeight;
 					}
-					if (num2 == 0.0)
+					if (boxWeight == 0.0)
 					{
-						referencePoints[index] = item.cc();
+						referencePoints[index] = point.cc();
 					}
-					else if (num2 == 1.0)
+					else if (boxWeight == 1.0)
 					{
-						double num3 = (conf.end.Z - item.Z) * conf.scale;
-						num3 = Utils.Clamp(num3, 0.0, 1.0);
+						double weight = (conf.end.Z - point.Z) * conf.scale;
+						weight = Utils.Clamp(weight, 0.0, 1.0);
 						if (conf.starAnterior)
 						{
-							num3 = 1.0 - num3;
+							weight = 1.0 - weight;
 						}
-						DQuat q = DQuat.LinearBlend(num3, box.midfootRotation);
-						referencePoints[index] = q.ApplyTo(item);
+						referencePoints[index] = DQuat.LinearBlend(weight, box.midfootRotation).ApplyTo(point);
 					}
 					else
 					{
-						double val = (conf.end.Z - item.Z) * conf.scale;
-						val = Utils.Clamp(val, 0.0, 1.0);
+						double weight = (conf.end.Z - point.Z) * conf.scale;
+						weight = Utils.Clamp(weight, 0.0, 1.0);
 						if (conf.starAnterior)
 						{
-							val = 1.0 - val;
+							weight = 1.0 - weight;
 						}
-						DQuat dQuat = DQuat.LinearBlend(val, box.midfootRotation);
-						referencePoints[index] = dQuat.ApplyTo(item);
+						referencePoints[index] = DQuat.LinearBlend(weight, box.midfootRotation).ApplyTo(point);
 					}
 				}
 			}
 			if (register)
 			{
-				foreach (Point3D point3D in referencePoints)
+				foreach (Point3D referencePoint in referencePoints)
 				{
-					if (!(point3D == null))
+					if (!(referencePoint == null))
 					{
-						Joint entity = new Joint(point3D, 2.0, 1u);
-						vp.Entities.Add(entity, mf.DotsLayer.Index);
+						vp.Entities.Add(new Joint(referencePoint, 2.0, 1u), mf.DotsLayer.Index);
 					}
 				}
 			}
