@@ -1011,28 +1011,27 @@ namespace QuaviRio.Special
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private Point3D[] FootPostingBlock(Point3D[] vertices, double invAngle, Point3D end, Point3D p, DQuat q, ref Point3D[] updatedRefPoints, bool starAnterior, bool showRefPoints)
+		private Point3D[] FootPostingBlock(Point3D[] vertices, double invAngle, Point3D end, Point3D raisedHeel, DQuat q, ref Point3D[] updatedRefPoints, bool starAnterior, bool showRefPoints)
 		{
 			BlendConfig conf = default(BlendConfig);
 			conf.starAnterior = starAnterior;
 			conf.end = end;
 			conf.owner = this;
-			// Weight per unit of Z between p and Mtp5. If Mtp5 and p share a Z value, this divides
-			// by zero.
-			conf.scale = 1.0 / (mf.foot.Points.Mtp5.Z - p.Z);
+			// Weight per unit of Z between raisedHeel and Mtp5. If Mtp5 and raisedHeel share a Z
+			// value, this divides by zero.
+			conf.scale = 1.0 / (mf.foot.Points.Mtp5.Z - raisedHeel.Z);
 			BoxConfig box = default(BoxConfig);
 			if (mf.workset.IsAFO)
 			{
-				double num = ElevationbackPoint;
-				// Only the local copy of p is raised; Point3D is a class in Eyeshot, so the raise
-				// reaches the caller's point object.
-				p.Y += num;
-				Point3D p2 = mf.foot.Points.BackAnkle.cc();
+				// Only the local copy of raisedHeel is raised; Point3D is a class in Eyeshot, so the
+				// raise reaches the caller's point object.
+				raisedHeel.Y += ElevationbackPoint;
+				Point3D projectedBackAnkle = mf.foot.Points.BackAnkle.cc();
 				// Box centre is halfway from the heel to the back ankle projected onto the heel's
 				// Z; its radius is the full heel-to-that-point distance.
-				p2.Z = mf.foot.Points.Heel.Z;
-				box.boxCenter = mf.foot.Points.Heel + 0.5 * (p2 - mf.foot.Points.Heel);
-				box.boxRadius = mf.foot.Points.Heel.DistanceTo(p2);
+				projectedBackAnkle.Z = mf.foot.Points.Heel.Z;
+				box.boxCenter = mf.foot.Points.Heel + 0.5 * (projectedBackAnkle - mf.foot.Points.Heel);
+				box.boxRadius = mf.foot.Points.Heel.DistanceTo(projectedBackAnkle);
 				Vector3D facingVector = new Vector3D(mf.foot.Points.Heel, mf.foot.Points.Mtp1);
 				Vector3D sideVector = new Vector3D(mf.foot.Points.Heel, mf.foot.Points.Mtp5);
 				box.boxNormal = Vector3D.Cross(facingVector, sideVector).Normalized();
@@ -1042,42 +1041,38 @@ namespace QuaviRio.Special
 				{
 					box.boxNormal.Negate();
 				}
-				Vector3D vector3D = new Vector3D(p, conf.end);
-				vector3D.Normalize();
-				box.midfootRotation = DQuat.Screw((Vec3)vector3D, (Vec3)conf.end, invAngle, 0.0);
+				Vector3D axis = new Vector3D(raisedHeel, conf.end);
+				axis.Normalize();
+				box.midfootRotation = DQuat.Screw((Vec3)axis, (Vec3)conf.end, invAngle, 0.0);
 				vertices = ApplyBoxBlend(vertices, false, ref conf, ref box).refPoints;
-				(bool result, Point3D[] refPoints) blended = ApplyBoxBlend(updatedRefPoints, showRefPoints, ref conf, ref box);
-				updatedRefPoints = blended.refPoints;
+				updatedRefPoints = ApplyBoxBlend(updatedRefPoints, showRefPoints, ref conf, ref box).refPoints;
 			}
 			else
 			{
-				foreach (var (point3D3, num6) in vertices.WithIndex())
+				foreach (var (vertex, i) in vertices.WithIndex())
 				{
 					// Weight along Z. It is 0 at the distal end, rises by scale per unit toward
 					// the heel and is clamped to [0, 1].
-					double num7 = (conf.end.Z - point3D3.Z) * conf.scale;
-					num7 = Utils.Clamp(num7, 0.0, 1.0);
+					double weight = (conf.end.Z - vertex.Z) * conf.scale;
+					weight = Utils.Clamp(weight, 0.0, 1.0);
 					if (conf.starAnterior)
 					{
-						num7 = 1.0 - num7;
+						weight = 1.0 - weight;
 					}
-					DQuat dQuat = DQuat.LinearBlend(num7, q);
-					vertices[num6] = dQuat.ApplyTo(point3D3);
+					vertices[i] = DQuat.LinearBlend(weight, q).ApplyTo(vertex);
 				}
-				foreach (var (point3D4, num8) in updatedRefPoints.WithIndex())
+				foreach (var (refPoint, i) in updatedRefPoints.WithIndex())
 				{
-					if (!(point3D4 == null))
+					if (!(refPoint == null))
 					{
-						double num9 = (conf.end.Z - point3D4.Z) * conf.scale;
-						num9 = Utils.Clamp(num9, 0.0, 1.0);
+						double weight = (conf.end.Z - refPoint.Z) * conf.scale;
+						weight = Utils.Clamp(weight, 0.0, 1.0);
 						if (conf.starAnterior)
 						{
-							num9 = 1.0 - num9;
+							weight = 1.0 - weight;
 						}
-						DQuat dQuat2 = DQuat.LinearBlend(num9, q);
-						updatedRefPoints[num8] = dQuat2.ApplyTo(point3D4);
-						Joint entity2 = new Joint(updatedRefPoints[num8], 2.0, 1u);
-						vp.Entities.Add(entity2, mf.DotsLayer.Index);
+						updatedRefPoints[i] = DQuat.LinearBlend(weight, q).ApplyTo(refPoint);
+						vp.Entities.Add(new Joint(updatedRefPoints[i], 2.0, 1u), mf.DotsLayer.Index);
 					}
 				}
 			}
@@ -1085,17 +1080,15 @@ namespace QuaviRio.Special
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private Point3D[] RearfootPostingBlock(Point3D[] vertices, double invAngle, Point3D end, Point3D p, DQuat q, ref Point3D[] updatedRefPoints)
+		private Point3D[] RearfootPostingBlock(Point3D[] vertices, double invAngle, Point3D end, Point3D raisedHeel, DQuat q, ref Point3D[] updatedRefPoints)
 		{
-			double num = 1.0 / (mf.foot.Points.Mtp5.Z - p.Z);
+			double scale = 1.0 / (mf.foot.Points.Mtp5.Z - raisedHeel.Z);
 			if (mf.workset.IsAFO)
 			{
-				Point3D[] array = vertices;
-				double num2 = ElevationbackPoint;
-				p.Y += num2;
+				raisedHeel.Y += ElevationbackPoint;
 				Point3D boxCenter = mf.foot.Points.Heel.cc();
 				boxCenter.Y = mf.foot.Points.BackAnkle.Y;
-				double boxRadius = p.DistanceTo(boxCenter);
+				double boxRadius = raisedHeel.DistanceTo(boxCenter);
 				Vector3D facingVector = new Vector3D(mf.foot.Points.Heel, mf.foot.Points.Mtp1);
 				Vector3D sideVector = new Vector3D(mf.foot.Points.Heel, mf.foot.Points.Mtp5);
 				Vector3D boxNormal = Vector3D.Cross(facingVector, sideVector).Normalized();
@@ -1103,91 +1096,85 @@ namespace QuaviRio.Special
 				{
 					boxNormal.Negate();
 				}
-				Vector3D vector3D2 = new Vector3D(mf.foot.Points.Heel, end);
-				vector3D2.Normalize();
+				Vector3D heelAxis = new Vector3D(mf.foot.Points.Heel, end);
+				heelAxis.Normalize();
 				// The rotation is reversed and pivots about BackAnkle, the opposite sign to the
 				// forefoot case.
-				DQuat q2 = DQuat.Screw((Vec3)vector3D2, (Vec3)mf.foot.Points.BackAnkle, 0.0 - invAngle, 0.0);
+				DQuat rearRotation = DQuat.Screw((Vec3)heelAxis, (Vec3)mf.foot.Points.BackAnkle, 0.0 - invAngle, 0.0);
 				Point3D min = boxCenter - new Vector3D(boxRadius, boxRadius, boxRadius);
 				Point3D max = boxCenter + new Vector3D(boxRadius, boxRadius, boxRadius);
 				// Weights are reused between calls and reallocated only when the vertex count
 				// changes.
-				if (smoothingWeights == null || smoothingWeights.Length != array.Length)
+				if (smoothingWeights == null || smoothingWeights.Length != vertices.Length)
 				{
-					smoothingWeights = new double[array.Length];
+					smoothingWeights = new double[vertices.Length];
 				}
 				// A factor above 1 is split into whole smoothing passes: 10 gives 10 passes of
 				// strength 1.0.
-				int num3 = 1;
+				int smoothingPasses = 1;
 				double smoothingFactor = 10.0;
 				if (smoothingFactor > 1.0)
 				{
-					num3 = (int)Math.Ceiling(smoothingFactor);
-					smoothingFactor /= num3;
+					smoothingPasses = (int)Math.Ceiling(smoothingFactor);
+					smoothingFactor /= smoothingPasses;
 				}
-				foreach (var (point3D, num4) in array.WithIndex())
+				foreach (var (vertex, i) in vertices.WithIndex())
 				{
-					if (IsPointInBox(point3D, min, max))
+					if (IsPointInBox(vertex, min, max))
 					{
 						// Relative distance plus 0.5, so the box centre maps to 0.5 and the sphere
 						// surface maps to 1.5 before QWF. The weight is scaled by 10.
-						double num5 = boxCenter.DistanceTo(point3D) / boxRadius + 0.5;
-						double num6 = (1.0 - Maths.QWF(num5)) * 10.0;
-						smoothingWeights[num4] = num6;
+						double relativeDistance = boxCenter.DistanceTo(vertex) / boxRadius + 0.5;
+						smoothingWeights[i] = (1.0 - Maths.QWF(relativeDistance)) * 10.0;
 					}
 					else
 					{
-						smoothingWeights[num4] = 0.0;
+						smoothingWeights[i] = 0.0;
 					}
 				}
 				// Forefoot-style blend first, then the box blend, then smoothing; the smoothing
 				// weights come from the unmoved positions.
-				vertices = FootPostingBlock(vertices, invAngle, end, p, q2, ref updatedRefPoints, starAnterior: true, showRefPoints: false);
-				vertices = MoveVertexMovement(vertices, boxNormal, boxCenter, boxRadius, q2, starAnterior: true);
-				updatedRefPoints = MoveVertexMovement(updatedRefPoints, boxNormal, boxCenter, boxRadius, q2, starAnterior: true);
-				Point3D[] refPoints = updatedRefPoints;
-				foreach (Point3D point3D2 in refPoints)
+				vertices = FootPostingBlock(vertices, invAngle, end, raisedHeel, rearRotation, ref updatedRefPoints, starAnterior: true, showRefPoints: false);
+				vertices = MoveVertexMovement(vertices, boxNormal, boxCenter, boxRadius, rearRotation, starAnterior: true);
+				updatedRefPoints = MoveVertexMovement(updatedRefPoints, boxNormal, boxCenter, boxRadius, rearRotation, starAnterior: true);
+				foreach (Point3D refPoint in updatedRefPoints)
 				{
-					if (!(point3D2 == null))
+					if (!(refPoint == null))
 					{
-						Joint entity = new Joint(point3D2, 2.0, 1u);
-						vp.Entities.Add(entity, mf.DotsLayer.Index);
+						vp.Entities.Add(new Joint(refPoint, 2.0, 1u), mf.DotsLayer.Index);
 					}
 				}
 				// Topology is built once from OriginalMesh and cached; Apply and BeginEdit clear
 				// it so a new mesh gets fresh topology.
 				topo = topo ?? new TopologyData(OriginalMesh, vp, false);
-				vertices = topo.SmoothSpecificVerticesWeighted(vertices, num3, smoothingWeights, SmoothingVariant.Geometric, null, null);
+				vertices = topo.SmoothSpecificVerticesWeighted(vertices, smoothingPasses, smoothingWeights, SmoothingVariant.Geometric, null, null);
 			}
 			else
 			{
-				foreach (var (point3D3, num7) in vertices.WithIndex())
+				foreach (var (vertex, i) in vertices.WithIndex())
 				{
-					double num8 = (end.Z - point3D3.Z) * num;
-					num8 = Utils.Clamp(num8, 0.0, 1.0);
+					double weight = (end.Z - vertex.Z) * scale;
+					weight = Utils.Clamp(weight, 0.0, 1.0);
 					// In this branch Variant is always RearfootPosting, so the weight is never
 					// reversed here.
 					if (Variant == WedgeType.ForefootPosting)
 					{
-						num8 = 1.0 - num8;
+						weight = 1.0 - weight;
 					}
-					DQuat dQuat = DQuat.LinearBlend(num8, q);
-					vertices[num7] = dQuat.ApplyTo(point3D3);
+					vertices[i] = DQuat.LinearBlend(weight, q).ApplyTo(vertex);
 				}
-				foreach (var (point3D4, num9) in updatedRefPoints.WithIndex())
+				foreach (var (refPoint, i) in updatedRefPoints.WithIndex())
 				{
-					if (!(point3D4 == null))
+					if (!(refPoint == null))
 					{
-						double num10 = (end.Z - point3D4.Z) * num;
-						num10 = Utils.Clamp(num10, 0.0, 1.0);
+						double weight = (end.Z - refPoint.Z) * scale;
+						weight = Utils.Clamp(weight, 0.0, 1.0);
 						if (Variant == WedgeType.ForefootPosting)
 						{
-							num10 = 1.0 - num10;
+							weight = 1.0 - weight;
 						}
-						DQuat dQuat2 = DQuat.LinearBlend(num10, q);
-						updatedRefPoints[num9] = dQuat2.ApplyTo(point3D4);
-						Joint entity2 = new Joint(updatedRefPoints[num9], 2.0, 1u);
-						vp.Entities.Add(entity2, mf.DotsLayer.Index);
+						updatedRefPoints[i] = DQuat.LinearBlend(weight, q).ApplyTo(refPoint);
+						vp.Entities.Add(new Joint(updatedRefPoints[i], 2.0, 1u), mf.DotsLayer.Index);
 					}
 				}
 			}
@@ -1197,30 +1184,30 @@ namespace QuaviRio.Special
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void FootPostingContinuousBlending(Point3D[] vertices, Vector3D norm, Point3D anchor, double maxDist, DQuat q, bool starAnterior, bool applyCurve)
 		{
-			foreach (var (point3D, num) in vertices.WithIndex())
+			foreach (var (vertex, i) in vertices.WithIndex())
 			{
 				// Same clamped axial weight as MoveVertexMovement, optionally reshaped by QWF
 				// after the reversal.
-				double num2 = Utils.Clamp(Vector3D.Dot(norm, point3D - anchor) / maxDist + 0.5, 0.0, 1.0);
+				double weight = Utils.Clamp(Vector3D.Dot(norm, vertex - anchor) / maxDist + 0.5, 0.0, 1.0);
 				if (starAnterior)
 				{
-					num2 = 1.0 - num2;
+					weight = 1.0 - weight;
 				}
 				if (applyCurve)
 				{
-					num2 = Maths.QWF(num2);
+					weight = Maths.QWF(weight);
 				}
-				if (num2 <= 0.0)
+				if (weight <= 0.0)
 				{
-					vertices[num] = point3D.cc();
+					vertices[i] = vertex.cc();
 				}
-				else if (num2 >= 1.0)
+				else if (weight >= 1.0)
 				{
-					vertices[num] = q.ApplyTo(point3D);
+					vertices[i] = q.ApplyTo(vertex);
 				}
 				else
 				{
-					vertices[num] = DQuat.LinearBlend(num2, q).ApplyTo(point3D);
+					vertices[i] = DQuat.LinearBlend(weight, q).ApplyTo(vertex);
 				}
 			}
 		}
