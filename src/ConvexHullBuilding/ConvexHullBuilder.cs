@@ -15,42 +15,42 @@ namespace ConvexHullBuilding
         public List<Point3D> BuildHull(List<Point3D> points)
         {
             int count = points.Count;
-            int num = 0;
-            List<Point3D> list = new List<Point3D>();
-            List<Point3D> list2 = (from a in points
-                                   orderby a.X, a.Z, a.Y
-                                   select a).ToList();
+            int hullSize = 0;
+            List<Point3D> hull = new List<Point3D>();
+            List<Point3D> sorted = (from p in points
+                                    orderby p.X, p.Z, p.Y
+                                    select p).ToList();
             for (int i = 0; i < count; i++)
             {
                 // Pops while the last turn is clockwise or collinear, so collinear points are
                 // dropped.
-                while (num >= 2 && this.Cross(list[num - 2], list[num - 1], list2[i]) <= 0.0)
+                while (hullSize >= 2 && this.Cross(hull[hullSize - 2], hull[hullSize - 1], sorted[i]) <= 0.0)
                 {
-                    num--;
+                    hullSize--;
                 }
 
-                list.Insert(num, list2[i]);
-                num++;
+                hull.Insert(hullSize, sorted[i]);
+                hullSize++;
             }
 
-            int num2 = count - 2;
+            int sortedIndex = count - 2;
             // The upper chain may not pop into the finished lower chain.
-            int num3 = num + 1;
-            while (num2 >= 0)
+            int upperChainFloor = hullSize + 1;
+            while (sortedIndex >= 0)
             {
-                while (num >= num3 && this.Cross(list[num - 2], list[num - 1], list2[num2]) <= 0.0)
+                while (hullSize >= upperChainFloor && this.Cross(hull[hullSize - 2], hull[hullSize - 1], sorted[sortedIndex]) <= 0.0)
                 {
-                    num--;
+                    hullSize--;
                 }
 
-                list.Insert(num, list2[num2]);
-                num++;
-                num2--;
+                hull.Insert(hullSize, sorted[sortedIndex]);
+                hullSize++;
+                sortedIndex--;
             }
 
             // Drops the final point, which repeats the starting point.
-            list.RemoveRange(num - 1, list.Count - (num - 1)); 
-            return list;
+            hull.RemoveRange(hullSize - 1, hull.Count - (hullSize - 1)); 
+            return hull;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
