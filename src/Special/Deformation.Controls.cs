@@ -301,7 +301,7 @@ _DisplacementLine{3:F2},{1:F2},{5:F2}
             // is committed; a second click is needed to confirm or cancel.
             if (this.FocusIsTextInput())
             {
-                resetButton.Focus();
+                okButton.Focus();
                 return;
             }
             GetAgent().ConfirmEdit();
@@ -312,7 +312,7 @@ _DisplacementLine{3:F2},{1:F2},{5:F2}
         {
             if (this.FocusIsTextInput())
             {
-                loadButton.Focus();
+                cancButton.Focus();
                 return;
             }
             GetAgent().CancelEdit();

@@ -13,8 +13,8 @@ namespace QuaviRio.Special
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Deformation));
-            this.resetButton = new System.Windows.Forms.Button();
-            this.loadButton = new System.Windows.Forms.Button();
+            this.okButton = new System.Windows.Forms.Button();
+            this.cancButton = new System.Windows.Forms.Button();
             this.previewTimer = new System.Windows.Forms.Timer(this.components);
             this.tooltip = new System.Windows.Forms.ToolTip(this.components);
             this.firstFlagBox = new System.Windows.Forms.CheckBox();
@@ -60,22 +60,22 @@ namespace QuaviRio.Special
             this.rightPanel.SuspendLayout();
             this.SuspendLayout();
             // 
-            // resetButton
+            // okButton
             // 
-            resources.ApplyResources(this.resetButton, "okButton");
-            this.resetButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.resetButton.Name = "okButton";
-            this.tooltip.SetToolTip(this.resetButton, resources.GetString("okButton.ToolTip"));
-            this.resetButton.UseVisualStyleBackColor = true;
-            this.resetButton.Click += new System.EventHandler(this.OnApplyClickedEventHander);
+            resources.ApplyResources(this.okButton, "okButton");
+            this.okButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.okButton.Name = "okButton";
+            this.tooltip.SetToolTip(this.okButton, resources.GetString("okButton.ToolTip"));
+            this.okButton.UseVisualStyleBackColor = true;
+            this.okButton.Click += new System.EventHandler(this.OnApplyClickedEventHandler);
             // 
-            // loadButton
+            // cancButton
             // 
-            resources.ApplyResources(this.loadButton, "cancButton");
-            this.loadButton.Name = "cancButton";
-            this.tooltip.SetToolTip(this.loadButton, resources.GetString("cancButton.ToolTip"));
-            this.loadButton.UseVisualStyleBackColor = true;
-            this.loadButton.Click += new System.EventHandler(this.OnResetClickedEventHandler);
+            resources.ApplyResources(this.cancButton, "cancButton");
+            this.cancButton.Name = "cancButton";
+            this.tooltip.SetToolTip(this.cancButton, resources.GetString("cancButton.ToolTip"));
+            this.cancButton.UseVisualStyleBackColor = true;
+            this.cancButton.Click += new System.EventHandler(this.OnCancelClickedEventHandler);
             // 
             // previewTimer
             // 
@@ -354,17 +354,17 @@ namespace QuaviRio.Special
             // rightPanel
             // 
             resources.ApplyResources(this.rightPanel, "settingsWrappingPanel");
-            this.rightPanel.Controls.Add(this.loadButton);
-            this.rightPanel.Controls.Add(this.resetButton);
+            this.rightPanel.Controls.Add(this.cancButton);
+            this.rightPanel.Controls.Add(this.okButton);
             this.rightPanel.Name = "settingsWrappingPanel";
             this.tooltip.SetToolTip(this.rightPanel, resources.GetString("settingsWrappingPanel.ToolTip"));
             // 
             // Deformation
             // 
-            this.AcceptButton = this.resetButton;
+            this.AcceptButton = this.okButton;
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.loadButton;
+            this.CancelButton = this.cancButton;
             this.Controls.Add(this.variantPanel);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.MaximizeBox = false;

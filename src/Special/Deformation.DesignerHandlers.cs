@@ -27,8 +27,8 @@ namespace QuaviRio.Special
 
         #region Designer handlers
 
-        private void OnApplyClickedEventHander(object sender, EventArgs e) => EditButtonAccept_Click(sender, e);
-        private void OnResetClickedEventHandler(object sender, EventArgs e) => CancelClick(sender, e);
+        private void OnApplyClickedEventHandler(object sender, EventArgs e) => EditButtonAccept_Click(sender, e);
+        private void OnCancelClickedEventHandler(object sender, EventArgs e) => CancelClick(sender, e);
         private void OnForceCheckedChanged(object sender, EventArgs e) => AxisCheckChanged(sender, e);
         private void OnForceValuesChanged(object sender, EventArgs e) => DisplacementValueChanged(sender, e);
         private void OnOffsetValueChanged(object sender, EventArgs e) => SettingChanged(sender, e);

@@ -464,8 +464,8 @@ namespace QuaviRio.Special
         }
 
         private IContainer components;
-        private Button resetButton;
-        private Button loadButton;
+        private Button okButton;
+        private Button cancButton;
         private Button saveButton;
         private Button cancelButton;
         private BetterGroupBox modeGroupBox;
