@@ -28,7 +28,7 @@ namespace QuaviRio.Special
 
 		public ModifierFlags Flags => ModifierFlags.None;
 
-		#region Designer controls (AFODeformation.6 builds them)
+		#region Designer controls (AFODeformation.Designer.cs builds them)
 
 		private System.Windows.Forms.Timer TimerDefault;
 		private CheckBox constraintCheckBox1, constraintCheckBox2, constraintCheckBox3;
@@ -236,7 +236,7 @@ namespace QuaviRio.Special
 
 		enum ModificationModes { Nothing, Deform, Scale, MoveNodes, SlideProfileNodes, UpdateDisplacementVector, Pick }
 
-		/// <summary> The edit modes under the names of the mouse handlers in AFODeformation.3. </summary>
+		/// <summary> The edit modes under the names of the mouse handlers in AFODeformation.ViewportInput.cs. </summary>
 		static class EditMode
 		{
 			public const ModificationModes None = ModificationModes.Nothing;
