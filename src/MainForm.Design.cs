@@ -483,9 +483,8 @@ namespace QuaviRio
             // Try to get the intersectiona and see if there is any failure
             switch (foot.Mesh.SplitBy(planeFilter.Plane, false, out Mesh[] solids))
             {
-                // A Generic result is taken as a usable split, and only one piece below the plane
-                // is accepted.
-                case booleanFailureType.Generic:
+                // A split without failure is used, and only one piece below the plane is accepted.
+                case booleanFailureType.None:
                     Mesh[] meshes = solids.Where(planeFilter.IsBelowPlane).ToArray();
                     if (meshes.Length == 1)
                     {
@@ -497,7 +496,7 @@ namespace QuaviRio
                         return;
                     }
                     break;
-                case booleanFailureType.None:
+                case booleanFailureType.Generic:
                     // When no split happened, only the pieces holding the heel and MTPs are kept.
                     fm = Topology.Utility.RemoveDisjoint(foot.Mesh, pointsToCutAt);
                     break;

@@ -305,7 +305,7 @@ namespace devDept.Eyeshot.Entities
 
 		/// <summary>
 		/// Cuts the mesh along the plane: result[0] holds the triangles on the normal's side, result[1] the others.
-		/// Returns Generic when the plane crosses the mesh and None when the mesh lies on one side.
+		/// Returns None when the plane crosses the mesh and Generic when the mesh lies on one side.
 		/// </summary>
 		public booleanFailureType SplitBy(Plane plane, out Mesh[] result) => SplitBy(plane, false, out result);
 		public booleanFailureType SplitBy(Plane plane, bool closeHoles, out Mesh[] result)
@@ -354,9 +354,9 @@ namespace devDept.Eyeshot.Entities
 				m.UpdateNormals();
 				return m;
 			}
-			if (above.Count == 0 || below.Count == 0) { result = new[] { Part(above.Count == 0 ? below : above) }; return booleanFailureType.None; }
+			if (above.Count == 0 || below.Count == 0) { result = new[] { Part(above.Count == 0 ? below : above) }; return booleanFailureType.Generic; }
 			result = new[] { Part(above), Part(below) };
-			return booleanFailureType.Generic;
+			return booleanFailureType.None;
 		}
 
 		internal void RemoveUnusedVertices()
