@@ -401,7 +401,7 @@ namespace QuaviRio
             Viewport.Entities.Regen();
             Viewport.Entities.UpdateBoundingBox();
             // This box is never used below.
-            var bboxWithoutOffset = Utils.GetBoundingBox((foot.Mesh.Vertices));
+            var bboxWithoutOffset = Utils.GetBoundingBox((piece.Mesh.Vertices));
             // The frame is the heel with axes xp, zp, v4; its inverse moves the heel to the
             // origin, with v4 along Z and zp along Y.
             var transform = new Transformation(p, xp, zp, v4);
@@ -416,7 +416,7 @@ namespace QuaviRio
                 transform = s * transform;
             }
             
-            foot.TransformBy(transform, true);
+            piece.TransformBy(transform, true);
             Viewport.Entities.Regen();
             Viewport.Entities.UpdateBoundingBox();
             UpdateViewport(viewType.Trimetric, true, false);
