@@ -537,7 +537,7 @@ namespace QuaviRio
             if (isAlignedAndTrimmed || workset.IsDesignFromPhoto)
             {
                 var mtp1Point = piece[RefPoint.Mtp1];
-                var mtp2Point = piece[RefPoint.Mtp1];
+                var mtp2Point = piece[RefPoint.Mtp5];
                 double realDistance;
                 double modelDistance;
                 if (workset.IsDesignFromPhoto)
@@ -564,7 +564,7 @@ namespace QuaviRio
                     modelDistance = mtp1Point.Z;
                 }
 
-                var modelHeight = modelDistance - realDistance; // distance from BackHeel to MTP1 == MTP2, as measured in the model
+                var modelHeight = modelDistance - realDistance; // distance from BackHeel to MTP1, as measured in the model
                 double realHeight;
                 // A shoe size is preferred over a metatarsal length when both are set; zero or
                 // null counts as not set.
@@ -603,7 +603,7 @@ namespace QuaviRio
                 // yet aligned, so no axis can be assumed.
                 var modelMetatarsal = piece[RefPoint.Heel].DistanceTo(piece[RefPoint.Mtp1]);
                 double realMetatarsal;
-                if (workset.ShoeSize != null)
+                if (workset.ShoeSize != null && workset.ShoeSize > 0)
                 {
                     var shoeLength = (double)workset.ShoeSize * 20 / 3; // shoe sizes are measured in millimeters, EU. https://en.wikipedia.org/wiki/Shoe_size
                     // Same 2/3 estimate reduced to 85%, so size 42 gives 280 * 2/3 * 0.85 ≈ 158.7

@@ -300,6 +300,29 @@ namespace QuaviRio.Tests
 			});
 		}
 
+		/// <summary>
+		/// The scale of a photo design measures from the back of the heel towards the middle of both
+		/// metatarsal heads; an unaligned photo scan whose shoe size is zero (unset) takes the
+		/// metatarsal length entered instead.
+		/// </summary>
+		[Fact]
+		public void PhotoScaleMeasuresTowardsBothMetatarsalHeadsAndTakesTheMetatarsalLengthWhenTheShoeSizeIsZero()
+		{
+			using (var mf = new MainForm())
+			{
+				var piece = new WorkPiece(mf);
+				piece[RefPoint.BackHeel] = piece[RefPoint.Heel] = new Point3D(0, 0, 0);
+				piece[RefPoint.Mtp1] = new Point3D(-30, 0, 180);
+				piece[RefPoint.Mtp5] = new Point3D(30, 0, 160);
+				mf.workset = new WorkSet(mf) { IsDesignFromPhoto = true, ShoeSize = 42 };
+				// Size 42 puts the metatarsal heads 280 * 2/3 from the heel; MTP1 lies 180 along the axis to their middle.
+				Assert.Equal(280.0 * 2 / 3 / 180, mf.GuesstimateScaleFactor(piece, false), 9);
+				mf.workset = new WorkSet(mf) { ShoeSize = 0, MetatarsalLocation = 180 };
+				piece[RefPoint.Mtp1] = new Point3D(0, 0, 90);
+				Assert.Equal(180 * 0.85 / 90, mf.GuesstimateScaleFactor(piece, false), 9);
+			}
+		}
+
 		/// <summary>An OBJ scan whose .mtl names a texture image opens with that image on the foot.</summary>
 		[Fact]
 		public void ATexturedObjScanGivesTheFootItsTexture()
