@@ -198,7 +198,7 @@ namespace QuaviRio.Special
 			Heightening heightening = new Heightening();
 			// Each preview starts again from the vertices captured when editing began, so
 			// successive value changes do not accumulate.
-			Point3D[] vertices = OriginalMesh.Vertices.ccArray();
+			Point3D[] vertices = OriginalMesh.Vertices.ccItems();
 			// The dots layer is cleared before the reference points are redrawn, so markers from
 			// earlier previews do not pile up.
 			mf.vp.Layers.Empty(mf.DotsLayer.Index);
@@ -242,7 +242,7 @@ namespace QuaviRio.Special
 			}
 
 			UpdatedRefPoints = refPoints.ccArray();
-			return heightening.insole.Mesh.Vertices;
+			return vertices;
 		}
 
 		private Point3D FindTopPoint()

@@ -78,6 +78,21 @@ namespace QuaviRio.Tests
 			});
 
 		[Fact]
+		public async Task Heighten_preview_that_would_sink_the_top_below_the_back_ankle_shows_the_shell_unchanged()
+		{
+			var piece = Afo();
+			var stack = piece.ModifierStack = new ModifierStack(mf, piece, "");
+			await stack.AddModifier(typeof(Heighten));
+			var value = DialogTests.Field<System.Windows.Forms.NumericUpDown>(ModifierAgents.GetAgent(typeof(Heighten)), "valueInput");
+			value.Value = 10;
+			Assert.Equal(344, piece.Mesh.Vertices.Max(p => p.Y), 6);
+			// -60 % would take the top 264 down, below the back ankle: the mesh falls back to the shell as it was, as its points do.
+			value.Value = -60;
+			Assert.Equal(300, piece.Mesh.Vertices.Max(p => p.Y), 6);
+			stack.EditingModifier.CancelEdit();
+		}
+
+		[Fact]
 		public Task AFOwiden_widens_ankle_and_calf_by_the_value() => ApplyAndRemove(typeof(AFOwiden), "{\"AnkelValue\":10,\"CalfSameAsAnkel\":true}",
 			(b, a) => Assert.Equal(70, Extent(a.Where(p => Math.Abs(p.Y - 90) < 1e-9), p => p.X), 3));
 
