@@ -1191,8 +1191,7 @@ namespace QuaviRio
 	        foreach (var file in files)
 	        {
 		        var item = InsolePresetItem.CreateFromFile(file);
-		        item.TryLoadAuxData(out var auxData);
-		        var supportsShoeSize = auxData.InsolePresetOptions.HasShoeSize;
+		        var supportsShoeSize = item.TryLoadAuxData(out var auxData) && auxData.InsolePresetOptions.HasShoeSize;
 		        // For image input, only presets whose options say they have a shoe size are
 		        // offered, because image input is scaled from the shoe size.
 		        if (IsImage())
