@@ -314,6 +314,7 @@ namespace QuaviRio
                         return;
                     }
                     viewportLayout1.Clear();
+                    textBox_Filename.Text = "";
                     Mesh mesh;
                     InsoleAuxData loadedAuxData;
                     string insoleDlteznzValue;
