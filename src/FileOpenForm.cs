@@ -140,6 +140,7 @@ namespace QuaviRio
 	    protected override void OnHandleCreated(EventArgs e)
 	    {
 		    var obDesignMode = DesignMode;
+		    base.OnHandleCreated(e);
 	    }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

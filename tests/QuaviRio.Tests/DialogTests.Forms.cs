@@ -102,6 +102,14 @@ namespace QuaviRio.Tests
 					Assert.True(form.Controls.Count > 0);
 					AssertLaidOut(form);
 				}
+			// The file dialog's own handle setup passes the event on, as every form's does.
+			using (var open = new FileOpenForm { Owner = mf })
+			{
+				bool created = false;
+				open.HandleCreated += (s, e) => created = true;
+				open.Show();
+				Assert.True(created);
+			}
 		}
 
 		[Fact]
