@@ -896,9 +896,9 @@ namespace QuaviRio
         {
             try
             {
-                if (Common.RtfLoader == null)
+                if (Common.RtfLoader != null)
                 {
-                    // Takes the shared loader only when Common holds none, so rtfLoader is then
+                    // Takes the shared loader only when Common holds one, so rtfLoader is never
                     // set to null.
                     rtfLoader = Common.RtfLoader;
                 }
