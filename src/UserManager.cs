@@ -20,7 +20,7 @@ namespace QuaviRio
         public readonly string RestServer_getCustomer = "https://orders-api.example/db_api/getcustomer";
         public readonly string RestServer_Login = "https://orders-api.example/db_api/login";
         static readonly HttpClient client = new HttpClient();
-        public readonly string LocalScanFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "cadmedscan");
+        public readonly string LocalScanFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cadmedscan");
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SaveLocal(Backup user)
         {
